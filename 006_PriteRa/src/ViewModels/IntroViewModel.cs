@@ -1,0 +1,19 @@
+using PriteRa.Common;
+using PriteRa.Models;
+
+namespace PriteRa.ViewModels
+{
+    /// <summary>
+    /// 简介界面ViewModel
+    /// </summary>
+    internal class IntroViewModel
+    {
+        public IntroViewModel()
+        {
+        }
+
+        public void Init()
+        {
+        }
+    }
+}

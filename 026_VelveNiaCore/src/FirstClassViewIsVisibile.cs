@@ -1,0 +1,13 @@
+using BelvaRel.Util;
+using Prism.Events;
+
+namespace VelveNia.Core
+{
+    /// <summary>
+    /// Payload is a single bool; its meaning is set by publishers and subscribers.
+    /// </summary>
+    public class FirstClassViewIsVisibile : PubSubEvent<bool>
+    {
+
+    }
+}

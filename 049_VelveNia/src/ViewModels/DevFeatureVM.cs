@@ -1,0 +1,10 @@
+namespace VelveNia.ViewModels
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class DevFeatureVM
+    {
+    }
+
+}

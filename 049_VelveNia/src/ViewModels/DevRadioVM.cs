@@ -1,0 +1,9 @@
+namespace VelveNia.ViewModels
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class DevRadioVM
+    {
+    }
+}

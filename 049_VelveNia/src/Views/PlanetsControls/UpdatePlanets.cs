@@ -1,0 +1,4 @@
+namespace VelveNia.Views.PlanetsControls
+{
+    public delegate void UpdatePlanets();
+}

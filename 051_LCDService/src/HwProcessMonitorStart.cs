@@ -1,0 +1,26 @@
+using System;
+
+namespace LCD_Service
+{
+    public class HwProcessMonitorStart
+    {
+        public static void TimerImplement()
+        {
+            // Fires once after 10000 ms; a period of -1 disables repeats, so the check never runs
+            // again.
+            var autoEvent = new System.Threading.Timer(OnBlueScreenCheck, null, 10000, -1);
+        }
+
+        public static void OnBlueScreenCheck(object state)
+        {
+            try
+            {
+                CheckPalletIsRun.PalletIsRun();
+            }
+            catch (Exception EX)
+            {
+                string c = EX.Message;
+            }
+        }
+    }
+}

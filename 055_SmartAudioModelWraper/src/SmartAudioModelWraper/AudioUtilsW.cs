@@ -1,0 +1,12 @@
+using std;
+using msclr.interop;
+
+namespace SmartAudioModelWraper
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class AudioUtilsW
+    {
+    }
+}
