@@ -79,12 +79,11 @@ namespace LibSearchEngine.searchengine.manager.indexManager
                 foreach (DocFileInfo fileInfo in dataList)
                 {
                     var doc = new Lucene.Net.Documents.Document();
-                    // Only full_name, revfull_name and content are stored, so DocToFileInfo reads
-                    // back null for these unstored fields.
-                    doc.Add(new StringField("id", fileInfo.Id, Lucene.Net.Documents.Field.Store.NO));
-                    doc.Add(new StringField("pid", fileInfo.Pid, Lucene.Net.Documents.Field.Store.NO));
-                    doc.Add(new StringField("category", fileInfo.Category, Lucene.Net.Documents.Field.Store.NO));
-                    doc.Add(new TextField("name", fileInfo.Name, Lucene.Net.Documents.Field.Store.NO));
+                    // Stored, so DocToFileInfo can read them back from a hit.
+                    doc.Add(new StringField("id", fileInfo.Id, Lucene.Net.Documents.Field.Store.YES));
+                    doc.Add(new StringField("pid", fileInfo.Pid, Lucene.Net.Documents.Field.Store.YES));
+                    doc.Add(new StringField("category", fileInfo.Category, Lucene.Net.Documents.Field.Store.YES));
+                    doc.Add(new TextField("name", fileInfo.Name, Lucene.Net.Documents.Field.Store.YES));
                     // ToLower uses the current culture, so the stored lowercase form can differ
                     // between machines with different locales.
                     string curName = fileInfo.Name.ToLower();
@@ -93,7 +92,7 @@ namespace LibSearchEngine.searchengine.manager.indexManager
                     // match on the name can be run as a prefix match on this field.
                     string revName = Reserver(curName);
                     doc.Add(new StringField("revfull_name", revName, Lucene.Net.Documents.Field.Store.YES));
-                    doc.Add(new StringField("diskname", fileInfo.DiskName, Lucene.Net.Documents.Field.Store.NO));
+                    doc.Add(new StringField("diskname", fileInfo.DiskName, Lucene.Net.Documents.Field.Store.YES));
                     doc.Add(new TextField("content", fileInfo.Content, Lucene.Net.Documents.Field.Store.YES));
 
                     // has id, Add or Update;
@@ -169,8 +168,7 @@ namespace LibSearchEngine.searchengine.manager.indexManager
         }
 
         /// <summary>
-        /// Fills the target from the document's stored fields; only full_name, revfull_name and
-        /// content are stored, so every field read here comes back null.
+        /// Fills the target from the document's stored fields.
         /// </summary>
         public void DocToFileInfo(Document doc, DocFileInfo contentIdxInfo)
         {
