@@ -73,9 +73,10 @@ int SetTemperatureForNvidia(float r, float g, float b, unsigned eyeProtectValue,
     return color.in_object;
 }
 
-/* Further calls of MonitorManageStart (022) and LCDAssistant (034). These return the ResultT codes their
-   callers compare with (0 = done, 2 = not initialised: called outside the colour object or before
-   InitAdlGamut / InitWhitePointInfo). */
+/* Further calls of MonitorManageStart (022) and LCDAssistant (034). SetTemperature answers like
+   SetColorAdjust; the AMD, white-point and colour-field calls return the ResultT codes their callers
+   compare with (0 = done, 2 = not initialised: outside the colour object or before InitAdlGamut /
+   InitWhitePointInfo). */
 #include <dirent.h>
 #include <string.h>
 

@@ -204,7 +204,7 @@ namespace LCDUtil
         private void ProcessDefaultMode()
         {
             ResultT result = ResultT.RET_SUCCESS;
-            if (FeatureManager.IsFirstUse(FeatureType.FEATURE_TYPE_COLOR_FIELD) != ResultT.RET_SUCCESS)
+            if (FeatureManager.IsFirstUse(FeatureType.FEATURE_TYPE_COLOR_FIELD) != SupportType.TYPE_NO)
             {
                 result = FeatureManager.SetFirstUseState(FeatureType.FEATURE_TYPE_COLOR_FIELD, SupportType.TYPE_NO);
                 if (result != ResultT.RET_SUCCESS)

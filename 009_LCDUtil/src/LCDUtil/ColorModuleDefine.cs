@@ -15,7 +15,8 @@ namespace LCDUtil
         GAMUT_SMPTEC,
 
         GAMUT_BUTT = -1,
-        
+
+        GAMUT_USER = GAMUT_SMPTEC + 1,
 
     }
 
@@ -68,6 +69,8 @@ namespace LCDUtil
         USRDESIGN_MODE,
 
         MODE_BUTT = -1,
+
+        INVALID = MODE_BUTT,
     }
 
     public struct ColorPoint

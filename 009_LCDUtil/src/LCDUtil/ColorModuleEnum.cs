@@ -8,6 +8,9 @@ namespace LCDUtil
         /// TYPE_MAX is a bound, not a real answer.
         /// </summary>
         TYPE_MAX,
+
+        SUPPORT_TRUE = TYPE_YES,
+        SUPPORT_FALSE = TYPE_NO,
     }
     public enum FeatureType
     {
@@ -23,6 +26,9 @@ namespace LCDUtil
         /// FEATURE_TYPE_MAX equals the feature count (7); new features go before it.
         /// </summary>
         FEATURE_TYPE_MAX,
+
+        SUPPROT_EYE_PROCTION = FEATURE_TYPE_EYE_PROTECT,
+        TYPE_COLOR_FIELD = FEATURE_TYPE_COLOR_FIELD,
     }
     public enum EyeProtectType
     {
@@ -39,6 +45,8 @@ namespace LCDUtil
         FRAMEWORK_TYPE_OLD = 0,
         FRAMEWORK_TYPE_NEW,
         FRAMEWORK_TYPE_UNKNOWN,
+
+        CSHARP = FRAMEWORK_TYPE_NEW,
     }
     public enum NATURECOLOR_MONITOR_TYPE
     {

@@ -9,6 +9,7 @@ using LCDUtil.CSharpAdapter;
 using LCDUtil.TriggerTask;
 using LCDUtil.LanguageManger;
 using DorviTec;
+using DISPLAY_TYPE = Util.Tools.DISPLAY_TYPE;
 
 namespace MonitorManageStart
 {

@@ -223,7 +223,7 @@ namespace LCDUtil.AgreementService
             }
 
             //            "Protocol"=dword: 用户登录协议版本号（Protocol）：大于等于9，不弹出； 提交标识实际标识，
-            int Protocol = Convert.ToInt32(modekey.GetValue("ProtocolVer").ToString());
+            int Protocol = Convert.ToInt32(modekey.GetValue("Protocol").ToString());
             // Versions below 9 force the prompt, e.g. 8 fails while 9 or 10 pass.
             if (Protocol < RpvSign)
             {

@@ -4,6 +4,9 @@ namespace LCDUtil.CSharpAdapter
     {
         SWITCH_DISABLE = 0,
         SWITCH_ENABLE,
+
+        OPEN = SWITCH_ENABLE,
+        CLOSE = SWITCH_DISABLE,
     };
 
     /// <summary>
@@ -29,5 +32,10 @@ namespace LCDUtil.CSharpAdapter
         RET_ICC_FILE_NOT_FOUND,
         RET_ICC_FALSIFIED,
         RET_SET_DISPLAY_FAILED,
+
+        RET_SUCC = RET_SUCCESS,
+        RET_OK = RET_SUCCESS,
+        SUCCEED = RET_SUCCESS,
+        RET_ERR = RET_FALSE,
     };
 }

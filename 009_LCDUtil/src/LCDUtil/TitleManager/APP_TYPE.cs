@@ -9,5 +9,7 @@ namespace LCDUtil.TitleManager
         /// UNKNOWN must stay last so known app types keep their numbers.
         /// </summary>
         APP_TYPE_UNKNOWN,
+
+        APP_TYPE_DISPLAY = APP_TYPE_DISPLAY_MANAGER,
     }
 }

@@ -18,5 +18,9 @@ namespace Util.Tools {
     /// Distinct from AMD, so AMD checks must test both.
     /// </summary>
     DISPLAY_TYPE_AMD_NEW = 3,
+
+    DISPLAY_TYPE_NVIDIA = 4,
+
+    DISPLAY_TYPE_INTEL_GAMUT = 5,
   }
 }

@@ -1,0 +1,432 @@
+/* Stand-in for OneControlApi.dll, the product's native display-colour service (configuration store,
+   colour-field/gamut switching, colour temperature, user colour profiles) over the display: it keeps
+   that state in memory for the process, so values set can be read back and modes switched to are the
+   ones the display reports. When STANDIN_STATE names a file, the state is kept there, so it outlives
+   the process as the display's does. Return codes are the callers' ResultT (0 = RET_SUCCESS). Each call
+   is appended to the file named by STANDIN_TRACE when that is set. */
+#include <stdarg.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+
+enum { RET_SUCCESS = 0, RET_FALSE = 1, RET_NOT_INIT = 2, RET_REG_KEY_NOT_EXISTS = 4,
+       RET_OBJECT_NOT_CREATED = 11, RET_INVLIDE_PARAMS = 12, RET_FEATURE_NOT_SUPPORT = 13 };
+enum { FEATURE_MAX = 7, MODE_DEFAULT = 0, MODE_USRDESIGN = 11, MODE_BUTT = -1, HKEY_CURRENT_USER_TYPE = 1 };
+
+typedef struct { double r, g, b; unsigned colorBlue; double protectValue; } ColorTemperature3DInfo;
+typedef struct { unsigned temperature, colorBlue; } ColorTemperature2DInfo;
+typedef struct { int status; ColorTemperature3DInfo fusionInfo; } FeatureInfo;
+typedef struct { double x, y; } ColorTemperatureConfig;
+typedef struct { double r, g, b; } RGBInfo;
+typedef struct { char id[100]; int mode; double r, g, b; } WhitePointFineTueValue;
+typedef struct { int setType, defaultMode, checkDisplayerChange; char iccCheckFilePath[100];
+                 char threeLutBinFilePath[100], goldenBinFilePath[100]; } ColorFieldComInfo;
+typedef struct { int mode; char iccFilePath[100]; double pcc[9]; double gamma; int gamut;
+                 double temper_r, temper_g, temper_b; } ColorFieldModeAttributeInfo;
+typedef struct { double SerialNum; int mode; char description[401]; char id[100]; char modeName[100];
+                 int gamut, whitePointMode; double whitePointX, whitePointY; char whitePointXStr[100];
+                 char whitePointYStr[100]; int gammaMode; double gamma; char gammaStr[100];
+                 char iccFilePath[100], threeDLUTFilePath[100], gammaLUTFilePath[100]; } UsrDesignAttributeInfo;
+
+#define MAX_MODES 32
+#define MAX_USER 32
+#define MAX_TUNE 64
+
+static struct {
+    int inited;
+    int framework;
+    int support[FEATURE_MAX], multi_user[FEATURE_MAX], displayer_check[FEATURE_MAX];
+    int first_use_set[FEATURE_MAX], first_use[FEATURE_MAX];
+    int eye_status_set, eye_status;
+    int psr;
+    double eye_r, eye_g, eye_b;
+    int eye_handle_type;
+    int field_mode_set, field_mode;
+    int field_reset_mode, field_set_type;
+    ColorTemperature3DInfo applied3d;
+    ColorTemperature2DInfo applied2d;
+    int field_inited;
+    ColorFieldComInfo field_info;
+    ColorFieldModeAttributeInfo modes[MAX_MODES];
+    int mode_count;
+    int display_mode;                 /* the mode the display shows, MODE_BUTT before any switch */
+    char display_user_id[100];
+    UsrDesignAttributeInfo users[MAX_USER];
+    int user_count;
+    WhitePointFineTueValue tune[MAX_TUNE], applied_tune;
+    int tune_count;
+    int config_sync[FEATURE_MAX], config_changes[FEATURE_MAX];
+    int extend_mode;
+} st = { .eye_r = 1.0, .eye_g = 1.0, .eye_b = 1.0, .display_mode = MODE_BUTT };
+
+__attribute__((constructor)) static void load_state(void)
+{
+    const char *path = getenv("STANDIN_STATE");
+    FILE *f = path ? fopen(path, "rb") : NULL;
+    if (!f) return;
+    if (fread(&st, sizeof st, 1, f) != 1) st.display_mode = MODE_BUTT;
+    st.inited = 0;
+    fclose(f);
+}
+
+static void save_state(void)
+{
+    const char *path = getenv("STANDIN_STATE");
+    FILE *f = path ? fopen(path, "wb") : NULL;
+    if (!f) return;
+    fwrite(&st, sizeof st, 1, f);
+    fclose(f);
+}
+
+static void trace(const char *fmt, ...)
+{
+    save_state();
+    const char *path = getenv("STANDIN_TRACE");
+    FILE *f = path ? fopen(path, "a") : NULL;
+    if (!f) return;
+    va_list ap;
+    va_start(ap, fmt);
+    fputs("OneControlApi.", f);
+    vfprintf(f, fmt, ap);
+    fputc('\n', f);
+    va_end(ap);
+    fclose(f);
+}
+
+static int feature_ok(int feature) { return feature >= 0 && feature < FEATURE_MAX; }
+
+int Init(void) { st.inited = 1; trace("Init() = 0"); return RET_SUCCESS; }
+
+int Fini(void)
+{
+    int ret = st.inited ? RET_SUCCESS : RET_NOT_INIT;
+    st.inited = 0;
+    trace("Fini() = %d", ret);
+    return ret;
+}
+
+/* Feature table handed over by FeatureManager. */
+int SetFrameWorkType(int type) { st.framework = type; trace("SetFrameWorkType(%d)", type); return RET_SUCCESS; }
+
+static int set_flag(int *table, int feature, int value, const char *name)
+{
+    if (!feature_ok(feature)) return RET_INVLIDE_PARAMS;
+    table[feature] = value;
+    trace("%s(%d, %d)", name, feature, value);
+    return RET_SUCCESS;
+}
+
+int SetFeatureSupport(int feature, int type) { return set_flag(st.support, feature, type, "SetFeatureSupport"); }
+int SetMultiUser(int feature, int type) { return set_flag(st.multi_user, feature, type, "SetMultiUser"); }
+int SetDisplayerCheck(int feature, int type) { return set_flag(st.displayer_check, feature, type, "SetDisplayerCheck"); }
+
+int SetFirstUseState(int feature, int type)
+{
+    if (!feature_ok(feature)) return RET_INVLIDE_PARAMS;
+    st.first_use_set[feature] = 1;
+    return set_flag(st.first_use, feature, type, "SetFirstUseState");
+}
+
+/* A feature counts as in its first use (TYPE_YES) until its first-use state is set. */
+int IsFirstUse(int feature)
+{
+    int yes = !feature_ok(feature) ? 0 : st.first_use_set[feature] ? st.first_use[feature] : 1;
+    trace("IsFirstUse(%d) = %d", feature, yes);
+    return yes;
+}
+
+/* Configuration store. */
+int GetWhitePointStatus(int defaultValue) { return defaultValue; }
+
+int GetEyeProtectStatus(int defaultValue) { return st.eye_status_set ? st.eye_status : defaultValue; }
+
+int SetEyeProtectStatus(int value)
+{
+    st.eye_status_set = 1;
+    st.eye_status = value;
+    trace("SetEyeProtectStatus(%d)", value);
+    return RET_SUCCESS;
+}
+
+unsigned GetEyeProtectValue(unsigned defaultValue) { return defaultValue; }
+
+/* Blue-light share for the given eye-protection switch: none while it is off. */
+int GetColorBlueValue(int value) { return value ? 100 : 0; }
+
+int SetPSRStatusValue(int value) { st.psr = value; trace("SetPSRStatusValue(%d)", value); return RET_SUCCESS; }
+
+int SetEyeProtectRGB(double r, double g, double b)
+{
+    st.eye_r = r; st.eye_g = g; st.eye_b = b;
+    trace("SetEyeProtectRGB(%g, %g, %g)", r, g, b);
+    return RET_SUCCESS;
+}
+
+int SetEyeProtectHandleType(int handleType)
+{
+    st.eye_handle_type = handleType;
+    trace("SetEyeProtectHandleType(%d)", handleType);
+    return RET_SUCCESS;
+}
+
+/* Eye-protect slider position (0..1000) to the protect factor 1..0. */
+double TransEyeProtectSliderValue(unsigned sliderValue)
+{
+    return sliderValue >= 1000 ? 0.0 : 1.0 - sliderValue / 1000.0;
+}
+
+/* Ball position in the circle of the given radius to RGB gains: towards the lower left it warms (blue
+   and green fall), towards the upper right it cools (red and green fall); the centre is neutral. */
+double TransColorTemperatureConfigToRGB(ColorTemperatureConfig *config, double radius, RGBInfo *rgb)
+{
+    double t = radius > 0 ? ((config->x - radius) + (config->y - radius)) / (2 * radius) : 0;
+    if (t > 1) t = 1;
+    if (t < -1) t = -1;
+    rgb->r = t > 0 ? 1 - 0.4 * t : 1;
+    rgb->g = 1 - 0.15 * (t > 0 ? t : -t);
+    rgb->b = t < 0 ? 1 + 0.4 * t : 1;
+    return t;
+}
+
+int GetColorTemperatureConfig(ColorTemperatureConfig *config) { (void)config; return RET_REG_KEY_NOT_EXISTS; }
+
+int GetColorFieldCurrentMode(int defaultMode) { return st.field_mode_set ? st.field_mode : defaultMode; }
+
+int SetColorFieldCurrentMode(int mode)
+{
+    st.field_mode_set = 1;
+    st.field_mode = mode;
+    trace("SetColorFieldCurrentMode(%d)", mode);
+    return RET_SUCCESS;
+}
+
+int SetColorFieldResetMode(int mode) { st.field_reset_mode = mode; trace("SetColorFieldResetMode(%d)", mode); return RET_SUCCESS; }
+int SetColorFieldSetType(int type) { st.field_set_type = type; trace("SetColorFieldSetType(%d)", type); return RET_SUCCESS; }
+
+int InitConfigSyncObject(int type)
+{
+    if (!feature_ok(type)) return RET_INVLIDE_PARAMS;
+    st.config_sync[type] = 1;
+    return RET_SUCCESS;
+}
+
+int NotifyConfigChange(int type)
+{
+    if (!feature_ok(type) || !st.config_sync[type]) return RET_OBJECT_NOT_CREATED;
+    st.config_changes[type]++;
+    trace("NotifyConfigChange(%d)", type);
+    return RET_SUCCESS;
+}
+
+/* The user's own hive holds the user-designed colour modes here. */
+int GetUserRegHkey(void) { return HKEY_CURRENT_USER_TYPE; }
+
+/* User-designed colour profiles, by id. */
+static UsrDesignAttributeInfo *find_user(const char *id)
+{
+    for (int i = 0; i < st.user_count; i++)
+        if (strncmp(st.users[i].id, id, sizeof st.users[i].id) == 0) return &st.users[i];
+    return NULL;
+}
+
+static int put_user(const UsrDesignAttributeInfo *info, const char *id)
+{
+    UsrDesignAttributeInfo *slot = find_user(id ? id : info->id);
+    if (!slot) {
+        if (st.user_count == MAX_USER) return RET_FALSE;
+        slot = &st.users[st.user_count++];
+    }
+    *slot = *info;
+    return RET_SUCCESS;
+}
+
+static int remove_user(const char *id)
+{
+    UsrDesignAttributeInfo *slot = find_user(id);
+    if (!slot) return RET_REG_KEY_NOT_EXISTS;
+    *slot = st.users[--st.user_count];
+    if (strncmp(st.display_user_id, id, sizeof st.display_user_id) == 0) st.display_user_id[0] = 0;
+    return RET_SUCCESS;
+}
+
+int AddUsrDesignInfo(const UsrDesignAttributeInfo *info)
+{
+    int ret = put_user(info, NULL);
+    trace("AddUsrDesignInfo(%s, serial %g) = %d", info->id, info->SerialNum, ret);
+    return ret;
+}
+
+int SaveUserSelfColor(const UsrDesignAttributeInfo *info)
+{
+    int ret = put_user(info, NULL);
+    trace("SaveUserSelfColor(%s, %s) = %d", info->id, info->modeName, ret);
+    return ret;
+}
+
+int EditUserColorField(const UsrDesignAttributeInfo *info, const char *id)
+{
+    int ret = find_user(id) ? (remove_user(id), put_user(info, NULL)) : RET_REG_KEY_NOT_EXISTS;
+    trace("EditUserColorField(%s, %s) = %d", info->id, id, ret);
+    return ret;
+}
+
+int DeleteUserSelfColor(const char *id)
+{
+    int ret = remove_user(id);
+    trace("DeleteUserSelfColor(%s) = %d", id, ret);
+    return ret;
+}
+
+int DeleteUserDesignReg(const UsrDesignAttributeInfo *info)
+{
+    int ret = remove_user(info->id);
+    trace("DeleteUserDesignReg(%s) = %d", info->id, ret);
+    return ret;
+}
+
+int EditUserSerialNumReg(const UsrDesignAttributeInfo *info)
+{
+    UsrDesignAttributeInfo *slot = find_user(info->id);
+    if (slot) slot->SerialNum = info->SerialNum;
+    trace("EditUserSerialNumReg(%s, %g)", info->id, info->SerialNum);
+    return slot ? RET_SUCCESS : RET_REG_KEY_NOT_EXISTS;
+}
+
+int SetUserColorField(const char *id)
+{
+    if (!st.inited) return RET_NOT_INIT;
+    if (!find_user(id)) { trace("SetUserColorField(%s) = %d", id, RET_INVLIDE_PARAMS); return RET_INVLIDE_PARAMS; }
+    snprintf(st.display_user_id, sizeof st.display_user_id, "%s", id);
+    st.display_mode = MODE_USRDESIGN;
+    trace("SetUserColorField(%s) = 0", id);
+    return RET_SUCCESS;
+}
+
+/* White-point fine tuning, stored per mode and user-mode id. */
+static WhitePointFineTueValue *find_tune(const WhitePointFineTueValue *v)
+{
+    for (int i = 0; i < st.tune_count; i++)
+        if (st.tune[i].mode == v->mode && strncmp(st.tune[i].id, v->id, sizeof v->id) == 0) return &st.tune[i];
+    return NULL;
+}
+
+int SetWhitePointTueValue(WhitePointFineTueValue *v)
+{
+    WhitePointFineTueValue *slot = find_tune(v);
+    if (!slot) {
+        if (st.tune_count == MAX_TUNE) return RET_FALSE;
+        slot = &st.tune[st.tune_count++];
+    }
+    *slot = *v;
+    trace("SetWhitePointTueValue(%d, %s, %g, %g, %g)", v->mode, v->id, v->r, v->g, v->b);
+    return RET_SUCCESS;
+}
+
+int GetWhitePointTueValue(WhitePointFineTueValue *v)
+{
+    WhitePointFineTueValue *slot = find_tune(v);
+    if (!slot) return RET_REG_KEY_NOT_EXISTS;
+    *v = *slot;
+    return RET_SUCCESS;
+}
+
+int WhitePointFineTue(WhitePointFineTueValue *v)
+{
+    if (!st.inited) return RET_NOT_INIT;
+    st.applied_tune = *v;
+    trace("WhitePointFineTue(%d, %s, %g, %g, %g)", v->mode, v->id, v->r, v->g, v->b);
+    return RET_SUCCESS;
+}
+
+/* Colour field (gamut) modes: the table built at init, the switch, and what the display shows. */
+int InitColorFieldInfo(const ColorFieldComInfo *info)
+{
+    if (!st.inited) return RET_NOT_INIT;
+    st.field_info = *info;
+    st.mode_count = 0;
+    st.field_inited = 1;
+    trace("InitColorFieldInfo(setType %d, defaultMode %d, check %s)", info->setType, info->defaultMode, info->iccCheckFilePath);
+    return RET_SUCCESS;
+}
+
+int AddColorFieldModeInfo(const ColorFieldModeAttributeInfo *info)
+{
+    if (!st.field_inited) return RET_NOT_INIT;
+    if (st.mode_count == MAX_MODES) return RET_FALSE;
+    st.modes[st.mode_count++] = *info;
+    trace("AddColorFieldModeInfo(%d, %s)", info->mode, info->iccFilePath);
+    return RET_SUCCESS;
+}
+
+int SetColorField(int mode)
+{
+    int ret = RET_FEATURE_NOT_SUPPORT;
+    if (!st.inited || !st.field_inited) ret = RET_NOT_INIT;
+    else if (mode == MODE_DEFAULT) ret = RET_SUCCESS;
+    else
+        for (int i = 0; i < st.mode_count; i++)
+            if (st.modes[i].mode == mode) ret = RET_SUCCESS;
+    if (ret == RET_SUCCESS) { st.display_mode = mode; st.display_user_id[0] = 0; }
+    trace("SetColorField(%d) = %d", mode, ret);
+    return ret;
+}
+
+int SyncSysColorField(void)
+{
+    trace("SyncSysColorField() = %d", st.display_mode);
+    return st.display_mode;
+}
+
+int SyncCurrentModeIccFile(void)
+{
+    trace("SyncCurrentModeIccFile() = %d", st.field_inited);
+    return st.field_inited;
+}
+
+/* Colour temperature. */
+int Set2DColorTemperature(ColorTemperature2DInfo *info)
+{
+    if (!st.inited) return RET_NOT_INIT;
+    st.applied2d = *info;
+    trace("Set2DColorTemperature(%u, %u)", info->temperature, info->colorBlue);
+    return RET_SUCCESS;
+}
+
+int Set3DColorTemperature(ColorTemperature3DInfo *info)
+{
+    if (!st.inited) return RET_NOT_INIT;
+    st.applied3d = *info;
+    trace("Set3DColorTemperature(%g, %g, %g, %u, %g)", info->r, info->g, info->b, info->colorBlue, info->protectValue);
+    return RET_SUCCESS;
+}
+
+/* Combines the requested temperature with eye protection when that is on. */
+void Fusion(int feature, FeatureInfo *featureInfo, ColorTemperature3DInfo *fusionInfo)
+{
+    *fusionInfo = featureInfo->fusionInfo;
+    if (st.eye_status_set && st.eye_status) {
+        fusionInfo->r *= st.eye_r;
+        fusionInfo->g *= st.eye_g;
+        fusionInfo->b *= st.eye_b;
+    }
+    trace("Fusion(%d) = (%g, %g, %g)", feature, fusionInfo->r, fusionInfo->g, fusionInfo->b);
+}
+
+/* The panel vendor is not known here: an empty name. */
+void GetVendor(char *vendorBuf, int vendorBufLength)
+{
+    if (vendorBuf && vendorBufLength > 0) vendorBuf[0] = 0;
+}
+
+int SetMonitorExtendMode(void)
+{
+    st.extend_mode = 1;
+    trace("SetMonitorExtendMode() = 1");
+    return 1;
+}
+
+/* Read-back of the eye-protect RGB gains the display holds. */
+void GetEyeProtectRGB(double *r, double *g, double *b)
+{
+    *r = st.eye_r; *g = st.eye_g; *b = st.eye_b;
+}

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using LCDUtil;
+using LCDUtil.CSharpAdapter;
+using Microsoft.Win32;
+using Xunit;
+
+// FeatureManager and the native stand-ins hold process-wide state, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LCDUtil.Tests
+{
+    public class LCDUtilTests
+    {
+        [DllImport("OneControlApi.dll", CallingConvention = CallingConvention.Cdecl)]
+        private static extern void GetEyeProtectRGB(out double r, out double g, out double b);
+
+        private class EyeProtect : ColorTemperatureBase
+        {
+            public ResultT SetRGB(double protectValue) => SetEyeProtectRGBImpl(protectValue);
+        }
+
+        [Fact]
+        public void DevicesXmlGivesTheDeviceFeatures()
+        {
+            Assert.Equal(FrameWorkType.FRAMEWORK_TYPE_NEW, FeatureManager.GetFrameWorkType());
+            Assert.True(FeatureManager.IsSupportColorField());
+            Assert.True(FeatureManager.IsSupportControlCenter(FeatureType.FEATURE_TYPE_EYE_PROTECT));
+            Assert.False(FeatureManager.IsSupportDpInOut());
+            Assert.False(FeatureManager.IsSupportNaturalColor());
+
+            ColorFieldInfo colorField = new ColorFieldInfo();
+            Assert.True(FeatureManager.GetColorFieldInfo(ref colorField));
+            Assert.Equal(ColorFieldSetType.SET_TYPE_3DLUT, colorField.colorFieldSetType);
+            Assert.Equal(ColorFieldMode.SRGB_MODE, colorField.colorFieldDefaultMode);
+            Assert.Equal(new List<ColorFieldMode> { ColorFieldMode.SRGB_MODE, ColorFieldMode.P3_MODE }, colorField.colorFieldModeInfoList.Select(m => m.mode).ToList());
+
+            List<EyeProtectInfo> eyeProtect = null;
+            Assert.True(FeatureManager.GetProtectInfo(ref eyeProtect));
+            Assert.Equal("DEF", eyeProtect[0].vendor);
+            Assert.Equal(new[] { 4000.0, 6000.0, 6500.0 }, eyeProtect[0].eyeProtectParamInfos.Select(p => p.temperatureValue));
+
+            string goldenData = "";
+            Assert.True(FeatureManager.GetWhitePointGoldenData(ref goldenData));
+            Assert.NotEmpty(goldenData);
+        }
+
+        [Fact]
+        public void UserDesignModesAreValidatedAndRenumbered()
+        {
+            string root = @"SOFTWARE\Galvorio\LCDEnhancement\ColorField\UserDesign";
+            Registry.CurrentUser.DeleteSubKeyTree(root, false);
+            // id, gamut, white point x, gamma, serial
+            var entries = new[]
+            {
+                ("low", 1, "0.3127", "2.2", "1"),       // gamut below P3
+                ("high", 8, "0.3127", "2.2", "2"),      // gamut above GAMUT_USER
+                ("blue", 2, "0.2800", "2.2", "3"),      // white point out of range
+                ("flat", 2, "0.3127", "2.7", "4"),      // gamma out of range
+                ("a", 2, "0.3127", "2.2", "5"),
+                ("b", 7, "0.3127", "1.8", "-1"),        // marked: goes after the highest serial
+                ("c", 3, "0.3450", "2.6", "1"),
+            };
+            try
+            {
+                foreach (var (id, gamut, x, gamma, serial) in entries)
+                {
+                    using (RegistryKey key = Registry.CurrentUser.CreateSubKey(root + "\\" + id))
+                    {
+                        key.SetValue("Id", id);
+                        key.SetValue("Gammut", gamut, RegistryValueKind.DWord);
+                        key.SetValue("WhitePointX", x);
+                        key.SetValue("WhitePointY", "0.3290");
+                        key.SetValue("Gamma", gamma);
+                        key.SetValue("SerialNum", serial);
+                    }
+                }
+                Assert.True(FeatureManager.IsSupportColorField());
+
+                List<UsrDesignInfoAll> modes = null;
+                Assert.True(FeatureManager.GetUsrDesignModeList(ref modes));
+
+                Assert.Equal(new[] { "c", "a", "b" }, modes.Select(m => m.id));
+                Assert.Equal(new[] { 1.0, 2.0, 3.0 }, modes.Select(m => m.SerialNum));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(root, false);
+            }
+        }
+
+        [Theory]
+        [InlineData(0.82, 1.0, 0.93325, 0.79975)]   // 5330 between 4000 and 6000
+        [InlineData(0.5, 1.0, 0.9, 0.7)]            // below the first entry
+        [InlineData(1.1, 1.0, 1.0, 1.0)]            // above the last entry
+        public void EyeProtectRGBIsInterpolatedFromTheVendorTable(double protectValue, double r, double g, double b)
+        {
+            Assert.Equal(ResultT.RET_SUCCESS, new EyeProtect().SetRGB(protectValue));
+
+            GetEyeProtectRGB(out double rOut, out double gOut, out double bOut);
+            Assert.Equal(r, rOut, 5);
+            Assert.Equal(g, gOut, 5);
+            Assert.Equal(b, bOut, 5);
+        }
+
+        [Fact]
+        public void OpenApiSwitchesEyeProtectionByReflection()
+        {
+            // The way 008 reaches 012: load by path, find the type by name, invoke by method name.
+            var assembly = System.Reflection.Assembly.LoadFrom(typeof(LCDOpenAPI.EyeProtection).Assembly.Location);
+            object eyeProtection = Activator.CreateInstance(assembly.GetType("LCDOpenAPI.EyeProtection"));
+            Func<string, bool> call = name => (bool)eyeProtection.GetType().GetMethod(name).Invoke(eyeProtection, null);
+
+            Assert.True(call("IsSupportEyeProtection"));
+            Assert.True(call("OpenEyeProtection"));
+            Assert.True(call("IsEyeProtectionOpened"));
+            Assert.True(call("CloseEyeProtection"));
+            Assert.False(call("IsEyeProtectionOpened"));
+        }
+
+        [Theory]
+        [InlineData("1.0 0.95 0.9 100 0.82", "1", "OneControlApi.Set3DColorTemperature(1, 0.95, 0.9, 100, 0.82)", true)]
+        [InlineData("1.0 0,95 0.9 100 0.82", "1", "OneControlApi.Init()", false)]
+        [InlineData("1.0 0.95 0.9 -100 0.82", "1", "OneControlApi.Init()", false)]
+        [InlineData("syncColorField", "1", "OneControlApi.SyncSysColorField()", true)]
+        [InlineData("LCD_MONITOR_MODE#0", "2", "OneControlApi.SetMonitorExtendMode()", true)]
+        [InlineData("lcd_monitor_mode#0", "1", "OneControlApi.SetMonitorExtendMode()", false)]
+        public void AssistantArgumentFormsReachTheDisplay(string args, string monitors, string call, bool made)
+        {
+            string dir = Path.GetDirectoryName(typeof(LCDUtilTests).Assembly.Location);
+            string trace = Path.Combine(dir, "assistant-trace.txt");
+            File.Delete(trace);
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "LCDAssistant.exe") + "\" " + args)
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+            };
+            start.EnvironmentVariables["STANDIN_TRACE"] = trace;
+            start.EnvironmentVariables["STANDIN_MONITOR_COUNT"] = monitors;
+            start.EnvironmentVariables.Remove("STANDIN_STATE");
+            using (Process process = Process.Start(start))
+            {
+                process.StandardError.ReadToEnd();
+                Assert.True(process.WaitForExit(30000));
+            }
+
+            string[] lines = File.Exists(trace) ? File.ReadAllLines(trace) : new string[0];
+            Assert.Equal(made, lines.Any(l => l.StartsWith(call)));
+        }
+    }
+}
