@@ -16,5 +16,13 @@ namespace BelvaRel.Util
         SEARCH_DEVICE = 5,
         HAVE_DEVICE = 6,
         INITIAL = 7,
+        BT_OFF = 8,
+        BT_ON = 9,
+        WIFI_OFF = 10,
+        WIFIBT_OFF = 11,
+        SEARCHING = 12,
+        PREPARE = 13,
+        FIRST_SEARCH_DEVICE = 14,
+        FIND_REQING = 15,
     }
 }
