@@ -43,6 +43,52 @@ namespace WeLook.Common
 
         private const int CAMERA_MAX_WIDTH = 1500;
         private const int CAMERA_MAX_HEIGTH = 800;
+        private const double KB_TO_MB = 1024;
+
+        public static bool ImageSize(string path)
+        {
+            FileInfo file = null;
+            try
+            {
+                file = new FileInfo(path);
+            }
+            catch (Exception ex)
+            {
+                WeLook.Common.LogTools.LOGGER_ERROR("Get file Info fail." + ex.ToString());
+                return false;
+            }
+            if (file == null || !file.Exists)
+            {
+                return false;
+            }
+            // Size is taken in KB, rounded up. For example, 5,242,881 bytes gives 5121 KB, which
+            // is over the 5120 KB (5 * 1024) limit.
+            int photoSize = (int)Math.Ceiling(file.Length / KB_TO_MB);
+            // The negative check guards against the int cast wrapping on very large files.
+            if (photoSize < 0 || photoSize > 5 * KB_TO_MB)
+            {
+                LogTools.LOGGER_ERROR("The file is too large. file size:" + photoSize);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// A file counts as an image only if System.Drawing can decode it, whatever its extension.
+        /// </summary>
+        public static bool IsRealImage(string path)
+        {
+            try
+            {
+                System.Drawing.Image image = System.Drawing.Image.FromFile(path);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogTools.LOGGER_ERROR("The image format is incorrect." + ex.ToString());
+                return false;
+            }
+        }
 
         /// <summary>
         /// Free space, not total size, in MiB of the drive whose Name matches exactly, such as

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using WeLook.Common;
-using ConstDefine;
+using static WeLook.ConstDefine;
 
 namespace WeLook.Views
 {

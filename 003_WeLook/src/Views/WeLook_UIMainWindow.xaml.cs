@@ -12,7 +12,6 @@ using WeLook.Common;
 using WeLook.Views.SimpleControls;
 using WeLook.Views;
 using System.Threading;
-using WeLook.Views.PopupWindow;
 using System.IO;
 using System.Windows.Threading;
 using System.ServiceProcess;
@@ -52,7 +51,6 @@ namespace WeLook.Views
         private CameraVideo cameraWindow = null;
         public static double dpi = 0;
         private ConstDefine.DeviceSelect deviceSelect = new ConstDefine.DeviceSelect();
-        private const double KB_TO_MB = 1024;
         public static long screenWidth = 0;
         public static long screenHeight = 0;
         private bool isStopping = false;
@@ -564,12 +562,12 @@ namespace WeLook.Views
         private bool ImageDecetion(string path)
         {
             string errorText = "";
-            if (!IsRealImage(path))
+            if (!CommonTools.IsRealImage(path))
             {
                 WeLook.Common.LogTools.LOGGER_ERROR("Image incorrect format.");
                 errorText = LanguageTools.GetResourceValue("IDS_WELOOK_IMAGEFORMAT").ToString();
             }
-            else if (!ImageSize(path))
+            else if (!CommonTools.ImageSize(path))
             {
                 WeLook.Common.LogTools.LOGGER_ERROR("The background image is too large.");
                 // The "5" shown to the user must match the 5 MB limit in ImageSize.
@@ -582,51 +580,6 @@ namespace WeLook.Views
             TipsView.GetInstance().SetTipText(errorText, false);
             TipsView.GetInstance().ShowDialog();
             return false;
-        }
-
-        private bool ImageSize(string path)
-        {
-            FileInfo file = null;
-            try
-            {
-                file = new FileInfo(path);
-            }
-            catch (Exception ex)
-            {
-                WeLook.Common.LogTools.LOGGER_ERROR("Get file Info fail." + ex.ToString());
-                return false;
-            }
-            if (file == null || !file.Exists)
-            {
-                return false;
-            }
-            // Size is taken in KB, rounded up. For example, 5,242,881 bytes gives 5121 KB, which
-            // is over the 5120 KB (5 * 1024) limit.
-            int photoSize = (int)Math.Ceiling(file.Length / KB_TO_MB);
-            // The negative check guards against the int cast wrapping on very large files.
-            if (photoSize < 0 || photoSize > 5 * KB_TO_MB)
-            {
-                LogTools.LOGGER_ERROR("The file is too large. file size:" + photoSize);
-                return false;
-            }
-            return true;
-        }
-
-        /// <summary>
-        /// A file counts as an image only if System.Drawing can decode it, whatever its extension.
-        /// </summary>
-        private bool IsRealImage(string path)
-        {
-            try
-            {
-                System.Drawing.Image image = System.Drawing.Image.FromFile(path);
-                return true;
-            }
-            catch (Exception ex)
-            {
-                LogTools.LOGGER_ERROR("The image format is incorrect." + ex.ToString());
-                return false;
-            }
         }
 
         /// <summary>
