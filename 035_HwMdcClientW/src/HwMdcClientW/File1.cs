@@ -77,6 +77,18 @@ namespace HwMdcClientW
 
         private System.Collections.Generic.List<string> contents;
 
+        /// <summary>
+        /// Contents hold the card name, status and image path, in that order.
+        /// </summary>
+        internal MdcAccessoriesCardDataInfoW(string serialNumber, string modeId, string desc, bool isClicked, System.Collections.Generic.List<string> contents)
+        {
+            this.serialNumber = serialNumber;
+            this.modeId = modeId;
+            this.desc = desc;
+            this.isClicked = isClicked;
+            this.contents = contents;
+        }
+
         public string GetHilinkId() { return hilinkId; }
 
         public string GetSubId() { return subId; }

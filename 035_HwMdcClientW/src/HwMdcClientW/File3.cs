@@ -9,13 +9,51 @@ namespace HwMdcClientW
     {
         public static bool IsSupportRecord()
         {
-            // Forwards to a native check; the result depends entirely on the native side.
-            return Module1.cju();
+            // Forwards to the service; the result depends entirely on the service side.
+            return MdcCore.MdcService.Connect(IntPtr.Zero).GetCapability("Record");
         }
 
         public static byte GetDeviceType()
         {
-            return Module1.cjt();
+            return MdcCore.MdcService.Connect(IntPtr.Zero).GetDeviceType();
+        }
+
+        public static bool IsSupportAcrylic()
+        {
+            return MdcCore.MdcService.Connect(IntPtr.Zero).GetCapability("Acrylic");
+        }
+
+        public static bool IsSupportDistributedCommunication()
+        {
+            return MdcCore.MdcService.Connect(IntPtr.Zero).GetCapability("DistributedCommunication");
+        }
+
+        public static bool IsChinaPC()
+        {
+            return MdcCore.MdcService.Connect(IntPtr.Zero).GetCapability("ChinaPC");
+        }
+
+        /// <summary>
+        /// The user interface language of this machine, as "xx-YY".
+        /// </summary>
+        public static string GetCurrentLanguage()
+        {
+            return System.Globalization.CultureInfo.CurrentUICulture.Name;
+        }
+
+        public static void DataReport(string id, string key, string value)
+        {
+            MdcCore.MdcService.Connect(IntPtr.Zero).DataReport(id, key, value);
+        }
+
+        public static void DataReportTwoValues(string id, string key, string value, string key2, string value2)
+        {
+            MdcCore.MdcService.Connect(IntPtr.Zero).DataReport(id, key, value, key2, value2);
+        }
+
+        public static void DataReportThreeValues(string id, string key, string value, string key2, string value2, string key3, string value3)
+        {
+            MdcCore.MdcService.Connect(IntPtr.Zero).DataReport(id, key, value, key2, value2, key3, value3);
         }
     }
     /// <summary>
@@ -136,8 +174,13 @@ namespace HwMdcClientW
         /// Boxed as ValueType, so it can be null; the constructor leaves it null.
         /// </summary>
         private ValueType peerVersion;
+        private DevConnStateW connState;
 
         public DeviceInfoW GetDevBaseInfo() { return devBaseInfo; }
+
+        public DevConnStateW GetConnState() { return connState; }
+
+        public void SetConnState(DevConnStateW state) { connState = state; }
 
         public DeviceStateW GetDevState() { return devState; }
 
@@ -179,6 +222,7 @@ namespace HwMdcClientW
         {
             devBaseInfo = null;
             devState = DeviceStateW.DEV_STATE_DISCONNECTED;
+            connState = DevConnStateW.CONN_STATE_DISCONNECTED;
             trustState = DevTrustStateW.DEV_TRUST_STATE_NO;
             versionCapability = VersionCapabilityInfoW.CAPABILITY_DEFAULT;
             supportFeatures = null;
@@ -252,8 +296,7 @@ namespace HwMdcClientW
     }
     public partial class ZalneLioWraper : IDisposable
     {
-        private unsafe void* nativeToolMgrProxyPtr;
-        private unsafe void* nativeToolListener;
+        private MdcCore.IMdcClient mdcClient;
         private string toolfFeatureId;
         private OnToolStateChangedEvent onToolStateChangedEvent;
 
@@ -285,23 +328,21 @@ namespace HwMdcClientW
         }
 
         /// <summary>
-        /// Takes the native proxy and listener pointers without copying the objects they point to.
-        /// They must stay valid for this wrapper's lifetime.
+        /// Takes the service client and registers itself as its listener for this tool.
         /// </summary>
-        internal unsafe ZalneLioWraper(string toolId, MdcCore.IMdcToolMgrProxy* toolProxy, MdcCore.IMdcToolMgrProxy.IMdcToolMgrProxyListener* listener)
+        internal ZalneLioWraper(string toolId, MdcCore.IMdcClient client)
         {
-            nativeToolMgrProxyPtr = null;
-            nativeToolListener = null;
+            mdcClient = null;
             toolfFeatureId = null;
             onToolStateChangedEvent = null;
             toolfFeatureId = toolId;
-            nativeToolMgrProxyPtr = toolProxy;
-            nativeToolListener = listener;
+            mdcClient = client;
+            mdcClient.AddListener(this, toolId);
         }
 
         /// <summary>
-        /// Native release runs only on an explicit Dispose. No finalizer is declared, so an
-        /// instance that is never disposed leaves the native side to its own cleanup.
+        /// Release runs only on an explicit Dispose. No finalizer is declared, so an instance that
+        /// is never disposed stays registered with the service.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -319,8 +360,7 @@ namespace HwMdcClientW
     }
     public partial class HwMdcDevMgrWraper : IDisposable
     {
-        private unsafe void* nativemdcDevMgrProxyPtr;
-        private unsafe void* nativemdcDevMgrListenerPtr;
+        private MdcCore.IMdcClient mdcClient;
         private OnDeviceFindEvent onDevFindEvent;
         private OnDeviveLostEvent onDevLostEvent;
         private OnDevStateChangedEvent onDevStateChanged;
@@ -330,7 +370,7 @@ namespace HwMdcClientW
         /// <summary>
         /// Always returns 0 and never fills outDevs, so callers get an empty list back.
         /// </summary>
-        public int QueryDevByType(MdcCore.DeviceType type, List<MdcDeviceW> outDevs)
+        public int QueryDevByType(DeviceTypeW type, List<MdcDeviceW> outDevs)
         {
             return 0;
         }
@@ -461,25 +501,24 @@ namespace HwMdcClientW
         }
 
         /// <summary>
-        /// Stores the native manager and listener pointers as given; their lifetime must outlast
-        /// this wrapper.
+        /// Stores the service client as given and registers itself as its device listener.
         /// </summary>
-        internal unsafe HwMdcDevMgrWraper(MdcCore.IMdcDevMgr* mdcDevMgrProxy, MdcCore.IMdcDevMgr.IMdcDevListener* listener)
+        internal HwMdcDevMgrWraper(MdcCore.IMdcClient client)
         {
-            nativemdcDevMgrProxyPtr = null;
-            nativemdcDevMgrListenerPtr = null;
+            mdcClient = null;
             onDevFindEvent = null;
             onDevLostEvent = null;
             onDevStateChanged = null;
             onDevConnFailedEvent = null;
             onFeatureStateChanged = null;
-            nativemdcDevMgrProxyPtr = mdcDevMgrProxy;
-            nativemdcDevMgrListenerPtr = listener;
+            onDevConnStateChanged = null;
+            mdcClient = client;
+            mdcClient.AddListener(this, null);
         }
 
         /// <summary>
-        /// Releases native resources only when disposing is true; repeated Dispose calls pass
-        /// straight through to crw.
+        /// Releases the service registration only when disposing is true; repeated Dispose calls
+        /// pass straight through to crw.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -498,9 +537,7 @@ namespace HwMdcClientW
     public partial class HwMdcClientWraper : IDisposable
     {
 
-        private unsafe void* nativeMdcClientProxyPtr;
-        private unsafe void* nativeMdcServiceListenerPtr;
-        private unsafe void* nativeMdcToolMgrProxyPtr;
+        private MdcCore.IMdcClient mdcClient;
         private OnMdcServerStateChanged onMdcServerChanged;
         private OnMdcUIShowEvent onMdcUiShowEvent;
         private OnMdcUIExitEvent onMdcUIExitEvent;
@@ -660,14 +697,12 @@ namespace HwMdcClientW
         }
 
         /// <summary>
-        /// Holds three native pointers: the client proxy, the service listener and the tool
-        /// manager. None is owned by the managed GC, so all three must remain valid until Dispose.
+        /// Holds the service client, which every proxy created here shares, and registers itself
+        /// as its service listener until Dispose.
         /// </summary>
-        internal unsafe HwMdcClientWraper(MdcCore.IMdcClientProxy* clientProxy, MdcCore.IMdcClientProxy.IMdcServiceListener* serviceListener, MdcCore.IMdcToolMgrProxy* toolMgrProxyIns)
+        internal HwMdcClientWraper(MdcCore.IMdcClient client)
         {
-            nativeMdcClientProxyPtr = null;
-            nativeMdcServiceListenerPtr = null;
-            nativeMdcToolMgrProxyPtr = null;
+            mdcClient = null;
             onMdcServerChanged = null;
             onMdcUiShowEvent = null;
             onMdcUIExitEvent = null;
@@ -675,13 +710,13 @@ namespace HwMdcClientW
             onMdcUISoftBusOccupiedEvent = null;
             onRecvSuspendEvent = null;
             onOpenSuperDeviceEvent = null;
-            nativeMdcClientProxyPtr = clientProxy;
-            nativeMdcServiceListenerPtr = serviceListener;
-            nativeMdcToolMgrProxyPtr = toolMgrProxyIns;
+            onOpenUIEvent = null;
+            mdcClient = client;
+            mdcClient.AddListener(this, null);
         }
 
         /// <summary>
-        /// Native teardown runs only on an explicit Dispose, and no finalizer backs it up.
+        /// Teardown runs only on an explicit Dispose, and no finalizer backs it up.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {

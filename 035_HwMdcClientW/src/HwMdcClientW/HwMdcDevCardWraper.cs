@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using static MdcCore.IMdcDevCardProxy;
 
 namespace HwMdcClientW
 {
@@ -11,22 +10,21 @@ namespace HwMdcClientW
 
  
         /// <summary>
-        /// Stores the native proxy and listener pointers exactly as given, without checking them
-        /// for null.
+        /// Stores the service client exactly as given, without checking it for null, and registers
+        /// as its card listener.
         /// </summary>
-        unsafe internal HwMdcDevCardWraper(MdcCore.IMdcDevCardProxy* mdcDevCardProxy, IDevCardListener* devCardListener)
+        internal HwMdcDevCardWraper(MdcCore.IMdcClient client)
         {
-            this.nativeMdcDevCardProxyPtr = null;
-            this.nativedevCardListenerPtr = null;
+            this.mdcClient = null;
 
             this.onDeviceCardAddEvent = null;
             this.onDeviceCardRemoveEvent = null;
             this.onDeviceCardStatusEvent = null;
             this.onDeviceCardSwitchEvent = null;
 
-            this.nativeMdcDevCardProxyPtr = mdcDevCardProxy;
-            
-            this.nativedevCardListenerPtr = devCardListener;
+            this.mdcClient = client;
+
+            this.mdcClient.AddListener(this, null);
         }
         #endregion
 
@@ -119,12 +117,7 @@ namespace HwMdcClientW
 
 
         #region private members
-        /// <summary>
-        /// The garbage collector does not track these raw pointers, so their lifetime is managed on
-        /// the native side.
-        /// </summary>
-        unsafe void* nativeMdcDevCardProxyPtr;//库对应的C++句柄
-        unsafe void* nativedevCardListenerPtr;//监听器事件
+        MdcCore.IMdcClient mdcClient;//服务客户端
 
 
         private DeviceCardAddEvent onDeviceCardAddEvent;

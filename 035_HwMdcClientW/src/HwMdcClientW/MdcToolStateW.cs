@@ -11,6 +11,8 @@ namespace HwMdcClientW
 
         TOOL_STATE_OPENED,
 
-        TOOL_STATE_CLOSING
+        TOOL_STATE_CLOSING,
+
+        MDC_TOOL_STATE_OPEN = TOOL_STATE_OPENED
     }
 }

@@ -8,8 +8,7 @@ namespace HwMdcClientW
     /// </summary>
     public partial class ZalneLioMgrWraper : IDisposable
     {			
-        private unsafe void *nativeToolMgrProxyPtr;
-        private unsafe void *nativeToolListener;
+        private MdcCore.IMdcClient mdcClient;
         private string toolfFeatureId;
         private OnToolStateChangedEvent onToolStateChangedEvent;
 
@@ -42,18 +41,17 @@ namespace HwMdcClientW
         }
 
         /// <summary>
-        /// The native pointers are stored as given and are not checked for null.
+        /// The service client is stored as given and is not checked for null.
         /// </summary>
-        internal unsafe ZalneLioMgrWraper(string toolId, MdcCore.IMdcToolMgrProxy* toolProxy, MdcCore.IMdcToolMgrProxy.IMdcToolMgrProxyListener* listener)
+        internal ZalneLioMgrWraper(string toolId, MdcCore.IMdcClient client)
         {
-            nativeToolMgrProxyPtr = null;
-            nativeToolListener = null;
+            mdcClient = null;
             toolfFeatureId = null;
             onToolStateChangedEvent = null;
 
             toolfFeatureId = toolId;
-            nativeToolMgrProxyPtr = (void*)toolProxy;
-            nativeToolListener = (void*)listener;
+            mdcClient = client;
+            mdcClient.AddListener(this, toolId);
         }
 
         protected virtual void Dispose(bool disposing)
