@@ -4,14 +4,12 @@ using MyTool;
 
 using ThirdPartyTools;
 using DrariTra;
-using CDCProgramSys;
 using GlobeVariable;
 using static DrariTra.USBHID;
 
 using System;
 using System.IO;
 using System.Data;
-using SubFunc;//IXBENIX IC Dev Info
 using ITS_Studio;
 
 namespace MelvaDor
@@ -64,7 +62,7 @@ namespace MelvaDor
 
             // Reset first so any path below that does not match leaves NONE rather than the
             // previous device's type.
-            GBV.Globe_M[iDev].ProtocolType = GBV.Globe.enPROTOCOL.NONE;
+            GBV.Globe_M[iDev].ProtocolType = GBV.Globe.enPROTOCOL.none;
 
             // Protocol major 0x01 is split on the minor byte: minors above 0x07 are treated as V6
             // and 0x07 or below as V3. For example, 1.8.x gives V6 and 1.7.x gives V3.
@@ -94,7 +92,7 @@ namespace MelvaDor
                     }
                     else
                     {
-                        GBV.Globe_M[iDev].ProtocolType = GBV.Globe.enPROTOCOL.NONE;
+                        GBV.Globe_M[iDev].ProtocolType = GBV.Globe.enPROTOCOL.none;
                     }
                 }
             }
@@ -104,17 +102,17 @@ namespace MelvaDor
             string InterFace = "";
             switch (DrariTra.USBHID.lsMain_USBDevInfo[iDev].stDeviceType)
             {
-                case DEV_INTERFACE_TYPE.HID_I2C:
+                case DEV_INTERFACE_TYPE.USB_BRIDGE:
                     {
                         InterFace = "I2C";
                         // For the I2C bridge the bridge version is read here. The value itself is
                         // not used further in this method.
                         string strBridgeVer = "";
-                        GBV.Globe_M[iDev]._DeviceMain_.ReadBridgeVer(ref strBridgeVer);
+                        GBV.Globe_M[iDev]._DeviceMain_.ReadBridgeVer(out strBridgeVer);
                         break;
                     }
-                case DEV_INTERFACE_TYPE.HID_Boot:
-                case DEV_INTERFACE_TYPE.HID_Normal:
+                case DEV_INTERFACE_TYPE.HID_BL:
+                case DEV_INTERFACE_TYPE.HID:
                     {
                         InterFace = "HID";
                         break;
@@ -205,7 +203,7 @@ namespace MelvaDor
             return true;
         }
         /// <summary>
-        /// Only Disconnect, Disable and Connected change anything. Any other status leaves the
+        /// Only Disconnect, DeviceRemove and Connected change anything. Any other status leaves the
         /// connection flags as they are.
         /// </summary>
         private void Reset_ConnectionStatus(GBV.TPStudio.DevStatus ToolStyle)
@@ -213,7 +211,7 @@ namespace MelvaDor
             switch (ToolStyle)
             {
                 case GBV.TPStudio.DevStatus.Disconnect:
-                case GBV.TPStudio.DevStatus.Disable:
+                case GBV.TPStudio.DevStatus.DeviceRemove:
                     {
                         vbResetAllToolsStatus();
                         GBV.Globe.boConnectStatus = false;
@@ -297,8 +295,8 @@ namespace MelvaDor
         public string strReadDevMode()
         {
             string strMode = "";
-            GBV.Globe_M[iDev]._DeviceMain_.GetDevMode(GBV.TPStudio.FW_MODE.APMode);
-            if (GBV.TPStudio.NowDeviceFW_Mode == GBV.TPStudio.FW_MODE.APMode)
+            GBV.Globe_M[iDev]._DeviceMain_.GetDevMode(GBV.TPStudio.FW_MODE.AP_MODE);
+            if (GBV.TPStudio.NowDeviceFW_Mode == GBV.TPStudio.FW_MODE.AP_MODE)
             {
                 strMode = "APMode";
             }
@@ -327,7 +325,7 @@ namespace MelvaDor
 
             if (boResult == false)
             {
-                GBV.TPStudio.NowDeviceFW_Mode = GBV.TPStudio.FW_MODE.UnKnown;
+                GBV.TPStudio.NowDeviceFW_Mode = GBV.TPStudio.FW_MODE.UNKNOW_MODE;
                 GBV.TPStudio.NowDevStatus = GBV.TPStudio.DevStatus.Disconnect;
                 GBV.Globe.boConnectStatus = false;
             }
@@ -355,7 +353,7 @@ namespace MelvaDor
 
             if (boResult == false)
             {
-                GBV.TPStudio.NowDeviceFW_Mode = GBV.TPStudio.FW_MODE.UnKnown;
+                GBV.TPStudio.NowDeviceFW_Mode = GBV.TPStudio.FW_MODE.UNKNOW_MODE;
                 GBV.TPStudio.NowDevStatus = GBV.TPStudio.DevStatus.Disconnect;
                 GBV.Globe.boConnectStatus = false;
             }
@@ -373,7 +371,7 @@ namespace MelvaDor
         public bool LocalEnumDevice()
         {
             bool boResult = true;
-            GBV.TPStudio.Domin_Selected = GBV.TPStudio.DominInterface.None;
+            GBV.TPStudio.Domin_Selected = GBV.TPStudio.DominInterface.Local;
             GBV.CDC_M[iDev].CDC_Decode_Type.bMutualRawDataIn = false;
             GBV.CDC_M[iDev].CDC_Decode_Type.bSelfRawDataIn = false;
 
@@ -399,7 +397,7 @@ namespace MelvaDor
             USBConnectTool.vfOpenReadMonitor();
 
             // The I2C bridge must be configured before the protocol init talks through it.
-            if (DrariTra.USBHID.lsMain_USBDevInfo[iDev].stDeviceType == DrariTra.USBHID.DEV_INTERFACE_TYPE.HID_I2C)
+            if (DrariTra.USBHID.lsMain_USBDevInfo[iDev].stDeviceType == DrariTra.USBHID.DEV_INTERFACE_TYPE.USB_BRIDGE)
             {
                 GBV.Globe_M[iDev]._DeviceMain_.BridgeSettingInit();
             }
@@ -415,7 +413,7 @@ namespace MelvaDor
         /// </summary>
         public bool LocalConnection()
         {
-            GBV.TPStudio.Domin_Selected = GBV.TPStudio.DominInterface.None;
+            GBV.TPStudio.Domin_Selected = GBV.TPStudio.DominInterface.Local;
             bool boResult = true;
             string strICInfoMessage = "";
             USBConnectTool = new USBConnect_forTinyTool(iDev);
@@ -442,7 +440,7 @@ namespace MelvaDor
                 GBV.myconsole.Write("Waring: lsMain_USBDevInfo.Count == 0\n");
                 return false;
             }
-            if (DrariTra.USBHID.lsMain_USBDevInfo[iDev].stDeviceType == DrariTra.USBHID.DEV_INTERFACE_TYPE.HID_I2C)
+            if (DrariTra.USBHID.lsMain_USBDevInfo[iDev].stDeviceType == DrariTra.USBHID.DEV_INTERFACE_TYPE.USB_BRIDGE)
             {
                 GBV.Globe_M[iDev]._DeviceMain_.BridgeSettingInit();
             }
@@ -484,7 +482,7 @@ namespace MelvaDor
                 // disconnected, and the selection is cleared to -1.
                 if (DrariTra.USBHID.lsMain_USBDevInfo.Count != 0)
                 {
-                    if (DrariTra.USBHID.lsMain_USBDevInfo[iDev].stDeviceType == DrariTra.USBHID.DEV_INTERFACE_TYPE.HID_I2C)
+                    if (DrariTra.USBHID.lsMain_USBDevInfo[iDev].stDeviceType == DrariTra.USBHID.DEV_INTERFACE_TYPE.USB_BRIDGE)
                     {
                         GBV.Globe_M[iDev]._DeviceMain_.vbDisConnect();
                     }
@@ -510,7 +508,7 @@ namespace MelvaDor
                 boRunningBLMode = false;
 
                 // Any mode other than APMode counts as bootloader mode.
-                if (GBV.Globe_M[iDev]._DeviceMain_.GetDevMode() != GBV.TPStudio.FW_MODE.APMode)
+                if (GBV.Globe_M[iDev]._DeviceMain_.GetDevMode() != GBV.TPStudio.FW_MODE.AP_MODE)
                 {
                     boRunningBLMode = true;
                 }
@@ -527,7 +525,7 @@ namespace MelvaDor
                 // and the connection is reset through Reset_ConnectionStatus.
                 if (boResult == false)
                 {
-                    GBV.TPStudio.NowDeviceFW_Mode = GBV.TPStudio.FW_MODE.UnKnown;
+                    GBV.TPStudio.NowDeviceFW_Mode = GBV.TPStudio.FW_MODE.UNKNOW_MODE;
                     GBV.TPStudio.NowDevStatus = GBV.TPStudio.DevStatus.Disconnect;
                     TargetRow = AutoSelectTable.Select(string.Format("{0} = 'IXBENIXDefault_Protocol_DEF_ANY'",
                         ICTableColumn.UI_ShowName.ToString()));
@@ -537,7 +535,7 @@ namespace MelvaDor
                 else
                 {
                     GBV.TPStudio.NowDevStatus = GBV.TPStudio.DevStatus.Connected;
-                    GBV.TPStudio.Domin_Selected = GBV.TPStudio.DominInterface.None;
+                    GBV.TPStudio.Domin_Selected = GBV.TPStudio.DominInterface.Local;
                 }
 
                 Reset_ConnectionStatus(GBV.TPStudio.NowDevStatus);

@@ -2,9 +2,7 @@ using System;
 using MelvaDor;
 using DrariTra;
 using DrariTra.Protocol;
-using DrariTra.Hardline;
 using ThirdPartyTools;
-using IXBENIX_USBlib;
 using GlobeVariable;
 
 namespace MelvaDor

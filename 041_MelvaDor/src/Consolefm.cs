@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using ThirdPartyTools;
 using GlobeVariable;
 using DrariTra.Protocol;
-using DrariTra.Hardline;
 using MyTool;
 
 
@@ -40,7 +39,7 @@ namespace MelvaDor
 		public void Console_Start()
 		{
 			GBV.Globe.m_GetCmdData = false;
-			GBV.Globe_M[iDev]._Protocol_.Start_ListenInterrupt(GBV.Globe.enInt_InDataType.CMD_GET);
+			GBV.Globe_M[iDev]._Protocol_.Start_ListenInterrupt(GBV.Globe.enInt_InDataType.Console_Tool);
 			GBV.Console.bRunningStatus = true;
 		}
 
@@ -220,7 +219,7 @@ namespace MelvaDor
 			}
 			else
 			{
-				GBV.Globe_M[iDev]._Protocol_.SetTestMode(ref final, ref resolver, PROTOCOL_DEFAULT.CMD_Def._SWITCH.eON);
+				GBV.Globe_M[iDev]._Protocol_.SetTestMode(ref final, ref resolver, PROTOCOL_DEFAULT.CMD_Def._SWITCH.En);
 				GBV.Globe_M[iDev]._Protocol_.Set_Delay_ms(ref final, ref resolver, "100");
 				GBV.Globe_M[iDev].DCS.vbDecode(final, resolver);
 			}
@@ -251,7 +250,7 @@ namespace MelvaDor
 			#endregion
 
             // Always leaves test or suspend mode at the end, even when the check failed.
-            if (!GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.TPStudio.TouchMode.eNormal, PROTOCOL_DEFAULT.CMD_Def._SWITCH.eOFF))
+            if (!GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.TPStudio.TouchMode.NormalMode, PROTOCOL_DEFAULT.CMD_Def._SWITCH.Dis))
             {
                 GBV.myconsole.Write("Error: Change to NormalMode failure\n");
                 bResult = false;
@@ -426,7 +425,7 @@ namespace MelvaDor
 		#region Enable Touch Mode
 		public bool Enable_TouchMode()
 		{
-            if (!GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.TPStudio.TouchMode.eNormal, PROTOCOL_DEFAULT.CMD_Def._SWITCH.eOFF))
+            if (!GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.TPStudio.TouchMode.NormalMode, PROTOCOL_DEFAULT.CMD_Def._SWITCH.Dis))
             {
                 GBV.myconsole.Write("Error: Change to NormalMode failure\n");
                 return false;
@@ -445,7 +444,7 @@ namespace MelvaDor
 			{
 				int final = 0;
 				string[,] resolver = new string[40, 2];
-				GBV.Globe_M[iDev]._Protocol_.SetTestMode(ref final, ref resolver, PROTOCOL_DEFAULT.CMD_Def._SWITCH.eON);
+				GBV.Globe_M[iDev]._Protocol_.SetTestMode(ref final, ref resolver, PROTOCOL_DEFAULT.CMD_Def._SWITCH.En);
 				GBV.Globe_M[iDev]._Protocol_.Set_Delay_ms(ref final, ref resolver, "100");
 				GBV.Globe_M[iDev].DCS.vbDecode(final, resolver);
 			}

@@ -6,7 +6,6 @@ using MyTool;
 using GlobeVariable;
 using ThirdPartyTools;
 using DrariTra.Protocol;
-using DrariTra.Hardline;
 
 namespace MelvaDor
 {
@@ -123,7 +122,7 @@ namespace MelvaDor
 
             // Runs last so the chip is back in normal touch mode even if a thread was killed
             // mid-command.
-            GBV.Globe_M[0]._Protocol_.SetTouchMode(GBV.TPStudio.TouchMode.eNormal, PROTOCOL_DEFAULT.CMD_Def._SWITCH.eOFF);
+            GBV.Globe_M[0]._Protocol_.SetTouchMode(GBV.TPStudio.TouchMode.NormalMode, PROTOCOL_DEFAULT.CMD_Def._SWITCH.Dis);
 
             return true;
         }

@@ -9,7 +9,6 @@ using MyTool;
 using GlobeVariable;
 using GBV = GlobeVariable;
 using DrariTra;
-using TPconsole;
 
 namespace MelvaDor
 {
@@ -33,10 +32,10 @@ namespace MelvaDor
                 if (Enum.IsDefined(typeof(GBV.GBV.V3_MCU), GBV.GBV.Home_M[iDev].NowConnectedMCU))
                 {
                     string sTemp;
-                    sTemp = String.Format("CRC : 0x{0,8:X8} Checksum : 0x{1:X}\n", GBV.GBV.Globe_M[iDev]._FWUpgrade_.GetHexCodeSignature(DevInterface.FirmwareUpgrade.SignatureType.CRC,FirmwareUpgrade.HEX.FW_CODE), GBV.GBV.Globe_M[iDev]._FWUpgrade_.GetHexCodeSignature(FirmwareUpgrade.SignatureType.CheckSum, FirmwareUpgrade.HEX.FW_CODE));
+                    sTemp = String.Format("CRC : 0x{0,8:X8} Checksum : 0x{1:X}\n", GBV.GBV.Globe_M[iDev]._FWUpgrade_.GetHexCodeSignature(DevInterface.FirmwareUpgrade.SignatureType.CRC,FirmwareUpgrade.HEX.APCode), GBV.GBV.Globe_M[iDev]._FWUpgrade_.GetHexCodeSignature(FirmwareUpgrade.SignatureType.Checksum, FirmwareUpgrade.HEX.APCode));
                     GBV.GBV.myconsole.Write(sTemp);
 
-                    sTemp = String.Format("CRC : 0x{0,8:X8} Checksum : 0x{1:X}\n", GBV.GBV.Globe_M[iDev]._FWUpgrade_.GetHexCodeSignature(DevInterface.FirmwareUpgrade.SignatureType.CRC,FirmwareUpgrade.HEX.TUNING_DATA), GBV.GBV.Globe_M[iDev]._FWUpgrade_.GetHexCodeSignature(FirmwareUpgrade.SignatureType.CheckSum, FirmwareUpgrade.HEX.TUNING_DATA));
+                    sTemp = String.Format("CRC : 0x{0,8:X8} Checksum : 0x{1:X}\n", GBV.GBV.Globe_M[iDev]._FWUpgrade_.GetHexCodeSignature(DevInterface.FirmwareUpgrade.SignatureType.CRC,FirmwareUpgrade.HEX.DataCode), GBV.GBV.Globe_M[iDev]._FWUpgrade_.GetHexCodeSignature(FirmwareUpgrade.SignatureType.Checksum, FirmwareUpgrade.HEX.DataCode));
                     GBV.GBV.myconsole.Write(sTemp);
                 }
                 else
@@ -69,7 +68,7 @@ namespace MelvaDor
             // Only I2C-USB and SSH-USB bridges have their device notification turned off for the
             // flash. It is registered again after the flash whatever the result, except when
             // UpgradeAction throws, which returns before that point.
-            if (stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.I2C_USB || stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.SSH_USB)
+            if (stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.USB_BRIDGE || stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.SSH_USB)
             {
                 UsbNotification.UnregisterUsbDeviceNotification();  // change to read mode , need to unregistered USB notification
             }
@@ -89,11 +88,11 @@ namespace MelvaDor
             if (bRet)
             {
                 //change back to normal mode
-                GBV.GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.GBV.TPStudio.TouchMode._NORMAL, 0x00);
+                GBV.GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.GBV.TPStudio.TouchMode.NormalMode, 0x00);
 
                 // Chip information is re-read only when the device reports application mode. The
                 // one-second wait gives the new firmware time to start.
-                if (GBV.GBV.Globe_M[iDev]._DeviceMain_.GetDevMode(GBV.GBV.TPStudio.FW_MODE.APP_MODE))
+                if (GBV.GBV.Globe_M[iDev]._DeviceMain_.GetDevMode(GBV.GBV.TPStudio.FW_MODE.AP_MODE))
                 {
                     Tool.Delay_ms(1000);
                     if (!GBV.GBV.Globe_M[iDev]._DeviceMain_.Get_IC_Information(false, ref response))
@@ -105,7 +104,7 @@ namespace MelvaDor
 
                 // A failure to restore touch mode makes the whole upgrade fail even if flashing
                 // succeeded.
-                if (!GBV.GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.GBV.TPStudio.TouchMode._TOUCH, 0x00))
+                if (!GBV.GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.GBV.TPStudio.TouchMode.NormalMode, 0x00))
                 {
                     //Switch TP to normal mode again after upgrading FW
                     GBV.GBV.myconsole.Write("Error: Change to NormalMode failure\n");
@@ -113,7 +112,7 @@ namespace MelvaDor
                 }
             }
 
-            if (stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.I2C_USB || stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.SSH_USB)
+            if (stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.USB_BRIDGE || stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.SSH_USB)
             {
                 UsbNotification.RegisterUsbDeviceNotification(GBV.GBV.Globe.MainFormHandle);
             }
@@ -381,7 +380,7 @@ namespace MelvaDor
                         #region Monitor the Interrupt In raw data
                         if ( GBV.GBV.Globe_M[inDev].bReadThread_En )
                         {
-                            if ( GBV.GBV.Globe_M[inDev].Int_InDataType == GBV.GBV.Globe.enInt_InDataType.DEBUG_X_Y || GBV.GBV.Globe_M[inDev].Int_InDataType == GBV.GBV.Globe.enInt_InDataType.DEBUG_DELTA )
+                            if ( GBV.GBV.Globe_M[inDev].Int_InDataType == GBV.GBV.Globe.enInt_InDataType.PaintingMode || GBV.GBV.Globe_M[inDev].Int_InDataType == GBV.GBV.Globe.enInt_InDataType.SenTest_PaintingMode )
                             {
                                 GBV.GBV.Globe_M[inDev]._Protocol_.Parse_Paint_Data(InBuffer);
                             }

@@ -122,7 +122,7 @@ namespace DevInterface
         /// <summary>
         /// 初始化CDC Tool
         /// </summary>
-        public virtual bool bCDCTool_Init(bool bStripMenuItemCheck, int? iFrameCount, Object FromSenTest_V6)
+        public virtual bool bCDCTool_Init(bool bStripMenuItemCheck = true, int? iFrameCount = null, Object FromSenTest_V6 = null)
         {
             return true;
         }

@@ -8,13 +8,11 @@ using System.ComponentModel;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
-using static DevInterface.ConfigTool;
-using static DevInterface.Method;
-using static DevInterface.MyTool;
+using MyTool;
 using static DevInterface.D2U_CDC_MODE_Define;
-using static DevInterface.GlobeVariable.GBV.CDC;
-using static DevInterface.GlobeVariable.GBV.Globe;
-using static DrariTra.Protocol;
+using static GlobeVariable.GBV.CDC;
+using static GlobeVariable.GBV.Globe;
+using DrariTra.Protocol;
 using static DrariTra.Protocol.PROTOCOL_DEFAULT;
 using static DrariTra.Protocol.PROTOCOL_DEFAULT.CMD_Def;
 using static DrariTra.Protocol.PROTOCOL_DEFAULT.CMD_Def._SWITCH;
@@ -22,7 +20,6 @@ using static DrariTra.USBHID;
 using static DrariTra.USBConnect_forTinyTool;
 using static ThirdPartyTools.ArrayTool;
 using static ThirdPartyTools.EnumTool;
-using MelvaDor_F.FunctionTool;
 namespace DevInterface
 {
   /// <summary>
@@ -510,13 +507,13 @@ namespace DevInterface
           {
             if (tempAddrX <= GlobeVariable.GBV.CDC_M[iDev].iSxChannel - 1)
             {
-              GlobeVariable.GBV.CDC_M[iDev].iSelfRawData[(int)enSelf.X][tempAddrX] = (Int16)((InBuffer[index + 1] << 8) | InBuffer[index]);
+              GlobeVariable.GBV.CDC_M[iDev].iSelfRawData[(int)enSelf.Sense][tempAddrX] = (Int16)((InBuffer[index + 1] << 8) | InBuffer[index]);
               tempAddrX++;
             }
           }
           else if (i > GlobeVariable.GBV.CDC_M[iDev].iSxChannel - 1 && tempAddrY <= GlobeVariable.GBV.CDC_M[iDev].iSyChannel - 1)
           {
-            GlobeVariable.GBV.CDC_M[iDev].iSelfRawData[(int)enSelf.Y][tempAddrY] = (Int16)((InBuffer[index + 1] << 8) | InBuffer[index]);
+            GlobeVariable.GBV.CDC_M[iDev].iSelfRawData[(int)enSelf.Drive][tempAddrY] = (Int16)((InBuffer[index + 1] << 8) | InBuffer[index]);
             tempAddrY++;
           }
         }
@@ -807,7 +804,7 @@ namespace DevInterface
         // right after, so later decodes are not misrouted.
         GlobeVariable.GBV.CDC_M[iDev].CDC_Decode_Type.bShortRawDataIn = true;
         GlobeVariable.GBV.Globe_M[iDev].DCS.vbDecode(TLen, buff);
-        Tool.ClearBuff(ref TLen, ref buff);
+        Tool.ClearBuff(out TLen, out buff);
         GlobeVariable.GBV.CDC_M[iDev].CDC_Decode_Type.bShortRawDataIn = false;
       }
       #endregion
@@ -854,10 +851,10 @@ namespace DevInterface
       string[,] buff = new string[1000, 2];
       int TLen = 0;
 
-      GlobeVariable.GBV.Globe_M[iDev]._Protocol_.GetRawData_Mutual(ref TLen, ref buff ,iFW_PrePacketSize); ;
+      GlobeVariable.GBV.Globe_M[iDev]._Protocol_.GetRawData_Mutual(ref TLen, ref buff, iFW_PrePacketSize, false); ;
       GlobeVariable.GBV.CDC_M[iDev].CDC_Decode_Type.bMutualRawDataIn = true;
       Flag = GlobeVariable.GBV.Globe_M[iDev].DCS.vbDecode(TLen, buff);
-      Tool.ClearBuff(ref TLen, ref buff);
+      Tool.ClearBuff(out TLen, out buff);
       GlobeVariable.GBV.CDC_M[iDev].CDC_Decode_Type.bMutualRawDataIn = false;
 
       return Flag;
@@ -924,7 +921,7 @@ namespace DevInterface
       string[,] buff = new string[100, 2];
       int TLen = 0;
 
-      GlobeVariable.GBV.Globe_M[iDev]._Protocol_.GetRawData_Mutual(ref TLen, ref buff, iFW_PrePacketSize);
+      GlobeVariable.GBV.Globe_M[iDev]._Protocol_.GetRawData_Mutual(ref TLen, ref buff, iFW_PrePacketSize, false);
 
       return true;
     }

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using GlobeVariable;
 using DrariTra;
-using DrariTra.Protocol.PROTOCOL_DEFAULT;
+using static DrariTra.Protocol.PROTOCOL_DEFAULT;
 using DrariTra.Protocol;
 using ThirdPartyTools;
 
@@ -79,12 +79,12 @@ namespace DevInterface
       // choice for later readers of the settings.
       if (GBV.BridgeSettings.byI2CClock_CM == 0x04)
       {
-        GBV.Globe_M[inDev]._Protocol_.vfSetAckMode_Dis(ref iLength, ref Data);
+        GBV.Globe_M[inDev]._Protocol_.vfSetAckMode_Dis(ref iLength, ref Data, "");
         GBV.BridgeSettings.bAckModeIsEn = false;
       }
       else
       {
-        GBV.Globe_M[inDev]._Protocol_.vfSetAckMode_En(ref iLength, ref Data);
+        GBV.Globe_M[inDev]._Protocol_.vfSetAckMode_En(ref iLength, ref Data, "");
         GBV.BridgeSettings.bAckModeIsEn = true;
       }
       // The clock code is formatted as two uppercase hex digits after a comma, so 4 becomes
@@ -142,7 +142,7 @@ namespace DevInterface
         // mode, where it is always cut.
         if (GBV.Home.GUIMode == GBV.Home.enMode.OPMode || GBV.Home.GUIMode == GBV.Home.enMode.RDMode || !GBV.SenTest_S.bTriggerByBridge)
         {
-          GBV.Globe_M[inDev]._Protocol_.SetBridgePwr_Dis(ref inLength, ref Data);
+          GBV.Globe_M[inDev]._Protocol_.SetBridgePwr_Dis(ref inLength, ref Data, "");
         }
       }
       bResult = GBV.Globe_M[inDev].DCS.vbDecode(inLength, Data);

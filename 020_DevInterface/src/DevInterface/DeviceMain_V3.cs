@@ -176,7 +176,7 @@ namespace DevInterface
                 {
                     GlobeVariable.GBV.TuningVariable.inFWSupportModes = 3;
                     GlobeVariable.GBV.TuningVariable.inFWCurrentMode = intAckBuf[2];
-                    if (GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum >= DrariTra.Protocol.PROTOCOL_DEFAULT.Protocol_Def.enV7_Protocol.V7_Protocol_SUB_SUB_MINOR)
+                    if (GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum >= GlobeVariable.GBV.Protocol_Ver.v340)
                     {
                         int inMode = GlobeVariable.GBV.Globe_M[iDev]._Protocol_.GetVal(DrariTra.Protocol.CMD_V3.enum_PANEL_INFO.MODESWITCH_SUPPORT_MODE);
                         // The enabled mode count reported by newer protocols is capped at 3; older
@@ -279,7 +279,7 @@ namespace DevInterface
                                     & GlobeVariable.GBV.Globe_M[iDev]._Protocol_.GetVal(DrariTra.Protocol.CMD_V3.enum_PANEL_INFO.Touch_Channel_Y_End)
                                     & GlobeVariable.GBV.Globe_M[iDev]._Protocol_.GetVal(DrariTra.Protocol.CMD_V3.enum_PANEL_INFO.Touch_Channel_X_Start)
                                     & GlobeVariable.GBV.Globe_M[iDev]._Protocol_.GetVal(DrariTra.Protocol.CMD_V3.enum_PANEL_INFO.Touch_Channel_X_End);
-                enKeyMode = (TouchKey_Info_2 == 255) ? DrariTra.Protocol.PROTOCOL_DEFAULT.CMD_Def.enKey_Mode.GestureKey : DrariTra.Protocol.PROTOCOL_DEFAULT.CMD_Def.enKey_Mode.HardwareKey;
+                enKeyMode = (TouchKey_Info_2 == 255) ? DrariTra.Protocol.PROTOCOL_DEFAULT.CMD_Def.enKey_Mode.Virtual_Key : DrariTra.Protocol.PROTOCOL_DEFAULT.CMD_Def.enKey_Mode.HW_Key_1;
                 GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo = new DrariTra.Protocol.PROTOCOL_DEFAULT._Key_Prototype_(enKeyMode, lsKey_ScreenPosition);
                 // This replaces the positions passed to the constructor with an array of default
                 // entries of the same length.

@@ -4,12 +4,12 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Linq;
 using DrariTra.Protocol;
-using DrariTra.Protocol.CMD_V6;
-using DrariTra.Protocol.PROTOCOL_DEFAULT;
+using static DrariTra.Protocol.CMD_V6;
+using static DrariTra.Protocol.PROTOCOL_DEFAULT;
 using Field = DrariTra.Robot.FieldVariable;
-using GBV = GlobeVariable.GBV;
+using GBV = GlobeVariable;
 using _TPST_ = GlobeVariable.GBV.TPStudio;
-using DrariTra.USBHID;
+using DrariTra;
 
 namespace DevInterface
 {
@@ -33,7 +33,7 @@ namespace DevInterface
                 // At the FPC station the touch mode is left as it is, and only the protocol state
                 // is reset.
                 if (GBV.GBV.SenTest_M[iDev].NowStation != GBV.GBV.SenTest.SensorTestStation.FPC)
-                    GBV.GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.TPStudio.TouchMode.NormalMode, PROTOCOL_DEFAULT.CMD_Def._SWITCH.Dis);
+                    GBV.GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.GBV.TPStudio.TouchMode.NormalMode, PROTOCOL_DEFAULT.CMD_Def._SWITCH.Dis);
                 GBV.GBV.Globe_M[iDev]._Protocol_.vfProtocolInit();
                 if (USBHID.lsMain_USBDevInfo[iDev].stDeviceType == USBHID.DEV_INTERFACE_TYPE.USB_BRIDGE)
                 {
@@ -42,9 +42,9 @@ namespace DevInterface
                     // Bridge power is cut only in OP or RD mode, or when the test is not triggered
                     // by the bridge. Otherwise the bridge stays powered, and the decode below
                     // still runs with fail code 0.
-                    if (GBV.Home.GUIMode == GBV.Home.enMode.OPMode || GBV.Home.GUIMode == GBV.Home.enMode.RDMode || !GBV.SenTest_S.bTriggerByBridge)
+                    if (GBV.GBV.Home.GUIMode == GBV.GBV.Home.enMode.OPMode || GBV.GBV.Home.GUIMode == GBV.GBV.Home.enMode.RDMode || !GBV.GBV.SenTest_S.bTriggerByBridge)
                     {
-                        GBV.GBV.Globe_M[iDev]._Protocol_.SetBridgePwr_Dis(ref inFailCode, ref strFailMSG);
+                        GBV.GBV.Globe_M[iDev]._Protocol_.SetBridgePwr_Dis(ref inFailCode, ref strFailMSG, "");
                     }
                     GBV.GBV.Globe_M[iDev].DCS.vbDecode(inFailCode, strFailMSG);
                 }
@@ -58,7 +58,7 @@ namespace DevInterface
             // data from a previous device.
             GBV.GBV.TPConsole_M[iDev].strInforMessage = "";
             GBV.GBV.TPConsole_M[iDev].strErrorMessage = "";
-            GBV.GBV.Globe_M[iDev].DevPanelInfo = new GBV.BasePanelInfo();
+            GBV.GBV.Globe_M[iDev].DevPanelInfo = new GBV.GBV.BasePanelInfo();
             int inFailcode = 0;
             string[,] strFail = new string[40, 2];
             string strTmp = "";
@@ -73,7 +73,7 @@ namespace DevInterface
             // {3,3,1} gives "v331". A name not defined in Protocol_Ver maps to None, so later ">
             // v331" checks are false.
             string strProtocalTemp = string.Format("v{0:X}{1:X}{2:X}", arResOut[0], arResOut[1], arResOut[2]);
-            GBV.GBV.Globe_M[iDev].Protocol_VerNum = Enum.IsDefined(typeof(GBV.Protocol_Ver),strProtocalTemp) ? (GBV.Protocol_Ver)Enum.Parse(typeof(GBV.Protocol_Ver), strProtocalTemp) : GBV.Protocol_Ver.None;
+            GBV.GBV.Globe_M[iDev].Protocol_VerNum = Enum.IsDefined(typeof(GBV.GBV.Protocol_Ver),strProtocalTemp) ? (GBV.GBV.Protocol_Ver)Enum.Parse(typeof(GBV.GBV.Protocol_Ver), strProtocalTemp) : GBV.GBV.Protocol_Ver.None;
 
             //0x01 Firmware version
             GBV.GBV.Globe_M[iDev].DevPanelInfo.FirmwareVer.Clear();
@@ -109,14 +109,14 @@ namespace DevInterface
 
             // Only MCU IDs defined in V6_MCU are accepted; any other chip ends the read with
             // false.
-            if (!Enum.IsDefined(typeof(GBV.V6_MCU),GBV.GBV.Home_M[iDev].NowConnectedMCU))
+            if (!Enum.IsDefined(typeof(GBV.GBV.V6_MCU),GBV.GBV.Home_M[iDev].NowConnectedMCU))
             {
                 strErrMessage += string.Format("MCU not match!! =>IC:{0}\r\n", strKerTmp);
                 GBV.GBV.TPConsole_M[iDev].strInforMessage += string.Format("MCU not match!! {0}\r\n", strKerTmp);
                 return false;
             }
 
-            if (GBV.TPStudio.NowDeviceFW_Mode == GBV.TPStudio.FW_MODE.AP_MODE)
+            if (GBV.GBV.TPStudio.NowDeviceFW_Mode == GBV.GBV.TPStudio.FW_MODE.AP_MODE)
             {
                 //0x03 Module name
                 strTmp = "";
@@ -137,7 +137,7 @@ namespace DevInterface
                 strTmp = string.Join(".", arResOut.Select(x => string.Format("0x{0:X02}", x)).ToArray());
                 GBV.GBV.TPConsole_M[iDev].strInforMessage += string.Format("[Core Version]\r\n{0}\r\n", strTmp);
             }
-            else if (GBV.TPStudio.NowDeviceFW_Mode == GBV.TPStudio.FW_MODE.BL_MODE)
+            else if (GBV.GBV.TPStudio.NowDeviceFW_Mode == GBV.GBV.TPStudio.FW_MODE.BL_MODE)
             {
                 // In bootloader mode the same kernel reply carries flash data. Bytes 4,3,2 form
                 // the start address, high byte first. The size is 64 * 2^byte5; for example byte5
@@ -151,7 +151,7 @@ namespace DevInterface
             strTmp = string.Join(".", arResOut.Select(x => string.Format("0x{0:X02}", x)).ToArray());
             GBV.GBV.TPConsole_M[iDev].strInforMessage += string.Format("[Tuning Version]\r\n{0}\r\n", strTmp);
 
-            if (GBV.TPStudio.NowDeviceFW_Mode == GBV.TPStudio.FW_MODE.AP_MODE)
+            if (GBV.GBV.TPStudio.NowDeviceFW_Mode == GBV.GBV.TPStudio.FW_MODE.AP_MODE)
             {
                 //0x10 Panel Info
                 GBV.GBV.Globe_M[iDev]._Protocol_.Get_PanelInfo(out arResOut);
@@ -188,7 +188,7 @@ namespace DevInterface
                 {
                     //Decode
                     _TPST_._IC_STATUS_ stMode = new _TPST_._IC_STATUS_();
-                    stMode.ObjType = i == 0 ? PROTOCOL_DEFAULT.CMD_Def.DevObject.TDDI_Master : PROTOCOL_DEFAULT.CMD_Def.DevObject.TDDI_Slave;
+                    stMode.ObjType = i == 0 ? PROTOCOL_DEFAULT.CMD_Def.DevObject.Master : PROTOCOL_DEFAULT.CMD_Def.DevObject.Slave;
                     stMode.MODE = (_TPST_.FW_MODE)arResOut[i];
                     stMode.CRC = arTool[i / 2];
                     strWork += string.Format("{0} : {1}\r\n", stMode.ObjType, stMode.MODE);
@@ -200,7 +200,7 @@ namespace DevInterface
 
                 // Block CRCs exist only above v331. This matches the condition under which
                 // UpdatePanelInfo sets BlockNumber.
-                if (GBV.GBV.Globe_M[iDev].Protocol_VerNum > GBV.Protocol_Ver.v331)
+                if (GBV.GBV.Globe_M[iDev].Protocol_VerNum > GBV.GBV.Protocol_Ver.v331)
                 {
                     //Block CRC read.
                     if (bReadCRC_En)
@@ -223,7 +223,7 @@ namespace DevInterface
             }
 
             // The device is always returned to normal mode at the end, in both AP and BL mode.
-            GBV.GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.TPStudio.TouchMode.NormalMode, PROTOCOL_DEFAULT.CMD_Def._SWITCH.Dis);
+            GBV.GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GBV.GBV.TPStudio.TouchMode.NormalMode, PROTOCOL_DEFAULT.CMD_Def._SWITCH.Dis);
             return bResult;
         }
         /// <summary>
@@ -276,7 +276,7 @@ namespace DevInterface
                 GBV.GBV.CDC_M[iDev].iDieNum = tmpVal;
 
                 //Get Block Number
-                if (GBV.GBV.Globe_M[iDev].Protocol_VerNum > GBV.Protocol_Ver.v331)
+                if (GBV.GBV.Globe_M[iDev].Protocol_VerNum > GBV.GBV.Protocol_Ver.v331)
                 {
                     GBV.GBV.Firmware_M[iDev].BlockNumber = GBV.GBV.Globe_M[iDev]._Protocol_.GetVal(enum_PANEL_INFO.BlockNumber);
                     strOut += string.Format("BlockNumber : {0}\r\n", GBV.GBV.Firmware_M[iDev].BlockNumber);

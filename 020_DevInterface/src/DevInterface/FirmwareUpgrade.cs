@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using IXBENIXTool.DataSystem_F.FuncLibrary_F;
 using System.IO;
 using System.Collections;
 using System.Diagnostics;
@@ -496,7 +495,7 @@ namespace DevInterface
             return KeyPair;
         }
 
-        public virtual bool Switch_FW_Mode(GlobeVariable.GBV.TPStudio.FW_MODE SelectMode, ref string strmessage, int iCodeBlock)
+        public virtual bool Switch_FW_Mode(GlobeVariable.GBV.TPStudio.FW_MODE SelectMode, ref string strmessage, int iCodeBlock = 0)
         {
             int iRet = 0;
             string[,] strRet = new string[20, 2];

@@ -174,7 +174,7 @@ namespace DevInterface
 
             bool bolReturn = ReEnumUSB(ref strmessage);
             GBV.TPStudio.NowDevStatus = GBV.TPStudio.DevStatus.Connected;
-            GBV.TPStudio.NowDeviceFW_Mode = bolReturn ? GBV.TPStudio.FW_MODE.BL_2_AP_MODE : GBV.TPStudio.FW_MODE.AP_2_BL_MODE;
+            GBV.TPStudio.NowDeviceFW_Mode = bolReturn ? GBV.TPStudio.FW_MODE.AP_MODE : GBV.TPStudio.FW_MODE.BL_MODE;
             return GBV.Globe_M[iDev]._DeviceMain_.GetDevMode(GBV.TPStudio.FW_MODE.AP_MODE);
 
         }
@@ -190,7 +190,7 @@ namespace DevInterface
             if (!Switch_FW_Mode(GBV.TPStudio.FW_MODE.BL_MODE, ref strmessage))
                 return false;
             bool bolReturn = ReEnumUSB(ref strmessage);
-            GBV.TPStudio.NowDeviceFW_Mode = bolReturn ? GBV.TPStudio.FW_MODE.AP_2_BL_MODE : GBV.TPStudio.FW_MODE.BL_2_AP_MODE;
+            GBV.TPStudio.NowDeviceFW_Mode = bolReturn ? GBV.TPStudio.FW_MODE.BL_MODE : GBV.TPStudio.FW_MODE.AP_MODE;
             GBV.TPStudio.NowDevStatus = GBV.TPStudio.DevStatus.Connected;
             return GBV.Globe_M[iDev]._DeviceMain_.GetDevMode(GBV.TPStudio.FW_MODE.BL_MODE);
         }
@@ -275,7 +275,7 @@ namespace DevInterface
 
         GBV.Globe_M[iDev]._Protocol_.Set_EnabledAP(ref iRet, ref Out_Data, strCommand);
         GBV.Globe_M[iDev].DCS.vbDecode(iRet, Out_Data);
-        Tool.ClearBuff(ref iRet, ref Out_Data);
+        Tool.ClearBuff(out iRet, out Out_Data);
 
         int iChk = 10000;
         bool bolreturn = GBV.Globe_M[iDev]._Protocol_.Wait_INT_Even(ref iChk);
@@ -347,7 +347,7 @@ namespace DevInterface
                     send[iIndex - 1, 1] = string.Join(",", lis.ToArray());
                 }
                 GBV.Globe_M[iDev].DCS.vbDecode(iIndex, send);
-                Tool.ClearBuff(ref iIndex, ref send);
+                Tool.ClearBuff(out iIndex, out send);
 
                 int iChk = 10000;
                 bPullup = GBV.Globe_M[iDev]._Protocol_.Wait_INT_Even(ref iChk);
@@ -362,7 +362,7 @@ namespace DevInterface
                     send[iIndex, 1] = string.Format("0x03,0xA3,0x21,0x00,0xC3{0}", string.Join("", Enumerable.Repeat(",0xFF", 31).ToArray()));
                     iIndex += 1;
                     GBV.Globe_M[iDev].DCS.vbDecode(iIndex, send);
-                    Tool.ClearBuff(ref iIndex, ref send);
+                    Tool.ClearBuff(out iIndex, out send);
 
                     iChk = 10000;
                     bPullup = GBV.Globe_M[iDev]._Protocol_.Wait_INT_Even(ref iChk);
@@ -408,7 +408,7 @@ namespace DevInterface
                 string iDelay_ms = (((iSendPos) - iMaxPacketSize) % 512 == 0) ? "5" : "1";
                 GBV.Globe_M[iDev]._Protocol_.Set_Delay_ms(ref iIndex, ref send, iDelay_ms);
                 GBV.Globe_M[iDev].DCS.vbDecode(iIndex, send);
-                Tool.ClearBuff(ref iIndex, ref send);
+                Tool.ClearBuff(out iIndex, out send);
                 bolNext = ((iSendPos) < ilength) ? true : false;
 
                 long iPercentage = (((iSendPos) * 100) / ilength);

@@ -481,7 +481,7 @@ namespace DevInterface
 
             
             // P2P is registered only for protocol version above 1538.
-            if (GBV.Globe_M[iDev].Protocol_VerNum > 1538)
+            if ((int)GBV.Globe_M[iDev].Protocol_VerNum > 1538)
             {
                 delTestFlow.Add(TestItemNameDefine.enP2PTest, new GBV.Globe.delScriptFunc(P2PTest_API));
             }
@@ -657,7 +657,7 @@ namespace DevInterface
                 if (NowTestStatus.bTestitemVisible)
                 {
                     /// 這個判斷必須要可以使用匹配字串 reflaction
-                    if (string.Equals(strTestName, ReturnTestName(TestItemNameDefine.enP2PTest)) && GBV.Globe_M[iDev].Protocol_VerNum < 1539)
+                    if (string.Equals(strTestName, ReturnTestName(TestItemNameDefine.enP2PTest)) && (int)GBV.Globe_M[iDev].Protocol_VerNum < 1539)
                     {
                         NowTestStatus.bEnable = false;
                         NowTestStatus.bTestitemVisible = false;
@@ -852,7 +852,7 @@ namespace DevInterface
                 string strTestName = string.Format("{0}", NowTestStatus.strTestItemName);
                 //Test item contain
                 NowTestStatus.bTestitemVisible = (tmpSections.IndexOf(strTestName) != -1) ? true : false;
-                if (string.Equals(NowTestStatus.strTestItemName, ReturnTestName(TestItemNameDefine.enP2PTest)) && GBV.Globe_M[iDev].Protocol_VerNum < 1539)
+                if (string.Equals(NowTestStatus.strTestItemName, ReturnTestName(TestItemNameDefine.enP2PTest)) && (int)GBV.Globe_M[iDev].Protocol_VerNum < 1539)
                 {
                     NowTestStatus.bEnable = false;
                     NowTestStatus.bTestitemVisible = false;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MyTool;
 using System.Data;
-using MelvaDor_F;
 using System.Text.RegularExpressions;
 using System.Threading;
 using ThirdPartyTools;
@@ -165,13 +164,13 @@ namespace DevInterface
 
             GlobeVariable.GBV.Globe_M[iDev]._Protocol_.Get_ProtocolVersion(out Protocol_ver);
             string strProtocolVer = string.Format("v{0}{1}{2}", Protocol_ver[0], Protocol_ver[1], Protocol_ver[2]);
-            GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum = Enum.IsDefined(typeof(GlobeVariable.GBV.Protocol_Ver), strProtocolVer) ? (GlobeVariable.GBV.Protocol_Ver)Enum.Parse(typeof(GlobeVariable.GBV.Protocol_Ver), strProtocolVer) : GlobeVariable.GBV.Protocol_Ver.v1541;
+            GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum = Enum.IsDefined(typeof(GlobeVariable.GBV.Protocol_Ver), strProtocolVer) ? (GlobeVariable.GBV.Protocol_Ver)Enum.Parse(typeof(GlobeVariable.GBV.Protocol_Ver), strProtocolVer) : GlobeVariable.GBV.Protocol_Ver.vUnknow;
             GlobeVariable.GBV.Globe_M[iDev]._Protocol_.Get_FirmwareVersion(out FW_ver);
             string currentFW = string.Join(".", FW_ver.Select(x => String.Format("{0:X02}", x)).ToArray());
             // The check-only path runs only on protocol versions above v1538, because block CRCs
             // are read per block on those versions. Otherwise the code reads CRCs and goes on to
             // decode and upgrade.
-            if (bCheckOnly && (int)GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum > (int)GlobeVariable.GBV.Protocol_Ver.v1538)
+            if (bCheckOnly && (int)GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum > (int)GlobeVariable.GBV.Protocol_Ver.v602)
             {
                 GlobeVariable.GBV.myconsole.Write("\n-->Start FW_CheckOnly\r\n");
                 string buff = "";
@@ -196,7 +195,7 @@ namespace DevInterface
                     #region [Read CRC From IC]
                     GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.VerifyCode = new List<string>();
 
-                    if ((int)GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum > (int)GlobeVariable.GBV.Protocol_Ver.v1538)
+                    if ((int)GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum > (int)GlobeVariable.GBV.Protocol_Ver.v602)
                     {
                         for (int iBlockIndex = 0; iBlockIndex < GlobeVariable.GBV.Firmware_M[iDev].BlockNumber; iBlockIndex++)
                         {
@@ -1253,9 +1252,9 @@ namespace DevInterface
                         List<int> iRange = str_SplitRange.Select(x => Int32.Parse(x)).ToList();
                         if (ArrayTool.NumberInRange(Default, iRange[0], iRange[1]))
                         {
-                            if (_OpenInfo == CDCTool_V6.OpenDeltaInfoPara.VrefH)
+                            if (_OpenInfo == CDCTool_V6.OpenDeltaInfoPara.Frequency)
                             {
-                                // VrefH is sent as a two-byte value and Gain as one byte, in enum
+                                // Frequency is sent as a two-byte value and Gain as one byte, in enum
                                 // order.
                                 listFreq.AddRange(ArrayTool.IntToByteArray((short)Default, true));
                             }
@@ -1351,7 +1350,7 @@ namespace DevInterface
             Tool.Delay_ms(500);
             // Protocol v1540 and later use 1024-byte packets, older versions use 2048. The same
             // rule is applied in read_BlockBox, and both set the shared packet size.
-            if ((int)GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum >= (int)GlobeVariable.GBV.Protocol_Ver.v1540)
+            if ((int)GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum >= (int)GlobeVariable.GBV.Protocol_Ver.v604)
             {
                 USBConnect_forTinyTool.iFW_PrePacketSize = GlobeVariable.GBV.USB_PACKET_SIZE_1024;
             }
@@ -1398,7 +1397,7 @@ namespace DevInterface
                 }
                 iAddr = iAddr + s32_Count;
             }
-            if ((int)GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum >= (int)GlobeVariable.GBV.Protocol_Ver.v1540)
+            if ((int)GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum >= (int)GlobeVariable.GBV.Protocol_Ver.v604)
             {
                 if (result)
                 {
@@ -1451,7 +1450,7 @@ namespace DevInterface
             GlobeVariable.GBV.Globe_M[iDev]._Protocol_.SetTouchMode(GlobeVariable.GBV.TPStudio.TouchMode.SuspendMode, DrariTra.Protocol.PROTOCOL_DEFAULT.CMD_Def._SWITCH.Dis);//Stop writing tuning data at ISR
 
             Tool.Delay_ms(100);
-            if ((int)GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum >= (int)GlobeVariable.GBV.Protocol_Ver.v1540)
+            if ((int)GlobeVariable.GBV.Globe_M[iDev].Protocol_VerNum >= (int)GlobeVariable.GBV.Protocol_Ver.v604)
             {
                 USBConnect_forTinyTool.iFW_PrePacketSize = GlobeVariable.GBV.USB_PACKET_SIZE_1024;
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using MyTool;
-using static SensorTestTool;
+using static DevInterface.SensorTestTool;
 using static GlobeVariable.GBV.SenTest;
 using static GlobeVariable.GBV;
 using System.Drawing;

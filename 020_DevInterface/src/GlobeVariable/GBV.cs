@@ -11,7 +11,6 @@ using System.Runtime.InteropServices;
 using System.ComponentModel;
 using System.Reflection;
 
-using MelvaDor_F.Table;
 
 namespace GlobeVariable
 {
@@ -1710,7 +1709,8 @@ namespace GlobeVariable
             public enum SensorTestStation
             {
                 [Description("Module_Mode")] MODULE = 0,
-                [Description("FPC_Mode")]    FPC = 1
+                [Description("FPC_Mode")]    FPC = 1,
+                CELL = 2
             }
 
             public SensorTestStation NowStation;
@@ -1945,6 +1945,7 @@ namespace GlobeVariable
             }
 
             public byte[] iTuningDataOriginal = new byte[1];
+            public int s32_Cell_TestTune_Data_Length;
 
             public static List<XML_DATA> lsXML = new List<XML_DATA>();
             public static List<XML_DATA> lsGroup = new List<XML_DATA>();
@@ -1986,6 +1987,19 @@ namespace GlobeVariable
             BridgeR_0xA2 = 0xA2,
             IC_0xA3 = 0xA3,
             BridgeLong_0xA4 = 0xA4
+        }
+
+        public const int USB_PACKET_SIZE_1024 = 1024;
+        public const int USB_PACKET_SIZE_2048 = 2048;
+
+        public enum MSG_TOUCH
+        {
+            MSG_TOUCH_MCU_Flow = Globe.WM_USER + 53
+        }
+
+        public enum TP_Parameter
+        {
+            PanelInfo
         }
 
         public enum REPORT_ID
@@ -2095,7 +2109,9 @@ namespace GlobeVariable
             /// Takes the next number after v604, so it is 1541; a real version 0x605 would clash
             /// with it.
             /// </summary>
-            vUnknow      //Version Unknow
+            vUnknow,      //Version Unknow
+            v331 = 0x331,
+            None = 0
         }
 
 

@@ -55,7 +55,7 @@ namespace ITS_Studio
             // read below as a raw index.
             foreach (string name in Enum.GetNames(typeof(GlobeVariable.GBV.BridgeSettings.I2CCLK)))
             {
-                I2C_Para.Add(((GlobeVariable.GBV.BridgeSettings.I2CCLK)Enum.Parse(typeof(GlobeVariable.GBV.BridgeSettings.I2CCLK), name)).GetEnumDescription());
+                I2C_Para.Add(EnumTool.GetEnumDescription((GlobeVariable.GBV.BridgeSettings.I2CCLK)Enum.Parse(typeof(GlobeVariable.GBV.BridgeSettings.I2CCLK), name)));
             }
             // The value is stored as a byte, so INI values above 255 wrap around. A missing key
             // falls back to 4.

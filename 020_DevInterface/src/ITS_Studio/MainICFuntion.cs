@@ -1,12 +1,5 @@
 using DevInterface;
 using GlobeVariable;
-using ILIPTKitLib;
-using WelroVikDbLib.DataTypeClass;
-using WelroVikDbLib.FormTools;
-using WelroVikDbLib.TableFunction;
-using IXBENIXUart;
-using ILIUART_Transmission.Packet;
-using PublicToolKit.ToolKit;
 using System.Windows.Forms;
 using ThirdPartyTools;
 

@@ -1,12 +1,4 @@
 using GlobeVariable;
-using ILIPTKitLib;
-using ILIPTKitLib.DataStruct;
-using ILIPTKitLib.DataType;
-using IXBENIXUart;
-using ILIUART_COMMON.DataType;
-using ILIUART_Transmission.Packet;
-using ILIUART_Transmission.Protocol;
-using PublicToolKit.ToolKit;
 using System.Windows.Forms;
 using ThirdPartyTools;
 

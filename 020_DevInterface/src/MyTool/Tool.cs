@@ -335,7 +335,7 @@ namespace MyTool
                 }
                 for (int i = 0; i < length; i++)//如果他总个数大于2 得到个数进入循环
                 {
-                    str2 = str2 + str.Substring(i * 2, 2);//则打印截取到字符串 (Substring) 区分开始位置 const
+                    str2 = str.Substring(i * 2, 2) + str2;//则打印截取到字符串 (Substring) 区分开始位置 const
                 }
             }
             else

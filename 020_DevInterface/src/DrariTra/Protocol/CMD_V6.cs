@@ -1,5 +1,5 @@
-using DrariTra.DevInterface;
-using DrariTra.GlobeVariable;
+using DevInterface;
+using GlobeVariable;
 
 
 namespace DrariTra.Protocol

@@ -33,6 +33,19 @@ namespace DrariTra.Protocol
             USBReadFeature,
             Continue_Interrupt_In
         }
+        /// <summary>Columns of a script row: strData[row, Script_Type] and strData[row, Packet].
+        /// </summary>
+        public enum Step_Inf
+        {
+            Script_Type = 0,
+            Packet = 1
+        }
+        /// <summary>Reply layouts: Format2 puts the command code at byte 2, as ReturnDataFormat(0x02, ...).
+        /// </summary>
+        public enum packet
+        {
+            Format2 = 2
+        }
         /// <summary>Different touch panel size
         /// <para>Multiple column packet</para>
         /// </summary>
@@ -686,7 +699,8 @@ namespace DrariTra.Protocol
         public enum ProtocolMode
         {
             DefaultMode = 0x50,
-            IlitekMode = 0x51
+            IlitekMode = 0x51,
+            WelrovikMode = 0x51
         }
 
 
@@ -740,7 +754,7 @@ namespace DrariTra.Protocol
             // T is the only sign of failure.
             bool T = GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
 
             string[] strG_Array = strExItemCMD.Split(';');
 
@@ -802,7 +816,7 @@ namespace DrariTra.Protocol
             TotalLen++;
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
 
-            MyTool.Tool.ClearBuff(ref TotalLen, ref strData);
+            MyTool.Tool.ClearBuff(out TotalLen, out strData);
             string[] strG_Array = strRawData.Split(';');
             returnStrData = "";
             foreach (string field in strG_Array)
@@ -860,7 +874,7 @@ namespace DrariTra.Protocol
             TotalLen++;
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
 
-            MyTool.Tool.ClearBuff(ref TotalLen, ref strData);
+            MyTool.Tool.ClearBuff(out TotalLen, out strData);
             var strG_Array = strRawData.Split(';');
             var strTmp = new string[strG_Array.Length];
             Array.Copy(strG_Array.Select(x => x.Split(',')[0]).ToArray(), 0, strTmp, 0, strTmp.Length);
@@ -888,7 +902,7 @@ namespace DrariTra.Protocol
             inCMDLen++;
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
             var strG_Array = strRawData.Split(';');
             var strTmp = new string[strG_Array.Length];
             Array.Copy(strG_Array.Select(x => x.Split(',')[0]).ToArray(), 0, strTmp, 0, strTmp.Length);
@@ -935,7 +949,7 @@ namespace DrariTra.Protocol
             TotalLen++;
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
 
-            MyTool.Tool.ClearBuff(ref TotalLen, ref strData);
+            MyTool.Tool.ClearBuff(out TotalLen, out strData);
             var strG_Array = strRawData.Split(';');
             var strTmp = new string[strG_Array.Length];
             Array.Copy(strG_Array.Select(x => x.Split(',')[0]).ToArray(), 0, strTmp, 0, strTmp.Length);
@@ -978,7 +992,7 @@ namespace DrariTra.Protocol
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
             var strG_Array = strRawData.Split(';');
             var strTmp = new string[strG_Array.Length];
             Array.Copy(strG_Array.Select(x => x.Split(',')[0]).ToArray(), 0, strTmp, 0, strTmp.Length);
@@ -1010,7 +1024,7 @@ namespace DrariTra.Protocol
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
 
             string[] szNameArray = { "GetCRC16_H0", "GetCRC16_L0" };
             returnData = new int[szNameArray.Length];
@@ -1046,7 +1060,7 @@ namespace DrariTra.Protocol
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
 
             if (bReturn == false)
             {
@@ -1090,7 +1104,7 @@ namespace DrariTra.Protocol
             inCMDLen++;
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
             var strG_Array = strRawData.Split(';');
             returnData = new int[strG_Array.Length];
             int i = 0;
@@ -1180,7 +1194,7 @@ namespace DrariTra.Protocol
             TotalLen++;
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
 
-            MyTool.Tool.ClearBuff(ref TotalLen, ref strData);
+            MyTool.Tool.ClearBuff(out TotalLen, out strData);
             returnData = GetVal(enStatus_Mode.ToString());
             return bReturn;
         }
@@ -1203,7 +1217,7 @@ namespace DrariTra.Protocol
             inCMDLen++;
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
             returnData = GetVal(enStatus_Mode.ToString());
             return bReturn;
         }
@@ -1248,7 +1262,7 @@ namespace DrariTra.Protocol
             TotalLen++;
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
 
-            MyTool.Tool.ClearBuff(ref TotalLen, ref strData);
+            MyTool.Tool.ClearBuff(out TotalLen, out strData);
             var strG_Array = strRawData.Split(';');
             returnData = new int[strG_Array.Length];
             int i = 0;
@@ -1839,7 +1853,7 @@ namespace DrariTra.Protocol
                     strData[cnt, 1] = ReturnDataFormat(0x02, 0xF2, 0x01, CMD_Def.enum_STATUS.HID_ACK);
                     cnt++;
                     GBV.Globe_M[iDev].DCS.vbDecode(cnt, strData);
-                    MyTool.Tool.ClearBuff(ref cnt, ref strData);
+                    MyTool.Tool.ClearBuff(out cnt, out strData);
 
                     int DefalutTouch_TimeOut = 100;
                     // The call fails only if both the ACK wait (10000 one-millisecond steps) and
@@ -1870,7 +1884,7 @@ namespace DrariTra.Protocol
                     cnt++;
                 }
                 GBV.Globe_M[iDev].DCS.vbDecode(cnt, strData);
-                MyTool.Tool.ClearBuff(ref cnt, ref strData);
+                MyTool.Tool.ClearBuff(out cnt, out strData);
 
                 GBV.CDC_M[iDev].CDC_Decode_Type.bGetNoiseFreData = false;
 
@@ -2217,7 +2231,7 @@ namespace DrariTra.Protocol
                     strRT += string.Format("0x{0:X2},", (uint)item);
                 }
             }
-            if (strRT.LastIndexOf(",") == strRT.Length)
+            if (strRT.LastIndexOf(",") == strRT.Length - 1)
             {
                 return strRT.Remove(strRT.Length - 1, 1);
             }
@@ -2549,7 +2563,7 @@ namespace DrariTra.Protocol
             TotalLen++;
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
 
-            MyTool.Tool.ClearBuff(ref TotalLen, ref strData);
+            MyTool.Tool.ClearBuff(out TotalLen, out strData);
             var strG_Array = strRawData.Remove(strRawData.Length - 1, 1).Split(';');
             var strTmp = new string[strG_Array.Length];
             Array.Copy(strG_Array.Select(x => x.Split(',')[0]).ToArray(), 0, strTmp, 0, strTmp.Length);
@@ -2606,7 +2620,7 @@ namespace DrariTra.Protocol
             TotalLen++;
             bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
 
-            MyTool.Tool.ClearBuff(ref TotalLen, ref strData);
+            MyTool.Tool.ClearBuff(out TotalLen, out strData);
             var strG_Array = strRawData.Split(';');
             var strTmp = new string[strG_Array.Length];
             Array.Copy(strG_Array.Select(x => x.Split(',')[0]).ToArray(), 0, strTmp, 0, strTmp.Length);
@@ -2650,7 +2664,7 @@ namespace DrariTra.Protocol
             TotalLen++;
             GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
 
-            MyTool.Tool.ClearBuff(ref TotalLen, ref strData);
+            MyTool.Tool.ClearBuff(out TotalLen, out strData);
             string[] strG_Array = strRawData.Split(';');
 
             StringBuilder sb = new StringBuilder();

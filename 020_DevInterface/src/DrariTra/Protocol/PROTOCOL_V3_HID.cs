@@ -1,6 +1,6 @@
-using DrariTra.DevInterface;
-using DrariTra.GlobeVariable;
-using DrariTra.PROTOCOL_DEFAULT;
+using DevInterface;
+using GlobeVariable;
+using static DrariTra.Protocol.PROTOCOL_DEFAULT;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,7 +36,7 @@ namespace DrariTra.Protocol
             int inRawData_Len = 0;
             int inFingerMaxNum = 0;
             bool bIsHasKey = false;
-            byte[] _0x0E = GlobeVariable.GBV.REPORT_ID._0x0E;
+            GlobeVariable.GBV.REPORT_ID _0x0E = GlobeVariable.GBV.REPORT_ID._0x0E;
 
             if (GlobeVariable.GBV.CDC.V3_NowSelect_CDC.Type_Name.Equals(V3_CDC_MODE_Define.CDC_Type_Mutual.TEST_MODE_OPEN) && !IsNeedShowUI)
             {
@@ -88,7 +88,7 @@ namespace DrariTra.Protocol
             int inFingerMaxNum = 0;
             int inData_Length = 0;
             int inUart_Header_DataIndex = 232;
-            byte[] _0x0E = GlobeVariable.GBV.REPORT_ID._0x0E;
+            GlobeVariable.GBV.REPORT_ID _0x0E = GlobeVariable.GBV.REPORT_ID._0x0E;
 
             //取得要讀的包數
             inFingerMaxNum = inRawData_Len_Key / inTest_Packet_Size;
@@ -117,7 +117,7 @@ namespace DrariTra.Protocol
             int inUart_Header_DataIndex = 230;
             int inFingerMaxNum = 0;
 
-            byte[] _0x0E = GlobeVariable.GBV.REPORT_ID._0x0E;
+            GlobeVariable.GBV.REPORT_ID _0x0E = GlobeVariable.GBV.REPORT_ID._0x0E;
 
 
             if (GlobeVariable.GBV.CDC.V3_NowSelect_CDC.DATA_Resolution_Self == V3_CDC_MODE_Define._DATA_Resolution._16_Bits) //Check Byte

@@ -36,8 +36,8 @@ namespace DrariTra.Protocol
         /// </summary>
         public override bool GetOpen_Data()
         {
-            List<DevInterface.V3_CDC_MODE_Define.CDC_Contain> tmp_CDC_Contains = new List<DevInterface.V3_CDC_MODE_Define.CDC_Contain>();
-            GlobeVariable.GBV.Globe_M[iDev]._CDCTool_.init_CDC_Style(ref tmp_CDC_Contains);
+            List<DevInterface.V3_CDC_MODE_Define.CDC_Contain> tmp_CDC_Contains = new List<DevInterface.V3_CDC_MODE_Define.CDC_Contain>(); object tmp_CDC_Style = tmp_CDC_Contains;
+            GlobeVariable.GBV.Globe_M[iDev]._CDCTool_.init_CDC_Style(ref tmp_CDC_Style, false);
             GlobeVariable.GBV.CDC.V3_NowSelect_CDC = tmp_CDC_Contains[MyTool.Tool.GetEnumIndex(DevInterface.V3_CDC_MODE_Define.CDC_Type_Mutual.TEST_MODE_OPEN)];
             GlobeVariable.GBV.Globe_M[iDev]._CDCTool_.bCDCTool_Init();
             GlobeVariable.GBV.CDC_M[iDev].bRunningStatus = true;
@@ -85,7 +85,7 @@ namespace DrariTra.Protocol
 
                 // Takes the next iEndIdx enum names starting at inQueryNow, so the enum must hold
                 // at least as many members as the bytes read in total.
-                strResult = _enum_KeyInfo_v3.GetRange(inQueryNow, iEndIdx).Select(x => x.ToString()).ToArray();
+                strResult = _enum_KeyInfo_v3.Skip(inQueryNow).Take(iEndIdx).Select(x => x.ToString()).ToArray();
                 strKeyInfoBuf = ReturnCommand(strResult, 4);
                 strScript[iIdx, 0] = Script_Type.USB_QueryRespons.ToString();
                 strScript[iIdx, 1] = vsCMDString_Q(0x22, 2, iEndIdx, 3) + strKeyInfoBuf;
@@ -94,7 +94,7 @@ namespace DrariTra.Protocol
                 GlobeVariable.GBV.Globe_M[iDev].DCS.vbDecode(iIdx, strScript);
                 // Clears the script buffer after each decode so the next chunk starts again at row
                 // 0.
-                MyTool.Tool.ClearBuff(ref iIdx, ref strScript);
+                MyTool.Tool.ClearBuff(out iIdx, out strScript);
 
                 // Drops the ':' terminator and keeps only the field name before each comma, then
                 // reads the decoded value stored under that name.
@@ -137,7 +137,7 @@ namespace DrariTra.Protocol
             iIdx += 1;
 
             bool bList = GlobeVariable.GBV.Globe_M[iDev].DCS.vbDecode(iIdx, strScript);
-            MyTool.Tool.ClearBuff(ref iIdx, ref strScript);
+            MyTool.Tool.ClearBuff(out iIdx, out strScript);
             var sArray = strResult.Split(';');
             string[] aryStr = new string[sArray.Length];
             Array.Copy(sArray.Select(x => x.Split(',')[0]).ToArray(), 0, aryStr, 0, aryStr.Length);
@@ -167,7 +167,7 @@ namespace DrariTra.Protocol
             iIdx += 1;
 
             bool bList = GlobeVariable.GBV.Globe_M[iDev].DCS.vbDecode(iIdx, strScript);
-            MyTool.Tool.ClearBuff(ref iIdx, ref strScript);
+            MyTool.Tool.ClearBuff(out iIdx, out strScript);
             var sArray = strResult.Split(';');
             string[] aryStr = new string[sArray.Length];
             Array.Copy(sArray.Select(x => x.Split(',')[0]).ToArray(), 0, aryStr, 0, aryStr.Length);
@@ -537,7 +537,7 @@ namespace DrariTra.Protocol
             _inCMDLen += 1;
 
             GlobeVariable.GBV.Globe_M[iDev].DCS.vbDecode(_inCMDLen, strScript);
-            MyTool.Tool.ClearBuff(ref _inCMDLen, ref strScript);
+            MyTool.Tool.ClearBuff(out _inCMDLen, out strScript);
 
             var sArray = _tmp.Split(';');
             StringBuilder sb = new StringBuilder();

@@ -166,7 +166,7 @@ namespace DrariTra.Protocol
                 strData[iCMDLen, 1] = vsCMDString(new object[] { GBV.REPORT_ID._0x0E, 0xA3, iStartAddr, 0x00, iCmdID, 0x01, sub_cmd[0], sub_cmd[1] });
                 iCMDLen++;
                 bResult = GBV.Globe_M[iDev].DCS.vbDecode(iCMDLen, strData);
-                MyTool.Tool.ClearBuff(ref iCMDLen, ref strData);
+                MyTool.Tool.ClearBuff(out iCMDLen, out strData);
 
                 // HID replies arrive on their own. This waits up to about 1000 ms for the full
                 // data to be received, then decodes whatever is in byReadBuf.
@@ -199,7 +199,7 @@ namespace DrariTra.Protocol
                 iCMDLen++;
 
                 bResult = GBV.Globe_M[iDev].DCS.vbDecode(iCMDLen, strData);
-                MyTool.Tool.ClearBuff(ref iCMDLen, ref strData);
+                MyTool.Tool.ClearBuff(out iCMDLen, out strData);
             }
 
             if (sub_cmd[0] == 0x02 && sub_cmd[1] == 0x00)
@@ -282,7 +282,7 @@ namespace DrariTra.Protocol
                         iCMDLen++;
                         bFirstPacket = false;
                         GBV.Globe_M[iDev].DCS.vbDecode(iCMDLen, strData);
-                        MyTool.Tool.ClearBuff(ref iCMDLen, ref strData);
+                        MyTool.Tool.ClearBuff(out iCMDLen, out strData);
                     }
                     else if (iSentLen + 62 < lsSendData.Count)
                     {
@@ -293,7 +293,7 @@ namespace DrariTra.Protocol
                             BitConverter.ToString(lsPacket.ToArray()).Replace("-", ",0x"));
                         iCMDLen++;
                         GBV.Globe_M[iDev].DCS.vbDecode(iCMDLen, strData);
-                        MyTool.Tool.ClearBuff(ref iCMDLen, ref strData);
+                        MyTool.Tool.ClearBuff(out iCMDLen, out strData);
                     }
                     else if (iSentLen + 62 == lsSendData.Count)
                     {
@@ -315,7 +315,7 @@ namespace DrariTra.Protocol
                 iCMDLen++;
 
                 GBV.Globe_M[iDev].DCS.vbDecode(iCMDLen, strData);
-                MyTool.Tool.ClearBuff(ref iCMDLen, ref strData);
+                MyTool.Tool.ClearBuff(out iCMDLen, out strData);
 
                 // If no ACK arrives within 3000 ms, busy is polled 3 times, 1000 ms apart, before
                 // the write is treated as failed.
@@ -355,7 +355,7 @@ namespace DrariTra.Protocol
                 iCMDLen++;
 
                 GBV.Globe_M[iDev].DCS.vbDecode(iCMDLen, strData);
-                MyTool.Tool.ClearBuff(ref iCMDLen, ref strData);
+                MyTool.Tool.ClearBuff(out iCMDLen, out strData);
                 // The 100 ms pause comes before the INT wait starts.
                 MyTool.Tool.Delay_ms(100);
 
@@ -581,10 +581,10 @@ namespace DrariTra.Protocol
             #region Response String title generate
 
             string tmp = ReturnCommand(typeof(PROTOCOL_DEFAULT.CMD_Def.enum_STATUS),
-                PROTOCOL_DEFAULT.CMD_Def.enum_STATUS.TouchMode.ToString(), byIndex: 4, inDataBufferLen: inDataLen);
+                PROTOCOL_DEFAULT.CMD_Def.enum_STATUS.TouchMode.ToString(), iDataStartAddr: 4, Counts: inDataLen);
 
             strData[inCMDLen, 0] = Script_Type.USB_QueryRespons.ToString();
-            strData[inCMDLen, 1] = vsCMDString_Q(0xF3, 0x02, byIndex: inDataLen, iAddByteFromCheckSum: 3) + tmp;
+            strData[inCMDLen, 1] = vsCMDString_Q(0xF3, 0x02, iReadDataLength: inDataLen, iReadLen_ByteCounts: 3) + tmp;
 
             inCMDLen++;
             #endregion
@@ -593,7 +593,7 @@ namespace DrariTra.Protocol
 
             GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
 
             string[] strSegmentPart = tmp.Split(';');
             string[] strTitle = new string[strSegmentPart.Length];
@@ -757,7 +757,7 @@ namespace DrariTra.Protocol
 
             #region Response String title generate
 
-            string tmp = ReturnCommand(typeof(CMD_V6.enum_PANEL_INFO), "all", byIndex: 4, inDataBufferLen: 0);
+            string tmp = ReturnCommand(typeof(CMD_V6.enum_PANEL_INFO), "all", iDataStartAddr: 4, Counts: 0);
 
             strData[inCMDLen, 0] = Script_Type.USB_QueryRespons.ToString();
             strData[inCMDLen, 1] = vsCMDString_Q(0x20, 0x02, inDataLen, 0x03) + tmp;
@@ -769,7 +769,7 @@ namespace DrariTra.Protocol
 
             bool ResultFlag = GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
 
             string[] strSegmentPart = tmp.Split(';');
             string[] strTitle = new string[strSegmentPart.Length];
@@ -837,7 +837,7 @@ namespace DrariTra.Protocol
 
             inCMDLen++;
             GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
 
             #endregion
 
@@ -880,7 +880,7 @@ namespace DrariTra.Protocol
             inCMDLen++;
 
             GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
             returnData = new int[] { };
 
             int iTimeOut = 5000;
@@ -917,7 +917,7 @@ namespace DrariTra.Protocol
 
             GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
 
             string[] strSegmentPart = tmpName.Split(';');
             string[] strTitle = new string[strSegmentPart.Length];
@@ -946,13 +946,13 @@ namespace DrariTra.Protocol
                 , CMD_Def.enum_STATUS.GetCheckSum_B2, CMD_Def.enum_STATUS.GetCheckSum_B3);
 
             strData[inCMDLen, 0] = Script_Type.USB_QueryRespons.ToString();
-            strData[inCMDLen, 1] = vsCMDString_Q(0xC7, 0x02, byIndex: iString, iAddByteFromCheckSum: 0x03) + tmp + ":";
+            strData[inCMDLen, 1] = vsCMDString_Q(0xC7, 0x02, iReadDataLength: iString, iReadLen_ByteCounts: 0x03) + tmp + ":";
 
             inCMDLen++;
             #endregion
 
             GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
 
             string[] strSegmentPart = tmp.Split(';');
             StringBuilder returnTmp = new StringBuilder();
@@ -982,7 +982,7 @@ namespace DrariTra.Protocol
 
             // A mutual test that is not a short test reads one word per key. All other cases read
             // one extra word, and iLen is then doubled to give bytes.
-            if (_CDC_Type == GBV.CDC.enCDC_Type.BT_Mutual &&
+            if (_CDC_Type == GBV.CDC.enCDC_Type.MUTUAL &&
                     GBV.CDC.V6_NowSelect_CDC.Type_Name != DevInterface.V6_CDC_MODE_Define.CDC_Type_Mutual.TEST_MODE_SHORT)
             {
                 iLen = GBV.CDC_M[iDev].iKeyAmounts;

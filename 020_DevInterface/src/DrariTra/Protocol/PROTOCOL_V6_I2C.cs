@@ -97,9 +97,9 @@ namespace DrariTra.Protocol
             // Key data is read back into a buffer sized by the 4096-byte input size enumeration,
             // while the query asks for iStringLen bytes.
             PROTOCOL_DEFAULT.CMD_Def.en_InBufferSize inSize = PROTOCOL_DEFAULT.CMD_Def.en_InBufferSize.Size_4096_;
-            string tmp1 = ReturnCommand(inSize.GetType(), inSize.ToString(), byIndex: 1, inDataBufferLen: iStringLen);
+            string tmp1 = ReturnCommand(inSize.GetType(), inSize.ToString(), iDataStartAddr: 1, Counts: iStringLen);
             List<string> ls = tmp1.Split(';').ToList();
-            GBV.ReturnData_Format ReturnData_Format = new GBV.ReturnData_Format((byte)iReturnStatus, ArrayTool.IntToByteArray((ushort)iStringLen), GlobeVariable.GBV.AnalysisType.Indirect, ls);
+            GBV.ReturnData_Format ReturnData_Format = new GBV.ReturnData_Format((byte)iReturnStatus, ArrayTool.IntToByteArray((ushort)iStringLen, true), GlobeVariable.GBV.AnalysisType.Indirect, ls);
             KeyValuePair<Script_Type, object> queryResp = new KeyValuePair<Script_Type, object>(Script_Type.USB_QueryFeatureRespons, ReturnData_Format);
             buff.Add(queryResp);
             bool in_bResultFlag = GlobeVariable.GBV.Globe_M[iDev].DCS.RunScript(ref buff);
@@ -189,7 +189,7 @@ namespace DrariTra.Protocol
             strData[inCMDLen, 1] = vsCMDString(new object[] { GBV.REPORT_ID._0x0E, 0xA3, iString, inDataLen, 0x43 });
             inCMDLen++;
 
-            string tmp = ReturnCommand(typeof(PROTOCOL_DEFAULT.CMD_Def.enum_VERSION), "Core_Ver", byIndex: 4, inDataBufferLen: inDataLen);
+            string tmp = ReturnCommand(typeof(PROTOCOL_DEFAULT.CMD_Def.enum_VERSION), "Core_Ver", iDataStartAddr: 4, Counts: inDataLen);
 
             strData[inCMDLen, 0] = Script_Type.USB_QueryRespons.ToString();
             // The response is decoded against the titles from ReturnCommand, starting at byte 4.
@@ -198,7 +198,7 @@ namespace DrariTra.Protocol
 
             bool ResultFlag = GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
-            MyTool.Tool.ClearBuff(ref inCMDLen, ref strData);
+            MyTool.Tool.ClearBuff(out inCMDLen, out strData);
 
             string[] strSegmentPart = tmp.Split(';');
             string[] strTitle = new string[strSegmentPart.Length];

@@ -6,7 +6,8 @@ using System.Windows.Forms;
 namespace DevInterface.SupportV6_HID.IC_2326
 {
     using GlobeVariable;
-    using DrariTra.Protocol.PROTOCOL_DEFAULT;
+    using static GlobeVariable.GBV;
+    using static DrariTra.Protocol.PROTOCOL_DEFAULT;
 
     /// <summary>
     /// Firmware upgrade for the 2326 over USB HID; slave steps wait for acknowledgements instead of

@@ -5,7 +5,8 @@ using System.Threading;
 namespace DevInterface.SupportV6_I2C.IC_2326
 {
     using GlobeVariable;
-    using DrariTra.Protocol.PROTOCOL_DEFAULT;
+    using static GlobeVariable.GBV;
+    using static DrariTra.Protocol.PROTOCOL_DEFAULT;
     
     /// <summary>
     /// Firmware upgrade for the 2326 over the I2C bridge; the master chip is programmed first, then

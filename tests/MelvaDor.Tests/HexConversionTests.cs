@@ -1,0 +1,18 @@
+using MyTool;
+using Xunit;
+
+namespace MelvaDor.Tests
+{
+    public class HexConversionTests
+    {
+        [Theory]
+        [InlineData(0x1234, 2, HEX_TYPE.LITTLE_ENDIAN, "0x34,0x12")]
+        [InlineData(0x1234, 2, HEX_TYPE.BIG_ENDIAN, "0x12,0x34")]
+        [InlineData(0x123456, 3, HEX_TYPE.LITTLE_ENDIAN, "0x56,0x34,0x12")]
+        public void HexText_RoundTrips(int value, int bytes, HEX_TYPE order, string text)
+        {
+            Assert.Equal(text, Tool.IntToHexStr(value, bytes, order));
+            Assert.Equal(value, Tool.HexToInt(text, order));
+        }
+    }
+}

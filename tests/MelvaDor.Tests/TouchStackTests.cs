@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DrariTra;
+using DrariTra.Protocol;
+using GlobeVariable;
+using Xunit;
+
+namespace MelvaDor.Tests
+{
+    public class TouchStackTests : IDisposable
+    {
+        private readonly MainForm main;
+
+        public TouchStackTests()
+        {
+            Environment.SetEnvironmentVariable("TOUCH_STANDIN", "1");
+            main = new MainForm(new MyTool.Console_Ctrl(false, "", false));
+            main.system_init();
+        }
+
+        public void Dispose()
+        {
+            if (MainForm.USBConnectTool != null)
+            {
+                main.DisConnection();
+            }
+        }
+
+        [Fact]
+        public void FirmwareVersion_IsReadFromTheDevice()
+        {
+            Assert.True(main.LocalEnumDevice());
+            var device = (TouchControllerStandIn)USBHID.lsMain_USBDevInfo[0].Port;
+
+            main.ReadICFWVer(out int[] version);
+
+            Assert.Equal(device.FirmwareVersion.Select(x => (int)x), version);
+        }
+
+        private class RecordingPort : USBHID.IHidPort
+        {
+            public readonly List<byte[]> Written = new List<byte[]>();
+            public string Path => "test";
+            public ushort VID => 0x222A;
+            public ushort PID => 0;
+            public bool IsBridge => false;
+            public bool Write(byte[] report) { Written.Add(report.ToArray()); return true; }
+            public bool Read(byte[] report) { return false; }
+            public bool GetFeature(byte[] report) { return true; }
+            public void Flush() { }
+            public void Close() { }
+        }
+
+        [Fact]
+        public void CommandScript_IsDecodedIntoReports()
+        {
+            var port = new RecordingPort();
+            USBHID.lsMain_USBDevInfo = new List<USBHID.USB_DevInfo> { new USBHID.USB_DevInfo { Port = port, stDeviceType = USBHID.DEV_INTERFACE_TYPE.HID } };
+            var protocol = GBV.Globe_M[0]._Protocol_;
+            string[,] rows = new string[4, 2];
+            rows[0, 0] = PROTOCOL_DEFAULT.Script_Type.USB_Write.ToString();
+            rows[0, 1] = protocol.vsCMDString(GBV.REPORT_ID._0x0E, 0xA3, 1, 0, 0x40);
+            rows[1, 0] = PROTOCOL_DEFAULT.Script_Type.Delay.ToString();
+            rows[1, 1] = "1";
+            rows[2, 0] = PROTOCOL_DEFAULT.Script_Type.USB_Write.ToString();
+            rows[2, 1] = protocol.vsCMDString(GBV.REPORT_ID._0x0E, new byte[] { 0xA3, 0x01, 0x00, 0xC0 });
+
+            Assert.Equal("0x0E,0xA3,0x01,0x00,0x40", rows[0, 1]);
+            Assert.True(GBV.Globe_M[0].DCS.vbDecode(3, rows));
+
+            Assert.Equal(2, port.Written.Count);
+            Assert.Equal(new byte[] { 0x0E, 0xA3, 0x01, 0x00, 0x40 }, port.Written[0].Take(5));
+            Assert.Equal(new byte[] { 0x0E, 0xA3, 0x01, 0x00, 0xC0 }, port.Written[1].Take(5));
+        }
+    }
+}
