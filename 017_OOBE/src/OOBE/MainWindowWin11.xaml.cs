@@ -1,3 +1,4 @@
+using Logger = BelvaRel.Util.Logger;
 using System;
 using System.Windows;
 using System.ComponentModel;
@@ -1328,7 +1329,7 @@ namespace OOBE
         [DllImport(@"C:\Program Files\Galvorio\PCManager\HWAccountSdk.dll")]
         public static extern int OpenOOBELogin();
 
-        [DllImport("winInet.dll ")]
+        [DllImport("winInet.dll")]
         private static extern bool InternetGetConnectedState(ref int dwFlag, int dwReserved);
 
         [DllImport(@"C:\Program Files\Galvorio\PCManager\HWAccountSdk.dll")]

@@ -1,3 +1,4 @@
+using Logger = BelvaRel.Util.Logger;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,3 +1,4 @@
+using Logger = BelvaRel.Util.Logger;
 using System.Diagnostics;
 using Microsoft.Win32;
 
