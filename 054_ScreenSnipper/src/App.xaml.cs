@@ -13,6 +13,18 @@ using Point = System.Windows.Point;
 namespace ScreenSnipper
 {
     /// <summary>
+    /// REGION is the rectangle capture under the name the mouse handlers test.
+    /// </summary>
+    public enum CAPTURE_TYPE {
+        RECTANGLE,
+        WINDOW,
+        FULLSCREEN,
+        ARBITARY,
+        TOUCH,
+        REGION = RECTANGLE
+    }
+
+    /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>
     public partial class App : System.Windows.Application
@@ -22,18 +34,11 @@ namespace ScreenSnipper
         /// </summary>
         public static bool reverseDirection = false;
 
-        public enum CAPTURE_TYPE {
-            RECTANGLE,
-            WINDOW,
-            FULLSCREEN,
-            ARBITARY,
-            TOUCH
-        }
         /// <summary>
         /// Parsed from the first command-line argument. It keeps WINDOW when the switch is not
         /// recognised.
         /// </summary>
-        public static App.CAPTURE_TYPE capture_type = CAPTURE_TYPE.WINDOW;
+        public static CAPTURE_TYPE capture_type = CAPTURE_TYPE.WINDOW;
 
         /// <summary>
         /// Default output path. It is replaced by the second command-line argument before any
@@ -107,26 +112,7 @@ namespace ScreenSnipper
             {
                 case 2:
                     {
-                        if (e.Args[0].ToLower() == "\\f")
-                        {
-                            capture_type = App.CAPTURE_TYPE.FULLSCREEN;
-                        }
-                        else if (e.Args[0].ToLower() == "\\r")
-                        {
-                            capture_type = App.CAPTURE_TYPE.RECTANGLE;
-                        }
-                        else if (e.Args[0].ToLower() == "\\w")
-                        {
-                            capture_type = App.CAPTURE_TYPE.WINDOW;
-                        }
-                        else if (e.Args[0].ToLower() == "\\t")
-                        {
-                            capture_type = App.CAPTURE_TYPE.TOUCH;
-                        }
-                        else if (e.Args[0].ToLower() == "\\a")
-                        {
-                            capture_type = App.CAPTURE_TYPE.ARBITARY;
-                        }
+                        capture_type = StartupArgs.CaptureType(e.Args[0], capture_type);
                         // This is assigned even when the switch is not recognised, so the capture
                         // still runs in the default mode.
                         image_path = e.Args[1];
@@ -147,7 +133,7 @@ namespace ScreenSnipper
                         //touch嵌入，调用\t参数，3个参数，\t 原图 貌似被处理的图 
                         if (e.Args[0].ToLower() == "\\t")
                         {
-                            capture_type = App.CAPTURE_TYPE.TOUCH;
+                            capture_type = CAPTURE_TYPE.TOUCH;
                             // Touch embedding: the first path is the output image and the second
                             // is tempPicPath.
                             tempPicPath = e.Args[2];

@@ -106,7 +106,7 @@ namespace ScreenSnipper
 			this.Width = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width / dpi_x_scale;
 			this.Height = System.Windows.Forms.Screen.PrimaryScreen.Bounds.Height / dpi_y_scale;
 
-			if (App.CAPTURE_TYPE.FULLSCREEN != App.capture_type)
+			if (CAPTURE_TYPE.FULLSCREEN != App.capture_type)
 			{
 				if (App.reverseDirection == true)
 				{
@@ -115,7 +115,7 @@ namespace ScreenSnipper
 				SetCloseShow();
 			}
 
-            if (App.CAPTURE_TYPE.TOUCH == App.capture_type)
+            if (CAPTURE_TYPE.TOUCH == App.capture_type)
             {
                 rectBKImage.Fill = new ImageBrush(BitmapCreator.GetFullScreenImage(false));
 
@@ -132,7 +132,7 @@ namespace ScreenSnipper
                 flash = new ColorfulFollowFinger();
                 gridBK.Children.Add(flash);
             }
-            else if (App.CAPTURE_TYPE.ARBITARY == App.capture_type)     //Arbitrary Snip
+            else if (CAPTURE_TYPE.ARBITARY == App.capture_type)     //Arbitrary Snip
             {
                 relativeAngles = new List<double>();
                 angle = new List<double>();
@@ -349,7 +349,7 @@ namespace ScreenSnipper
             {
                 // Enter confirms a selection only in rectangle mode, and only after a rectangle
                 // has been started.
-                if (App.CAPTURE_TYPE.REGION == App.capture_type)
+                if (CAPTURE_TYPE.REGION == App.capture_type)
                 {
                     if (ctlSnipper.Visibility == System.Windows.Visibility.Visible)
                     {
@@ -366,24 +366,24 @@ namespace ScreenSnipper
 			WindowResize();
 
             // Full-screen mode captures straight away and exits. No mask or gestures are set up.
-            if (App.CAPTURE_TYPE.FULLSCREEN == App.capture_type)    //全屏截图
+            if (CAPTURE_TYPE.FULLSCREEN == App.capture_type)    //全屏截图
             {
                 Capture(0, 0, this.Width, this.Height);
             }
-            else if (App.capture_type == App.CAPTURE_TYPE.TOUCH && Util.IsFirstTriFinger())
+            else if (App.capture_type == CAPTURE_TYPE.TOUCH && Util.IsFirstTriFinger())
             {
                 InitMask();
             }
             else
             {
                 InitMask();                                     //默认开启蒙板层
-                if (App.capture_type == App.CAPTURE_TYPE.WINDOW)
+                if (App.capture_type == CAPTURE_TYPE.WINDOW)
                 {
                     ctlSnipper.Cursor = Cursors.Hand;
                 }
             }
             // position the cursor at the top right corner,in case of highlight the any button int the background
-            if (App.CAPTURE_TYPE.TOUCH == App.capture_type)
+            if (CAPTURE_TYPE.TOUCH == App.capture_type)
             {
                 // The cursor is parked at the top-right edge so it does not hover over and
                 // highlight buttons in the captured background. 55 matches the close button size.
@@ -394,7 +394,7 @@ namespace ScreenSnipper
             // finishes. Each one disables the close button while it is up.
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (App.CAPTURE_TYPE.TOUCH == App.capture_type)//TOUCH
+                if (CAPTURE_TYPE.TOUCH == App.capture_type)//TOUCH
                 {
                     if (Util.IsFirstTriFinger())
                     {
@@ -467,7 +467,7 @@ namespace ScreenSnipper
             {
                 return;
             }
-            if (App.CAPTURE_TYPE.REGION == App.capture_type)   //Rectangle Snip
+            if (CAPTURE_TYPE.REGION == App.capture_type)   //Rectangle Snip
             {
                 rectMask.StrokeThickness = 0;
                 this.CaptureMouse();
@@ -481,7 +481,7 @@ namespace ScreenSnipper
                  return;
              }
 
-             else if (App.CAPTURE_TYPE.ARBITARY == App.capture_type)     //Arbitrary Snip
+             else if (CAPTURE_TYPE.ARBITARY == App.capture_type)     //Arbitrary Snip
              {
                  rectMask.StrokeThickness = 0;
                  this.CaptureMouse();
@@ -520,7 +520,7 @@ namespace ScreenSnipper
                 return;
             }
             LogerHelper.Instance.Debug("Window_MouseLeftButtonUp");
-            if (App.CAPTURE_TYPE.ARBITARY == App.capture_type)     //Arbitrary Snip
+            if (CAPTURE_TYPE.ARBITARY == App.capture_type)     //Arbitrary Snip
             {
                 this.ReleaseMouseCapture();
                 addFlash = true;//reset
@@ -674,7 +674,7 @@ namespace ScreenSnipper
                     ResetState();
                 }
             }
-            else if (App.CAPTURE_TYPE.REGION == App.capture_type)
+            else if (CAPTURE_TYPE.REGION == App.capture_type)
                 this.ReleaseMouseCapture();
             // This runs for region mode and for any mode that set snipper_tag.
             if (snipper_tag)
@@ -694,7 +694,7 @@ namespace ScreenSnipper
             {
                 return;
             }
-            if (App.CAPTURE_TYPE.REGION == App.capture_type)   //Rectangle Snip
+            if (CAPTURE_TYPE.REGION == App.capture_type)   //Rectangle Snip
             {
                 if (snipper_tag)
                 {
@@ -706,7 +706,7 @@ namespace ScreenSnipper
                     return;
                 }
             }
-            else if (App.CAPTURE_TYPE.WINDOW == App.capture_type)
+            else if (CAPTURE_TYPE.WINDOW == App.capture_type)
             {
                 rectMask.StrokeThickness = 0;
                 Point cur_pos = e.GetPosition(this);
@@ -719,7 +719,7 @@ namespace ScreenSnipper
                 SetMask(ctlSnipper.Margin.Left, ctlSnipper.Margin.Top, ctlSnipper.Margin.Left + ctlSnipper.Width, ctlSnipper.Margin.Top + ctlSnipper.Height);
                 return;
             }
-            else if ((App.CAPTURE_TYPE.ARBITARY == App.capture_type) && isDrawing)   //Arbitrary Snip
+            else if ((CAPTURE_TYPE.ARBITARY == App.capture_type) && isDrawing)   //Arbitrary Snip
             {
                 System.Windows.Point tempPoint = e.GetPosition(this);
                 fingerTrack.Add(tempPoint);
@@ -753,7 +753,7 @@ namespace ScreenSnipper
 
         private void ctlSnipper_CaptureEvent(object sender)
         {
-            if (App.CAPTURE_TYPE.WINDOW == App.capture_type)
+            if (CAPTURE_TYPE.WINDOW == App.capture_type)
             {
                 Capture(this.ctlSnipper.Margin.Left, this.ctlSnipper.Margin.Top, this.ctlSnipper.Width, this.ctlSnipper.Height);
             }
@@ -766,7 +766,7 @@ namespace ScreenSnipper
                 e.Handled = false;
                 return;
             }
-            if (App.CAPTURE_TYPE.TOUCH == App.capture_type)   //Touch Snip
+            if (CAPTURE_TYPE.TOUCH == App.capture_type)   //Touch Snip
             {
                 // lockObj guards totalFingers. Only the first finger down (touchId < 0) becomes
                 // the drawing finger, and other fingers are ignored for tracking.
@@ -785,7 +785,7 @@ namespace ScreenSnipper
                     fingerTrack.Add(e.GetTouchPoint(this).Position);
                 }
             }
-            else if (App.CAPTURE_TYPE.ARBITARY == App.capture_type)     //Arbitrary Snip
+            else if (CAPTURE_TYPE.ARBITARY == App.capture_type)     //Arbitrary Snip
             {
                 rectMask.StrokeThickness = 0;
                 fingerWhenArbitary = true;
@@ -802,7 +802,7 @@ namespace ScreenSnipper
             {
                 return ;
             }
-            if (App.CAPTURE_TYPE.TOUCH == App.capture_type && isDrawing)   //Touch Snip
+            if (CAPTURE_TYPE.TOUCH == App.capture_type && isDrawing)   //Touch Snip
             {
                 // Moves from any finger except the one that started the stroke are ignored.
                 if (e.TouchDevice.Id!=touchId)
@@ -907,7 +907,7 @@ namespace ScreenSnipper
                 totalFingers--;
             }
 
-            if (App.CAPTURE_TYPE.ARBITARY == App.capture_type)     //Arbitrary Snip
+            if (CAPTURE_TYPE.ARBITARY == App.capture_type)     //Arbitrary Snip
             {
                 if (totalFingers == 0)
                 {
@@ -916,7 +916,7 @@ namespace ScreenSnipper
                 }
                 return;
             }
-            else if (App.CAPTURE_TYPE.TOUCH != App.capture_type)
+            else if (CAPTURE_TYPE.TOUCH != App.capture_type)
             {
                 return;
             }

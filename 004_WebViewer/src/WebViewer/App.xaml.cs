@@ -6,49 +6,50 @@ using WebViewer.common;
 
 namespace WebViewer
 {
+    /// <summary>
+    /// Filled field by field from the command line. Fields the chosen mode does not use keep
+    /// their defaults: null strings, zero sizes and OFF.
+    /// </summary>
+    public struct APP_STARTUP_PARA
+    {
+        public APP_STARTUP_PARA(VIDEO_TYPE video_type, int width,
+                        int height, string video_url,string nfc_image,string phone_type,string func_url,SwitchState switch_state)
+        {
+            this.video_type = video_type;
+            this.width = width;
+            this.height = height;
+            this.video_url = video_url;
+            this.nfc_image = nfc_image;
+            this.phone_type = phone_type;
+            this.func_url = func_url;
+            this.switch_state = switch_state;
+        }
+        public VIDEO_TYPE video_type;
+        public int width;
+        public int height;
+        public string video_url;
+        public string nfc_image;
+        public string phone_type;
+        public string func_url;
+        public SwitchState switch_state;
+    }
+
+    public enum VIDEO_TYPE
+    {
+        NFC_VIDEO = 0,//显示视频+NFC
+        VIDEO_ONLY = 1,//只显示视频
+        VIDEO_TIME_BACK = 2,//显示视频+时光倒流
+        VIDEO_NET = 3,
+    };
+
+    public enum SwitchState
+    {
+        OFF = 0,
+        ON = 1,
+    }
+
     public partial class App : Application
     {
-        /// <summary>
-        /// Filled field by field from the command line. Fields the chosen mode does not use keep
-        /// their defaults: null strings, zero sizes and OFF.
-        /// </summary>
-        public struct APP_STARTUP_PARA
-        {
-            public APP_STARTUP_PARA(VIDEO_TYPE video_type, int width,
-                            int height, string video_url,string nfc_image,string phone_type,string func_url,SwitchState switch_state)
-            {
-                this.video_type = video_type;
-                this.width = width;
-                this.height = height;
-                this.video_url = video_url;
-                this.nfc_image = nfc_image;
-                this.phone_type = phone_type;
-                this.func_url = func_url;
-                this.switch_state = switch_state;
-            }
-            public VIDEO_TYPE video_type;
-            public int width;
-            public int height;
-            public string video_url;
-            public string nfc_image;
-            public string phone_type;
-            public string func_url;
-            public SwitchState switch_state;
-        }
-
-        public enum VIDEO_TYPE
-        {
-            NFC_VIDEO = 0,//显示视频+NFC
-            VIDEO_ONLY = 1,//只显示视频
-            VIDEO_TIME_BACK = 2,//显示视频+时光倒流
-        };
-
-        public enum SwitchState
-        {
-            OFF = 0,
-            ON = 1,
-        }
-
         public static APP_STARTUP_PARA startup_para;
 
         MainWindow window;
@@ -122,66 +123,7 @@ namespace WebViewer
             // Registered first so it is in place during argument parsing and startup.
             DorviTec.CPPDLL.RegisterCrashHandler(true, false, 1);
 
-            bool flag = false;
-
-            try
-            {
-                // The first argument is the mode switch with a literal leading backslash. nfc
-                // needs 7 arguments, normal 4 and timeback 8; any extra ones are ignored.
-                if (e.Args.Length >= 1)
-                {
-                    if (e.Args[0] == "\\nfc")
-                    {
-                        startup_para.video_type = VIDEO_TYPE.NFC_VIDEO;
-
-                        if (e.Args.Length >= 7)
-                        {
-                            startup_para.width = int.Parse(e.Args[1]);
-                            startup_para.height = int.Parse(e.Args[2]);
-                            startup_para.video_url = e.Args[3];
-                            startup_para.nfc_image = e.Args[4];
-                            startup_para.phone_type = e.Args[5];
-                            startup_para.func_url = e.Args[6];
-                            flag = true;
-                        }
-                    }
-                    else if (e.Args[0] == "\\normal")
-                    {
-                        startup_para.video_type = VIDEO_TYPE.VIDEO_ONLY;
-
-                        if (e.Args.Length >= 4)
-                        {
-                            startup_para.width = int.Parse(e.Args[1]);
-                            startup_para.height = int.Parse(e.Args[2]);
-                            startup_para.video_url = e.Args[3];
-
-                            flag = true;
-                        }
-                    }
-                    else if (e.Args[0] == "\\timeback")
-                    {
-                        startup_para.video_type = VIDEO_TYPE.VIDEO_TIME_BACK;
-
-                        if (e.Args.Length >= 8)
-                        {
-                            startup_para.width = int.Parse(e.Args[1]);
-                            startup_para.height = int.Parse(e.Args[2]);
-                            startup_para.video_url = e.Args[3];
-                            startup_para.nfc_image = e.Args[4];
-                            startup_para.phone_type = e.Args[5];
-                            startup_para.func_url = e.Args[6];
-                            // The integer is cast straight to SwitchState, where 0 is OFF and 1 is
-                            // ON.
-                            startup_para.switch_state = (SwitchState)int.Parse(e.Args[7]);
-                            flag = true;
-                        }
-                    }
-                }
-            }
-            catch
-            {
-
-            }
+            bool flag = StartupArgs.Parse(e.Args, ref startup_para);
 
             // Too few arguments or a failed number parse leave flag false, and the process exits
             // with code 0 without showing a window.

@@ -49,7 +49,7 @@ namespace WebViewer
         static extern IntPtr ReleaseDC(IntPtr hWnd, IntPtr hDc);
 
         [DllImport("MessageCenterUITrans.dll", EntryPoint = "OnSwitchChange")]
-        static extern void OnSwitchStateChange(App.SwitchState switchstate);
+        static extern void OnSwitchStateChange(SwitchState switchstate);
 
         [UnmanagedFunctionPointer(CallingConvention.Winapi)]
         public delegate void SwitchStateChangeCallback(int switchState);
@@ -331,7 +331,7 @@ namespace WebViewer
             int width = (int)Math.Round((App.startup_para.width - SHADOWSWIDTH) * dpi_x_scale);
             int height = (int)Math.Round((App.startup_para.height - SHADOWSHEIGHT) * dpi_y_scale);
             //时光倒流视频时，缩小高度
-            if (App.startup_para.video_type == App.VIDEO_TYPE.VIDEO_TIME_BACK)
+            if (App.startup_para.video_type == VIDEO_TYPE.VIDEO_TIME_BACK)
             {
                 // The time-back row (140 DIPs, converted to pixels) is taken from the video height
                 // so the row below fits.
@@ -340,7 +340,7 @@ namespace WebViewer
             // Init gets the side for the page's controls ("left" for Arabic), the pixel size, the
             // DPI scale, whether this is the NFC video, and whether a phone type was given.
             formWebBrowser.InvokeScript("Init", strdifferention, width, height, dpi_x_scale,
-                App.startup_para.video_type == App.VIDEO_TYPE.NFC_VIDEO,
+                App.startup_para.video_type == VIDEO_TYPE.NFC_VIDEO,
                 App.startup_para.phone_type != ""
                 );
             // Texts are read from the application resources at call time, so the page shows the
@@ -354,7 +354,7 @@ namespace WebViewer
 
             // Time-back windows keep the browser hidden here. It is shown later by
             // Callback_OnCanplayEvent.
-            if (App.startup_para.video_type != App.VIDEO_TYPE.VIDEO_TIME_BACK)
+            if (App.startup_para.video_type != VIDEO_TYPE.VIDEO_TIME_BACK)
             {
                 gridBrowser.Visibility = Visibility.Visible;
                 webOverLay.OnSizeLocationChanged();
@@ -366,7 +366,7 @@ namespace WebViewer
             HideAllLayer();
             // In ShowPicture mode there is no video: a static background is shown and neither the
             // spinner nor the timeout timer starts.
-            if (App.startup_para.video_type == App.VIDEO_TYPE.VIDEO_TIME_BACK && App.startup_para.video_url == "ShowPicture")
+            if (App.startup_para.video_type == VIDEO_TYPE.VIDEO_TIME_BACK && App.startup_para.video_url == "ShowPicture")
             {
                 gridTimeBackBg.Visibility = Visibility.Visible;
                 return;
@@ -439,7 +439,7 @@ namespace WebViewer
             // Minimizes first so the opened link is not covered. ShowPicture mode has no link to
             // open.
             WindowState = WindowState.Minimized;
-            if (App.startup_para.video_type == App.VIDEO_TYPE.VIDEO_TIME_BACK && App.startup_para.video_url == "ShowPicture")
+            if (App.startup_para.video_type == VIDEO_TYPE.VIDEO_TIME_BACK && App.startup_para.video_url == "ShowPicture")
             {
                 return;
             }
@@ -450,12 +450,12 @@ namespace WebViewer
         {
             // VIDEO_NET shows both buttons. VIDEO_ONLY also hides the spacer so Retry stays
             // centred. Other types keep the XAML defaults.
-            if (App.startup_para.video_type == App.VIDEO_TYPE.VIDEO_NET)
+            if (App.startup_para.video_type == VIDEO_TYPE.VIDEO_NET)
             {
                 btnNet_Func.Visibility = Visibility.Visible;
                 btnNet_Retry.Visibility = Visibility.Visible;
             }
-            else if (App.startup_para.video_type == App.VIDEO_TYPE.VIDEO_ONLY)
+            else if (App.startup_para.video_type == VIDEO_TYPE.VIDEO_ONLY)
             {
                 btnNet_Func.Visibility = Visibility.Hidden;
                 btnSpace.Visibility = Visibility.Hidden;
@@ -465,7 +465,7 @@ namespace WebViewer
 
         private void SetTimeBackStatus()
         {
-            if (App.startup_para.video_type == App.VIDEO_TYPE.VIDEO_TIME_BACK)
+            if (App.startup_para.video_type == VIDEO_TYPE.VIDEO_TIME_BACK)
             {
                 if (App.startup_para.video_url == "ShowPicture")
                 {
@@ -479,7 +479,7 @@ namespace WebViewer
                 gridTimeBack.Visibility = Visibility.Visible;
 
                 //设置开关的状态
-                if(App.startup_para.switch_state == App.SwitchState.ON)
+                if(App.startup_para.switch_state == SwitchState.ON)
                 {
                     switchTimeBack.IsChecked = true;
                 }
@@ -672,12 +672,12 @@ namespace WebViewer
 
         private void UserSwitch_Open(object sender, RoutedEventArgs e)
         {
-            OnSwitchStateChange(App.SwitchState.ON);
+            OnSwitchStateChange(SwitchState.ON);
         }
 
         private void UserSwitch_Close(object sender, RoutedEventArgs e)
         {
-            OnSwitchStateChange(App.SwitchState.OFF);
+            OnSwitchStateChange(SwitchState.OFF);
         }
 
         private void ForChangeDirection_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -39,7 +39,7 @@ namespace ScreenSnipper.Common
         [DllImport("user32.dll", EntryPoint = "ReleaseDC")]
         static extern IntPtr ReleaseDC(IntPtr hWnd, IntPtr hDc);
 
-        [DllImport("user32.dll")]
+        [DllImport("kernel32.dll")]
         private static extern Boolean CloseHandle(IntPtr hWnd);
 
         [DllImport("CutPicture.dll")]

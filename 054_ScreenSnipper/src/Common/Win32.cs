@@ -180,7 +180,7 @@ namespace ScreenSnipper.Common
         [DllImport("user32.dll", EntryPoint = "SetCursorPos")]
         public static extern bool SetCursorPos(int x, int y);
         [DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = false)]
-        public static extern bool GetCursorPos(ref POINT pos);
+        public static extern bool GetCursorPos(ref LPPOINT pos);
         [DllImport("user32.dll", EntryPoint = "GetSystemMetrics")]
         public static extern int GetSystemMetrics(int nIndex);
         [DllImport("user32.dll", EntryPoint = "SendMessage")]

@@ -37,7 +37,7 @@ namespace ScreenSnipper.View
         public override void closeHint_Click(object sender, RoutedEventArgs e)
         {
             base.closeHint_Click(sender, e);
-            if (App.capture_type == App.CAPTURE_TYPE.WINDOW)
+            if (App.capture_type == CAPTURE_TYPE.WINDOW)
             {
                 MainWindow.Global_MainWindow.ShowWindowSnipper();
             }
@@ -49,7 +49,7 @@ namespace ScreenSnipper.View
         {
             base.IKnow_Click(sender, e);
             Util.SetNotFirstMouseTouch();
-            if (App.capture_type == App.CAPTURE_TYPE.WINDOW)
+            if (App.capture_type == CAPTURE_TYPE.WINDOW)
             {
                 MainWindow.Global_MainWindow.ShowWindowSnipper();
             }
