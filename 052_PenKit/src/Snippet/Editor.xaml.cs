@@ -8,7 +8,7 @@ using PenUtils;
 using PenKit.Utils;
 using Color = System.Windows.Media.Color;
 
-namespace PenKit.Snippet
+namespace PenKit.Views
 {
     public partial class Editor : Window
     {

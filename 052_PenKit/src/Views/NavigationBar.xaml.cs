@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using PenKit.Controls;
 using PenKit.Event;
-using PenKit.Models.Activity;
 using PenUtils;
 using Prism.Ioc;
 using Prism.Events;
@@ -120,7 +119,7 @@ namespace PenKit.Views
         /// Power notifications need a real HWND, so registration waits until the source exists. The
         /// handle is released in Window_Unloaded.
         /// </summary>
-        protected override void OnSourceInitialized(EventArgs e)
+        protected override void OnSourceInitialized(System.EventArgs e)
         {
             base.OnSourceInitialized(e);
             source = PresentationSource.FromVisual(this) as HwndSource;
@@ -557,7 +556,7 @@ namespace PenKit.Views
             // Setting Animating blocks HandleThpEvent and the click-outside check until
             // onCompleted sets the next state.
             NavigationState = State.Animating;
-            storyboard.Completed += (object sender, EventArgs e) =>
+            storyboard.Completed += (object sender, System.EventArgs e) =>
             {
                 // The clocks are removed first so the explicit assignments below take effect.
                 // Under HoldEnd the animated value would otherwise mask them.
@@ -622,7 +621,7 @@ namespace PenKit.Views
             InitializeButtons();
             this.Show();
             // Raised before the slide starts, while the state is still Ready.
-            NavigationBarShown?.Invoke(this, new EventArgs());
+            NavigationBarShown?.Invoke(this, new System.EventArgs());
             Point point = CalculateLocation(FinalPoint);
             Animate(point, AnimationDuration, 100, 1, 1, () =>
             {
@@ -781,7 +780,7 @@ namespace PenKit.Views
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Window_Deactivated(object sender, EventArgs e)
+        private void Window_Deactivated(object sender, System.EventArgs e)
         {
             Logger.LoggerInfo("Window_Deactivated");
             // Ignores deactivation while animating or dragging, so focus changes there cannot
@@ -800,7 +799,7 @@ namespace PenKit.Views
         /// </summary>
         /// <param name="sender">sender</param>
         /// <param name="e">e</param>
-        private void Window_LocationChanged(object sender, EventArgs e)
+        private void Window_LocationChanged(object sender, System.EventArgs e)
         {
             // Pins the window to its resting position in Ready and Shown. Setting Top/Left here
             // raises LocationChanged again, but the same values stop the loop. Other states move

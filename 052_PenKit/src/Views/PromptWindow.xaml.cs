@@ -33,7 +33,7 @@ namespace PenKit.Views
         /// <summary>
         /// Re-asserts the topmost position whenever focus leaves, so the toast stays in view.
         /// </summary>
-        protected override void OnDeactivated(EventArgs e)
+        protected override void OnDeactivated(System.EventArgs e)
         {
             base.OnDeactivated(e);
             this.Topmost = false;
@@ -44,7 +44,7 @@ namespace PenKit.Views
         /// While showing, any outside move is snapped back to the resting spot. During the slide,
         /// showing is false, so the animation is left alone.
         /// </summary>
-        protected override void OnLocationChanged(EventArgs e)
+        protected override void OnLocationChanged(System.EventArgs e)
         {
             base.OnLocationChanged(e);
             if (showing)
@@ -75,7 +75,7 @@ namespace PenKit.Views
             closeTimer.Start();
         }
 
-        private void TimerTick(object sender, EventArgs e)
+        private void TimerTick(object sender, System.EventArgs e)
         {
             closeTimer.Stop();
             closeTimer.Tick -= TimerTick;
@@ -114,7 +114,7 @@ namespace PenKit.Views
                 AccelerationRatio = 0.5,
                 DecelerationRatio = 0.5
             };
-            animation.Completed += (object obj, EventArgs args) =>
+            animation.Completed += (object obj, System.EventArgs args) =>
             {
                 this.BeginAnimation(Window.TopProperty, null);
                 this.Top = endTop;

@@ -37,9 +37,21 @@ namespace Prism.Events
     }
 
     /// <summary>
-    /// Returned by Subscribe; identifies one subscription.
+    /// Returned by Subscribe; identifies one subscription, and ends it when disposed.
     /// </summary>
-    public sealed class SubscriptionToken
+    public sealed class SubscriptionToken : IDisposable
     {
+        private Action<SubscriptionToken> unsubscribe;
+
+        internal SubscriptionToken(Action<SubscriptionToken> unsubscribe)
+        {
+            this.unsubscribe = unsubscribe;
+        }
+
+        public void Dispose()
+        {
+            unsubscribe?.Invoke(this);
+            unsubscribe = null;
+        }
     }
 }

@@ -19,7 +19,7 @@ namespace Prism.Events
             {
                 throw new ArgumentNullException(nameof(action));
             }
-            var subscription = new Subscription(action, filter, threadOption, keepSubscriberReferenceAlive);
+            var subscription = new Subscription(action, filter, threadOption, keepSubscriberReferenceAlive, Unsubscribe);
             lock (subscriptions)
             {
                 subscriptions.Add(subscription);
@@ -75,14 +75,15 @@ namespace Prism.Events
             private readonly DelegateReference filter;
             private readonly ThreadOption threadOption;
 
-            public Subscription(Delegate action, Delegate filter, ThreadOption threadOption, bool keepAlive)
+            public Subscription(Delegate action, Delegate filter, ThreadOption threadOption, bool keepAlive, Action<SubscriptionToken> unsubscribe)
             {
+                Token = new SubscriptionToken(unsubscribe);
                 this.action = new DelegateReference(action, keepAlive);
                 this.filter = filter == null ? null : new DelegateReference(filter, keepAlive);
                 this.threadOption = threadOption;
             }
 
-            public SubscriptionToken Token { get; } = new SubscriptionToken();
+            public SubscriptionToken Token { get; }
 
             public bool IsAlive => action.Target != null && (filter == null || filter.Target != null);
 
