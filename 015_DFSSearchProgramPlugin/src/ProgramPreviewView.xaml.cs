@@ -12,6 +12,7 @@ using FenlaNor;
 using FenlaNor.Infrastructure.Helper;
 using FenlaNor.Infrastructure.Image;
 using DFSSearchPluginCommonModle;
+using ProgramType = FenlaNor.ProgramType;
 
 namespace DFSSearchProgramPlugin
 {

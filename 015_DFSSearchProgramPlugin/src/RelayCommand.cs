@@ -13,6 +13,7 @@ using FenlaNor.Infrastructure.Helper;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Plugin.Program.Programs;
+using ProgramType = FenlaNor.ProgramType;
 
 namespace DFSSearchProgramPlugin
 {

@@ -44,6 +44,7 @@ namespace DFSSearchPluginCommonModle
         /// <summary>
         /// 其他文件
         /// </summary>
-        Other = 9
+        Other = 9,
+        SoftWareAndSetting = 10
     }
 }

@@ -1,0 +1,7 @@
+namespace FenlaNor.Plugin
+{
+    public class PluginInitContext
+    {
+        public PluginMetadata CurrentPluginMetadata { get; set; }
+    }
+}
