@@ -8,6 +8,12 @@ namespace VelveNia.Core
     {
         PC_MANAGER,
         MSG_CENTER,
-        MBA_SERVICE
+        MBA_SERVICE,
+        JUMP_PAGE = PC_MANAGER,
+        LOCAL_COMMAND = PC_MANAGER,
+        LaunchProc = PC_MANAGER,
+        OPEN_URL = PC_MANAGER,
+        wnd = PC_MANAGER,
+        FEATURE_LAUNCH_SHOW_CARD = 3
     }
 }

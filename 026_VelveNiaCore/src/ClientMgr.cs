@@ -108,6 +108,17 @@ namespace VelveNia.Core
             return client.CreateToolProxy();
         }
 
+        public ZalneLioMgrWraper CreateToolProxy(string toolId)
+        {
+            if (client == null)
+            {
+                Logger.Error("[ClientMgr] CreateToolProxy is null", "CreateToolProxy");
+                return null;
+            }
+
+            return client.CreateToolProxy(toolId);
+        }
+
         /// <summary>
         /// DevCardMgr.Init depends on this and gives up when it returns null, so ClientMgr.Init
         /// must run first.
@@ -310,6 +321,16 @@ namespace VelveNia.Core
             bool isSupport = false;
             isSupport = MDCUtilsW.IsSupportAcrylic();
             return !isSupport;
+        }
+
+        public bool IsSupportAcrylic()
+        {
+            return MDCUtilsW.IsSupportAcrylic();
+        }
+
+        public bool IsChinaPC()
+        {
+            return MDCUtilsW.IsChinaPC();
         }
 
         /// <summary>

@@ -12,6 +12,8 @@ namespace VelveNia.Core
         DEV_CARD_SWITCH,
         DEV_CARD_SWITCH_CLICK,
         DEV_CARD_INIT_LOAD,
-        DEV_CARD_UPDATA_NAME
+        DEV_CARD_UPDATA_NAME,
+        UPDATE_CARD_NAME = DEV_CARD_UPDATA_NAME,
+        UpdateDevName = DEV_CARD_UPDATA_NAME
     }
 }

@@ -1,4 +1,3 @@
-using BelvaRel.Resource;
 using System;
 
 namespace VelveNia.Core

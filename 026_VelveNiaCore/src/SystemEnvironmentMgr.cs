@@ -13,9 +13,9 @@ namespace VelveNia.Core
         private const string bluetoothToolId = "BT_SWITCH_TOOL";
         private const string wifiToolId = "WIFI_SWITCH_TOOL";
 
-        private ZalneLioWraper accountTool;
-        private ZalneLioWraper bluetoothTool;
-        private ZalneLioWraper wifiTool;
+        private ZalneLioMgrWraper accountTool;
+        private ZalneLioMgrWraper bluetoothTool;
+        private ZalneLioMgrWraper wifiTool;
 
         private bool accountEnabled = false;
         private int blueToothExtState = 0;

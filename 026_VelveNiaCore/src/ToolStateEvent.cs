@@ -12,6 +12,12 @@ namespace VelveNia.Core
         PullDownStyle, // 条形下拉
         HotspotStyle,  // 热点
         DMCSStyle,     // 单设备进入全屏
+        Common = CommonStyle,
+        PullDown = PullDownStyle,
+        Hotspot = HotspotStyle,
+        MultiScPullDownStyle = PullDownStyle,
+        Image = 4,
+        DoubleTextIcon = 5,
     }
 
     /// <summary>
