@@ -1,4 +1,4 @@
-using IPC_CardNews;
+using static NS_CardNews.IPC_CardNews;
 using Microsoft.Win32;
 using NS_CardTools;
 using NS_Controls;

@@ -60,6 +60,13 @@ namespace NS_CardNews
     }
 
     /// <summary>
+    /// A UI style entry of the feed-style reply; nothing reads its fields.
+    /// </summary>
+    public class NewsUIStyle
+    {
+    }
+
+    /// <summary>
     /// Display text paired with its language code.
     /// </summary>
     public class TabName

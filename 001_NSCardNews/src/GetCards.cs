@@ -7,7 +7,6 @@ namespace NS_CardNews
     using NS_CardTools;
     using System.Windows;
     using log4net;
-    using NS_CardUserControl;
     using System;
 
     /// <summary>

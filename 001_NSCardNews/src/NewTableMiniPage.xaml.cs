@@ -1,4 +1,3 @@
-using DataReport;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
 using NS_Common;

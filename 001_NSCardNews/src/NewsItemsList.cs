@@ -440,7 +440,7 @@ namespace NS_CardNews
                             {
                                 if (!isRepeat(card.cardId))
                                 {
-                                    if (CheckCardTemplate(card))
+                                    if (NewsItemTemplate.CheckCardTemplate(card))
                                     {
                                         // Cards of type "3" are only kept on site 1, which uses
                                         // the V3 query.
@@ -864,24 +864,6 @@ namespace NS_CardNews
         }
 
         /// <summary>
-        /// Only templates 3, 4, 15 and 16 are accepted. The query asks for a wider set of
-        /// templates, so some of the cards returned are dropped here.
-        /// </summary>
-        private bool CheckCardTemplate(RecNewsCard card)
-        {
-            if (card == null)
-            {
-                return false;
-            }
-            string template = card.template;
-            if ("3".Equals(template) || "15".Equals(template) || "4".Equals(template) || "16".Equals(template))
-            {
-                return true;
-            }
-            return false;
-        }
-
-        /// <summary>
         /// This loads cached cards from the database, using the same busy flag as QureCardList so
         /// the two never overlap on one flow. The flag is cleared on completion. It is also cleared
         /// if the worker fails to start.
@@ -946,7 +928,7 @@ namespace NS_CardNews
                         {
                             continue;
                         }
-                        if (!CheckCardTemplate(card))
+                        if (!NewsItemTemplate.CheckCardTemplate(card))
                         {
                             continue;
                         }

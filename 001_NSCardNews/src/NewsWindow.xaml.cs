@@ -549,7 +549,7 @@ namespace NS_CardNews {
         #endregion
 
         //show
-        public void show(string flowid, NewsItemsData itemsData) {
+        public void show(string flowid, NewsItemsData itemsData = null) {
             NewNewsWebview();
             NewTopicWebview();
             if (itemsData == null) {

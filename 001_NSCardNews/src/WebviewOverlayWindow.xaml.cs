@@ -1,7 +1,6 @@
 using log4net;
 using Microsoft.Win32;
 using NS_CardTools;
-using NS_CardUserControl;
 using NS_Controls;
 using System;
 using System.Windows;

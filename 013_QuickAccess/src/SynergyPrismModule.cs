@@ -3,7 +3,7 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
 using QuickAccess.Views;
-using DataStruct;
+using BaseData = DataStruct.BaseData;
 using static UIControl.Common.LogTools;
 
 namespace QuickAccess

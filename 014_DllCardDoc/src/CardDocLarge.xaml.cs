@@ -17,7 +17,6 @@ using UIControl.Common;
 using DllCardDoc.IPC;
 using System.Windows.Threading;
 using System.Text;
-using DllCardDoc.Resources;
 using System.Globalization;
 using System.Windows.Media.Imaging;
 using System.ComponentModel;

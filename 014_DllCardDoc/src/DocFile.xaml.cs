@@ -1,6 +1,5 @@
 using DllCardDoc.Common;
 using DllCardDoc.Model;
-using DllCardDoc.View;
 using System;
 using System.Windows;
 using System.Windows.Controls;

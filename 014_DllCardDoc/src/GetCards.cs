@@ -5,11 +5,13 @@ using System.Windows.Media.Imaging;
 
 using NS_CardTools;
 using UIControl.Common;
+using CommonTools = DllCardDoc.Common.CommonTools;
 using NS_Controls;
 
 namespace DllCardDoc
 {
     [Export(typeof(IGetCards))]
+    [ExportMetadata("cardId", "Intelligent_documents_pc")]
     internal class GetCards : IGetCards
     {
         public string GetAbilityId()

@@ -14,6 +14,7 @@ using DllCardDoc.IPC;
 using DllCardDoc.Model;
 using DllCardDoc.ViewModel;
 using UIControl.Common;
+using CommonTools = DllCardDoc.Common.CommonTools;
 using static DllCardDoc.IPC.IPCDoc;
 
 namespace DllCardDoc

@@ -1,4 +1,3 @@
-using NS_CardExpress.Image;
 using NS_CardTools;
 using NS_Controls;
 using Prism.Commands;

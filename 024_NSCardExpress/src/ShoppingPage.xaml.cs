@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using NS_PCConfig;
 namespace NS_CardExpress
 {
     /// <summary>

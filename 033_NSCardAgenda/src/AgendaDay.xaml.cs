@@ -15,13 +15,13 @@ namespace NS_CardAgenda
         /// </summary>
         public void showData(List<AgendaDetail> aList,DateTime dt)
         {
-            if(CardAgenda.sameDay(DateTime.Now,dt))
+            if(AgendaLoop.sameDay(DateTime.Now,dt))
             {
                 string thisString = NS_CardTools.GlobalTools.GetResourceValue("IDS_Agenda_Today") as string;
                 if(null != thisString)
                     ui_date.Text = thisString;
             }
-            else if(CardAgenda.sameDay(DateTime.Now , dt.AddDays(-1)))
+            else if(AgendaLoop.sameDay(DateTime.Now , dt.AddDays(-1)))
             {
                 string thisString = NS_CardTools.GlobalTools.GetResourceValue("IDS_Agenda_Tomorrow") as string;
                 if (null != thisString)

@@ -173,7 +173,7 @@ namespace NS_CardAgenda
 
             // A timed item counts as full-day on m_refDay only when it starts before and ends
             // after that day, neither falling on it.
-            if (!CardAgenda.sameDay(startTime, m_refDay) && !CardAgenda.sameDay(endTime, m_refDay) && startTime < m_refDay && m_refDay < endTime)
+            if (!AgendaLoop.sameDay(startTime, m_refDay) && !AgendaLoop.sameDay(endTime, m_refDay) && startTime < m_refDay && m_refDay < endTime)
                 return true;
             return false;
         }

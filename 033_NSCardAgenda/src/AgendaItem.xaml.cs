@@ -113,7 +113,7 @@ namespace NS_CardAgenda
             }
             else
             { 
-                multiDay = !CardAgenda.sameDay(mStart, mEnd);
+                multiDay = !AgendaLoop.sameDay(mStart, mEnd);
             }
             fullDay = data.isFullDay;
 

@@ -75,7 +75,7 @@ namespace NS_CardAgenda
                     if (null == iData)
                         continue;
 
-                    if (CardAgenda.HasNormalAgenda(mDt, iData))
+                    if (AgendaLoop.HasNormalAgenda(mDt, iData))
                     {
                         subList.Add(iData);
                     }
@@ -85,7 +85,7 @@ namespace NS_CardAgenda
                 // A fresh copy of the recurring list is fetched for each day, because
                 // FindLoopEvent replaces it through ref with that day's occurrences.
                 List<AgendaDetail> loopList = ui_calendar.GetLoopList();
-                CardAgenda.FindLoopEvent(ref loopList, mDt);
+                AgendaLoop.FindLoopEvent(ref loopList, mDt);
 
                 if (null != loopList && loopList.Count > 0)
                 {

@@ -56,7 +56,7 @@ namespace NS_CardAgenda
 		string[] m_weekArr_monday = new string[] { "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday", "Sunday" };
 
 		/// <summary>
-		/// Repeating entries, tested per day through CardAgenda.FindLoopEvent.
+		/// Repeating entries, tested per day through AgendaLoop.FindLoopEvent.
 		/// </summary>
 		public List<AgendaDetail> m_singleDayLoopList = null;
 		/// <summary>
@@ -309,7 +309,7 @@ namespace NS_CardAgenda
 					continue;
                 }
 
-				if ( CardAgenda.sameDay( child.m_date, m_selectedDay ) )
+				if ( AgendaLoop.sameDay( child.m_date, m_selectedDay ) )
 				{
 					// Raised before checking so onDayButtonChecked ignores the event this
 					// assignment fires.
@@ -330,7 +330,7 @@ namespace NS_CardAgenda
 				foreach ( var agenda in m_normalList )
                 {
 					if ( agenda == null ) continue;
-					if ( CardAgenda.HasNormalAgenda( dt, agenda ) )
+					if ( AgendaLoop.HasNormalAgenda( dt, agenda ) )
 						return true;
 				}
 			}
@@ -340,7 +340,7 @@ namespace NS_CardAgenda
 				// A copy is searched because FindLoopEvent takes the list by ref, keeping
 				// m_singleDayLoopList itself out of its reach.
 				List<AgendaDetail> loopList = this.GetLoopList();
-				CardAgenda.FindLoopEvent( ref loopList, dt );
+				AgendaLoop.FindLoopEvent( ref loopList, dt );
 				if ( loopList != null && loopList.Count > 0 )
                 {
 					return true;
@@ -495,7 +495,7 @@ namespace NS_CardAgenda
 		void updateTodayButton()
         {
 			// Hidden only when today's month is shown and today is selected.
-			if ( CardAgenda.sameMonth( DateTime.Now, this.m_curMonth ) && CardAgenda.sameDay(DateTime.Now, this.m_selectedDay) )
+			if ( AgendaLoop.sameMonth( DateTime.Now, this.m_curMonth ) && AgendaLoop.sameDay(DateTime.Now, this.m_selectedDay) )
             {
 				ui_todayButton.Visibility = Visibility.Collapsed;
 			}
@@ -550,7 +550,7 @@ namespace NS_CardAgenda
             {
 				var child = cur().Children[i] as CalendarButton;
 				if ( child == null ) continue;
-				if ( CardAgenda.sameDay( DateTime.Now, child.m_date ) )
+				if ( AgendaLoop.sameDay( DateTime.Now, child.m_date ) )
                 {
 					child.IsChecked = true;
 					return;
@@ -565,7 +565,7 @@ namespace NS_CardAgenda
 			if ( m_animationOver == false ) return;
 
 			// Same month: no slide, just select today.
-			if ( CardAgenda.sameMonth( DateTime.Now, m_curMonth ) )
+			if ( AgendaLoop.sameMonth( DateTime.Now, m_curMonth ) )
 			{
 				checkToday();
 				return;

@@ -15,7 +15,7 @@ namespace NS_CardWeather
         // 经度
         public string lon { get; set; }
     }
-    public class Address
+    public class LocationAddress
     {
         // 国家
         public string country { get; set; }
@@ -39,7 +39,7 @@ namespace NS_CardWeather
         // 设备公网IP地址
         public string IP { get; set; }
         // 地理位置详细信息
-        public Address address { get; set; }
+        public LocationAddress address { get; set; }
     }
 
     /// <summary>

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Threading;
 using System.IO;
 using log4net;
-using NS_VariableMgr;
 using NS_CardTools;
 using NS_Controls;
 
@@ -92,7 +91,12 @@ namespace NS_CardWeather
 
         private const string g_prefix = "pack://application:,,,/DllCardWeather;component/Resources/images/ic_weather_";
 
-        public static UIData m_data { get; set; } = new UIData();
+        private static UIData sm_data;
+        public static UIData m_data
+        {
+            get { return sm_data ?? (sm_data = new UIData()); }
+            set { sm_data = value; }
+        }
         public static Address m_address { get; set; } = new Address();
 
         public static ILog sm_log = Log.getLog("logger_weather");
@@ -291,7 +295,7 @@ namespace NS_CardWeather
             {
                 location = new Location()
                 {
-                    address = new Address()
+                    address = new LocationAddress()
                     {
                         country = string.IsNullOrEmpty(para.m_address.country) ? null : para.m_address.country,
                         province = string.IsNullOrEmpty(para.m_address.province) ? null : para.m_address.province,

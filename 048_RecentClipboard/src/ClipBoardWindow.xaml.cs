@@ -13,6 +13,8 @@ using System.Windows.Media.Animation;
 using System.Threading;
 using System.Windows.Threading;
 using UIControl.Common;
+using CommonTools = RecentClipboard.Common.CommonTools;
+using LogTools = RecentClipboard.Common.LogTools;
 
 namespace RecentClipboard
 {

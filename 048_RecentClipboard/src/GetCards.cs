@@ -8,6 +8,7 @@ using RecentClipboard.Common;
 namespace RecentClipboard
 {
     [Export(typeof(IGetCards))]
+    [ExportMetadata("cardId", "Intelligent_clipboard_pc")]
     public class GetCards : IGetCards
     {
         public string GetAbilityId()

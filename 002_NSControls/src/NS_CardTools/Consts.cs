@@ -56,7 +56,8 @@ namespace NS_CardTools
         SW_SHOWNA = 8,
         SW_RESTORE = 9,
         SW_SHOWDEFAULT = 10,
-        SW_FORCEMINIMIZE = 11
+        SW_FORCEMINIMIZE = 11,
+        SW_MAX
     }
    
 }

@@ -782,7 +782,7 @@ namespace NS_CardTools
             }
         }
 
-        public static bool GetRegionAndLang(out string Region, out string Lang)
+        public static bool GetRegionAndLang(ref string Region, ref string Lang)
         {
             bool ret = false;
             Region = "";
@@ -1214,7 +1214,9 @@ namespace NS_CardTools
         #endregion
 
         #region SomeProperty
-        public static ImageSource g_headImage = null;
+        // Held as object so the class loads where WPF is absent (Mono runs the tests).
+        private static object sm_headImage = null;
+        public static ImageSource g_headImage { get { return (ImageSource)sm_headImage; } set { sm_headImage = value; } }
         public static bool isListenNetwork = false;
         private static bool sm_netAvailable = true;
         /// <summary>
@@ -1226,7 +1228,8 @@ namespace NS_CardTools
         private static bool sm_rootPathInitOver = false;
         private static string g_miniLauncherDir = "";
         //卡片结构树
-        public static UIElement g_container = null;
+        private static object sm_container = null;
+        public static UIElement g_container { get { return (UIElement)sm_container; } set { sm_container = value; } }
 
         //状态中节点数据
         public static ConfigData g_config = null;

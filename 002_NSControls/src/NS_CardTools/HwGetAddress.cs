@@ -89,9 +89,22 @@ namespace NS_CardTools
     public class HwGetAddress
     {
         /// <summary>
-        /// A single watcher is shared by every call and created when the class is first used.
+        /// A single watcher is shared by every call and created when position is first asked for;
+        /// it is held as object so the class loads where System.Device is absent (Mono runs the
+        /// tests).
         /// </summary>
-        private static GeoCoordinateWatcher watcher = new GeoCoordinateWatcher(GeoPositionAccuracy.Default);
+        private static object sm_watcher = null;
+        private static GeoCoordinateWatcher watcher
+        {
+            get
+            {
+                if (sm_watcher == null)
+                {
+                    sm_watcher = new GeoCoordinateWatcher(GeoPositionAccuracy.Default);
+                }
+                return (GeoCoordinateWatcher)sm_watcher;
+            }
+        }
 
         private static bool isLocalIP(string ip)
         {
@@ -197,7 +210,7 @@ namespace NS_CardTools
         public static string GetIPByHttp(bool checkIPFlag = false)
         {
             Log.sm_log.Info("[GetIPByHttp] --- start query ip");
-            WebRequest req = WebRequest.Create("");
+            WebRequest req = WebRequest.Create(GlobalTools.g_jsonDataForSafeScan.m_ipAddressBot);
             req.Timeout = 3000;
             try
             {

@@ -18,6 +18,16 @@ namespace NS_CardTools
         /// <summary>
         /// 未签署
         /// </summary>
-        Unsigned=3
+        Unsigned=3,
+        Agree = AgreeToSign,
+        NeedUpdate = 4,
+        Reject = RefusedToSign,
+        Status_Uncheck = 5,
+        Undone = Unsigned,
+        Unused = 6,
+        Used,
+        UserAgree,
+        UserNOTAgree,
+        UserWasSignedToTMS
     }
 }

@@ -233,6 +233,15 @@ namespace NS_CardTools
             return true;
         }
 
+        /// <summary>
+        /// Whether the card index kept on this machine (read when the cloud cannot be reached)
+        /// exists for the user.
+        /// </summary>
+        public bool checkOfflineExists(string userid, string region)
+        {
+            return checkExists(userid, region);
+        }
+
         //使用户配置一，用于保存一些广告的订阅信息等
         public string getUserConfig(string userid,string region)
         {

@@ -1,4 +1,3 @@
-using DllControl.Helpers;
 using System;
 
 namespace NS_Config

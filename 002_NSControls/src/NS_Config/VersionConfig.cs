@@ -64,9 +64,12 @@ namespace NS_Config
         /// Entries whose version text does not parse are dropped. Two entries with the same parsed
         /// version make Add throw, and construction fails.
         /// </summary>
-        private VersionConfig()
+        private VersionConfig() : this(LoadConfigFile())
         {
-            var cards = LoadConfigFile();
+        }
+
+        internal VersionConfig(List<versionData> cards)
+        {
             foreach (var card in cards)
             {
                 System.Version temp;
@@ -82,7 +85,7 @@ namespace NS_Config
         /// <summary>
         /// Reads the JSON embedded in the DllControl assembly through the WPF pack URI scheme.
         /// </summary>
-        List<versionData> LoadConfigFile()
+        static List<versionData> LoadConfigFile()
         {
             Uri uri = new Uri("pack://application:,,,/DllControl;component/Resources/VersionData.json");
             var stream = Application.GetResourceStream(uri);

@@ -43,7 +43,17 @@ namespace NS_Controls
         /// <summary>
         /// C类卡片
         /// </summary>
-        CCard
+        CCard,
+        BUILTIN_FEED,
+        VERTICAL,
+        CardTypeCustom,
+        NoTransparent,
+        QuickCard,
+        TYPE_LIST,
+        TwoSmallRoundCorner,
+        large,
+        smallCard,
+        specialCard
     }
 
     /// <summary>
@@ -59,7 +69,9 @@ namespace NS_Controls
 
         Loading48 = 48,
 
-        Loading72 = 72
+        Loading72 = 72,
+
+        XLarge
     }
 
     /// <summary>
@@ -126,7 +138,11 @@ namespace NS_Controls
         /// <summary>
         /// 图标按钮
         /// </summary>
-        IconButton
+        IconButton,
+
+        Filled,
+
+        Ghost
     }
 
     /// <summary>

@@ -164,7 +164,7 @@ namespace NS_Controls
             if (t == null)
                 return;
 
-            NS_CardTools.CardPanel.DeleteCard(t);
+            NS_Controls.CardPanel.DeleteCard(t);
         }
         public int moveFormIndex { get; }
         public int arrangeFormIndex { get; }

@@ -1,4 +1,3 @@
-using ControlResource.DllControl;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
 using System;

@@ -31,9 +31,9 @@ namespace UIControl.Common
             LOG_LEVEL_WARN,
             LOG_LEVEL_ERROR
         }
-        [DllImport(@"\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         private static extern void Log(LOG_LEVEL reply_event, [MarshalAs(UnmanagedType.LPWStr)] string message);
-        [DllImport(@"\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern void StopLogger();
         public static void LOGGER_DEBUG(string message)
         {
@@ -92,12 +92,12 @@ namespace UIControl.Common
             MONITOR_DEVICE
         }
 
-        [DllImport(@"\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool GetCurUserRegistInt([MarshalAs(UnmanagedType.LPWStr)] string path, [MarshalAs(UnmanagedType.LPWStr)]
         string item, ref int value);
 
-        [DllImport(@"\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool SetCurUserRegistInt([MarshalAs(UnmanagedType.LPWStr)] string path, [MarshalAs(UnmanagedType.LPWStr)]
         string item, Int32 value);

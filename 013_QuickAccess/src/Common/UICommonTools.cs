@@ -7,7 +7,7 @@ namespace QuickAccess.Common
     public class UICommonTools
     {
         // 打开截图
-        [System.Runtime.InteropServices.DllImport(@"\MessageCenterUITrans.dll")]
+        [System.Runtime.InteropServices.DllImport("MessageCenterUITrans.dll")]
         private static extern void OpenSnipper(SNIPPER_TYPE snipper_type);
 
         /// <summary>

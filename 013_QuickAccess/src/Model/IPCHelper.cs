@@ -9,10 +9,10 @@ namespace QuickAccess.Model
     /// </summary>
     internal class IPCHelper
     {
-        [System.Runtime.InteropServices.DllImport(@"\MessageCenterUITrans.dll")]
+        [System.Runtime.InteropServices.DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterPhoneStatusCallback(PhoneStatusCallback ptr);
 
-        [System.Runtime.InteropServices.DllImport(@"\MessageCenterUITrans.dll")]
+        [System.Runtime.InteropServices.DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterPhoneAuthorizeResultCallback(PhoneAuthorizeResultCallback ptr);
 
         [System.Runtime.InteropServices.UnmanagedFunctionPointer(System.Runtime.InteropServices.CallingConvention.Winapi)]

@@ -12,6 +12,7 @@ using System.Windows.Controls.Primitives;
 using UIControl.Controls.Button;
 using UIControl.Common;
 using Microsoft.Win32;
+using LogTools = QuickAccess.Common.LogTools;
 
 namespace QuickAccess.Views
 {

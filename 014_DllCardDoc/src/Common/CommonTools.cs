@@ -55,14 +55,14 @@ namespace DllCardDoc.Common
         private const int GET_ICON_RETRY_TIMES = 3;
         private const int PERIOD_POSITION = 1;
 
-        [DllImport(@"\MessageCenterUITrans.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
+        [DllImport("MessageCenterUITrans.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
         public static extern void SendRefreshMessageRequire(UInt32 moduleId);
 
-        [DllImport(@"\MessageCenterUITrans.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
+        [DllImport("MessageCenterUITrans.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool GetPrivacyStatementLink([MarshalAs(UnmanagedType.LPArray, SizeConst = 1024)] byte[] url, int urlLen = 1024);
 
-        [DllImport(@"\MessageCenterUITrans.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall, EntryPoint = "IsITVersion")]
+        [DllImport("MessageCenterUITrans.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall, EntryPoint = "IsITVersion")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool IsITVersion();
 
@@ -72,7 +72,7 @@ namespace DllCardDoc.Common
         public const Int32 LOCAL_FILE_PROGRESS = 100;
 
         [DllImport("advapi32.dll")]
-        public static extern Int32 RegNotifyChangeKeyValue(IntPtr hKey, bool bWatchSubtree, int dwNotifyFilter, int hEvent, bool fAsynchronus);
+        public static extern Int32 RegNotifyChangeKeyValue(IntPtr hKey, bool bWatchSubtree, int dwNotifyFilter, IntPtr hEvent, bool fAsynchronus);
 
         [DllImport("advapi32.dll", EntryPoint = "RegOpenKey")]
         public static extern Int32 RegOpenKey(uint hKey, string lpSubKey, ref IntPtr phkResult);

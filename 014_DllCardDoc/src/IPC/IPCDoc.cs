@@ -9,11 +9,11 @@ namespace DllCardDoc.IPC
     /// </summary>
     internal class IPCDoc
     {
-        [DllImport(@"\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool GetCurUserRegistInt([MarshalAs(UnmanagedType.LPWStr)] string path, [MarshalAs(UnmanagedType.LPWStr)]string item, ref int value);
 
-        [DllImport(@"\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool SetCurUserRegistInt([MarshalAs(UnmanagedType.LPWStr)] string path, 
                                                     [MarshalAs(UnmanagedType.LPWStr)]string item, int value);
@@ -21,7 +21,7 @@ namespace DllCardDoc.IPC
         /// <summary>
         /// length must not exceed the size of the buffer passed in. Both default to 1024 bytes.
         /// </summary>
-        [DllImport(@"\MessageCenterICU.dll")]
+        [DllImport("MessageCenterICU.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool GetMultiVarStrForDotnet([MarshalAs(UnmanagedType.LPWStr)] string localStr, 
                                                         int[] nums,
@@ -30,19 +30,19 @@ namespace DllCardDoc.IPC
                                                         [MarshalAs(UnmanagedType.LPArray, SizeConst = 1024)]byte[] value,
                                                         int length = 1024);
 
-        [DllImport(@"\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern void SendUICloseTips([MarshalAs(UnmanagedType.LPWStr)] string guid);
 
-        [DllImport(@"\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern void SendDocReply(ConstDefine.DOC_REPLY_EVENT reply_event, [MarshalAs(UnmanagedType.LPWStr)] string para);
 
         /// <summary>
         /// Unlike the other entry points, these strings are passed as LPStr, in the ANSI code page.
         /// </summary>
-        [DllImport(@"\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern void DataReport([MarshalAs(UnmanagedType.LPStr)] string id, [MarshalAs(UnmanagedType.LPStr)] string msg = "");
 
-        [DllImport(@"\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool SetDocCardStatus(bool add);
     }

@@ -61,37 +61,37 @@ namespace DllCardDoc.Model
         /// holds only that pointer, so the delegate object has to be kept alive on the managed
         /// side.
         /// </summary>
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterProgressMessageCallback(ProgressMessageCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterRefreshDocCallback(RefreshDocCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterUpdateDocCallback(UpdateDocCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterDocSyncResultCallback(DocSyncResultCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterDocSyncCompleteCallback(DocSyncCompleteCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterPhoneStatusCallback(PhoneStatusCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterPhoneStatusDocCallback(PhoneStatusDocCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterUISyncDocCallback(UISyncDocCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterUISyncStatusDocCallback(UISyncStatusDocCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern void RegisterAutoRecordDocsCallback(AutoRecordDocsCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterPhoneAuthorizeResultDocCallback(PhoneAuthorizeResultDocCallback ptr);
 
         #endregion

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using DllCardExpress;
-using NS_WebStoreModels;
 using NS_CardExpress;
 using NS_Controls;
 using Prism.Mvvm;

@@ -16,10 +16,10 @@ namespace MessageTips.Common
         /// <summary>
         /// Both natives come from the same native DLL; a missing DLL fails on the first log call.
         /// </summary>
-        [DllImport(@"\MessageCenterUITrans.dll", CallingConvention = CallingConvention.StdCall)]
+        [DllImport("MessageCenterUITrans.dll", CallingConvention = CallingConvention.StdCall)]
         private static extern void Log(LOG_LEVEL reply_event, [MarshalAs(UnmanagedType.LPWStr)]string message);
 
-        [DllImport(@"\MessageCenterUITrans.dll", CallingConvention = CallingConvention.StdCall)]
+        [DllImport("MessageCenterUITrans.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern void StopLogger();
 
         public static void LOGGER_DEBUG(string message)

@@ -170,7 +170,7 @@ namespace MessageTips.Common
                 // If the block's font values cannot form a typeface, the default font family is
                 // used so that measurement still succeeds.
                 typeface = new Typeface(new FontFamily(), textblock.FontStyle, textblock.FontWeight, textblock.FontStretch);
-                UIControl.Common.LogTools.LOGGER_ERROR("GetNormalStringWidth exception=[" + ex.Message + "]");
+                global::UIControl.Common.LogTools.LOGGER_ERROR("GetNormalStringWidth exception=[" + ex.Message + "]");
             }
             formattedText = new FormattedText(content,
                                                 Thread.CurrentThread.CurrentCulture,
@@ -200,7 +200,7 @@ namespace MessageTips.Common
             catch (Exception ex)
             {
                 typeface = new Typeface(new FontFamily(), textblock.FontStyle, textblock.FontWeight, textblock.FontStretch);
-                UIControl.Common.LogTools.LOGGER_ERROR("GetNormalStringWidth exception=[" + ex.Message + "]");
+                global::UIControl.Common.LogTools.LOGGER_ERROR("GetNormalStringWidth exception=[" + ex.Message + "]");
             }
             formattedText = new FormattedText(content,
                                                 Thread.CurrentThread.CurrentCulture,
@@ -233,7 +233,7 @@ namespace MessageTips.Common
                 catch (Exception ex)
                 {
                     typeface = new Typeface(new FontFamily(), textblock.FontStyle, textblock.FontWeight, textblock.FontStretch);
-                    UIControl.Common.LogTools.LOGGER_ERROR("GetNormalStringWidth exception=[" + ex.Message + "]");
+                    global::UIControl.Common.LogTools.LOGGER_ERROR("GetNormalStringWidth exception=[" + ex.Message + "]");
                 }
                 List<HTML_FONT_STYLE> list = HTMLLanguageConvert.GetHTMLFromString(content);
                 // An empty parse result is treated as an error so that the catch block shows the
@@ -352,7 +352,7 @@ namespace MessageTips.Common
                 catch (Exception ex)
                 {
                     typeface = new Typeface(new FontFamily(), textblock.FontStyle, textblock.FontWeight, textblock.FontStretch);
-                    UIControl.Common.LogTools.LOGGER_ERROR("GetNormalStringWidth exception=[" + ex.Message + "]");
+                    global::UIControl.Common.LogTools.LOGGER_ERROR("GetNormalStringWidth exception=[" + ex.Message + "]");
                 }
                 formatted_text = new FormattedText(content.ToString(),
                                                 Thread.CurrentThread.CurrentCulture,
@@ -364,8 +364,8 @@ namespace MessageTips.Common
                 formatted_text.MaxTextWidth = limit_width;
                 textblock.Inlines.Clear();
                 textblock.Text = content;
-                UIControl.Common.LogTools.LOGGER_WARN("SetHTMLLanguage error, content is " + content);
-                UIControl.Common.LogTools.LOGGER_WARN("SetHTMLLanguage error ex is " + ec.ToString());
+                global::UIControl.Common.LogTools.LOGGER_WARN("SetHTMLLanguage error, content is " + content);
+                global::UIControl.Common.LogTools.LOGGER_WARN("SetHTMLLanguage error ex is " + ec.ToString());
             }
 
         }

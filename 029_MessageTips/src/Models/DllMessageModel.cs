@@ -7,6 +7,7 @@ using MessageTips.Common;
 using MessageTips.Messages;
 using MessageTips.Views;
 using UIControl.Common;
+using LogTools = MessageTips.Common.LogTools;
 
 
 namespace MessageTips.Models

@@ -1,4 +1,3 @@
-using MessageTips.Common.UIControls;
 using System;
 using System.Windows;
 using System.Windows.Controls;

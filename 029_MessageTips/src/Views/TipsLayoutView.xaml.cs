@@ -5,7 +5,7 @@ using System.Windows.Input;
 using MessageTips.Messages;
 using DataStruct;
 using MessageTips.ViewModels;
-using ConstDefine;
+using static MessageTips.ConstDefine;
 
 namespace MessageTips.Views
 {

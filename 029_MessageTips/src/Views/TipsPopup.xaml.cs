@@ -346,7 +346,7 @@ namespace MessageTips.Views
             String userStr = String.Empty;
 
             bool flag = CommonTools.GetMultiVarStrForDotnet(rawString, multVal, multVal.Length,
-                DllMessage.messageLanguage, outStr, (uint)neededSize);
+                DllMessage.messageLanguage, outStr, neededSize);
             if (!flag)
             {
                 LogTools.LOGGER_ERROR("GetTranslatedCountdownText GetMultiVarStrForDotnet  returns false");

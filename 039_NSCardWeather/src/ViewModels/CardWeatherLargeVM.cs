@@ -1,6 +1,5 @@
 using log4net;
 using NS_CardTools;
-using NS_CardTools.Behaviors;
 using NS_CardWeather.Views;
 using Prism.Commands;
 using Prism.Mvvm;

@@ -1,5 +1,4 @@
 using NS_CardTools;
-using NS_CardTools.Behaviors;
 using NS_CardWeather.Views;
 using Prism.Commands;
 using Prism.Mvvm;

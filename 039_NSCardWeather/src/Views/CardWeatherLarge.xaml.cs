@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DllCardWeather.Utilities;
 using NS_CardTools;
 using NS_Controls;
 using NS_CardWeather.ViewModels;

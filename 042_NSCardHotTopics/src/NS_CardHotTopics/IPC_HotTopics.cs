@@ -34,7 +34,7 @@ namespace NS_CardHotTopics
         /// <param name="buf">接收卡片一系列数据的空间</param>
         /// <param name="language">语言类型，包括简体中文，繁体中文，英文等</param>
         /// <returns>返回访问状态，Curl返回成功时为true，否则为false</returns>
-        public static bool QryHotSearch(string language, StringBuilder buf)
+        public static bool QryHotSearch(string language, StringBuilder buf, out string requestId)
         {
             /*1.将消息打包成json字符串*/
             HiboardMessageInfo requestMsg = new HiboardMessageInfo("82","3");
@@ -43,7 +43,7 @@ namespace NS_CardHotTopics
             string requestJson = requestMsg.ToJson();
 
             /*2.通过Curl工具发起请求*/
-            int ret = IPC_Base.QureInfoFromHiboard(strQryHotSearchPath, requestJson, buf, null);
+            int ret = IPC_Base.QureInfoFromHiboard(strQryHotSearchPath, requestJson, buf, out requestId);
             // True means only that the transfer returned CURL_OK and buf holds the reply. The
             // service's own code and desc in that reply still need checking after parsing.
             return (IPC_Base.CURL_OK == ret);
@@ -55,7 +55,7 @@ namespace NS_CardHotTopics
         /// <param name="buf">接收卡片一系列数据的空间</param>
         /// <param name="language">语言类型，包括简体中文，繁体中文，英文等</param>
         /// <returns>返回访问状态，Curl返回成功时为true，否则为false</returns>
-        public static bool QryRTHotSearch(string language, StringBuilder buf)
+        public static bool QryRTHotSearch(string language, StringBuilder buf, out string requestId)
         {
             /*1.将消息打包成json字符串*/
             HiboardMessageInfo requestMsg = new HiboardMessageInfo(null, null);
@@ -65,7 +65,7 @@ namespace NS_CardHotTopics
 
 
             /*2.通过Curl工具发起请求*/
-            int ret = IPC_Base.QureInfoFromHiboard(strQryRTHotSearchPath, requestJson, buf, null);
+            int ret = IPC_Base.QureInfoFromHiboard(strQryRTHotSearchPath, requestJson, buf, out requestId);
             // Any return value other than CURL_OK gives false. In that case buf should not be
             // parsed as a reply.
             return (IPC_Base.CURL_OK == ret);

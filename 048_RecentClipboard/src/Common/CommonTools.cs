@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using UIControl.Common;
-using static ConstDefine;
+using static RecentClipboard.ConstDefine;
 
 namespace RecentClipboard.Common
 {
@@ -14,34 +14,34 @@ namespace RecentClipboard.Common
         /// The result is written as UTF-16 into a 1024-byte buffer, so at most 511 characters plus
         /// a terminator. length must equal the array size.
         /// </summary>
-        [DllImport("\\MessageCenterICU.dll")]
+        [DllImport("MessageCenterICU.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern Boolean GetMultiVarStrForDotnet([MarshalAs(UnmanagedType.LPWStr)] String localStr, Int32[] nums, Int32 numsLength,
             [MarshalAs(UnmanagedType.LPWStr)] String language,
             [MarshalAs(UnmanagedType.LPArray, SizeConst = 1024)] byte[] value, Int32 length = 1024);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern void DataReport([MarshalAs(UnmanagedType.LPStr)] String id, [MarshalAs(UnmanagedType.LPStr)] String msg = "");
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool SendClipboardClear();
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern void SendUICloseTips([MarshalAs(UnmanagedType.LPWStr)] string guid);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern void SendClipboardReply(CLIPBOARD_REPLY_EVENT reply_event, [MarshalAs(UnmanagedType.LPWStr)] string para);
 
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern void SendRefreshMessageRequire(UInt32 moduleId);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool SetClipboardCardStatus(bool add);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool GetPrivacyStatementLink([MarshalAs(UnmanagedType.LPArray, SizeConst = 1024)] byte[] url, Int32 urlLen = 1024);
 
@@ -56,11 +56,11 @@ namespace RecentClipboard.Common
         [DllImport("advapi32.dll")]
         public static extern int RegCloseKey(IntPtr hKey);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool IsITVersion();
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         [return: MarshalAs(UnmanagedType.I1)]
         public static extern bool IsSupportHistoryClipboard();
 

@@ -7,10 +7,10 @@ namespace RecentClipboard.Common
 {
     public class LogTools
     {
-        [DllImport(@"\MessageCenterUITrans.dll", EntryPoint = "Log")]
+        [DllImport("MessageCenterUITrans.dll", EntryPoint = "Log")]
         private static extern void Log(LOG_LEVEL reply_event, [MarshalAs(UnmanagedType.LPWStr)] string message);
 
-        [DllImport(@"\MessageCenterUITrans.dll", EntryPoint = "StopLogger")]
+        [DllImport("MessageCenterUITrans.dll", EntryPoint = "StopLogger")]
         public static extern void StopLogger();
 
         public static void LOGGER_DEBUG(string message)

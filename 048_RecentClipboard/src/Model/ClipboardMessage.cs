@@ -1,5 +1,5 @@
 using RecentClipboard.Common;
-using static ConstDefine;
+using static RecentClipboard.ConstDefine;
 
 namespace RecentClipboard.Model
 {

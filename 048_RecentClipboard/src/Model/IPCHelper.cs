@@ -3,7 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UIControl.Common;
-using static ConstDefine;
+using LogTools = RecentClipboard.Common.LogTools;
+using static RecentClipboard.ConstDefine;
 
 namespace RecentClipboard.Model
 {
@@ -52,16 +53,16 @@ namespace RecentClipboard.Model
         private UISyncClipboardCallback ui_sync_clipboard_callback;
         private WndShowCallback ui_show_clipboard_callback;
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterRefreshClipboardCallback(RefreshClipboardCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterUpdateClipboardCallback(UpdateClipboardCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterWndRecentClipboard(WndShowCallback ptr);
 
-        [DllImport("\\MessageCenterUITrans.dll")]
+        [DllImport("MessageCenterUITrans.dll")]
         public static extern bool RegisterUISyncClipboardCallback(UISyncClipboardCallback ptr);
 
         public static IPCHelper GetInstance()

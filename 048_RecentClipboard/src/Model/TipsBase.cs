@@ -1,7 +1,7 @@
 using RecentClipboard.Common;
 using System.Collections.Generic;
 using UIControl.Common;
-using static ConstDefine;
+using static RecentClipboard.ConstDefine;
 
 namespace RecentClipboard.Model
 {

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using RecentClipboard.Common;
 using System.Globalization;
 using UIControl.Common;
+using CommonTools = RecentClipboard.Common.CommonTools;
 using System.Runtime.InteropServices;
 using System.Text;
 using System;

@@ -4,8 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using UIControl.Common;
-using UIControl.Common.Xaml;
-using static ConstDefine;
+using CommonTools = RecentClipboard.Common.CommonTools;
+using LogTools = RecentClipboard.Common.LogTools;
+using static RecentClipboard.ConstDefine;
 
 namespace RecentClipboard.ViewModel
 {

@@ -307,7 +307,7 @@ namespace MessageTips.Common.UIConverter
             catch (Exception ex)
             {
                 typeface = new Typeface(new FontFamily(), item.FontStyle, item.FontWeight, item.FontStretch);
-                UIControl.Common.LogTools.LOGGER_ERROR("GetNormalStringWidth exception=[" + ex.Message + "]");
+                global::UIControl.Common.LogTools.LOGGER_ERROR("GetNormalStringWidth exception=[" + ex.Message + "]");
             }
             FormattedText tText = new FormattedText(item.Text,
                                                 System.Globalization.CultureInfo.CurrentCulture,

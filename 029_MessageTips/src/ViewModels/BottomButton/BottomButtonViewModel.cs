@@ -14,6 +14,7 @@ using System.Windows.Media;
 using UIControl.Common;
 using static UIControl.Common.LogTools;
 using UIcontrol = MessageTips.UIControl.BottomButton;
+using CommonTools = MessageTips.Common.CommonTools;
 
 namespace MessageTips.ViewModels.BottomButton
 {

@@ -1,6 +1,6 @@
 using DllCardHotTopic.Model;
 using log4net;
-using NS_CardHotTopics.Model;
+using NS_CardHotTopics;
 using NS_CardTools;
 using NS_Controls;
 using Prism.Commands;

@@ -4,6 +4,7 @@ using MessageTips.Common;
 using MessageTips.Messages;
 using MessageTips.Views;
 using UIControl.Common;
+using LogTools = MessageTips.Common.LogTools;
 
 namespace MessageTips.ViewModels.Content.CommonContent
 {

@@ -1,0 +1,8 @@
+using System;
+
+namespace NS_CardTools
+{
+    public class RequestResultArgs : EventArgs
+    {
+    }
+}
