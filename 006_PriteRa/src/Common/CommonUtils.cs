@@ -13,7 +13,7 @@ namespace PriteRa.Common
     /// </summary>
     class CommonUtils
     {
-        public enum Command { DEFAULT, PRIVACY };
+        public enum Command { DEFAULT, PRIVACY, START };
 
         public static Command privacyCommand;
 
@@ -30,6 +30,8 @@ namespace PriteRa.Common
         public static string AboutTitleStr { get; set; }
 
         public static bool IsChinese { get; set; }
+
+        public static string UriLanguage { get; set; }
 
         public static double TabFontSize { get; set; }
 

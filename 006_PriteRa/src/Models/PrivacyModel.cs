@@ -21,6 +21,8 @@ namespace PriteRa.Models
         // 可见状态
         private Visibility visibleStatus;
 
+        private double titleFontSize;
+
         #region 界面UI变量
         public string TitleStr
         {
@@ -62,6 +64,16 @@ namespace PriteRa.Models
             {
                 visibleStatus = value;
                 DoNotify("VisibleStatus");
+            }
+        }
+
+        public double TitleFontSize
+        {
+            get => titleFontSize;
+            set
+            {
+                titleFontSize = value;
+                DoNotify("TitleFontSize");
             }
         }
         #endregion

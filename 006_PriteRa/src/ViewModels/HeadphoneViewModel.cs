@@ -1,4 +1,5 @@
 using PriteRa.Common;
+using CommandBase = SmartSound.Common.CommandBase;
 using PriteRa.Models;
 using System;
 using System.Windows.Media;

@@ -1,4 +1,6 @@
 using PriteRa.Common;
+using SharedMemory = SmartSound.Common.SharedMemory;
+using CommandBase = SmartSound.Common.CommandBase;
 using PriteRa.Models;
 using PriteRa.Views;
 using System.Windows;

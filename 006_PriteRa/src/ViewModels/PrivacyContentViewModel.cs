@@ -1,5 +1,5 @@
 using PriteRa.Common;
-using PriteRa.Model;
+using PriteRa.Models;
 
 namespace PriteRa.ViewModels
 {

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 
 using PriteRa.Common;
+using CommandBase = SmartSound.Common.CommandBase;
 using PriteRa.Models;
 
 namespace PriteRa.ViewModels

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using PriteRa.Common;
+using SharedMemory = SmartSound.Common.SharedMemory;
 using PriteRa.ViewModels;
 using Brushes = System.Windows.Media.Brushes;
 
@@ -108,10 +109,10 @@ namespace PriteRa.Views
         {
             try
             {
-                // Replaces the lists with SharedMemory's current data; Paint reads these fields
+                // Puts SharedMemory's current levels in front of new lists; Paint reads these fields
                 // later on the UI thread, so it draws whatever they hold then.
-                rawSoundBarData = SharedMemory.RawSoundBarData;
-                filteredSoundBarData = SharedMemory.FilteredSoundBarData;
+                rawSoundBarData = new List<int>(rawSoundBarData.Prepend(SharedMemory.RawSoundBarData).Take(lineNumber));
+                filteredSoundBarData = new List<int>(filteredSoundBarData.Prepend(SharedMemory.FilteredSoundBarData).Take(lineNumber));
 
                 // Max on an empty list throws; the catch below logs it and skips this tick.
                 if (!CommonUtils.GetIsCapture() &&

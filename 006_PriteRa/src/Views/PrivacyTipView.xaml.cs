@@ -4,6 +4,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using PriteRa.Common;
 using PriteRa.ViewModels;
+using PrivacyCommand = PriteRa.Common.CommonUtils.Command;
 
 namespace PriteRa.Views
 {

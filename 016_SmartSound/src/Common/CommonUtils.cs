@@ -9,6 +9,14 @@ namespace SmartSound.Common
 
         private const int VERSION_3 = 3;
 
+        public enum PrivacySettings { NOT_AGREE = 0 };
+
+        public enum SupportStatus { NOT_SUPPORT = 0 };
+
+        public enum PowerSaveModeStatus { OFF = 0, ON = 1 };
+
+        public enum IsAlgorithmReg { NOT_EXIST = 0 };
+
         public static bool IsCapture { get; set; }
 
         /// <summary>

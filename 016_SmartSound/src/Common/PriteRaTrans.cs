@@ -10,6 +10,8 @@ namespace SmartSound.Common
     {
         private static PriteRaTrans instance;
 
+        public enum SupportMachineType { NOT_SUPPORT = 0 };
+
         [DllImport("PriteRaTrans.dll")]
         private static extern int IsSupportBridaFen();
 

@@ -34,6 +34,8 @@ namespace SmartSound.Common
         private const int lineMinHeight = 1;
         private const int lineMaxHeight = 100;
 
+        public enum RawFlags { NORMAL_CAPTURE_RAW_DATA = lineMinHeight };
+
         private static SharedMemory instance = null;
         private bool updateOnce = false;
         public object sign = true;

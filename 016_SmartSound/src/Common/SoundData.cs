@@ -1,6 +1,6 @@
 using System;
 
-namespace PriteRa.Common
+namespace SmartSound.Common
 {
     /// <summary>
     /// Plain value struct with fields in declaration order: a 64-bit id followed by two 32-bit

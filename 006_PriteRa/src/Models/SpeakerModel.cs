@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 
-namespace PriteRa.Model
+namespace PriteRa.Models
 {
     /// <summary>
     /// 扬声器界面 Model类
