@@ -21,16 +21,16 @@ namespace SmartCamera.Common
         private const string SOURCE_KEY = "Source";
         private const string OPTION_KEY = "Option";
 
-        [DllImport(@"\hievent.dll", EntryPoint = "HiEventCreate")]
+        [DllImport("hievent.dll", EntryPoint = "HiEventCreate")]
         public static extern IntPtr HiEventCreate(uint eventid);
 
-        [DllImport(@"\hievent.dll", EntryPoint = "HiEventReport")]
+        [DllImport("hievent.dll", EntryPoint = "HiEventReport")]
         public static extern IntPtr HiEventReport(IntPtr hievent);
 
-        [DllImport(@"\hievent.dll", EntryPoint = "HiEventDestroy")]
+        [DllImport("hievent.dll", EntryPoint = "HiEventDestroy")]
         public static extern IntPtr HiEventDestroy(IntPtr hievent);
 
-        [DllImport(@"\hievent.dll", EntryPoint = "HiEventPutInteger", CharSet = CharSet.Ansi)]
+        [DllImport("hievent.dll", EntryPoint = "HiEventPutInteger", CharSet = CharSet.Ansi)]
         public static extern int HiEventPutInteger(IntPtr hievent, string key, UInt64 value);
 
         public static void OpenCameraUI()
