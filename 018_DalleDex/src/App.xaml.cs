@@ -60,8 +60,8 @@ namespace DalleDex
             else if (windowsName == "MainWindow")
             {
                 Logger.Debug("windowsName is MainWindow");
-                curWindow = MainWindow.GetInstance();
-                MainWindow.GetInstance().ShowIpcWindow(false);
+                curWindow = DalleDex.MainWindow.GetInstance();
+                DalleDex.MainWindow.GetInstance().ShowIpcWindow(false);
             }
             else if(windowsName == "DragWindow")
             {
@@ -70,14 +70,14 @@ namespace DalleDex
                 // shown.
                 MainControl.Instance().displayStatus = MainControl.DisplayStatus.FLOATINGSTATE;
                 UICommonTools.SetStatuRegistryKey();
-                curWindow = MainWindow.GetInstance();
-                MainWindow.GetInstance().ShowIpcWindow(false);
+                curWindow = DalleDex.MainWindow.GetInstance();
+                DalleDex.MainWindow.GetInstance().ShowIpcWindow(false);
             }
             else
             {
                 Logger.Debug("windowsName is "+windowsName);
-                curWindow = MainWindow.GetInstance();
-                MainWindow.GetInstance().ShowIpcWindow(true);
+                curWindow = DalleDex.MainWindow.GetInstance();
+                DalleDex.MainWindow.GetInstance().ShowIpcWindow(true);
             }
         }
 

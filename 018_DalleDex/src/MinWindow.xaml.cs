@@ -99,6 +99,7 @@ namespace DalleDex
             System.Drawing.Rectangle workingScreen = Screen.PrimaryScreen.WorkingArea;
             SetLocation();
             curHandle = new WindowInteropHelper((Window)this).Handle;
+            HwndSource.FromHwnd(curHandle).AddHook(DpiHook);
             // Every 500 ms, marshals to the UI thread and re-asserts topmost when the foreground
             // window changes. The loop only ends when an exception reaches the catch.
             Thread thread = new Thread(new ThreadStart(() =>

@@ -917,7 +917,7 @@ namespace DalleDex {
                 return;
             }
             for (int i = 0; i < commonFileInfoList.Count; i++) {
-                if (commonFileInfoList[i].FileType != FileTypes.Doc) {
+                if (commonFileInfoList[i].FileType != FileTypeEnum.DOC) {
                     Logger.Error("[TransferStation] file type is not doc");
                     return;
                 } else {

@@ -9,9 +9,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using DalleDex.ViewModels;
 using TransferStation.Models;
-using DalleDex.pojo;
 
 namespace DalleDex.Common
 {

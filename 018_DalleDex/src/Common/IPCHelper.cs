@@ -7,13 +7,10 @@ using System.Security.Policy;
 using DalleDex.Items;
 using System.Collections.ObjectModel;
 using System.IO;
-using DalleDex.NewView.Item;
 using System.Windows;
 using System.Windows.Threading;
-using DalleDex.NewView;
 using System.Runtime.CompilerServices;
 using System.Windows.Controls;
-using DalleDex.NewView.Backup;
 using TransferStation.Models;
 
 namespace DalleDex.Common

@@ -136,6 +136,26 @@ namespace ZalneLio.Common
         /// screen triggered them.
         /// </summary>
         private const string MDC_CONTROLCENTER_CLICK_SOURCE = "6";
+        private const string MDC_DATA_REPORT_AUDIO_SWITCH_SCREEN_PAD = "606011416";
+        private const string MDC_DATA_REPORT_MODE_SWITCH_SCREEN_PAD = "606011402";
+
+        public static void ReportScreenPadAudioSwitch(string value, string value2)
+        {
+            lock (locker)
+            {
+                DataReport.ReportMsgThreeValues(MDC_DATA_REPORT_AUDIO_SWITCH_SCREEN_PAD, MDC_DATA_REPORT_SWITCH_OLD_VALUE_KEY, value, MDC_DATA_REPORT_SWITCH_NEW_VALUE_KEY, value2,
+                    MDC_DATA_REPORT_CLICK_SOURCE_TYPE_KEY, MDC_CONTROLCENTER_CLICK_SOURCE);
+            }
+        }
+
+        public static void ReportScreenPadModeSwitch(string value, string value2)
+        {
+            lock (locker)
+            {
+                DataReport.ReportMsgThreeValues(MDC_DATA_REPORT_MODE_SWITCH_SCREEN_PAD, MDC_DATA_REPORT_SWITCH_OLD_VALUE_KEY, value, MDC_DATA_REPORT_SWITCH_NEW_VALUE_KEY, value2,
+                    MDC_DATA_REPORT_CLICK_SOURCE_TYPE_KEY, MDC_CONTROLCENTER_CLICK_SOURCE);
+            }
+        }
 
         /// <summary>
         /// The first argument is sent as the old state and the second as the new state.

@@ -20,7 +20,7 @@ namespace ZalneLio.Common
         /// </summary>
         private const string TRANSITATION_TOOL_ID = "TRANSITATION_TOOL_ID";
         private const string SNIPASTE_TOOL_ID = "SNIPASTE_TOOL_ID";
-        private const string SMARTAODIO_TOOL_ID = "SMARTAODIO_TOOL_ID";
+        private const string SMARTAODIO_TOOL_ID = "SMARTAUDIO_TOOL_ID";
         /// <summary>
         /// The value differs from the constant's name. Matching goes by the value.
         /// </summary>

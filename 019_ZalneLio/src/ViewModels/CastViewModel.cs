@@ -6,6 +6,7 @@ using VelveNia.Core;
 using BelvaRel;
 using BelvaRel.Util;
 using Prism.Events;
+using WeltaVio.Common;
 
 namespace ZalneLio.ViewModels
 {
@@ -222,7 +223,7 @@ namespace ZalneLio.ViewModels
                 return;
             }
             //获取当前设备数据
-            var curDev = Singleton<ToolDevDataExchange>.GetInstance.toolDevList.FirstOrDefault(t => t.DevId == info.devId);
+            var curDev = Singleton<CastViewDataExchange>.GetInstance.toolDevList.FirstOrDefault(t => t.DevId == info.devId);
             if (curDev == null)
             {
                 Logger.Warn("[CastViewModel]ToolDevList Find curDev is null", "RecvDevFeatureStateChangedEvent");
@@ -295,7 +296,7 @@ namespace ZalneLio.ViewModels
         private void RefreshState()
         {
             //已连接设备为0，界面灰化
-            if (Singleton<ToolDevDataExchange>.GetInstance.curConnDevList.Count == 0)
+            if (Singleton<CastViewDataExchange>.GetInstance.curConnDevList.Count == 0)
             {
                 Logger.Warn("[CastViewModel] RefreshState No dev.", "RefreshState");
 
@@ -306,7 +307,7 @@ namespace ZalneLio.ViewModels
                 return;
             }
             //未连接设备为0，界面灰化
-            var curDevs = Singleton<ToolDevDataExchange>.GetInstance.toolDevList.Where(t => t.ConnectStatus != DeviceStateW.DEVICE_DISCONNECTED && t.DeviceTypeW != DeviceTypeW.SMART_WATCH);
+            var curDevs = Singleton<CastViewDataExchange>.GetInstance.toolDevList.Where(t => t.ConnectStatus != DeviceStateW.DEVICE_DISCONNECTED && t.DeviceTypeW != DeviceTypeW.SMART_WATCH);
             if (curDevs.Count() == 0)
             {
                 Logger.Warn("[CastViewModel]curDev is not connect", "RefreshState");
@@ -470,7 +471,7 @@ namespace ZalneLio.ViewModels
         public void TriggerFeature()
         {
             //未连接设备通知界面跳至登录页面
-            if (Singleton<ToolDevDataExchange>.GetInstance.curConnDevList.Count == 0)
+            if (Singleton<CastViewDataExchange>.GetInstance.curConnDevList.Count == 0)
             {
                 Logger.Warn("No connected dev.", "TriggerFeature");
 
@@ -482,7 +483,7 @@ namespace ZalneLio.ViewModels
 
             // Unlike RefreshState, watches are not filtered out here. The type filter below
             // removes them instead.
-            var curDevs = Singleton<ToolDevDataExchange>.GetInstance.toolDevList.Where(t => t.ConnectStatus != DeviceStateW.DEVICE_DISCONNECTED);
+            var curDevs = Singleton<CastViewDataExchange>.GetInstance.toolDevList.Where(t => t.ConnectStatus != DeviceStateW.DEVICE_DISCONNECTED);
             if (curDevs.Count() == 0)
             {
                 Logger.Debug("curDevs is no connected dev.", "TriggerFeature");

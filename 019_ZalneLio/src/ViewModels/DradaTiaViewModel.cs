@@ -2,7 +2,6 @@ using HwMdcClientW;
 using VelveNia.Core;
 using BelvaRel;
 using BelvaRel.Util;
-using BelvaRel .SDK_Strings;
 using ZalneLio.Common;
 using Microsoft.Win32;
 using System.ComponentModel;

@@ -1,7 +1,6 @@
 using HwMdcClientW;
 using VelveNia.Core;
 using BelvaRel;
-using BelvaRel.SDK_Strings;
 using BelvaRel.Util;
 using ZalneLio.Common;
 using System.ComponentModel;

@@ -9,6 +9,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using WeltaVio.Common;
+using VelveNia.Ctrl;
 namespace ZalneLio.Views.ToolControls
 {
     /// <summary>
@@ -417,7 +419,7 @@ namespace ZalneLio.Views.ToolControls
         {
             Logger.Debug($"In OnPushPadDevFeatureStateChangedEvent:{switchType}", "OnPushPadDevFeatureStateChangedEvent");
             // Uses the first CastPlus pad that is not disconnected; any others are ignored.
-            var curDev = Singleton<ToolDevDataExchange>.GetInstance.toolDevList.Where(
+            var curDev = Singleton<CastViewDataExchange>.GetInstance.toolDevList.Where(
                 s => s.DeviceTypeW == DeviceTypeW.DEVICE_TYPE_CODE_CASTPLUS_PAD
                 && s.ConnectStatus != DeviceStateW.DEVICE_STATE_DISCONNECTED).FirstOrDefault();
             // With no such pad nothing is published. The caller still reports and saves the

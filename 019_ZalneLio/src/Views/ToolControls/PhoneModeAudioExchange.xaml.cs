@@ -1,4 +1,5 @@
 using BelvaRel.Util;
+using VelveNia.Ctrl;
 using System;
 using System.Windows;
 using System.Windows.Controls;

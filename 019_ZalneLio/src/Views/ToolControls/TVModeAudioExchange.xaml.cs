@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using VelveNia.Core;
 using VelveNia.Ctrl;
+using WeltaVio.Common;
 
 namespace ZalneLio.Views.ToolControls
 {
@@ -356,7 +357,7 @@ namespace ZalneLio.Views.ToolControls
             // Targets the first TC7_PC_DUP device that is not ONLINE_WAKEUP. When none matches,
             // nothing is sent, but callers have already changed the radio picture and still go on
             // to report and save the choice.
-            ToolDevVM curDev = Singleton<ToolDevDataExchange>.GetInstance.toolDevList
+            ToolDevVM curDev = Singleton<CastViewDataExchange>.GetInstance.toolDevList
                 .Where(s => s.DeviceTypeW == HwMdcClientW.DeviceTypeW.TC7_PC_DUP && 
                 s.ConnectStatus != HwMdcClientW.DeviceStateW.ONLINE_WAKEUP).FirstOrDefault();
             if (curDev == null)

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace VelveNia.Views.ToolControls
+namespace ZalneLio.Views.ToolControls
 {
     /// <summary>
     /// ComboButton.xaml 的交互逻辑
@@ -75,7 +75,7 @@ namespace VelveNia.Views.ToolControls
         {
             // The 9999 width limit keeps the measured text on one line, so this returns its full
             // unwrapped width.
-            var textWidthNum = Utils.CommonTools.GetNormalStringSize(OptionContent, txtContent, 9999);
+            var textWidthNum = UIControl.Common.UITools.GetNormalStringSize(OptionContent, txtContent, 9999);
             // Adds the fixed 24 of left and right padding. For example, text measuring 60 gives an
             // option width of 84.
             return textWidthNum.Width + horizontalMarginLength;

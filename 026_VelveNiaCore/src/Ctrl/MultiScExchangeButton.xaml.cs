@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
-namespace VelveNia.Views.ToolControls
+namespace VelveNia.Ctrl
 {
     /// <summary>
     /// MultiScExchangeButton.xaml 的交互逻辑

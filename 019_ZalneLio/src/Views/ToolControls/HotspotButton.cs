@@ -1,10 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace VelveNia.Views.ToolControls
+namespace ZalneLio.Views.ToolControls
 {
     // 热点辅助选择按钮
-    internal class HotspotButton : Button
+    public class HotspotButton : Button
     {
         /// <summary>
         /// IsChecked has no change callback here, so it changes nothing by itself. Only styles or

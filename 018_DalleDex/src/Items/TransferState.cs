@@ -1,0 +1,8 @@
+namespace DalleDex.Items
+{
+    public enum TransferState
+    {
+        SEND,
+        RECIEVE
+    }
+}

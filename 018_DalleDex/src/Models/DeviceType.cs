@@ -1,0 +1,9 @@
+namespace TransferStation.Models
+{
+    public enum DeviceType
+    {
+        PC,
+        PHONE,
+        PAD
+    }
+}

@@ -1,0 +1,6 @@
+namespace TransferStation.Models
+{
+    public class OpenModel
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace TransferStation.Models
+{
+    public enum OperationType
+    {
+        SHAKE,
+        DRAGOUT,
+        SEND,
+        RECIEVE,
+        QUICK,
+        DRAGIN
+    }
+}
