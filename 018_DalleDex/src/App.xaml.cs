@@ -1,3 +1,4 @@
+global using Logger = BelvaRel.Util.Logger;
 using DalleDex.Common;
 using System;
 using System.Collections.Generic;
