@@ -3,7 +3,8 @@
    device.conf, and answers every cloud query with the JSON file named after the query from
    responses/: <query>.<intentCategoryId or abilityId of the request>.json when there is one, else
    <query>.json (no file: the transfer fails as a refused connection). Both live in the data folder
-   $HIBOARD_DATA_DIR, else ./hiboard beside this library. Reports go to $HIBOARD_REPORT_LOG when set.
+   $HIBOARD_DATA_DIR, else hiboard/ beside this library, else the checkout's stubs/hiboard above it.
+   Reports go to $HIBOARD_REPORT_LOG when set.
    Strings are UTF-16 where the callers marshal CharSet.Unicode, UTF-8 elsewhere. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
@@ -20,7 +21,7 @@ typedef uint16_t u16;
 #define CURLE_COULDNT_CONNECT 7
 #define MAX_KEYS 128
 
-static char data_dir[PATH_MAX];
+static char data_dir[PATH_MAX + 32];
 static char *keys[MAX_KEYS], *vals[MAX_KEYS];
 static int nkeys, loaded;
 static unsigned long request_counter;
@@ -106,22 +107,38 @@ static int put_utf8(char *buf, int len, const char *s)
 
 /* ---- data folder and state ---- */
 
+static int has_conf(const char *dir)
+{
+    char path[PATH_MAX + 64];
+    FILE *f;
+    snprintf(path, sizeof path, "%s/device.conf", dir);
+    f = fopen(path, "r");
+    if (f)
+        fclose(f);
+    return f != NULL;
+}
+
+/* $HIBOARD_DATA_DIR; else hiboard/ beside this library; else the checkout's stubs/hiboard above it. */
 static void find_data_dir(void)
 {
     const char *env = getenv("HIBOARD_DATA_DIR");
+    char dir[PATH_MAX], *slash;
     Dl_info info;
     if (env && *env) {
         snprintf(data_dir, sizeof data_dir, "%s", env);
         return;
     }
-    if (dladdr((void *)find_data_dir, &info) && info.dli_fname) {
-        char *slash;
-        snprintf(data_dir, sizeof data_dir, "%s", info.dli_fname);
-        slash = strrchr(data_dir, '/');
-        if (slash) {
-            snprintf(slash + 1, sizeof data_dir - (size_t)(slash + 1 - data_dir), "hiboard");
+    snprintf(data_dir, sizeof data_dir, "hiboard");
+    if (!dladdr((void *)find_data_dir, &info) || !info.dli_fname || !realpath(info.dli_fname, dir))
+        return;
+    while ((slash = strrchr(dir, '/')) != NULL) {
+        *slash = 0;
+        snprintf(data_dir, sizeof data_dir, "%s/hiboard", dir);
+        if (has_conf(data_dir))
             return;
-        }
+        snprintf(data_dir, sizeof data_dir, "%s/stubs/hiboard", dir);
+        if (has_conf(data_dir))
+            return;
     }
     snprintf(data_dir, sizeof data_dir, "hiboard");
 }
@@ -145,7 +162,7 @@ static void set_value(const char *key, const char *value)
 
 static void load_state(void)
 {
-    char path[PATH_MAX + 32], line[4096];
+    char path[PATH_MAX + 64], line[4096];
     FILE *f;
     if (loaded)
         return;

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Text;
 using NS_CardTools;
 using Xunit;
@@ -7,20 +6,10 @@ using Xunit;
 namespace DllControl.Tests
 {
     /// <summary>
-    /// IPC_Base over the Hiboard service stand-in, which answers from stubs/hiboard.
+    /// IPC_Base over the Hiboard service stand-in, which answers from the checkout's stubs/hiboard.
     /// </summary>
     public class HiboardServiceTests
     {
-        static HiboardServiceTests()
-        {
-            DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (dir != null && !Directory.Exists(Path.Combine(dir.FullName, "stubs", "hiboard")))
-            {
-                dir = dir.Parent;
-            }
-            Environment.SetEnvironmentVariable("HIBOARD_DATA_DIR", Path.Combine(dir.FullName, "stubs", "hiboard"));
-        }
-
         [Fact]
         public void QureInfoFromHiboard_BringsTheReplyAndItsRequestId()
         {

@@ -71,7 +71,7 @@ namespace NS_Controls
 
         Loading72 = 72,
 
-        XLarge
+        XLarge = Loading72
     }
 
     /// <summary>
