@@ -6,7 +6,6 @@ using System.Threading;
 using System.ComponentModel;
 using System.Windows.Controls;
 using EltaVel.Common;
-using EltaVel.Control;
 using EltaVel.Views;
 using BelvaRel.Util;
 using VelveNia.Core;
@@ -15,13 +14,11 @@ using EltaVel.ViewModels;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;
-using EltaVel.Event;
 using System.Windows;
 using System.Threading.Tasks;
 using System.Collections;
 using System.Windows.Threading;
 using AnimationType = EltaVel.Common.AnimationType;
-using EltaVel.Views.FirstClass;
 
 namespace EltaVel
 {
@@ -99,6 +96,7 @@ namespace EltaVel
             // Single consumer of the queue. The thread object is not kept, so this class has no
             // way to stop it.
             Thread t = new Thread(ThreadWork);
+            t.IsBackground = true;
             t.Start();
             // Feature-state events for features outside SuperDevFeatureIdControlList are dropped
             // before ReceiveDevEvent; all other event types pass.

@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using HwMdcClientW;
 using VelveNia.Utils;
 using VelveNia.Common;
+using WindowHelper = BelvaRel.WindowHelper;
 using Microsoft.Win32;
 using System.Threading;
 using System.Windows;
@@ -189,62 +190,14 @@ namespace VelveNia
             }
             myRegKey.Close();
 
-            return FormatLanguage(language);
-        }
-
-        /// <summary>
-        /// Empty input or input without a separator gives en_US. "zh-cn" becomes "ZH_CN", then
-        /// "zh_CN". "ar-KW" becomes "ar_SA".
-        /// </summary>
-        private string FormatLanguage(string language)
-        {
-            //LocaleName 默认为 en_US
-            if (language == string.Empty)
-            {
-                return "en_US";
-            }
-
-            //注册表中读取出来的语言与ini文件中的名称，语言地区部分的大小写不一致
-            //例如 注册表中：zh_cn,但ini文件中：zh_CN
-            string format = language.Replace('-', '_').ToUpper();
-
-            //确保地区后缀部分大写，语言部分小写，语言地区用下划线隔开  例如：ar_SA
-            int pos = format.IndexOf('_');
-            if (pos == -1)
-            {
-                return "en_US";
-            }
-
-            // Only the language part is lowered. The suffix keeps its leading underscore and stays
-            // upper case.
-            string prefix = format.Substring(0, pos).ToLower();
-            string suffix = format.Substring(pos);
-
-            format = prefix + suffix;
-
-            //阿拉伯语的各地区统一替换为默认地区后缀。 例如: ar_KW -> ar_SA
-            if (format.StartsWith("ar_"))
-            {
-                format = "ar_SA";
-            }
-
-            return format;
-        }
-
-        private bool IsSupportLanguage(string language)
-        {
-            string suportLanguage = "ar_SA|cs_CZ|da_DK|de_DE|el_GR|en_GB|en_US|es_ES|es_MX|fi_FI|fr_CA|fr_FR|\r\n              it_IT|ja_JP|ko_KR|nb_NO|nl_NL|pl_PL|pt_PT|ru_RU|sv_SE|th_TH|tr_TR|zz_ZX|zh_CN";
-
-            Logger.Debug("VelveNia current langguage" + language, "IsSupportLanguage");
-
-            return suportLanguage.Contains(language);
+            return LanguageFormat.FormatLanguage(language);
         }
 
         private void SetLanguage(string language)
         {
             // An unsupported code falls back to en_US, so a Language/<code>.xml file is only
             // requested for codes in the list.
-            if (!IsSupportLanguage(language))
+            if (!LanguageFormat.IsSupportLanguage(language))
             {
                 language = defaultLanguage;
             }

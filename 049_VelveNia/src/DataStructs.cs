@@ -10,8 +10,8 @@ namespace VelveNia
     public delegate void ChangedPlanetsRightText();
     public delegate void DelegateDragUpHWAccountUI();
     public delegate void DelegateOpenWifiAndBlt();
-    public delegate VelveNia.ViewModels.LocalStatus DelegateGetLocalStatus();
+    public delegate LocalStatus DelegateGetLocalStatus();
     public delegate void DelegateRefreshLocalStatus();
-    public delegate void DelegateSetLocalStatus(VelveNia.ViewModels.LocalStatus localStatus);
+    public delegate void DelegateSetLocalStatus(LocalStatus localStatus);
     public delegate void DelegateUpdateLocalStatus();
 }

@@ -53,6 +53,9 @@ namespace EltaVel.Common
         DISABLING_TO_DISCONNECTED = 20, // 扫描到设备断开连接
         DISABLING_TO_DISCONNECTING = 21, // 扫面到上报的Disable接口，长链模式需要响应超时
         DISABLING_TO_CONNECTED = 22, // 扫面到上报的Disable接口，长链模式不需要响应超时
+        ERROR = STATUS_ERROR,
+        INIT = STATUS_ERROR,
+        TREND_NONE = STATUS_ERROR,
     }
 
     /// <summary>

@@ -25,6 +25,7 @@ namespace EltaVel.Common
 
         // 设备动效变化
         DEV_ANIMATION_CHANGE = 6,
+        NONE = DEV_MSG_NONE,
     }
 
     /// <summary>

@@ -1,9 +1,7 @@
 using EltaVel.Common;
-using EltaVel.EntityBase;
 using EltaVel.Views;
 using VelveNia.Core;
 using BelvaRel.Util;
-using BelvaRel.View;
 using Prism.Events;
 
 namespace EltaVel.ViewModels

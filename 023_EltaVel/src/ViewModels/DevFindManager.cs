@@ -8,7 +8,7 @@ namespace EltaVel.ViewModels
     /// <summary>
     /// DevFind显隐的管理
     /// </summary>
-    class DevFindManager
+    public class DevFindManager
     {
         /// <summary>
         /// Single shared instance, created eagerly and returned by GetInstance.

@@ -95,6 +95,7 @@ namespace EltaVel.ViewModels
             // queue, and the loop would then spin logging errors.
             firstClassMsgList = new Queue<SuperDevMsgInfo>();
             Thread thread = new Thread(ThreadWork);
+            thread.IsBackground = true;
             thread.Start();
 
             // 注册监听SuperDevice消息通知

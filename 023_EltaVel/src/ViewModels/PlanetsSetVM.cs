@@ -38,6 +38,7 @@ namespace EltaVel.ViewModels
             PlanetsSetVM.planetsUpdateList = new Queue<SuperDevMsgInfo>();
             // The worker loops forever and is never stopped here.
             Thread t = new Thread(ThreadWork);
+            t.IsBackground = true;
             t.Start();
 
             Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.

@@ -1,11 +1,6 @@
 using EltaVel.Common;
-using EltaVel.ComRequest;
-using EltaVel.Controllers;
-using EltaVel.DevInfoData;
-using EltaVel.EntityBase;
 using EltaVel.Views;
 using BelvaRel;
-using BelvaRel.Common;
 using BelvaRel.Util;
 using System.Collections.Generic;
 using System.Windows.Threading;
@@ -25,7 +20,7 @@ namespace EltaVel.ViewModels
 
     public class UpdateRightTextInfo
     {
-        public RightTextType rightType;
+        public Views.RightTextType rightType;
         public string curDevName = "";
         public string translateText = "";
         public List<string> otherCenterDevList;
@@ -33,7 +28,7 @@ namespace EltaVel.ViewModels
         /// otherCenterDevList may be null when the caller leaves it out; curDevName defaults to
         /// empty.
         /// </summary>
-        public UpdateRightTextInfo(RightTextType rightType, string translateText, List<string> otherCenterDevList = null, string curDevName = "")
+        public UpdateRightTextInfo(Views.RightTextType rightType, string translateText, List<string> otherCenterDevList = null, string curDevName = "")
         {
             this.rightType = rightType;
             this.otherCenterDevList = otherCenterDevList;

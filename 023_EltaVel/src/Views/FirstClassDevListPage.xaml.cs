@@ -1,11 +1,8 @@
 using EltaVel.Common;
-using EltaVel.EntityBase;
 using EltaVel.ViewModels;
 using VelveNia.Core;
 using BelvaRel;
-using BelvaRel.Common;
 using BelvaRel.Util;
-using BelvaRel.View;
 using System;
 using System.Globalization;
 using System.Windows;

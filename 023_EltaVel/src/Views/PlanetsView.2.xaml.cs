@@ -1,5 +1,4 @@
 using BelvaRel.Util;
-using SolvaZaClientWraper;
 using EltaVel.Common;
 using EltaVel.ViewModels;
 using System;
@@ -11,8 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using EltaVel.Controls;
-using EltaVel.Publish;
 
 namespace EltaVel.Views
 {

@@ -9,21 +9,13 @@ using System.Reflection;
 using BelvaRel.Util;
 using HwMdcClientW;
 using BelvaRel;
-using BelvaRel.Image;
-using BelvaRel.Source;
-using BelvaRel.SuperDevice.SuperDevInfoFormat;
 using System.Windows.Threading;
 using System.Linq;
-using VelveNia.DeliveryDevice;
 using EltaVel.Common;
 using VelveNia.Core;
 using Microsoft.Win32;
-using static EltaVel.Constants.UIConstants;
-using static EltaVel.Constants.ResourceConstants;
 using EltaVel.ViewModels;
 using System.Threading.Tasks;
-using EltaVel.ViewModels.DeviceBar;
-using static EltaVel.ViewModels.Message.MessageUtil;
 
 namespace EltaVel.Views
 {
@@ -574,7 +566,7 @@ namespace EltaVel.Views
         /// <param name="currentType"></param>
         /// <param name="devName"></param>
         /// <param name="errorText"></param>
-        public void UpdatetRightText(RightTextType currentType, string devName, string errorText)
+        public void UpdatetRightText(RightTextType currentType, string devName = "", string errorText = "")
         {
             if (!ControlRightText(currentType))
             {

@@ -5,17 +5,12 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using EltaVel.ViewModels;
-using EltaVel.utils;
-using BelvaRel.Const;
 using System.Linq;
 using System.Windows.Threading;
-using EltaVel.Views.Confserver.Services;
 using EltaVel.Common;
-using EltaVel.Views.Confserver.Models;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input.StylusPlugIns;
 using Brushes = System.Windows.Media.Brushes;
-using BelvaRel.UIServices;
 using BelvaRel.Util;
 
 namespace EltaVel.Views

@@ -1,6 +1,5 @@
 using HwMdcClientW;
 using EltaVel.Common;
-using EltaVel.Utils;
 using EltaVel.ViewModels;
 using VelveNia.Core;
 using BelvaRel.Util;

@@ -1,23 +1,15 @@
-using EltaVel.Events;
 using Prism.Events;
 using System;
 using System.Windows;
 using BelvaRel.Util;
 using System.Windows.Media;
 using Prism.Regions;
-using BelvaRel.UI.Page;
-using static BelvaRel.Util.DataManager;
-using BelvaRel.UI.Common;
-using NativeMethods = BelvaRel.UI.Common.NativeMethods;
-using BelvaRel.Control.Dialog;
-using static HwMdcClientW.Pair;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Input;
 using HwMdcClientW;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using System.Diagnostics;
-using static BelvaRel.UI.Screen.DeviceScreenViewModel;
 using System.Globalization;
 using System.Windows.Threading;
 

@@ -1,5 +1,4 @@
 using EltaVel.ViewModels;
-using EltaVel.Commands;
 using BelvaRel.Util;
 using System;
 using System.Threading;
@@ -11,25 +10,14 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Unity;
 using Prism.Events;
-using EltaVel.Events;
 using BelvaRel;
-using EltaVel.Util;
-using EltaVel.Device;
-using VelveNia.Core.Device;
 using VelveNia.Core;
-using EltaVel.Services;
-using DeviceList;
-using EltaVel.WindowControl;
 using System.Diagnostics;
 using System.Windows.Controls.Primitives;
-using BelvaRel.MDCDeviceRegistration;
-using BelvaRel.Common;
 using System.Windows.Interop;
 using Prism.Ioc;
-using Force.DeepCloner;
 using System.Web;
 using HwMdcClientW;
-using BelvaRel.CustomUI;
 
 namespace EltaVel.Views
 {

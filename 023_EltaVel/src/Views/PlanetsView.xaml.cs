@@ -670,7 +670,7 @@ namespace EltaVel.Views
              * 兼容MDCUI原始项目，原ProjectView支持showInTaskbar和方式隐藏窗体
              * 目前ProjectView使用showInTaskbar和的，而SuperDevice使用FirstClassConfigWindowHelper.HideAltTab隐藏
              */
-            Common.FirstClassConfig.WindowHelper.HideAltTab(new WindowInteropHelper(this).Handle);
+            BelvaRel.WindowHelper.HideAltTab(new WindowInteropHelper(this).Handle);
 
             this.waterAnimaTimeLine = 0.0;
 

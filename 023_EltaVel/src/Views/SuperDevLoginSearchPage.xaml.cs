@@ -1,9 +1,7 @@
 using EltaVel.Common;
-using EltaVel.EntityBase;
 using EltaVel.ViewModels;
 using VelveNia.Core;
 using BelvaRel;
-using BelvaRel.Common;
 using BelvaRel.Util;
 using System;
 using System.Globalization;

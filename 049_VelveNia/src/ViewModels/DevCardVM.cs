@@ -118,12 +118,12 @@ namespace VelveNia.ViewModels
                 // returns before the card operation.
                 if (this.cardMgr == null)
                 {
-                    Utils.Logger.Warn($"[DevCardVM] Card mgr is null.", "OnClick");
+                    Logger.Warn($"[DevCardVM] Card mgr is null.", "OnClick");
                     // Read once so that all type checks below compare the same device.
                     SuperDevVM devVM = SuperDevSetVM.GetInstance().CurrentConnDev;
                     if (null == devVM)
                     {
-                        Utils.Logger.Warn("No connected dev.", "OnClick");
+                        Logger.Warn("No connected dev.", "OnClick");
 
                         // With no connected device, the generic page opens and no click is
                         // reported.
@@ -132,7 +132,7 @@ namespace VelveNia.ViewModels
                     }
                     else if (DeviceTypeW.HWDEVICETYPE_Phone == devVM.DeviceType)
                     {
-                        Utils.Logger.Warn("connected dev is Phone", "OnClick");
+                        Logger.Warn("connected dev is Phone", "OnClick");
 
                         client.LaunchHwPcMgrPage("para /feature MyPhonePage");
                         // Only the phone, pad and screen branches report a card click.
@@ -141,7 +141,7 @@ namespace VelveNia.ViewModels
                     }
                     else if (DeviceTypeW.HWDEVICETYPE_Tablet == devVM.DeviceType)
                     {
-                        Utils.Logger.Warn("connected dev is Pad", "OnClick");
+                        Logger.Warn("connected dev is Pad", "OnClick");
 
                         client.LaunchHwPcMgrPage("para /feature MyPadPage");
                         Common.DataReporter.DeviceCardClick("Pad");
@@ -149,7 +149,7 @@ namespace VelveNia.ViewModels
                     }
                     else if ((DeviceTypeW)156 == devVM.DeviceType)// smart TV
                     {
-                        Utils.Logger.Warn("connected dev is Smart_TV", "OnClick");
+                        Logger.Warn("connected dev is Smart_TV", "OnClick");
 
                         client.LaunchHwPcMgrPage("para /feature MyScreenPage");
                         Common.DataReporter.DeviceCardClick("Screen");
@@ -159,7 +159,7 @@ namespace VelveNia.ViewModels
                     {
                         // Any other type, including values with no named member, opens the generic
                         // page without reporting.
-                        Utils.Logger.Warn("connected dev is " + devVM.DeviceType, "OnClick");
+                        Logger.Warn("connected dev is " + devVM.DeviceType, "OnClick");
 
                         client.LaunchHwPcMgrPage("para /feature MyDevicePage");
                         return;
@@ -171,7 +171,7 @@ namespace VelveNia.ViewModels
 				
                 if (ret != 0)
                 {
-                    Utils.Logger.Warn($"[DevCardVM] Open card ret {ret}", "OnClick");
+                    Logger.Warn($"[DevCardVM] Open card ret {ret}", "OnClick");
                 }
             });
         }

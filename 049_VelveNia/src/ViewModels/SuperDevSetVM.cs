@@ -3,6 +3,7 @@ using VelveNia.Utils;
 using VelveNia.Views.PlanetsControls;
 using VelveNia.Views;
 using System;
+using DevFindManager = EltaVel.ViewModels.DevFindManager;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -32,13 +32,13 @@ namespace VelveNia.ViewModels
         {
             if (!CheckConnectState())
             {
-                Utils.Logger.Warn("No connected device.", "OnToolClick");
+                Logger.Warn("No connected device.", "OnToolClick");
                 return;
             }
 
             if (!IsSupport())
             {
-                Utils.Logger.Warn("Device not support dfs.", "OnToolClick");
+                Logger.Warn("Device not support dfs.", "OnToolClick");
                 return;
             }
 

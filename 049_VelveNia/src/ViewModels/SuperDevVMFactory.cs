@@ -30,7 +30,7 @@ namespace VelveNia.ViewModels
                     break;
 
                 default:
-                    Utils.Logger.Warn("Not support type " + deviceType, "Create");
+                    Logger.Warn("Not support type " + deviceType, "Create");
                     break;
             }
             if (devVM != null)

@@ -1,11 +1,5 @@
-using MidevelMdcSnipper;
-using VelveNia.TypeDefines;
 using VelveNia.Utils;
-using VelveNia.ViewModels.DeviceControls;
-using VelveNia.Views.LogonControls;
 using VelveNia.Views.ToolControls;
-using HwMdcClientWraper;
-using MyIcon.ImageUtil;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,7 +7,6 @@ using System.Windows.Data;
 using System.Windows.Forms;
 using System.Windows.Media;
 using System.Windows.Threading;
-using static VelveNia.TypeDefines.SystemWindowCtrlTypes;
 
 namespace VelveNia.Views.DeviceControls
 {
@@ -122,7 +115,7 @@ namespace VelveNia.Views.DeviceControls
             System.Windows.Data.XmlDataProvider currentLan = System.Windows.Application.Current.TryFindResource("Lan") as System.Windows.Data.XmlDataProvider;
             // A sender that is not a ComboButton makes the cast return null, and reading Name on
             // it throws.
-            String name = (sender as VelveNia.Views.ToolControls.ComboButton).Name;
+            String name = (sender as ZalneLio.Views.ToolControls.ComboButton).Name;
             if (name == "snipperRect")
             {
                CommonTools.WriteReg("VelveNia", "snipperSelection", "snipperSelection", "SNIPPER_TYPE_RECT");
@@ -160,7 +153,7 @@ namespace VelveNia.Views.DeviceControls
         public void MultiScSelect(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             // 获取 PullDownMenu 的按钮启用状态
-            bool isButtonEnabled = (sender as VelveNia.Views.ToolControls.PullDownMenu).ButtonIsEnabled;
+            bool isButtonEnabled = (sender as ZalneLio.Views.ToolControls.PullDownMenu).ButtonIsEnabled;
 
             // The sender must be a PullDownMenu, or the cast above gives null and throws.
             if (!isButtonEnabled)

@@ -1,4 +1,5 @@
 using System;
+using DevFindManager = EltaVel.ViewModels.DevFindManager;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;

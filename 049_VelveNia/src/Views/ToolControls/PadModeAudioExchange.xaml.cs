@@ -1,8 +1,9 @@
 using VelveNia.ViewModels;
 using Microsoft.Win32;
 using System.Windows.Controls;
+using VelveNia.Ctrl;
 using System.Windows.Input;
-using static VelveNia.Utils.CommonTools;
+using static BelvaRel.Util.CommonTools;
 using DataReporter = VelveNia.Common.DataReporter;
 
 namespace VelveNia.Views.ToolControls

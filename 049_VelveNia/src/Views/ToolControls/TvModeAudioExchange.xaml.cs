@@ -4,6 +4,7 @@ using VelveNia.ViewModels;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using VelveNia.Ctrl;
 using System.Windows.Input;
 
 

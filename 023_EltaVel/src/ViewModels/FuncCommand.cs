@@ -1,13 +1,13 @@
 using System;
 using System.Windows.Input;
 
-namespace VelveNia.ViewModels
+namespace EltaVel.ViewModels
 {
     /// <summary>
     /// Command whose action is set after construction; CanExecute is always true, and Execute does
     /// nothing until SetFunc has been called.
     /// </summary>
-    class FuncCommand : ICommand
+    public class FuncCommand : ICommand
     {//业务的Command类
         Action currentAction;
 

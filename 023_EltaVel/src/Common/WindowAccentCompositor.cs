@@ -4,9 +4,9 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
-using VelveNia.Utils;
+using BelvaRel.Util;
 
-namespace VelveNia.Common
+namespace EltaVel.Common
 {
     /// <summary>
     /// Sets the accent policy on a WPF window's native handle to give it a blurred translucent
