@@ -9,23 +9,12 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include "trace.h"
 
 static int report_count;
 static char last_report[256];
 
-static void trace(const char *fmt, ...)
-{
-    const char *path = getenv("STANDIN_TRACE");
-    FILE *f = path ? fopen(path, "a") : NULL;
-    if (!f) return;
-    va_list ap;
-    va_start(ap, fmt);
-    fputs("BasicLib.", f);
-    vfprintf(f, fmt, ap);
-    fputc('\n', f);
-    va_end(ap);
-    fclose(f);
-}
+STANDIN_TRACE_FUNCTION("BasicLib")
 
 static int read_hex(const char *path)
 {

@@ -11,6 +11,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include "utf16.h"
+#include "trace.h"
 
 #define MODULE_DOC 1
 #define MODULE_CLIPBOARD 2
@@ -39,19 +40,7 @@ static int doc_card_status, clipboard_card_status;
 static char *setting_keys[MAX_SETTINGS];
 static int setting_values[MAX_SETTINGS], nsettings;
 
-static void trace(const char *fmt, ...)
-{
-    const char *path = getenv("STANDIN_TRACE");
-    FILE *f = path ? fopen(path, "a") : NULL;
-    if (!f) return;
-    va_list ap;
-    va_start(ap, fmt);
-    fputs("MessageCenterUITrans.", f);
-    vfprintf(f, fmt, ap);
-    fputc('\n', f);
-    va_end(ap);
-    fclose(f);
-}
+STANDIN_TRACE_FUNCTION("MessageCenterUITrans")
 
 static void send_empty_list(list_cb cb)
 {

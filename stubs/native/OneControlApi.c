@@ -8,6 +8,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include "trace.h"
 
 enum { RET_SUCCESS = 0, RET_FALSE = 1, RET_NOT_INIT = 2, RET_REG_KEY_NOT_EXISTS = 4,
        RET_OBJECT_NOT_CREATED = 11, RET_INVLIDE_PARAMS = 12, RET_FEATURE_NOT_SUPPORT = 13 };
@@ -81,16 +82,10 @@ static void save_state(void)
 static void trace(const char *fmt, ...)
 {
     save_state();
-    const char *path = getenv("STANDIN_TRACE");
-    FILE *f = path ? fopen(path, "a") : NULL;
-    if (!f) return;
     va_list ap;
     va_start(ap, fmt);
-    fputs("OneControlApi.", f);
-    vfprintf(f, fmt, ap);
-    fputc('\n', f);
+    trace_line("OneControlApi", fmt, ap);
     va_end(ap);
-    fclose(f);
 }
 
 static int feature_ok(int feature) { return feature >= 0 && feature < FEATURE_MAX; }

@@ -7,6 +7,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include "trace.h"
 
 typedef void (*recv_data_callback)(const char *message);
 typedef void (*quit_callback)(void);
@@ -14,19 +15,7 @@ typedef void (*quit_callback)(void);
 static recv_data_callback recv_data;
 static quit_callback quit;
 
-static void trace(const char *fmt, ...)
-{
-    const char *path = getenv("STANDIN_TRACE");
-    FILE *f = path ? fopen(path, "a") : NULL;
-    if (!f) return;
-    va_list ap;
-    va_start(ap, fmt);
-    fputs("PriteRaTrans.", f);
-    vfprintf(f, fmt, ap);
-    fputc('\n', f);
-    va_end(ap);
-    fclose(f);
-}
+STANDIN_TRACE_FUNCTION("PriteRaTrans")
 
 int IsSupportBridaFen(void) { trace("IsSupportBridaFen() = 1"); return 1; }
 int IsSupportChina(void) { trace("IsSupportChina() = 0"); return 0; }

@@ -9,24 +9,13 @@
 #include <stdlib.h>
 #include <string.h>
 #include "utf16.h"
+#include "trace.h"
 
 typedef void (*WndCloseCallback)(void);
 static WndCloseCallback close_callback;
 static int logger_started;
 
-static void trace(const char *format, ...)
-{
-    const char *path = getenv("STANDIN_TRACE");
-    FILE *f = path ? fopen(path, "a") : NULL;
-    if (!f) return;
-    va_list args;
-    va_start(args, format);
-    fprintf(f, "ScreenSnipperUITrans.");
-    vfprintf(f, format, args);
-    fprintf(f, "\n");
-    va_end(args);
-    fclose(f);
-}
+STANDIN_TRACE_FUNCTION("ScreenSnipperUITrans")
 
 void *InitCpluLogger(void)
 {

@@ -5,6 +5,7 @@
 #include <stdarg.h>
 #include <stdio.h>
 #include <stdlib.h>
+#include "trace.h"
 
 static struct {
     int in_object;          /* between EnterColorObject and ExitColorObject */
@@ -16,19 +17,7 @@ static struct {
     double blue_protect;
 } color = { 0, 0, 0, 0, 0, 1.0f, 1.0f, 1.0f, 0, 0.0 };
 
-static void trace(const char *fmt, ...)
-{
-    const char *path = getenv("STANDIN_TRACE");
-    FILE *f = path ? fopen(path, "a") : NULL;
-    if (!f) return;
-    va_list ap;
-    va_start(ap, fmt);
-    fputs("SetColorDll.", f);
-    vfprintf(f, fmt, ap);
-    fputc('\n', f);
-    va_end(ap);
-    fclose(f);
-}
+STANDIN_TRACE_FUNCTION("SetColorDll")
 
 void StopLogger(void)
 {

@@ -15,6 +15,7 @@
 #include <sys/stat.h>
 #include <unistd.h>
 #include "utf16.h"
+#include "trace.h"
 
 #define MAX_DEVICE_NUM 16
 
@@ -35,19 +36,7 @@ static text_callback_t wnd_show_file, send_files, recieve_files, find_save_file,
 static device_callback_t wnd_show_device;
 static int ipc_inited, report_inited;
 
-static void trace(const char *fmt, ...)
-{
-    const char *path = getenv("STANDIN_TRACE");
-    FILE *f = path ? fopen(path, "a") : NULL;
-    if (!f) return;
-    va_list ap;
-    va_start(ap, fmt);
-    fputs("TransferStationUITrans.", f);
-    vfprintf(f, fmt, ap);
-    fputc('\n', f);
-    va_end(ap);
-    fclose(f);
-}
+STANDIN_TRACE_FUNCTION("TransferStationUITrans")
 
 static void trace_text(const char *name, const uint16_t *text)
 {

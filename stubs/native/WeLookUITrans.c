@@ -17,6 +17,7 @@
 #include <time.h>
 #include <unistd.h>
 #include "utf16.h"
+#include "trace.h"
 
 typedef void (*callback_t)(void);
 typedef void (*recv_ip_t)(const uint16_t *msg);
@@ -42,19 +43,7 @@ static uint8_t *background, *cam_frame, *rec_frame, *pixels;
 static struct timespec cam_start_time;
 static int phone_socket = -1;
 
-static void trace(const char *fmt, ...)
-{
-    const char *path = getenv("STANDIN_TRACE");
-    FILE *f = path ? fopen(path, "a") : NULL;
-    if (!f) return;
-    va_list ap;
-    va_start(ap, fmt);
-    fputs("WeLookUITrans.", f);
-    vfprintf(f, fmt, ap);
-    fputc('\n', f);
-    va_end(ap);
-    fclose(f);
-}
+STANDIN_TRACE_FUNCTION("WeLookUITrans")
 
 static int setting_on(const char *name)
 {
