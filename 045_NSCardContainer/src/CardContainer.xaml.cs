@@ -18,7 +18,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
-using DllControl;
 using NS_CardTools;
 using NS_Controls;
 using System.Reflection;
@@ -32,7 +31,6 @@ using Microsoft.Win32;
 using System.Windows.Markup;
 using NS_Common;
 using NS_Config;
-using CardDataConfig;
 using System.Timers;
 using System.Windows.Controls.Primitives;
 
@@ -601,7 +599,7 @@ namespace NS_CardContainer
                     cardId = card.m_cardID,
                     spec = card.GetSpec(),
                     subtype = "1",
-                    posit = i+"1234" 
+                    posit = i+"-1234" 
                 });
                 ++i;
             }

@@ -1,10 +1,8 @@
-using ServiceMarket;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using NS_Controls;
 using System;
-using NS_CommonTools;
 using NS_CardTools;
 namespace NS_CardContainer
 {

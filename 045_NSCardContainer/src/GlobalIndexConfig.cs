@@ -21,6 +21,7 @@ namespace NS_CardContainer
     public class GlobalIndexConfig
     {
         private static GlobalIndexConfig m_globalIndex = null;
+        private static log4net.ILog sm_log = Log.getLog("logger_container");
         /// <summary>
         /// Appended to the user id to form the storage key of the current format. The older format
         /// is stored under the bare user id, so IsConfigExistsV0 and IsConfigExistsV1 probe
@@ -80,7 +81,12 @@ namespace NS_CardContainer
         private DateTime lastTimePull = DateTime.MinValue;
         private string lastPullUserId = "";
 
-        public List<Card> serviceMarket_cards = new List<Card>();
+        private object m_serviceMarket_cards = null;
+        public List<Card> serviceMarket_cards
+        {
+            get { return (List<Card>)(m_serviceMarket_cards ?? (m_serviceMarket_cards = new List<Card>())); }
+            set { m_serviceMarket_cards = value; }
+        }
 
         /// <summary>
         /// Defaults are set before ReadConfig, so they stay in effect when no stored layout is
@@ -112,7 +118,7 @@ namespace NS_CardContainer
             }
             else
             {
-                CardContainer.sm_log.Info("configDatas is NULL");
+                sm_log.Info("configDatas is NULL");
             }
         }
 
@@ -213,7 +219,7 @@ namespace NS_CardContainer
             {
                 m_configDatas.modifiedtime = DateTime.Now;
             }
-            CardContainer.sm_log.Info("SetConfigDatas updateTime is :" + m_configDatas.modifiedtime.ToString("yyyy-MM-dd HH:mm:ss"));
+            sm_log.Info("SetConfigDatas updateTime is :" + m_configDatas.modifiedtime.ToString("yyyy-MM-dd HH:mm:ss"));
             if (null != ListChanged)
             {
                 // The event is raised on the UI dispatcher because this method is also called from
@@ -290,7 +296,7 @@ namespace NS_CardContainer
                     }
                     if (retobj.code == IPC_Public.SUCCESS_CODE)
                     {
-                        CardContainer.sm_log.Info("SUCCESS");
+                        sm_log.Info("SUCCESS");
                         UserConfig.getInstance().cloudCardConfig = JsonSerialization.ObjectToJson<Dictionary<string, CloudCardConfig>>(m_cloudCardConfig);
                     }
                 }
@@ -466,7 +472,7 @@ namespace NS_CardContainer
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += (sender, e) =>
             {
-                CardContainer.sm_log.Info("PushUserServiceListToClould start");
+                sm_log.Info("PushUserServiceListToClould start");
                 pushIsbusy = true;
                 List<FlowServiceCoordinate> flowServiceCoordinates = null;
                 ConfigDataToFlowServiceCoordinate(out flowServiceCoordinates);
@@ -484,14 +490,14 @@ namespace NS_CardContainer
                 bool ret = IPC_Public.UploadUserServicesList(strRequest, retbuf, retbuf.Capacity);
                 if (!ret)
                 {
-                    CardContainer.sm_log.Info("PushUserServiceListToClould failed");
+                    sm_log.Info("PushUserServiceListToClould failed");
                 }
                 else
                 {
                     UploadUserServicesListResponse response = JsonSerialization.JsonToObject<UploadUserServicesListResponse>(retbuf.ToString());
                     if (response == null)
                     {
-                        CardContainer.sm_log.Info("PushUserServiceListToClould failed:Response null:" + retbuf.ToString());
+                        sm_log.Info("PushUserServiceListToClould failed:Response null:" + retbuf.ToString());
                         return;
                     }
                     if (response.code == IPC_Public.SUCCESS_CODE)
@@ -500,7 +506,7 @@ namespace NS_CardContainer
                         // pending-change flag.
                         ischanged = false;
                     }
-                    CardContainer.sm_log.Info(string.Format("result:{0},dis is {1}", response.code, response.desc));
+                    sm_log.Info(string.Format("result:{0},dis is {1}", response.code, response.desc));
                 }
             };
             worker.RunWorkerCompleted += (sender, e) =>
@@ -522,7 +528,7 @@ namespace NS_CardContainer
                 {
                     if(!string.IsNullOrEmpty(lastPullUserId) && lastPullUserId == strUsrId)
                     {
-                        CardContainer.sm_log.Info("lastTimePull less 10 miutes");
+                        sm_log.Info("lastTimePull less 10 miutes");
                         return;
                     }
                 }
@@ -531,24 +537,24 @@ namespace NS_CardContainer
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += (sender, e) =>
             {
-                CardContainer.sm_log.Info("PullUserServiceListToClould start");
+                sm_log.Info("PullUserServiceListToClould start");
                 StringBuilder retbuf = new StringBuilder((int)BufSize.BufSize_1M);
                 bool ret = IPC_Public.QueryUserServicesList(retbuf, retbuf.Capacity);
                 if (!ret)
                 {
-                    CardContainer.sm_log.Info("PullUserServiceListToClould failed");
+                    sm_log.Info("PullUserServiceListToClould failed");
                 }
                 else
                 {
                     QueryUserServicesListResponse response = JsonSerialization.JsonToObject<QueryUserServicesListResponse>(retbuf.ToString());
                     if(response == null)
                     {
-                        CardContainer.sm_log.Info("QueryUserServicesListResponse is null:" + retbuf.ToString());
+                        sm_log.Info("QueryUserServicesListResponse is null:" + retbuf.ToString());
                         return;
                     }
                     if(response.code != IPC_Public.SUCCESS_CODE)
                     {
-                        CardContainer.sm_log.Info("QueryUserServicesListResponse erro desc is:" + response.desc);
+                        sm_log.Info("QueryUserServicesListResponse erro desc is:" + response.desc);
                         return;
                     }
                     lastTimePull = DateTime.Now;
@@ -572,7 +578,7 @@ namespace NS_CardContainer
                                 // Must match the push format exactly; anything else throws and the
                                 // layout stays unchanged.
                                 DateTime verdateTmp = DateTime.ParseExact(data.serviceStrategyParam.coordinateVersion, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
-                                CardContainer.sm_log.Info(string.Format("cloud time is{0} local time is {1}", verdateTmp.ToString(), m_configDatas.modifiedtime.ToString()));
+                                sm_log.Info(string.Format("cloud time is{0} local time is {1}", verdateTmp.ToString(), m_configDatas.modifiedtime.ToString()));
                                 if (verdateTmp > m_configDatas.modifiedtime)
                                 {
                                     // The cloud time is taken before merging, and LoadUsed calls
@@ -591,7 +597,7 @@ namespace NS_CardContainer
                             {
                                 string strReplace = ex.Message;
                                 GlobalTools.StripNonEnglish(ref strReplace);
-                                CardContainer.sm_log.Error("LoadUsed failed :" + strReplace);
+                                sm_log.Error("LoadUsed failed :" + strReplace);
                             }
 
                         }
@@ -616,7 +622,7 @@ namespace NS_CardContainer
                             }
                             catch
                             {
-                                CardContainer.sm_log.Info("LoadFirstUse failed");
+                                sm_log.Info("LoadFirstUse failed");
                             }
 
 
@@ -643,7 +649,7 @@ namespace NS_CardContainer
         /// </summary>
         protected void LoadNeverUse(ServiceFlow serviceFlow)
         {
-            CardContainer.sm_log.Info("LoadNeverUse");
+            sm_log.Info("LoadNeverUse");
             if (null == serviceFlow.userServiceList) return;
             List<FlowService> FlowServices = serviceFlow.userServiceList.ToList();
             foreach (FlowService flowService in FlowServices)
@@ -677,7 +683,7 @@ namespace NS_CardContainer
         /// </summary>
         protected void LoadFirstUse(ServiceFlow serviceFlow)
         {
-            CardContainer.sm_log.Info("LoadFirstUse");
+            sm_log.Info("LoadFirstUse");
             if (null == serviceFlow.userServiceList) return;
             List<FlowService> FlowServices = serviceFlow.userServiceList.ToList();
             List<ConfigData> newConfig = null;
@@ -697,7 +703,7 @@ namespace NS_CardContainer
         /// </summary>
         protected void LoadUsed(ServiceFlow serviceFlow)
         {
-            CardContainer.sm_log.Info("LoadUsed");
+            sm_log.Info("LoadUsed");
             if (null == serviceFlow.userServiceList) return;
             List<FlowService> FlowServices = serviceFlow.userServiceList.ToList();
             List<ConfigData> newConfig = null;
@@ -709,7 +715,7 @@ namespace NS_CardContainer
             List<ConfigData> mergeConfig = new List<ConfigData>();
             MergeClouldConfig(newConfig, out mergeConfig);
             SetConfigDatas(mergeConfig, this,false);
-            CardContainer.sm_log.Info("LoadUsed over");
+            sm_log.Info("LoadUsed over");
         }
 
         /// <summary>
@@ -718,7 +724,7 @@ namespace NS_CardContainer
         /// </summary>
         protected void LoadRecService(ServiceFlow serviceFlow)
         {
-            CardContainer.sm_log.Info("LoadRecService");
+            sm_log.Info("LoadRecService");
             FlowService[] flowservice = serviceFlow.recServiceList;
             if(null == flowservice)
             {
@@ -1079,12 +1085,12 @@ namespace NS_CardContainer
         {
             if (null == carddata || config==null)
             {
-                CardContainer.sm_log.Info("config is null");
+                sm_log.Info("config is null");
                 return false;
             }
             if (String.IsNullOrEmpty(carddata.cardId) || string.IsNullOrEmpty(config.cardId))
             {
-                CardContainer.sm_log.Info("cardId is null");
+                sm_log.Info("cardId is null");
                 return false;
             }
             return (config.cardId.Equals(carddata.cardId));
@@ -1115,7 +1121,7 @@ namespace NS_CardContainer
             if (card == null)
             {
                 card = carddata.Cards[0];
-                CardContainer.sm_log.Info("can not find card use spec:" + card.GetSpec());
+                sm_log.Info("can not find card use spec:" + card.GetSpec());
             }
             return card;
             
@@ -1129,7 +1135,7 @@ namespace NS_CardContainer
         public void ReadConfigV0()
         {
             DateTime vertime = defaultVersion;
-            CardContainer.sm_log.Info("readconfig V0");
+            sm_log.Info("readconfig V0");
             string cardIndex = "";
             try
             {
@@ -1140,7 +1146,7 @@ namespace NS_CardContainer
             }
             catch
             {
-                CardContainer.sm_log.Info("readconfig failed");
+                sm_log.Info("readconfig failed");
             }
             if(cardIndex.Contains("[Version]"))
             {
@@ -1217,7 +1223,7 @@ namespace NS_CardContainer
         /// </summary>
         public void ReadConfigV1()
         {
-            CardContainer.sm_log.Info("readconfig V1");
+            sm_log.Info("readconfig V1");
             string cardIndex = "";
             try
             {
@@ -1233,7 +1239,7 @@ namespace NS_CardContainer
             }
             catch
             {
-                CardContainer.sm_log.Info("ReadConfigV1 failed");
+                sm_log.Info("ReadConfigV1 failed");
             }
             
         }
@@ -1254,7 +1260,7 @@ namespace NS_CardContainer
             }
             catch
             {
-                CardContainer.sm_log.Info("writeconfig failed");
+                sm_log.Info("writeconfig failed");
                 return false;
             }
             return true;
@@ -1304,13 +1310,13 @@ namespace NS_CardContainer
                 bool ret = IPC_Public.DelPersonalData(returnData, returnData.Capacity);
                 if(!ret)
                 {
-                    CardContainer.sm_log.Info("DelPersonalData failed");
+                    sm_log.Info("DelPersonalData failed");
                     return;
                 }
                 DelPersonalDataResponse delcloudret = JsonSerialization.JsonToObject<DelPersonalDataResponse>(returnData.ToString());
                 if(delcloudret.code != IPC_Public.SUCCESS_CODE)
                 {
-                    CardContainer.sm_log.Info("DelPersonalDataResponse erro desc is:" + delcloudret.desc); 
+                    sm_log.Info("DelPersonalDataResponse erro desc is:" + delcloudret.desc); 
                 }
             };
             worker.RunWorkerCompleted += (sender, e) =>

@@ -2,7 +2,6 @@ using System.Windows.Interop;
 using System.Windows;
 using System.Windows.Controls;
 using NS_CardTools;
-using AutoUpdater;
 using log4net;
 using Microsoft.Win32;
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Text;
 using NS_CardTools;
-using AutoUpdater;
 using log4net;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
@@ -35,7 +34,7 @@ namespace NS_CardContainer
    * access token是 账戶回调前端后，需要前端传给IPC的，用于身份认证，需要在access token失效或者再次登录时重新调用传入最新的access token
   */
         [DllImport("HiboardMsgHandle.dll")]
-        public static extern bool Init(bool flag, string userID, string accessToken);
+        public static extern bool Init(bool flag, string userID = null, string accessToken = null);
 
         /**
         *反注册IPCClient，在离开业务主界面的时候需要调用反注册IPCClient

@@ -1,4 +1,3 @@
-using ServiceMarket;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;

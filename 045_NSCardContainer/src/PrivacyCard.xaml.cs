@@ -8,12 +8,10 @@ using System.Windows.Threading;
 
 using Microsoft.Win32;
 using NS_CardTools;
-using NS_CustomAnimation;
 using log4net;
 using log4net.Appender;
 using log4net.Repository.Hierarchy;
 
-using AutoUpdater;
 using System.Windows.Media.Animation;
 using NS_Controls;
 

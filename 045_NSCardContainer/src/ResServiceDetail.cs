@@ -1,16 +1,11 @@
 using NS_CardTools;
-using ServiceInterface;
-using Strings.Properties;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Controls;
 using BitmapImage = System.Windows.Media.Imaging.BitmapImage;
 using Controls = System.Windows.Controls;
-using NS_CommonTools;
-using AdvancedFeaturesSDK;
 using NS_Controls;
-using NS_Errors;
 
 namespace NS_CardContainer
 {

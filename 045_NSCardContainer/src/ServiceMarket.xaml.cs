@@ -1,4 +1,3 @@
-using Minimalist;
 using NS_CardTools;
 using NS_Common;
 using NS_Config;

@@ -81,7 +81,7 @@ namespace DllControl.Tests
             List<string> all = config.getAllCardsId("11.1.1.300");
 
             Assert.Equal(new[] { "BUILTIN_WEATHER", "BUILTIN_LOGISTICS", "BUILTIN_FEED" }, early);
-            Assert.Equal(6, all.Count);
+            Assert.Equal(7, all.Count);
             Assert.Contains("Cloud_calendar", all);
             Assert.Contains("DllCardAgenda.dll", config.getAllCardsDllName("11.1.1.300"));
             Assert.Empty(config.getAllCardsId("10.0"));
