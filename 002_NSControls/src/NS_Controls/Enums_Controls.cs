@@ -44,16 +44,16 @@ namespace NS_Controls
         /// C类卡片
         /// </summary>
         CCard,
-        BUILTIN_FEED,
-        VERTICAL,
-        CardTypeCustom,
-        NoTransparent,
-        QuickCard,
-        TYPE_LIST,
-        TwoSmallRoundCorner,
-        large,
-        smallCard,
-        specialCard
+        BUILTIN_FEED = CCard,
+        VERTICAL = CCard,
+        CardTypeCustom = BCard,
+        NoTransparent = BCard,
+        QuickCard = BCard,
+        TYPE_LIST = BCard,
+        TwoSmallRoundCorner = BCard,
+        large = CCard,
+        smallCard = ACard,
+        specialCard = BCard
     }
 
     /// <summary>
