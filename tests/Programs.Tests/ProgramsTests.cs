@@ -60,14 +60,14 @@ namespace Programs.Tests
         {
             string xml = Path.Combine(TempDir(), "report.xml");
             File.WriteAllText(xml,
-                "<Items><Item Title='HarmonyOS apps' ImageDirName='Office' IsHMH='1'><Images>" +
+                "<Items><Item Title='Office apps' ImageDirName='Office' IsHMH='1'><Images>" +
                 "<Image AppName='Docs' ImageName='docs.png'/><Image AppName='Mail' ImageName='mail.png'/></Images></Item>" +
                 "<Item Title='Ecology' Subtitle='Office' ImageDirName='Office' IsHMH='0'><Images/></Item>" +
                 "<Item Subtitle='no title'/></Items>");
 
             var items = (List<ExportAppReport.Item>)Method("ExportAppReport", "ExportAppReport.Program", "GetItems").Invoke(null, new object[] { xml });
 
-            Assert.Equal(new[] { "HarmonyOS apps", "Ecology" }, items.Select(i => i.Title));
+            Assert.Equal(new[] { "Office apps", "Ecology" }, items.Select(i => i.Title));
             Assert.Equal(new[] { "", "Office" }, items.Select(i => i.Subtitle));
             Assert.Equal(new[] { true, false }, items.Select(i => i.IsHMH));
             Assert.Equal(new[] { "Docs", "Mail" }, items[0].ItemImages.Select(i => i.AppName));
