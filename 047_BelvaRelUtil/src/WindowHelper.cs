@@ -1,11 +1,15 @@
-using BelvaRel.Util;
 using System;
 using System.Runtime.InteropServices;
+
+using BelvaRel.Util;
 
 namespace BelvaRel
 {
     public class WindowHelper
     {
+        /// <summary>
+        /// Index of the extended window style slot for GetWindowLong/SetWindowLong.
+        /// </summary>
         private const int GWL_EXSTYLE = (-20);
         private const int WS_EX_TOOLWINDOW = 0x00000080;
         [DllImport("User32.dll", SetLastError = true)]
@@ -18,15 +22,16 @@ namespace BelvaRel
         private static extern uint GetCurrentThreadId();
         [DllImport("user32.dll", SetLastError = true)]
         private static extern bool AttachThreadInput(uint idAttach, uint idAttachTo, bool fAttach);
-
         /// <summary>
-        /// Brings hWnd to the front by sharing input state with the foreground thread for the call.
+        /// 强制弹出窗口
         /// </summary>
         public static bool ForceSetForegroundWindow(IntPtr hWnd)
         {
             Logger.Debug("Into ForceSetForegroundWindow Start", nameof(ForceSetForegroundWindow));
             uint foreThread = GetWindowThreadProcessId(GetForegroundWindow(), IntPtr.Zero);
             uint appThread = GetCurrentThreadId();
+            // Detach must follow the call whatever its result, otherwise the two threads keep
+            // sharing input state.
             AttachThreadInput(appThread, foreThread, true);
             bool ret = SetForegroundWindow(hWnd);
             AttachThreadInput(appThread, foreThread, false);
@@ -35,14 +40,15 @@ namespace BelvaRel
         }
 
         /// <summary>
-        /// A tool window is left out of the Alt+Tab list.
+        /// 设置Alt-Tab选择框中不可见
         /// </summary>
         public static void HideAltTab(IntPtr wndHandle)
         {
             Logger.Debug("Hide Window in Alt Tab Operation.", nameof(HideAltTab));
-            int exStyle = (int)CommonTools.GetWindowLong(wndHandle, GWL_EXSTYLE);
-            exStyle |= WS_EX_TOOLWINDOW;
-            CommonTools.SetWindowLong(wndHandle, GWL_EXSTYLE, (IntPtr)exStyle);
+
+            int exStyle = (int)CommonTools.GetWindowLong(wndHandle, GWL_EXSTYLE);//获取扩展窗口样式
+            exStyle |= WS_EX_TOOLWINDOW;//工具窗口不会在Alt+Tab列表中显示，用来修改窗口样式
+            CommonTools.SetWindowLong(wndHandle, GWL_EXSTYLE, (IntPtr)exStyle);//设置扩展窗口样式
         }
     }
 }
