@@ -42,7 +42,9 @@ namespace MessageTips.Tests
             MessageVM.GetInstance().AddMessageEvent += handler;
             try
             {
-                Receive("OnRecvPopupMessage", NewPopup("g1", new[] { "Copy", "Move" }, new[] { ("Item", "Desc", true) }));
+                // As DllMessageViewModel starts: the stand-in answers from its data folder (msgcenter/popups).
+                CommonVM.GetInstance().StartIPCMonitor();
+                CommonTools.SendRefreshMessageRequire(ConstDefine.MODULEID);
             }
             finally
             {
@@ -50,10 +52,11 @@ namespace MessageTips.Tests
             }
 
             PopupMessage popup = Assert.IsType<PopupMessage>(received);
-            Assert.Equal("g1", popup.Guid);
+            Assert.Equal(("tip-1", ConstDefine.TIPS_TYPE.TIPS_TYPE_POPUP_WND_TYPE_DROPLIST, "Files received", "Saved to Documents", "Open"),
+                (popup.Guid, popup.Type, popup.TitleTxt, popup.Content, popup.FirstBtnText));
             Assert.Equal(new[] { "Copy", "Move" }, popup.DropListOption);
-            DataItemType2 item = Assert.Single(popup.ItemsTxt);
-            Assert.Equal(("Item", "Desc", true), (item.Title, item.Description, item.Selected));
+            Assert.Equal(new[] { ("Report.docx", "12 KB", true), ("Budget.xlsx", "30 KB", false) },
+                popup.ItemsTxt.Select(item => (item.Title, item.Description, item.Selected)));
         }
 
         [Fact]
