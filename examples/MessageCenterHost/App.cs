@@ -10,7 +10,8 @@ namespace MessageCenterHost
 {
     /// <summary>
     /// The message centre's part: a window with the regions "ContentRegionSynergy" and "ContentRegionMessage",
-    /// the two modules in the catalog, the string resources they look up, and "UIShow" once the window is up.
+    /// the two modules in the catalog, the string resources they look up, "UIShow" once the window is up, and
+    /// the answer to the snipping request.
     /// </summary>
     public class App : PrismApplication
     {
@@ -41,6 +42,13 @@ namespace MessageCenterHost
         {
             var eventAggregator = Container.Resolve<IEventAggregator>();
             eventAggregator.GetEvent<MessageSentEvent>().Subscribe(message => Console.WriteLine("MessageSentEvent: " + message), ThreadOption.PublisherThread, true);
+            // Before a snip the quick tools (013) ask the shell to get out of the picture; it steps aside and
+            // answers, and the tools then start the snipping tool.
+            eventAggregator.GetEvent<MessageSentEvent>().Subscribe(message =>
+            {
+                MainWindow.WindowState = WindowState.Minimized;
+                eventAggregator.GetEvent<MessageSentEvent>().Publish("SnipperUIHideFalseCompleted");
+            }, ThreadOption.PublisherThread, true, message => message == "SnipperUIHideFalse");
             base.OnInitialized();
             eventAggregator.GetEvent<MessageSentEvent>().Publish("UIShow");
         }

@@ -19,8 +19,7 @@ namespace MessageTips.ViewModels.Content.PopupContent
             set
             {
                 itemTypeVisibility = value;
-                // The change is raised under the name "Visibility", not "ItemTypeVisibility".
-                DoNotify(nameof(Visibility));
+                DoNotify("ItemTypeVisibility");
             }
         }
         private ObservableCollection<UserControl> itemType2List ;
