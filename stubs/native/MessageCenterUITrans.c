@@ -480,7 +480,7 @@ uint8_t SetClipboardCardStatus(int add)
 /* ---- message tips (029) and quick tools (013) ----
    A refresh request for module 0 sends the data folder's pop-ups (send_popups above); the other tip
    callbacks are only kept. Replies, UI status and mode/audio posts are traced. String settings read back what
-   SetCurUserRegistInt stored, as decimal UTF-16 text. No phone is linked, so no authorization is needed;
+   SetCurUserRegistInt stored, as decimal UTF-16 text. No phone asks for authorization (GetNeedAuthorize 0);
    there is no system snipping tool. ShowDocAuthorizeTip's strings come as UTF-8 (CharSet.Auto on Mono). */
 
 static any_cb tips_close_update, ui_sync_message, new_func, update_msg_ui_num, update_button_info,
