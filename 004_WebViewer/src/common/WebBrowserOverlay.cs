@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Interop;
 using System.Windows.Media;
 
 namespace WebViewer.common
@@ -27,8 +28,15 @@ namespace WebViewer.common
                 WindowStyle = WindowStyle.None,
                 ResizeMode = ResizeMode.NoResize,
                 ShowInTaskbar = false,
-                Owner = owner,
                 Content = WebBrowser
+            };
+            // WPF takes an owner only once it has a window handle. The overlay gets its own handle
+            // then too, still hidden, so the browser has a window to load the page in before the
+            // first Show.
+            owner.SourceInitialized += (sender, e) =>
+            {
+                overlay.Owner = owner;
+                new WindowInteropHelper(overlay).EnsureHandle();
             };
             owner.LocationChanged += (sender, e) => OnSizeLocationChanged();
             placementTarget.SizeChanged += (sender, e) => OnSizeLocationChanged();
