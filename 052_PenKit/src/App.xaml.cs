@@ -1,15 +1,11 @@
-using System;
-using System.Diagnostics;
-using System.IO;
-using System.IO.Pipes;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using System.Windows;
 using PenKit.Utils;
 using PenKit.Views;
 using PenUtils;
 using Prism;
+using Prism.Events;
 using Prism.Ioc;
 
 namespace PenKit
@@ -17,12 +13,11 @@ namespace PenKit
     /// <summary>
     /// Started with -connect (pen service connected). The navigation bar is the shell. The
     /// installer sends "-connect" and "-disconnect" over the named pipe of this session;
-    /// "-disconnect" lets the application shut down.
+    /// "-disconnect" lets the application shut down. The pen service sends its pen events over
+    /// the same pipe (SessionPipe).
     /// </summary>
     public partial class App : PrismApplication
     {
-        private const string PipeName = "2F4B70D9618044F1B64B3D25E5FD3AF1";
-
         /// <summary>
         /// Set while the view models switch between snippet and annotate.
         /// </summary>
@@ -35,7 +30,11 @@ namespace PenKit
             Logger.LoggerInfo("PenKit start: " + string.Join(" ", e.Args));
             isPenConnected = e.Args.Contains("-connect");
             base.OnStartup(e);
-            new Thread(ListenPipe) { IsBackground = true }.Start();
+            var aggregator = Container.Resolve<IEventAggregator>();
+            new Thread(() => SessionPipe.Listen(SessionPipe.Name, aggregator, command => Dispatcher.Invoke(() => HandlePipeCommand(command))))
+            {
+                IsBackground = true
+            }.Start();
         }
 
         protected override DependencyObject CreateShell()
@@ -46,28 +45,6 @@ namespace PenKit
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
             containerRegistry.RegisterDialog<DiagConfirm>();
-        }
-
-        private void ListenPipe()
-        {
-            string name = $"{PipeName}.{Process.GetCurrentProcess().SessionId}";
-            try
-            {
-                while (true)
-                {
-                    using (var server = new NamedPipeServerStream(name, PipeDirection.InOut))
-                    using (var reader = new StreamReader(server, Encoding.UTF8))
-                    {
-                        server.WaitForConnection();
-                        string command = reader.ReadToEnd();
-                        Dispatcher.Invoke(() => HandlePipeCommand(command));
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                Logger.LoggerError(ex.GetType().Name + " thrown while listening on pipe " + name + ", exception message:\n" + ex.Message);
-            }
         }
 
         private void HandlePipeCommand(string command)
