@@ -110,6 +110,8 @@ namespace OOBE.Tests
         [Fact]
         public void ReadShortcutDataFromXml_WithoutTheFile_GivesAnEmptyList()
         {
+            // The build copies the shipped list beside the program.
+            File.Delete(DataFile);
             Assert.Empty(Util.ReadShortcutDataFromXml());
         }
     }
