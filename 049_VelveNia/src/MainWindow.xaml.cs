@@ -7,6 +7,7 @@ using Prism.Modularity;
 using System;
 using System.Windows;
 using VelveNia.Core;
+using VelveNia.Utils;
 using VelveNia.ViewModels;
 using ZalneLio.Common;
 using ZalneLio.ViewModels;
@@ -34,6 +35,11 @@ namespace VelveNia
         {
             InitializeComponent();
             IsVisibleChanged += (sender, e) => DevFindManager.GetInstance().RefreshRef(new System.Collections.Generic.KeyValuePair<string, bool>("mainWindow", IsVisible));
+            IsVisibleChanged += (sender, e) => Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.GetEvent<FeatureCardVisibleEvent>().Publish(new FeatureCardVisibleEventStruct
+            {
+                featureId = "MainWindow",
+                isVisible = IsVisible
+            });
         }
 
         private void MainWindowLoaded(object sender, RoutedEventArgs e)
@@ -48,6 +54,8 @@ namespace VelveNia
             devSet.DevList = new SuperDevVMCollection();
             devSet.SuperDevList = new SuperDevVMCollection();
             devSet.SetParent(this);
+            DevFindManager.GetInstance().InitMainTimer();
+            DevFindManager.GetInstance().InitDeputyTimer();
             devSet.Start(hwMdcClientWraper);
             superDevMainPage.lbDevlist.ItemsSource = devSet.SuperDevList;
             InitSuperDevPages(devSet);
@@ -135,20 +143,11 @@ namespace VelveNia
         }
 
         /// <summary>
-        /// Recomputes the status from account, Wi-Fi, Bluetooth and the device list; a running
-        /// search keeps SEARCH_DEVICE while no device is found.
+        /// Recomputes the status from account, Wi-Fi, Bluetooth, the device list and discovery.
         /// </summary>
         public void UpdateLocalStatus()
         {
-            Dispatcher.InvokeAsync(() =>
-            {
-                LocalStatus status = ComputeLocalStatus();
-                if (status == LocalStatus.NO_DEVICE && DevFindManager.GetInstance().DevFindIsOpen)
-                {
-                    status = LocalStatus.SEARCH_DEVICE;
-                }
-                SetLocalStatus(status);
-            });
+            Dispatcher.InvokeAsync(() => SetLocalStatus(ComputeLocalStatus()));
         }
 
         public void RefreshLocalStatus()
@@ -158,25 +157,9 @@ namespace VelveNia
 
         private LocalStatus ComputeLocalStatus()
         {
-            if (!toolSetVM.HWAccountVMTool.IsEnabled)
-            {
-                return LocalStatus.NO_ACCOUNT;
-            }
-            bool wifiOff = toolSetVM.WifiVMTool.WifiExtState != 1;
-            bool bleOff = toolSetVM.BlueToothVMTool.BlueToothExtState != 1;
-            if (wifiOff && bleOff)
-            {
-                return LocalStatus.NO_WIFI_BLE;
-            }
-            if (wifiOff)
-            {
-                return LocalStatus.NO_WIFI;
-            }
-            if (bleOff)
-            {
-                return LocalStatus.NO_BLE;
-            }
-            return SuperDevSetVM.GetInstance().SuperDevList.Count > 0 ? LocalStatus.HAVE_DEVICE : LocalStatus.NO_DEVICE;
+            return LocalStatusRule.Compute(toolSetVM.HWAccountVMTool.IsEnabled, toolSetVM.WifiVMTool.WifiExtState == 1,
+                toolSetVM.BlueToothVMTool.BlueToothExtState == 1, SuperDevSetVM.GetInstance().SuperDevList.Count > 0,
+                DevFindManager.GetInstance().DevFindIsOpen);
         }
 
         private void SetLocalStatus(LocalStatus localStatus)

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Windows.Threading;
 using EltaVel;
 using EltaVel.Common;
 using EltaVel.ViewModels;
@@ -84,6 +86,35 @@ namespace EltaVel.Tests
             Assert.Equal(open, manager.DevFindIsOpen);
             manager.RefreshRef(new KeyValuePair<string, bool>("mainWindow", false));
             manager.ControlPlanetsOpen = false;
+        }
+
+        [Theory]
+        [InlineData("mainFindDevTimer")]
+        [InlineData("deputyFindDevTimer")]
+        public void SearchStopsWhenItsTimerRunsOut(string timerField)
+        {
+            // A manager made on this thread, so its timers tick on the dispatcher this test runs.
+            var manager = new DevFindManager();
+            manager.InitMainTimer();
+            manager.InitDeputyTimer();
+            manager.RefreshRef(new KeyValuePair<string, bool>("mainWindow", true));
+            manager.OpenDevFind();
+            manager.ClickResetTimer();
+            Assert.True(manager.DevFindIsOpen);
+
+            // The 10- and 1-minute intervals, shortened.
+            var timer = (DispatcherTimer)typeof(DevFindManager).GetField(timerField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+            timer.Interval = TimeSpan.FromMilliseconds(50);
+            var frame = new DispatcherFrame();
+            manager.DevFindAbilityChanged += state => frame.Continue = state;
+            var deadline = new DispatcherTimer { Interval = TimeSpan.FromSeconds(10) };
+            deadline.Tick += (sender, e) => frame.Continue = false;
+            deadline.Start();
+            Dispatcher.PushFrame(frame);
+            deadline.Stop();
+
+            Assert.False(manager.DevFindIsOpen);
+            manager.RefreshRef(new KeyValuePair<string, bool>("mainWindow", false));
         }
     }
 

@@ -5,6 +5,7 @@ using VelveNia.Common;
 using VelveNia.Utils;
 using VelveNia.ViewModels;
 using Xunit;
+using LocalStatus = BelvaRel.Util.LocalStatus;
 
 namespace VelveNia.Tests
 {
@@ -29,6 +30,22 @@ namespace VelveNia.Tests
         public void OnlyWholeListedCodesAreSupported(string language, bool supported)
         {
             Assert.Equal(supported, LanguageFormat.IsSupportLanguage(language));
+        }
+    }
+
+    public class LocalStatusRuleTests
+    {
+        [Theory]
+        [InlineData(false, true, true, false, false, LocalStatus.NO_ACCOUNT)]
+        [InlineData(true, false, false, false, false, LocalStatus.NO_WIFI_BLE)]
+        [InlineData(true, false, true, false, false, LocalStatus.NO_WIFI)]
+        [InlineData(true, true, false, false, true, LocalStatus.NO_BLE)]
+        [InlineData(true, true, true, true, true, LocalStatus.HAVE_DEVICE)]
+        [InlineData(true, true, true, false, false, LocalStatus.FIRST_SEARCH_DEVICE)]
+        [InlineData(true, true, true, false, true, LocalStatus.SEARCH_DEVICE)]
+        public void StatusFollowsAccountRadiosDevicesAndDiscovery(bool account, bool wifi, bool ble, bool device, bool finding, LocalStatus status)
+        {
+            Assert.Equal(status, LocalStatusRule.Compute(account, wifi, ble, device, finding));
         }
     }
 

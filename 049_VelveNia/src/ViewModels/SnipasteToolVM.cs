@@ -13,9 +13,15 @@ namespace VelveNia.ViewModels
         private const string toolId = "SNIPASTE_TOOL_ID";
         private Action hideAction;
 
+        /// <summary>
+        /// The capture button's command (QuickButtonPage's btnSnipper), also run after a capture mode is picked.
+        /// </summary>
+        public FuncCommand ClickCmd { get; set; } = new FuncCommand();
+
         public SnipasteToolVM(Action action = null)
         {
             hideAction = action;
+            ClickCmd.SetFunc(OnToolClick);
         }
 
         public override string ToolId

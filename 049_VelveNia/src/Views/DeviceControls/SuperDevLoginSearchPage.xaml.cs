@@ -105,6 +105,7 @@ namespace VelveNia.Views.DeviceControls
                 // (see DevFoundClicked).
                 case LocalStatus.SEARCH_DEVICE:
                 case LocalStatus.NO_DEVICE:
+                case LocalStatus.FIRST_SEARCH_DEVICE:
                     DevFoundClicked();
                     Logger.Debug("FoundDevClick LocalStatus.NO_DEVICE", MethodBase.GetCurrentMethod().Name);
                     break;
@@ -330,7 +331,7 @@ namespace VelveNia.Views.DeviceControls
             Logger.Debug("searchpage show button localStatus is : " + localStatus, MethodBase.GetCurrentMethod().Name);
             // Tips apply only to the searching and no-device states. Otherwise the button stays as
             // it was.
-            if (localStatus != LocalStatus.SEARCH_DEVICE && localStatus != LocalStatus.NO_DEVICE)
+            if (localStatus != LocalStatus.SEARCH_DEVICE && localStatus != LocalStatus.NO_DEVICE && localStatus != LocalStatus.FIRST_SEARCH_DEVICE)
             {
                 return;
             }
