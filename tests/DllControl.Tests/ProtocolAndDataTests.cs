@@ -38,6 +38,24 @@ namespace DllControl.Tests
         }
 
         [Theory]
+        [InlineData(nameof(ProtocolStatus.Agree), true)]
+        [InlineData(nameof(ProtocolStatus.UserAgree), true)]
+        [InlineData(nameof(ProtocolStatus.Reject), false)]
+        [InlineData(nameof(ProtocolStatus.UserNOTAgree), false)]
+        public void ProtocolInfo_StoredConsentReadsBackAsUsedOnlyWhenAgreed(string choice, bool agreed)
+        {
+            // Stored as the privacy window (Agree/Reject) and the privacy card (UserAgree/UserNOTAgree) store it; the
+            // container loads the saved layout only for Used, and the cards without consent otherwise.
+            ProtocolStatus status = (ProtocolStatus)Enum.Parse(typeof(ProtocolStatus), choice);
+            ProtocolInfo stored = new ProtocolInfo("20240226-0-" + (int)status + "-2024/02/26 10:00:00");
+
+            ProtocolInfo read = new ProtocolInfo(stored.ToString());
+
+            Assert.Equal(agreed, read.status == ProtocolStatus.Used);
+            Assert.Equal(!agreed, read.status == ProtocolStatus.Unused);
+        }
+
+        [Theory]
         [InlineData(2024, 1, 1, 2024, 2, 10)]
         [InlineData(2023, 8, 15, 2023, 9, 29)]
         [InlineData(2023, 5, 5, 2023, 6, 22)]

@@ -24,10 +24,10 @@ namespace NS_CardTools
         Reject = RefusedToSign,
         Status_Uncheck = 5,
         Undone = Unsigned,
-        Unused = 6,
-        Used,
-        UserAgree,
-        UserNOTAgree,
-        UserWasSignedToTMS
+        Unused = RefusedToSign,
+        Used = AgreeToSign,
+        UserAgree = AgreeToSign,
+        UserNOTAgree = RefusedToSign,
+        UserWasSignedToTMS = 6
     }
 }
