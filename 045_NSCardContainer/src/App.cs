@@ -1,5 +1,6 @@
 using NS_Controls;
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -10,10 +11,15 @@ namespace NS_CardContainer
     /// </summary>
     public class App : Application
     {
+        [DllImport("MessageCenterUITrans.dll")]
+        private static extern bool IsSupportPhone();
+
         [STAThread]
         public static void Main()
         {
             App app = new App() { ShutdownMode = ShutdownMode.OnMainWindowClose };
+            // The documents and clipboard cards (014, 048) come only when the host reports a phone link.
+            app.Properties["is_support_phone"] = IsSupportPhone() ? "on" : "off";
             CardContainer container = new CardContainer();
             app.MainWindow = new MinilauncherWindowBase()
             {
