@@ -415,9 +415,10 @@ namespace NS_CardWeather.ViewModels
                 return;
             }
 
-            // Replaces the whole UIData object instead of changing its fields; bindings follow
-            // only if m_data raises a change.
+            // Replaces the whole UIData object instead of changing its fields; the change is
+            // raised so the card's bindings move to the new object.
             m_data = uiData;
+            RaisePropertyChanged("m_data");
             ResetHoursScrollView(0);
         }
     }
