@@ -379,6 +379,13 @@ uint8_t IsITVersion(void) { return 0; }
 
 uint8_t IsSupportHistoryClipboard(void) { return 1; }
 
+/* A phone linked to this PC: $MSGCENTER_SUPPORT_PHONE=1 (default: none). */
+uint8_t IsSupportPhone(void)
+{
+    const char *v = getenv("MSGCENTER_SUPPORT_PHONE");
+    return v != NULL && strcmp(v, "1") == 0;
+}
+
 uint8_t GetPrivacyStatementLink(uint8_t *url, int urlLen)
 {
     const char *link = getenv("MSGCENTER_PRIVACY_URL");
