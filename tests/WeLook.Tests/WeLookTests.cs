@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Resources;
 using WeLook.Common;
 using Xunit;
 
@@ -85,6 +88,23 @@ namespace WeLook.Tests
 
             Assert.InRange(CommonTools.GetHardDiskSpace(), expected - 1, expected + 1);
             Assert.Equal(0, CommonTools.GetHardDiskSpace("no such drive"));
+        }
+
+        /// <summary>
+        /// The recording bar and the result pop-up load these by pack URI when shown or clicked.
+        /// </summary>
+        [Theory]
+        [InlineData("ic_public_pause@1.5x.png")]
+        [InlineData("ic_public_play@1.5x.png")]
+        [InlineData("ic_public_camera@1.5x.png")]
+        [InlineData("ic_public_camera_unvisible@1.5x.png")]
+        public void ControlBarImagesAreBuiltIn(string image)
+        {
+            using (Stream stream = typeof(CommonTools).Assembly.GetManifestResourceStream("WeLook.g.resources"))
+            using (ResourceReader reader = new ResourceReader(stream))
+            {
+                Assert.Contains("resources/image/" + image, reader.Cast<DictionaryEntry>().Select(entry => (string)entry.Key));
+            }
         }
 
         [Theory]
