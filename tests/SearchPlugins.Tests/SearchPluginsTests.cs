@@ -129,6 +129,17 @@ namespace SearchPlugins.Tests
 
     public class WebDataReporterTests
     {
+        /// <summary>
+        /// The list and RelayCommand start control-panel results through the System branch (RunPath); the
+        /// preview's Open, Run as admin and Open location take that branch for PORTABLE.
+        /// </summary>
+        [Fact]
+        public void ProgramType_PreviewOpensControlPanelResultsAsTheListDoes()
+        {
+            Assert.Equal(FenlaNor.ProgramType.ProgramTypeEnum.System, FenlaNor.ProgramType.ProgramTypeEnum.ControlPanel);
+            Assert.Equal(FenlaNor.ProgramType.ProgramTypeEnum.PORTABLE, FenlaNor.ProgramType.ProgramTypeEnum.ControlPanel);
+        }
+
         [Fact]
         public void Serialize_WritesTheExposureModelAsJson()
         {
