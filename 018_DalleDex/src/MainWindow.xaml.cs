@@ -2,7 +2,9 @@ using DalleDex.Common;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using TransferStation.Models;
@@ -206,6 +208,51 @@ namespace DalleDex
         {
             ShowToastTip(DragEventControl.GetInstance().Drop(OperationType.DRAGIN));
             ScrollViewerToTop();
+        }
+
+        private void History_Click(object sender, RoutedEventArgs e)
+        {
+            if (MainControl.Instance().IsOpenHistory)
+            {
+                MainControl.Instance().CloseHistoryInfo();
+            }
+            else
+            {
+                MainControl.Instance().GetHistoryInfo();
+                DataReporter.GetInstance().buttonClickNumModel.History++;
+            }
+        }
+
+        private void DeleteSelected_Click(object sender, RoutedEventArgs e)
+        {
+            MainControl.Instance().DeleteSelectedItem();
+            DataReporter.GetInstance().buttonClickNumModel.DeleteSelected++;
+        }
+
+        private void DeleteAll_Click(object sender, RoutedEventArgs e)
+        {
+            MainControl.Instance().DeleteAllItem();
+            DataReporter.GetInstance().buttonClickNumModel.DeleteAll++;
+        }
+
+        /// <summary>
+        /// A device picked in the send popup gets what the tile's send button chose (circulationList). The
+        /// SEND tile is added before the message goes out, because the progress the file service reports
+        /// back updates the first SEND tile; sending stays off until that tile is closed.
+        /// </summary>
+        private void Device_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            DeviceModel device = (DeviceModel)((FrameworkElement)sender).DataContext;
+            List<CommonFileInfo> files = MainControl.Instance().circulationList;
+            List<string> paths = files.Select(info => info.FilePath).ToList();
+            CirculationPopup.IsOpen = false;
+            MainControl.Instance().IsTransfering = true;
+            SetCirculationEnabled();
+            MainControl.Instance().TransferItem.Add(new Items.TransferView(Items.TransferState.SEND, device.DeviceName,
+                CommonTools.GetFilesSize(paths), files.Count));
+            MainControl.Instance().TransferVisibility = Visibility.Visible;
+            SetScrollToTopOrDown(true);
+            IPCHelper.GetInstance().SendFilesToDevice(paths, files[0].FileType, device.DeviceId);
         }
 
         public void Window_Closed(object sender, EventArgs e)

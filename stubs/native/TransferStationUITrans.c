@@ -1,7 +1,9 @@
 /* Stand-in for TransferStationUITrans.dll, the transfer station's (018) link to its host services: the
    message-centre IPC, the file service that sends and receives files to and from phones and pads, the
-   user's save folders, the terms agreement, the drag-out engine and the usage reports. No phone or pad
-   is near: asked for devices, it reports none. The save folders are <base>/TransferStation/<user>/db and
+   user's save folders, the terms agreement, the drag-out engine and the usage reports. The phones and pads
+   near are those listed in TRANSFERSTATION_DEVICES ("id,name,type" entries separated by ";", type 0 phone,
+   1 pad; unset: none); a send to one of them is answered at once with the finished progress, counting the
+   files that exist as sent. The save folders are <base>/TransferStation/<user>/db and
    .../files, created on request, <base> being $TRANSFERSTATION_DIR or else $HOME. The terms gate answers
    "not agreed" unless TRANSFERSTATION_AGREED=1; TRANSFERSTATION_IT=1 marks the IT edition. Each call to
    the IPC, drag and report side is appended to the file named by STANDIN_TRACE when that is set.
@@ -20,6 +22,7 @@
 #define MAX_DEVICE_NUM 16
 
 typedef struct { int deviceCount; void *devices[MAX_DEVICE_NUM]; } DevicesInfoList;
+typedef struct { uint16_t *deviceId; uint16_t *deviceName; int deviceType; } SingleDeviceInfo;
 typedef struct {
     const uint16_t *allFilePath; int fileNum;
     const uint16_t *text; int textNum;
@@ -35,6 +38,8 @@ static int_callback_t wnd_show;
 static text_callback_t wnd_show_file, send_files, recieve_files, find_save_file, find_device_type, recieve_progress;
 static device_callback_t wnd_show_device;
 static int ipc_inited, report_inited;
+static SingleDeviceInfo devices[MAX_DEVICE_NUM];
+static int device_count;
 
 STANDIN_TRACE_FUNCTION("TransferStationUITrans")
 
@@ -147,18 +152,91 @@ void SendRecentToMessageUI(void) { trace("SendRecentToMessageUI()"); }
 void SendToOpenSettingCenter(void) { trace("SendToOpenSettingCenter()"); }
 void SendToOpenUseMachineSkills(void) { trace("SendToOpenUseMachineSkills()"); }
 void SendFinishTransferMesseage(void) { trace("SendFinishTransferMesseage()"); }
-void SendFileInfoAllToFilesystem(const uint16_t *dir) { trace_text("SendFileInfoAllToFilesystem", dir); }
 void SendArrayNumToFilesystem(const uint16_t *num) { trace_text("SendArrayNumToFilesystem", num); }
 void SendCanAddArrayNumToFilesystem(const uint16_t *num) { trace_text("SendCanAddArrayNumToFilesystem", num); }
 void SendSaveFileToFilesystem(const uint16_t *path) { trace_text("SendSaveFileToFilesystem", path); }
 
-/* The file service answers with the devices it can reach: none here. */
+/* Reads the device list from TRANSFERSTATION_DEVICES again. */
+static void load_devices(void)
+{
+    for (int i = 0; i < device_count; i++) {
+        free(devices[i].deviceId);
+        free(devices[i].deviceName);
+    }
+    device_count = 0;
+    const char *setting = getenv("TRANSFERSTATION_DEVICES");
+    char *list = strdup(setting ? setting : ""), *rest = list, *entry;
+    while ((entry = strsep(&rest, ";")) && device_count < MAX_DEVICE_NUM) {
+        char *id = strsep(&entry, ","), *name = strsep(&entry, ",");
+        if (!*id || !name || !entry) continue;
+        devices[device_count].deviceId = utf8_to_utf16(id);
+        devices[device_count].deviceName = utf8_to_utf16(name);
+        devices[device_count].deviceType = atoi(entry);
+        device_count++;
+    }
+    free(list);
+}
+
+static int device_known(const char *id)
+{
+    int known = 0;
+    for (int i = 0; i < device_count && !known; i++) {
+        char *s = utf16_to_utf8(devices[i].deviceId);
+        known = strcmp(s, id) == 0;
+        free(s);
+    }
+    return known;
+}
+
+/* The file service answers with the devices it can reach. */
 void SendDeviceGetToFilesystem(void)
 {
     DevicesInfoList list;
     memset(&list, 0, sizeof list);
-    trace("SendDeviceGetToFilesystem()");
+    load_devices();
+    list.deviceCount = device_count;
+    for (int i = 0; i < device_count; i++) list.devices[i] = &devices[i];
+    trace("SendDeviceGetToFilesystem() -> %d devices", device_count);
     if (wnd_show_device) wnd_show_device(list);
+}
+
+/* A send, "path>>...>>type///deviceId": to a listed device each existing path is sent (its size counted),
+   a missing one fails; to another device all fail. Answered with "finished:size:sent:failed:0:0". */
+void SendFileInfoAllToFilesystem(const uint16_t *message)
+{
+    trace_text("SendFileInfoAllToFilesystem", message);
+    char *s = utf16_to_utf8(message), *id = strstr(s, "///");
+    if (!id) {
+        free(s);
+        return;
+    }
+    *id = 0;
+    id += 3;
+    char *end = strstr(id, "///");
+    if (end) *end = 0;
+    int known = device_known(id), sent = 0, failed = 0;
+    long long size = 0;
+    char *last = s, *piece;
+    while ((piece = strstr(last, ">>"))) {
+        *piece = 0;
+        struct stat st;
+        if (known && *last && stat(last, &st) == 0) {
+            sent++;
+            if (S_ISREG(st.st_mode)) size += st.st_size;
+        } else if (*last) {
+            failed++;
+        }
+        last = piece + 2;
+    }
+    free(s);
+    char answer[128];
+    snprintf(answer, sizeof answer, "1:%lld:%d:%d:0:0", size, sent, failed);
+    trace("send progress %s", answer);
+    if (send_files) {
+        uint16_t *w = utf8_to_utf16(answer);
+        send_files(w);
+        free(w);
+    }
 }
 
 /* ---- drag out ---- */

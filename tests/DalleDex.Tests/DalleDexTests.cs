@@ -1,9 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Resources;
 using DalleDex.Common;
 using Xunit;
 
@@ -112,8 +114,13 @@ namespace DalleDex.Tests
             Assert.Equal(ids.Skip(3), store.ReadFullTable().Select(row => row.Id));
         }
 
-        [Fact]
-        public void ClearingARunKeepsTheHistoryOfEarlierRuns()
+        /// <summary>
+        /// Delete all with the history shown (DeleteAllItem passes IsOpenHistory) also drops earlier runs.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ClearingARunKeepsTheHistoryOfEarlierRunsUnlessItIsShown(bool historyShown)
         {
             string root = NewRoot();
             ContentSaveHelper store = OpenStore(root);
@@ -124,11 +131,52 @@ namespace DalleDex.Tests
             store.InsertVaule(new List<ContentSaveHelper.TableParam> { FileRow("/data/b.txt", 1) });
 
             Assert.Equal(new[] { earlier }, store.GetHistoryTable().Select(row => row.Id));
-            store.DeleteAll(false);
+            store.DeleteAll(historyShown);
 
-            Assert.Equal(new[] { earlier }, store.ReadFullTable().Select(row => row.Id));
-            Assert.True(Directory.Exists(earlierDir));
+            Assert.Equal(historyShown ? new long[0] : new[] { earlier }, store.ReadFullTable().Select(row => row.Id));
+            Assert.Equal(!historyShown, Directory.Exists(earlierDir));
             Assert.False(Directory.Exists(currentDir));
+        }
+
+        [Fact]
+        public void SendToAPickedDeviceNamesThePathsTypeAndDevice()
+        {
+            string trace = Path.Combine(Directory.CreateDirectory(NewRoot()).FullName, "trace.txt");
+            Environment.SetEnvironmentVariable("STANDIN_TRACE", trace);
+            Environment.SetEnvironmentVariable("TRANSFERSTATION_DEVICES", "phone-1,My phone,0;pad-7,My pad,1");
+            // The window's device handler needs WPF; the devices are converted as it converts them.
+            MethodInfo convert = typeof(IPCHelper).GetMethod("ConvertPtr2DeviceInfo", BindingFlags.NonPublic | BindingFlags.Instance);
+            List<DeviceModel> devices = new List<DeviceModel>();
+            IPCHelper.WndShowDeviceCallback onDevices = list =>
+            {
+                for (int i = 0; i < list.deviceCount; i++)
+                {
+                    devices.Add((DeviceModel)convert.Invoke(IPCHelper.GetInstance(), new object[] { list.devices[i] }));
+                }
+            };
+            IPCHelper.RegisterWndShowDeviceCallback(onDevices);
+            IPCHelper.GetInstance().SendDeviceIdGetToFilesystem();
+            GC.KeepAlive(onDevices);
+
+            IPCHelper.GetInstance().SendFilesToDevice(new List<string> { "/data/a.txt", "/data/b.png" }, FileTypeEnum.DOC, devices[1].DeviceId);
+
+            Assert.Equal(new[] { "My phone", "My pad" }, devices.Select(device => device.DeviceName));
+            Assert.Contains("TransferStationUITrans.SendFileInfoAllToFilesystem(/data/a.txt>>/data/b.png>>0///pad-7)", File.ReadAllLines(trace));
+        }
+
+        [Fact]
+        public void TheTileMenuImageIsBuiltIn()
+        {
+            Assert.Contains("resources/images/2x/ic_card_menu@2x.png", ResourceKeys(typeof(IPCHelper).Assembly, "DalleDex.g.resources"));
+        }
+
+        internal static List<string> ResourceKeys(Assembly assembly, string name)
+        {
+            using (Stream stream = assembly.GetManifestResourceStream(name))
+            using (ResourceReader reader = new ResourceReader(stream))
+            {
+                return reader.Cast<DictionaryEntry>().Select(entry => (string)entry.Key).ToList();
+            }
         }
 
         [Fact]

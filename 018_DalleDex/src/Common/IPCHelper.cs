@@ -219,6 +219,14 @@ namespace DalleDex.Common
             SendFileInfoAllToFilesystem(messageInfo);
             Logger.Warn("SendFileInoToFilesystem");
         }
+        /// <summary>
+        /// The send message in the form the receive side parses (AddItem): the paths and the type joined by
+        /// "&gt;&gt;", then "///" and the device id, e.g. "C:\a.txt&gt;&gt;C:\b.png&gt;&gt;0///phone-1".
+        /// </summary>
+        public void SendFilesToDevice(List<string> paths, FileTypeEnum fileType, string deviceId)
+        {
+            SendFileToFilesystem(string.Join(">>", paths) + ">>" + (int)fileType + "///" + deviceId);
+        }
         //通知files发送完毕，告知其索引扫描
         public void SendFinishTransferMessage()
         {
