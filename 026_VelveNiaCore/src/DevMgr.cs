@@ -259,7 +259,7 @@ namespace VelveNia.Core
             var msg = "Receive DevControlCmdW :" + cmd.controlCmd + " devId:" + cmd.devId;
             Logger.Debug(msg, "RecvDevControlCmd");
             DevControlResult devState = null;
-            // Commands other than these four leave devState null, so they are logged and dropped
+            // Commands other than these five leave devState null, so they are logged and dropped
             // below without publishing.
             switch (cmd.controlCmd)
             {
@@ -297,6 +297,16 @@ namespace VelveNia.Core
                     // set for ENABLE_FEATURE.
                     devState = new DevControlResult(DevControlCmdW.ENABLE_FEATURE, err, 
                         cmd.devFeatureStateInfoW.GetDevFeature(), 
+                        cmd.devFeatureStateInfoW.GetFeatureState(), "");
+                    break;
+
+                case DevControlCmdW.CastMode:
+                    // A cast mode or audio choice is the cast feature enabled with the choice as
+                    // its info, as 049's SuperDevVM.OnCastModeChangeClick sends it.
+                    err = hwMdcDevMgrWraper.EnableFeature(cmd.devId, cmd.devFeatureStateInfoW);
+                    Logger.Warn("Receive CastMode ret :" + err, "RecvDevControlCmd");
+                    devState = new DevControlResult(DevControlCmdW.CastMode, err,
+                        cmd.devFeatureStateInfoW.GetDevFeature(),
                         cmd.devFeatureStateInfoW.GetFeatureState(), "");
                     break;
             }

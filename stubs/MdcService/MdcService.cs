@@ -11,10 +11,12 @@ namespace MdcCore
 {
     /// <summary>
     /// One service for the machine. Settings: MDC_SERVICE_CLAUSE_AGREED ("1" once the user agreed to
-    /// the terms; unset means not agreed), MDC_SERVICE_DEVICES ("devId,name,type[,feature|feature];..."
-    /// with DeviceTypeW and DevFeatureW names or numbers), MDC_SERVICE_CARDS
-    /// ("serialNumber,modelId,name,status,imagePath;..."), MDC_SERVICE_SUPPORT (comma list of Record,
-    /// Acrylic, DistributedCommunication, ChinaPC, PcHotSpot) and MDC_SERVICE_PC_TYPE (a byte).
+    /// the terms; unset means not agreed), MDC_SERVICE_DEVICES
+    /// ("devId,name,type[,feature|feature[,versionCapability]];..." with DeviceTypeW, DevFeatureW and
+    /// VersionCapabilityInfoW names or numbers), MDC_SERVICE_CARDS
+    /// ("serialNumber,modelId,name,status,imagePath;..."), MDC_SERVICE_TOOLS
+    /// ("toolId,name,position,normalImagePath,enabledImagePath;..."), MDC_SERVICE_SUPPORT (comma list
+    /// of Record, Acrylic, DistributedCommunication, ChinaPC, PcHotSpot) and MDC_SERVICE_PC_TYPE (a byte).
     /// Notices reach the wrappers in order on the service's own thread.
     /// </summary>
     internal sealed class MdcService : IMdcClient
@@ -31,6 +33,7 @@ namespace MdcCore
         private readonly Dictionary<string, MdcDeviceW> devices = new Dictionary<string, MdcDeviceW>();
         private readonly Dictionary<string, bool> toolSelected = new Dictionary<string, bool>();
         private readonly HashSet<string> clickedCards = new HashSet<string>();
+        private readonly Dictionary<string, string[]> knownCards = new Dictionary<string, string[]>();
         private readonly BlockingCollection<Action> notices = new BlockingCollection<Action>();
         private readonly string clickStartTime;
         private bool hwMdcCenterOpen;
@@ -38,6 +41,7 @@ namespace MdcCore
         private MdcService()
         {
             clickStartTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
+            Entries("CARDS").ForEach(fields => knownCards[fields[0]] = fields);
             Thread thread = new Thread(() =>
             {
                 foreach (Action notice in notices.GetConsumingEnumerable())
@@ -222,13 +226,10 @@ namespace MdcCore
             {
                 return MDC_COMMON_ERR_INPUT_NULL;
             }
+            List<string[]> current = ReadCards();
             lock (stateLock)
             {
-                foreach (string[] fields in Entries("CARDS"))
-                {
-                    List<string> contents = new List<string> { Field(fields, 2), Field(fields, 3), Field(fields, 4) };
-                    cards.Add(new MdcAccessoriesCardDataInfoW(fields[0], Field(fields, 1), Field(fields, 2), clickedCards.Contains(fields[0]), contents));
-                }
+                cards.AddRange(current.Select(NewCard));
             }
             return MDC_OK;
         }
@@ -238,7 +239,7 @@ namespace MdcCore
         /// </summary>
         public int HandleDevCardOperation(string modelId, string cardId, CardActCodeW actCode)
         {
-            if (!Entries("CARDS").Any(fields => fields[0] == cardId && Field(fields, 1) == modelId))
+            if (!ReadCards().Any(fields => fields[0] == cardId && Field(fields, 1) == modelId))
             {
                 return MDC_COMMON_ERR_OBJ_NOT_EXIST;
             }
@@ -250,14 +251,22 @@ namespace MdcCore
             return MDC_OK;
         }
 
+        /// <summary>
+        /// Every tool of the setting is reported with its current state.
+        /// </summary>
         public void GetToolInfo(object wraper)
         {
-            List<string> toolIds;
+            List<KeyValuePair<string, bool>> tools = new List<KeyValuePair<string, bool>>();
             lock (stateLock)
             {
-                toolIds = toolSelected.Keys.ToList();
+                foreach (string[] fields in Entries("TOOLS"))
+                {
+                    bool selected;
+                    toolSelected.TryGetValue(fields[0], out selected);
+                    tools.Add(new KeyValuePair<string, bool>(fields[0], selected));
+                }
             }
-            Post(() => toolIds.ForEach(id => RaiseToolInfo(wraper, MdcToolNotifyTypeW.TOOL_INIT, id)));
+            Post(() => tools.ForEach(tool => RaiseToolInfo(wraper, MdcToolNotifyTypeW.TOOL_INIT, tool.Key, tool.Value)));
         }
 
         public void GetToolState(object wraper, string toolId)
@@ -296,7 +305,7 @@ namespace MdcCore
                     }
                     else if (target.Value == null)
                     {
-                        RaiseToolInfo(target.Key, MdcToolNotifyTypeW.TOOL_STATE_CHANGE, toolId);
+                        RaiseToolInfo(target.Key, MdcToolNotifyTypeW.TOOL_STATE_CHANGE, toolId, selected);
                     }
                 }
             });
@@ -356,12 +365,57 @@ namespace MdcCore
                 }
             }
 
+            VersionCapabilityInfoW version;
+            Enum.TryParse(Field(fields, 4), out version);
+
             MdcDeviceW dev = new MdcDeviceW();
             dev.SetDevBaseInfo(info);
             dev.SetTrustState(DevTrustStateW.DEV_TRUST_STATE_TRUSTED);
+            dev.SetVersionCapability(version);
             dev.SetSupportFeatures(features);
             dev.SetFeatureInfoMap(features.Distinct().ToDictionary(f => f, f => new DevFeatureStateInfoW(f, FeatureStateW.STATE_FEATURE_DISABLED, "")));
             return dev;
+        }
+
+        private MdcAccessoriesCardDataInfoW NewCard(string[] fields)
+        {
+            List<string> contents = new List<string> { Field(fields, 2), Field(fields, 3), Field(fields, 4) };
+            return new MdcAccessoriesCardDataInfoW(fields[0], Field(fields, 1), Field(fields, 2), clickedCards.Contains(fields[0]), contents);
+        }
+
+        /// <summary>
+        /// The cards of the setting as they are now; a card that came, went or changed its status
+        /// since the service last read them is reported to the card proxies.
+        /// </summary>
+        private List<string[]> ReadCards()
+        {
+            List<string[]> current = Entries("CARDS");
+            List<MdcAccessoriesCardDataInfoW> added;
+            List<MdcCardStatusW> changed;
+            List<string> removed;
+            lock (stateLock)
+            {
+                added = current.Where(fields => !knownCards.ContainsKey(fields[0])).Select(NewCard).ToList();
+                changed = current.Where(fields => knownCards.ContainsKey(fields[0]) && Field(knownCards[fields[0]], 3) != Field(fields, 3))
+                    .Select(fields => new MdcCardStatusW(fields[0], CardStatus(fields), false)).ToList();
+                removed = knownCards.Keys.Where(id => !current.Any(fields => fields[0] == id)).ToList();
+                knownCards.Clear();
+                current.ForEach(fields => knownCards[fields[0]] = fields);
+            }
+            Notify<HwMdcDevCardWraper>(w =>
+            {
+                removed.ForEach(w.raise_OnDevCardRemoveEvent);
+                added.ForEach(w.raise_OnDevCardAddEvent);
+                changed.ForEach(w.raise_OnDevCardStatusNotify);
+            });
+            return current;
+        }
+
+        private static MdcAccessoryStatusW CardStatus(string[] fields)
+        {
+            int status;
+            int.TryParse(Field(fields, 3), out status);
+            return (MdcAccessoryStatusW)status;
         }
 
         private MdcDeviceW FindDevice(string devId)
@@ -400,14 +454,29 @@ namespace MdcCore
             ToolStateW state = new ToolStateW();
             state.SetFeatureId(toolId);
             state.SetIsSelected(selected);
+            state.SetExtState(selected ? 1 : 0);
             (wraper as ZalneLioWraper)?.raise_onToolStateEvent(state);
             (wraper as ZalneLioMgrWraper)?.raise_onToolStateEvent(state);
         }
 
-        private static void RaiseToolInfo(object wraper, MdcToolNotifyTypeW notifyType, string toolId)
+        /// <summary>
+        /// A tool of the setting carries its name, position and images; every tool carries its
+        /// state.
+        /// </summary>
+        private static void RaiseToolInfo(object wraper, MdcToolNotifyTypeW notifyType, string toolId, bool selected)
         {
             MdcToolInfoW info = new MdcToolInfoW();
             info.SetToolId(toolId);
+            info.SetToolState(selected ? MdcToolStateW.TOOL_STATE_OPENED : MdcToolStateW.TOOL_STATE_CLOSED);
+            string[] fields = Entries("TOOLS").FirstOrDefault(tool => tool[0] == toolId);
+            if (fields != null)
+            {
+                int position;
+                int.TryParse(Field(fields, 2), out position);
+                info.SetToolName(Field(fields, 1));
+                info.SetPosition(position);
+                info.SetToolImagePathMap(new Dictionary<string, string> { { "NormalImagePath", Field(fields, 3) }, { "EnabledImagePath", Field(fields, 4) } });
+            }
             (wraper as ZalneLioWraper)?.raise_onToolInfoEvent(notifyType, info);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using EltaVel;
@@ -40,6 +41,24 @@ namespace EltaVel.Tests
             SuperDevDataExchange.GetInstance.DealInfo(new DevBaseEvent { type = DevEventType.DEV_FIND, device = device });
 
             Assert.Equal(new[] { isTrust }, received.ConvertAll(m => m.isTrust));
+        }
+
+        [Fact]
+        public void DeviceTheServiceFindsWithItsVersionIsTrusted()
+        {
+            Environment.SetEnvironmentVariable("MDC_SERVICE_DEVICES", "tv-9,Living Room,156,,VERSION_SUPPORT_BY_ALL");
+            ClientMgr.GetInstance.Init(HwMdcClientWraper.Create(IntPtr.Zero));
+            DevMgr.GetInstance.Init();
+            var found = new BlockingCollection<DevBaseEvent>();
+            Bus.GetEvent<DevNotifyEvent>().Subscribe(found.Add, ThreadOption.PublisherThread, true, e => e.type == DevEventType.DEV_FIND && e.device.GetDevBaseInfo().GetDevId() == "tv-9");
+            var received = Collect<SuperDevMsgChangeEvent, SuperDevMsgInfo>(m => m.superDevEventsType == SuperDevEventsType.DEV_FIND && m.mdcDevice.GetDevBaseInfo().GetDevId() == "tv-9");
+
+            SuperDevDataExchange.GetInstance.StartFindDev("FIND_NEW_DEVICE");
+            Assert.True(found.TryTake(out DevBaseEvent find, TimeSpan.FromSeconds(5)));
+            // What the exchange's worker thread (Start, WPF-bound) does with each queued notice.
+            SuperDevDataExchange.GetInstance.DealInfo(find);
+
+            Assert.Equal(new[] { true }, received.ConvertAll(m => m.isTrust));
         }
 
         [Theory]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using BelvaRel.Util;
 using HwMdcClientW;
 using Prism.Events;
@@ -68,7 +69,7 @@ namespace ToolModules.Tests
         public void ToolNoticeReachesItsToolAsAction(MdcToolNotifyTypeW notifyType, ActionType action, object value)
         {
             string toolId = "TOOL_" + notifyType;
-            ToolDataExchange exchange = new ToolDataExchange();
+            ToolDataExchange exchange = Singleton<ToolDataExchange>.GetInstance;
             exchange.Init();
             var actions = Collect<ToolActionEvent, ToolActionInfo>(a => a.ToolId == toolId);
             MdcToolInfoW info = new MdcToolInfoW();
@@ -80,6 +81,27 @@ namespace ToolModules.Tests
             Assert.True(actions.TryTake(out ToolActionInfo received, Wait));
             Assert.Equal(action, received.Type);
             Assert.Equal(value, received.Value);
+        }
+
+        [Fact]
+        public void ServiceToolComesUpAndItsClickComesBackAsState()
+        {
+            const string toolId = "NOTE_TOOL_ID";
+            Environment.SetEnvironmentVariable("MDC_SERVICE_TOOLS", toolId + ",Notes,3,note.png,note_on.png");
+            ClientMgr.GetInstance.Init(HwMdcClientWraper.Create(IntPtr.Zero));
+            ToolDataExchange exchange = Singleton<ToolDataExchange>.GetInstance;
+            exchange.Init();
+            var tools = Collect<AddToolEvent, ToolBaseInfo>(t => t.ToolId == toolId);
+            var opened = Collect<ToolActionEvent, ToolActionInfo>(a => a.ToolId == toolId && a.Type == ActionType.CHANGE_TOOL_ACTIVE && Equals(a.Value, true));
+
+            ToolMgr toolMgr = ToolMgr.GetInstance;
+            Assert.True(SpinWait.SpinUntil(() => toolMgr.zalneLioWraper != null, Wait));
+            toolMgr.GetToolInfoAsync();
+            Assert.True(tools.TryTake(out ToolBaseInfo tool, Wait));
+            Assert.Equal(("Notes", 3, "note.png", "note_on.png"), (tool.ToolName, tool.ToolIndex, tool.NormalPath, tool.ActivePath));
+
+            exchange.ToolClick(toolId, -1);
+            Assert.True(opened.TryTake(out ToolActionInfo _, Wait));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using HwMdcClientW;
@@ -49,6 +50,7 @@ namespace VelveNiaCore.Tests
         [InlineData(DevControlCmdW.CONNECT, "phone-1", 0, DevFeatureW.CLOUD_STORAGE, FeatureStateW.ENABLED, "")]
         [InlineData(DevControlCmdW.CONNECT, "never-found", (int)MdcError.MDC_COMMON_ERR_OBJ_NOT_EXIST, DevFeatureW.CLOUD_STORAGE, FeatureStateW.ENABLED, "never-found")]
         [InlineData(DevControlCmdW.ENABLE_FEATURE, "phone-1", 0, DevFeatureW.DEV_FEATURE_CAST, FeatureStateW.FEATURE_STATE_WORKING, "")]
+        [InlineData(DevControlCmdW.CastMode, "phone-1", 0, DevFeatureW.DEV_FEATURE_CAST, FeatureStateW.FEATURE_STATE_WORKING, "")]
         public void ControlCommandComesBackAsResult(DevControlCmdW cmd, string devId, int retCode, DevFeatureW feature, FeatureStateW state, string resultDevId)
         {
             Bus.GetEvent<DevFindSwitchEvent>().Publish("FIND_NEW_DEVICE");
@@ -93,7 +95,7 @@ namespace VelveNiaCore.Tests
         [Fact]
         public void ToolNoticeFromServiceReachesBus()
         {
-            ClientMgr.GetInstance.CreateToolProxy("SCREEN_RECORD_TOOL");
+            Environment.SetEnvironmentVariable("MDC_SERVICE_TOOLS", "SCREEN_RECORD_TOOL,Record,1,rec.png,rec_on.png");
             var notices = Collect<ToolNotifyInfoEvent, ToolNotifyInfo>(n => n.mdcToolInfo.GetToolId() == "SCREEN_RECORD_TOOL");
 
             ToolMgr toolMgr = ToolMgr.GetInstance;
@@ -101,6 +103,41 @@ namespace VelveNiaCore.Tests
             toolMgr.GetToolInfoAsync();
 
             Assert.Equal(MdcToolNotifyTypeW.TOOL_INIT, Next(notices).toolNotifyType);
+        }
+
+        [Theory]
+        [InlineData("BT_SWITCH_TOOL")]
+        [InlineData("WIFI_SWITCH_TOOL")]
+        public void SwitchToolClickComesBackOn(string toolId)
+        {
+            ZalneLioMgrWraper tool = ClientMgr.GetInstance.CreateToolProxy(toolId);
+            var answers = new BlockingCollection<ToolStateW>();
+            tool.onToolStateEvent += answers.Add;
+            tool.GetToolStateAsync(toolId);
+            // Answered in order, so the start-up states from SystemEnvironmentMgr are out by now.
+            Next(answers);
+            var states = Collect<ToolStateEvent, ToolStateInfo>(s => s.toolId == toolId);
+
+            tool.OnToolClick(toolId, "-1");
+
+            Assert.True(Next(states).param);
+        }
+
+        [Fact]
+        public void CardChangesSeenByACardOperationArePublished()
+        {
+            Environment.SetEnvironmentVariable("MDC_SERVICE_CARDS", "SN-7,kb,Keyboard,2,kb.png;SN-8,pen,Pen,0,pen.png");
+            Bus.GetEvent<DevCardEvent>().Publish(new DevCardBaseEvent { devCardEventType = DevCardEventType.DEV_CARD_INIT_LOAD, mdcAccessoriesCardDataInfoWList = new List<MdcAccessoriesCardDataInfoW>() });
+            var notices = Collect<DevCardEvent, DevCardBaseEvent>(e => e.devCardEventType == DevCardEventType.DEV_CARD_REMOVE || e.devCardEventType == DevCardEventType.DEV_CARD_STATUS
+                || (e.devCardEventType == DevCardEventType.DEV_CARD_ADD && e.mdcAccessoriesCardDataInfoW.GetSerialNumber() == "SN-9"));
+            Environment.SetEnvironmentVariable("MDC_SERVICE_CARDS", "SN-7,kb,Keyboard,1,kb.png;SN-9,mouse,Mouse,0,mouse.png");
+
+            Bus.GetEvent<DevCardEvent>().Publish(new DevCardBaseEvent { devCardEventType = DevCardEventType.DEV_CARD_CLICK, modelId = "kb", cardId = "SN-7" });
+
+            Assert.Equal("SN-8", Next(notices).cardId);
+            Assert.Equal(DevCardEventType.DEV_CARD_ADD, Next(notices).devCardEventType);
+            MdcCardStatusW status = Next(notices).mdcCardStatusW;
+            Assert.Equal(("SN-7", MdcAccessoryStatusW.STATUS_ONLINE_CONNECTED), (status.GetCardHardId(), status.GetCardStatus()));
         }
 
         [Theory]

@@ -32,6 +32,8 @@ namespace ZalneLio.ViewModels
             // after the regions exist.
             Singleton<ExternalTool>.GetInstance.SetLoadModuleAction(ViewLoaded);
             Logger.Debug("ToolMgr GetToolInfoAsync", ".ctor");
+            // Asked again now that ToolDataExchange listens: the shell starts ToolMgr earlier.
+            ToolMgr.GetInstance.GetToolInfoAsync();
         }
 
         #region props

@@ -13,6 +13,13 @@ namespace HwMdcClientW
 
         private bool isShared;
 
+        internal MdcCardStatusW(string cardHardId, MdcAccessoryStatusW cardStatus, bool isShared)
+        {
+            this.cardHardId = cardHardId;
+            this.cardStatus = cardStatus;
+            this.isShared = isShared;
+        }
+
         public string GetCardHardId() { return cardHardId; }
 
         public MdcAccessoryStatusW GetCardStatus() { return cardStatus; }

@@ -6,8 +6,8 @@ using System.Collections.Generic;
 namespace HwMdcClientW
 {
     /// <summary>
-    /// Managed view of one tool. Only tool id and extra info have setters, so the other fields keep
-    /// their defaults unless set from inside this class.
+    /// Managed view of one tool. Tool id and extra info have public setters; name, position, state
+    /// and image map are set by the service side inside this assembly.
     /// </summary>
     public class MdcToolInfoW : IDisposable
     {
@@ -126,6 +126,26 @@ namespace HwMdcClientW
         public void SetExtInfo(string extInfo)
         {
             this.extInfo = extInfo;
+        }
+
+        internal void SetPosition(int position)
+        {
+            this.position = position;
+        }
+
+        internal void SetToolName(string toolName)
+        {
+            this.toolName = toolName;
+        }
+
+        internal void SetToolState(MdcToolStateW toolState)
+        {
+            this.toolState = toolState;
+        }
+
+        internal void SetToolImagePathMap(Dictionary<string, string> toolImagePathMap)
+        {
+            this.toolImagePathMap = toolImagePathMap;
         }
 
         /// <summary>
