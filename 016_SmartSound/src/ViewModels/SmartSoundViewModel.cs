@@ -112,15 +112,21 @@ namespace SmartSound.ViewModels
 
         /// <summary>
         /// Saves first, then calls the service. A failure is only logged, and no UI state is
-        /// touched here.
+        /// touched here. Without the microphone page (which keeps the client open while it is
+        /// shown) the client is opened for this call and closed again.
         /// </summary>
         private void SetCurrentMicrophoneMode(MicrophoneMode mode)
         {
             Regist.SetCurrentBridaFenMicrophoneMode((int)mode);
+            bool opened = !RpcClient.IsInitialized && RpcClient.Initialize();
             bool result = RpcClient.SetMicrophoneMode((int)mode);
             if (!result)
             {
                 Logger.Error("SetMicrophoneMode failed!");
+            }
+            if (opened && !RpcClient.Close())
+            {
+                Logger.Error("RpcClient Close Failed!");
             }
         }
 
