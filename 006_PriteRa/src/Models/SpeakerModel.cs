@@ -13,7 +13,7 @@ namespace PriteRa.Models
         // 扬声器适配配置
         private Visibility visibleStatus;
         /// <summary>
-        /// Lets the speaker page be hidden on devices that do not fit the speaker configuration.
+        /// Shows the speaker page's notice when the speaker modes do not apply to the current output.
         /// </summary>
         public Visibility VisibleStatus
         {

@@ -351,8 +351,9 @@ namespace PriteRa.ViewModels
         }
 
         /// <summary>
-        /// The speaker panel is collapsed only when no headset is flagged and the native device is
-        /// the default output; in any other case a running preview is stopped.
+        /// The speaker modes apply (IsNativeSpeaker) only when no headset is flagged and the native
+        /// device is the default output; VisibleStatus shows the page's "not in use" notice
+        /// otherwise, and a running preview is stopped.
         /// </summary>
         private void SetSpeakerEnableStatus(string devType)
         {
