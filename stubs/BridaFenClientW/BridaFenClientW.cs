@@ -1,5 +1,6 @@
-// Stand-in for BridaFenClientW.dll (C++/CLI client of the audio service): the default render device is the
-// machine's own speaker ("NATIVE") and never changes; usage reports are appended to STANDIN_TRACE when it is set.
+// Stand-in for BridaFenClientW.dll (C++/CLI client of the audio service): the default render device is the type
+// named by STANDIN_RENDER_DEVICE ("NATIVE" built-in speaker, "JACK", "USB", "BTH"; default "NATIVE") and no change
+// of it is announced; usage reports are appended to STANDIN_TRACE when it is set.
 using System;
 using System.IO;
 
@@ -18,7 +19,8 @@ namespace BridaFenClientW
 
         public string GetInitRenderDeviceType()
         {
-            return "NATIVE";
+            string device = Environment.GetEnvironmentVariable("STANDIN_RENDER_DEVICE");
+            return string.IsNullOrEmpty(device) ? "NATIVE" : device;
         }
 
         public static string GetLocalMachineName()

@@ -1,6 +1,8 @@
 /* Stand-in for PriteRaTrans.dll, the sound features' link to the audio driver and the message center:
-   the machine supports the sound features (IsSupportBridaFen = 1), is not a China model and has a
-   headphone jack; the privacy statement link is STANDIN_PRIVACY_LINK (else "about:blank"). Messages
+   the machine's answers come from settings: sound feature support IsSupportBridaFen = STANDIN_SOUND_SUPPORT
+   (0 none, 1 full, other values the substitute feature set; default 1), China model IsSupportChina =
+   STANDIN_CHINA_MODEL (default 0), no headphone jack IsNoHeadphoneJack = STANDIN_NO_HEADPHONE_JACK
+   (default 0); the privacy statement link is STANDIN_PRIVACY_LINK (else "about:blank"). Messages
    sent with SendDataToSmartSound reach the callback registered in this process; the message center
    never asks to quit. Each call is appended to the file named by STANDIN_TRACE when that is set. */
 #include <stdarg.h>
@@ -17,9 +19,17 @@ static quit_callback quit;
 
 STANDIN_TRACE_FUNCTION("PriteRaTrans")
 
-int IsSupportBridaFen(void) { trace("IsSupportBridaFen() = 1"); return 1; }
-int IsSupportChina(void) { trace("IsSupportChina() = 0"); return 0; }
-int IsNoHeadphoneJack(void) { trace("IsNoHeadphoneJack() = 0"); return 0; }
+static int setting(const char *call, const char *name, int fallback)
+{
+    const char *v = getenv(name);
+    int value = v && *v ? atoi(v) : fallback;
+    trace("%s() = %d", call, value);
+    return value;
+}
+
+int IsSupportBridaFen(void) { return setting("IsSupportBridaFen", "STANDIN_SOUND_SUPPORT", 1); }
+int IsSupportChina(void) { return setting("IsSupportChina", "STANDIN_CHINA_MODEL", 0); }
+int IsNoHeadphoneJack(void) { return setting("IsNoHeadphoneJack", "STANDIN_NO_HEADPHONE_JACK", 0); }
 
 char *GetPrivacyStatementLink(void)
 {
