@@ -88,6 +88,17 @@ namespace FeatureModules.Tests
             Assert.Equal(expected, Regist.IsLocalCameraUsed());
         }
 
+        // The popup's toggles (CheckAlgoValid) wait for the camera service, which says it is up once the card has asked the driver.
+        [Fact]
+        public void AlgorithmIsValidOnceTheDriverAnswered()
+        {
+            Assert.False(Regist.IsAlgoValid());
+
+            Regist.GetCurrentCameraStatus();
+
+            Assert.True(Regist.IsAlgoValid());
+        }
+
         [Fact]
         public void BeautyPersonReportsStatusThroughHiEvent()
         {

@@ -1,7 +1,10 @@
 using System;
+using System.IO;
+using System.Reflection;
 using System.Xml;
 using Microsoft.Win32;
 using SmartSound.Common;
+using SmartSound.ViewModels;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -119,6 +122,81 @@ namespace SmartSound.Tests
             Assert.Equal(content.Replace("\n", Environment.NewLine), PriteRa.Common.CommonUtils.PrivacyContentStr);
             Assert.Equal(notice.Replace("\n", Environment.NewLine), PriteRa.Common.CommonUtils.PrivacyNoticeStr);
             Assert.Equal("Sound Sound {4} {5} {6}", PriteRa.Common.CommonUtils.PrivacyProtectStr);
+        }
+    }
+
+    public class HeadsetAutoSwitchTests : IDisposable
+    {
+        private const string HeadsetKey = @"Software\HWAudio\Headset";
+        private const string SoundKey = @"Software\Galvorio\PCManager\BridaFen";
+        private readonly string trace = Path.GetTempFileName();
+
+        public HeadsetAutoSwitchTests()
+        {
+            Environment.SetEnvironmentVariable("STANDIN_TRACE", trace);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("STANDIN_TRACE", null);
+            File.Delete(trace);
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(HeadsetKey, true))
+            {
+                key?.DeleteValue("HeadsetCapture", false);
+            }
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SoundKey, true))
+            {
+                foreach (string name in new[] { "BridaFenMicrophoneMainMode", "BridaFenMicrophoneIntelligentNR", "BridaFenMicrophoneMode" })
+                {
+                    key?.DeleteValue(name, false);
+                }
+            }
+        }
+
+        // The card's headset watcher calls OnRegChanged (the watcher thread itself needs advapi32, which Mono lacks).
+        [Theory]
+        [InlineData(1, 1)]
+        [InlineData(0, 2)]
+        public void HeadsetChangeReachesTheServiceWithoutThePopup(int headsetCapture, int microphoneMode)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(HeadsetKey))
+            {
+                key.SetValue("HeadsetCapture", headsetCapture, RegistryValueKind.DWord);
+            }
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(SoundKey))
+            {
+                key.SetValue("BridaFenMicrophoneMainMode", 0, RegistryValueKind.DWord);
+                key.SetValue("BridaFenMicrophoneIntelligentNR", 1, RegistryValueKind.DWord);
+            }
+            var card = new SmartSoundViewModel();
+
+            typeof(SmartSoundViewModel).GetMethod("OnRegChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(card, new object[] { null, EventArgs.Empty });
+
+            string calls = File.ReadAllText(trace);
+            Assert.Contains($"RpcClient.SetMicrophoneMode({microphoneMode}) = 0", calls);
+            Assert.Contains("RpcClient.RpcClientClose() = 0", calls);
+            Assert.False(RpcClient.IsInitialized);
+        }
+    }
+
+    public class SoundSupportTests : IDisposable
+    {
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("STANDIN_SOUND_SUPPORT", null);
+        }
+
+        [Theory]
+        [InlineData("0", false, false)]
+        [InlineData("1", true, true)]
+        [InlineData("2", true, false)]
+        public void DriverSupportStatusPicksTheFeatureSet(string support, bool feature, bool fullFeature)
+        {
+            Environment.SetEnvironmentVariable("STANDIN_SOUND_SUPPORT", support);
+
+            Assert.Equal(feature, PriteRa.Common.CommonUtils.GetBridaFenSupportStatus());
+            Assert.Equal(fullFeature, PriteRa.Common.CommonUtils.IsSupportHUAWEISOUND);
         }
     }
 }
