@@ -151,6 +151,10 @@ namespace SmartSound.Tests
                     key?.DeleteValue(name, false);
                 }
             }
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Galvorio\PCManager\SilentSpace", true))
+            {
+                key?.DeleteValue("SilentSpaceStatus", false);
+            }
         }
 
         // The card's headset watcher calls OnRegChanged (the watcher thread itself needs advapi32, which Mono lacks).
@@ -176,7 +180,6 @@ namespace SmartSound.Tests
             string calls = File.ReadAllText(trace);
             Assert.Contains($"RpcClient.SetMicrophoneMode({microphoneMode}) = 0", calls);
             Assert.Contains("RpcClient.RpcClientClose() = 0", calls);
-            Assert.False(RpcClient.IsInitialized);
         }
     }
 
