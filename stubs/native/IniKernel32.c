@@ -1,5 +1,6 @@
 /* Stand-in for kernel32.dll's INI-file calls (GetPrivateProfileString/Section, WritePrivateProfileString/Section)
-   and SetConsoleCtrlHandler, for IXBENIX_USBlib only (its dllmap): reads and writes real INI files, UTF-16 strings. */
+   and SetConsoleCtrlHandler: reads and writes real INI files. The W entry points (UTF-16 strings) serve IXBENIX_USBlib,
+   the A ones (Mono's Ansi strings, UTF-8) MonitorManageStart; each maps them in its own dllmap. */
 #include <ctype.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -53,10 +54,17 @@ static char *trim(char *s)
     return s;
 }
 
+static char *path_of_utf8(const char *file)
+{
+    char *p = file ? strdup(file) : NULL;
+    for (char *c = p; c && *c; c++) if (*c == '\\') *c = '/';
+    return p;
+}
+
 static char *path_of(const wchar *file)
 {
-    char *p = to_utf8(file);
-    for (char *c = p; c && *c; c++) if (*c == '\\') *c = '/';
+    char *u = to_utf8(file), *p = path_of_utf8(u);
+    free(u);
     return p;
 }
 
@@ -141,31 +149,46 @@ static Entry *find_entry(Section *s, const char *key)
     return NULL;
 }
 
+/* Copies UTF-8 text into buf at pos, as UTF-16 (wide) or as it is, at most max units; returns units written. */
+static int put_text(void *buf, int wide, int pos, int max, const char *s)
+{
+    int n = (int)strlen(s);
+    if (wide) return put_utf16(buf, pos, max, s);
+    if (n > max - pos) n = max - pos;
+    memcpy((char *)buf + pos, s, n);
+    return n;
+}
+
+static void put_nul(void *buf, int wide, int pos)
+{
+    if (wide) ((wchar *)buf)[pos] = 0;
+    else ((char *)buf)[pos] = 0;
+}
+
 /* Writes a list of strings, each ended by \0, and a final \0; cut short it returns size - 2. */
-static int put_list(wchar *buf, int size, char **items, int n)
+static int put_list(void *buf, int wide, int size, char **items, int n)
 {
     int pos = 0;
     if (size < 2) return 0;
     for (int i = 0; i < n; i++) {
         int len = (int)strlen(items[i]);
         if (pos + len + 1 > size - 1) {
-            pos += put_utf16(buf, pos, size - 2, items[i]);
-            buf[size - 2] = 0;
-            buf[size - 1] = 0;
+            pos += put_text(buf, wide, pos, size - 2, items[i]);
+            put_nul(buf, wide, size - 2);
+            put_nul(buf, wide, size - 1);
             return size - 2;
         }
-        pos += put_utf16(buf, pos, size - 1, items[i]);
-        buf[pos++] = 0;
+        pos += put_text(buf, wide, pos, size - 1, items[i]);
+        put_nul(buf, wide, pos++);
     }
-    buf[pos] = 0;
-    if (pos == 0 && size > 1) buf[1] = 0;
+    put_nul(buf, wide, pos);
+    if (pos == 0 && size > 1) put_nul(buf, wide, 1);
     return pos;
 }
 
-int GetPrivateProfileStringW(const wchar *section, const wchar *key, const wchar *def, wchar *buf, int size, const wchar *file)
+static int get_string(const char *sec, const char *k, const char *d, void *buf, int wide, int size, const char *path)
 {
     Ini ini = {0};
-    char *path = path_of(file), *sec = to_utf8(section), *k = to_utf8(key), *d = to_utf8(def);
     int ret = 0;
     load(&ini, path);
     if (!sec || !k) {
@@ -177,16 +200,31 @@ int GetPrivateProfileStringW(const wchar *section, const wchar *key, const wchar
         } else if (s) {
             for (int i = 0; i < s->n; i++) if (s->e[i].key) { items = realloc(items, sizeof(char *) * (n + 1)); items[n++] = s->e[i].key; }
         }
-        ret = put_list(buf, size, items, n);
+        ret = put_list(buf, wide, size, items, n);
         free(items);
     } else if (size > 0) {
         Entry *e = find_entry(find_section(&ini, sec), k);
         const char *v = e ? e->val : (d ? d : "");
-        ret = put_utf16(buf, 0, size - 1, v);
-        buf[ret] = 0;
+        ret = put_text(buf, wide, 0, size - 1, v);
+        put_nul(buf, wide, ret);
     }
     free_ini(&ini);
+    return ret;
+}
+
+int GetPrivateProfileStringW(const wchar *section, const wchar *key, const wchar *def, wchar *buf, int size, const wchar *file)
+{
+    char *path = path_of(file), *sec = to_utf8(section), *k = to_utf8(key), *d = to_utf8(def);
+    int ret = get_string(sec, k, d, buf, 1, size, path);
     free(path); free(sec); free(k); free(d);
+    return ret;
+}
+
+int GetPrivateProfileStringA(const char *section, const char *key, const char *def, char *buf, int size, const char *file)
+{
+    char *path = path_of_utf8(file);
+    int ret = get_string(section, key, def, buf, 0, size, path);
+    free(path);
     return ret;
 }
 
@@ -224,10 +262,9 @@ int GetPrivateProfileSectionW(const wchar *section, char *buf, int size, const w
     return ret;
 }
 
-int WritePrivateProfileStringW(const wchar *section, const wchar *key, const wchar *val, const wchar *file)
+static int write_string(const char *sec, const char *k, const char *v, const char *path)
 {
     Ini ini = {0};
-    char *path = path_of(file), *sec = to_utf8(section), *k = to_utf8(key), *v = to_utf8(val);
     int ret;
     load(&ini, path);
     Section *s = find_section(&ini, sec);
@@ -245,7 +282,22 @@ int WritePrivateProfileStringW(const wchar *section, const wchar *key, const wch
     }
     ret = save(&ini, path);
     free_ini(&ini);
+    return ret;
+}
+
+int WritePrivateProfileStringW(const wchar *section, const wchar *key, const wchar *val, const wchar *file)
+{
+    char *path = path_of(file), *sec = to_utf8(section), *k = to_utf8(key), *v = to_utf8(val);
+    int ret = write_string(sec, k, v, path);
     free(path); free(sec); free(k); free(v);
+    return ret;
+}
+
+int WritePrivateProfileStringA(const char *section, const char *key, const char *val, const char *file)
+{
+    char *path = path_of_utf8(file);
+    int ret = write_string(section, key, val, path);
+    free(path);
     return ret;
 }
 

@@ -2,12 +2,16 @@
    colour-field/gamut switching, colour temperature, user colour profiles) over the display: it keeps
    that state in memory for the process, so values set can be read back and modes switched to are the
    ones the display reports. When STANDIN_STATE names a file, the state is kept there, so it outlives
-   the process as the display's does. Return codes are the callers' ResultT (0 = RET_SUCCESS). Each call
+   the process as the display's does. User colour profiles are also recorded where the device library
+   keeps them and 009 reads them back: the user hive's registry key (see user_key_dir). Return codes are the callers' ResultT (0 = RET_SUCCESS). Each call
    is appended to the file named by STANDIN_TRACE when that is set. */
+#include <ctype.h>
 #include <stdarg.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <sys/stat.h>
+#include <unistd.h>
 #include "trace.h"
 
 enum { RET_SUCCESS = 0, RET_FALSE = 1, RET_NOT_INIT = 2, RET_REG_KEY_NOT_EXISTS = 4,
@@ -244,6 +248,113 @@ static int remove_user(const char *id)
     return RET_SUCCESS;
 }
 
+/* A profile's registry record: HKCU (GetUserRegHkey) SOFTWARE\Galvorio\LCDEnhancement\ColorField\UserDesign\<id>,
+   in the store Mono's Microsoft.Win32.Registry reads: $HOME/.mono/registry/CurrentUser/<key path, lower case>/values.xml. */
+static void user_key_dir(const char *id, char *dir, size_t len)
+{
+    const char *home = getenv("HOME");
+    int n = snprintf(dir, len, "%s/.mono/registry/CurrentUser/software/galvorio/lcdenhancement/colorfield/userdesign/", home ? home : ".");
+    snprintf(dir + n, len - n, "%s", id);
+    for (char *c = dir + n; *c; c++) *c = *c == '\\' ? '/' : tolower((unsigned char)*c);
+}
+
+static void xml_value(FILE *f, const char *name, const char *type, const char *text)
+{
+    fprintf(f, "<value name=\"%s\"\ntype=\"%s\">", name, type);
+    for (; *text; text++)
+        switch (*text) {
+        case '&': fputs("&amp;", f); break;
+        case '<': fputs("&lt;", f); break;
+        case '>': fputs("&gt;", f); break;
+        case '"': fputs("&quot;", f); break;
+        default: fputc(*text, f);
+        }
+    fputs("</value>\n", f);
+}
+
+/* A number as the reader parses it (invariant culture: a decimal point, no exponent for these values). */
+static const char *number(double v, char *buf, size_t len)
+{
+    snprintf(buf, len, "%.15g", v);
+    for (char *c = buf; *c; c++) if (*c == ',') *c = '.';
+    return buf;
+}
+
+static int write_user_record(const UsrDesignAttributeInfo *info)
+{
+    char dir[1024], path[1100], num[64];
+    FILE *f;
+    user_key_dir(info->id, dir, sizeof dir);
+    for (char *c = strchr(dir + 1, '/'); c; c = strchr(c + 1, '/')) { *c = 0; mkdir(dir, 0755); *c = '/'; }
+    mkdir(dir, 0755);
+    snprintf(path, sizeof path, "%s/values.xml", dir);
+    if (!(f = fopen(path, "w"))) return RET_FALSE;
+    fputs("<values>\n", f);
+    xml_value(f, "Id", "string", info->id);
+    xml_value(f, "ModeName", "string", info->modeName);
+    xml_value(f, "Description", "string", info->description);
+    xml_value(f, "Gammut", "int", number(info->gamut, num, sizeof num));
+    xml_value(f, "WhitePointMode", "int", number(info->whitePointMode, num, sizeof num));
+    xml_value(f, "WhitePointX", "string", number(info->whitePointX, num, sizeof num));
+    xml_value(f, "WhitePointY", "string", number(info->whitePointY, num, sizeof num));
+    xml_value(f, "WhitePointXStr", "string", info->whitePointXStr);
+    xml_value(f, "WhitePointYStr", "string", info->whitePointYStr);
+    xml_value(f, "GammaMode", "int", number(info->gammaMode, num, sizeof num));
+    xml_value(f, "Gamma", "string", number(info->gamma, num, sizeof num));
+    xml_value(f, "GammaStr", "string", info->gammaStr);
+    xml_value(f, "SerialNum", "string", number(info->SerialNum, num, sizeof num));
+    xml_value(f, "IccPath", "string", info->iccFilePath);
+    xml_value(f, "ThreeDLutPath", "string", info->threeDLUTFilePath);
+    xml_value(f, "GammaPath", "string", info->gammaLUTFilePath);
+    fputs("</values>\n", f);
+    fclose(f);
+    return RET_SUCCESS;
+}
+
+static int remove_user_record(const char *id)
+{
+    char dir[1024], path[1100];
+    user_key_dir(id, dir, sizeof dir);
+    snprintf(path, sizeof path, "%s/values.xml", dir);
+    unlink(path);
+    return rmdir(dir) == 0 ? RET_SUCCESS : RET_REG_KEY_NOT_EXISTS;
+}
+
+/* Rewrites only the record's SerialNum value (the record may have been written by Mono itself). */
+static int set_user_record_serial(const char *id, double serial)
+{
+    char dir[1024], path[1100], num[64], *text, *value, *start, *end;
+    long len;
+    FILE *f;
+    user_key_dir(id, dir, sizeof dir);
+    snprintf(path, sizeof path, "%s/values.xml", dir);
+    if (!(f = fopen(path, "r"))) return RET_REG_KEY_NOT_EXISTS;
+    fseek(f, 0, SEEK_END);
+    len = ftell(f);
+    rewind(f);
+    text = calloc(len + 1, 1);
+    len = (long)fread(text, 1, len, f);
+    fclose(f);
+    number(serial, num, sizeof num);
+    value = strstr(text, "name=\"SerialNum\"");
+    start = value ? strchr(value, '>') : NULL;
+    end = start ? strstr(start, "</value>") : NULL;
+    if (!(f = fopen(path, "w"))) { free(text); return RET_FALSE; }
+    if (end) {
+        fwrite(text, 1, start + 1 - text, f);
+        fputs(num, f);
+        fputs(end, f);
+    } else {
+        end = strstr(text, "</values>");
+        fwrite(text, 1, end ? end - text : len, f);
+        xml_value(f, "SerialNum", "string", num);
+        fputs("</values>\n", f);
+    }
+    fclose(f);
+    free(text);
+    return RET_SUCCESS;
+}
+
 int AddUsrDesignInfo(const UsrDesignAttributeInfo *info)
 {
     int ret = put_user(info, NULL);
@@ -254,13 +365,20 @@ int AddUsrDesignInfo(const UsrDesignAttributeInfo *info)
 int SaveUserSelfColor(const UsrDesignAttributeInfo *info)
 {
     int ret = put_user(info, NULL);
+    if (ret == RET_SUCCESS) ret = write_user_record(info);
     trace("SaveUserSelfColor(%s, %s) = %d", info->id, info->modeName, ret);
     return ret;
 }
 
+/* The profile id changes with an edit: the old record goes, the new one is written. */
 int EditUserColorField(const UsrDesignAttributeInfo *info, const char *id)
 {
-    int ret = find_user(id) ? (remove_user(id), put_user(info, NULL)) : RET_REG_KEY_NOT_EXISTS;
+    int ret = remove_user_record(id);
+    if (ret == RET_SUCCESS) {
+        remove_user(id);
+        ret = put_user(info, NULL);
+        if (ret == RET_SUCCESS) ret = write_user_record(info);
+    }
     trace("EditUserColorField(%s, %s) = %d", info->id, id, ret);
     return ret;
 }
@@ -274,7 +392,7 @@ int DeleteUserSelfColor(const char *id)
 
 int DeleteUserDesignReg(const UsrDesignAttributeInfo *info)
 {
-    int ret = remove_user(info->id);
+    int ret = remove_user_record(info->id);
     trace("DeleteUserDesignReg(%s) = %d", info->id, ret);
     return ret;
 }
@@ -282,9 +400,10 @@ int DeleteUserDesignReg(const UsrDesignAttributeInfo *info)
 int EditUserSerialNumReg(const UsrDesignAttributeInfo *info)
 {
     UsrDesignAttributeInfo *slot = find_user(info->id);
+    int ret = set_user_record_serial(info->id, info->SerialNum);
     if (slot) slot->SerialNum = info->SerialNum;
-    trace("EditUserSerialNumReg(%s, %g)", info->id, info->SerialNum);
-    return slot ? RET_SUCCESS : RET_REG_KEY_NOT_EXISTS;
+    trace("EditUserSerialNumReg(%s, %g) = %d", info->id, info->SerialNum, ret);
+    return ret;
 }
 
 int SetUserColorField(const char *id)
@@ -395,11 +514,12 @@ int Set3DColorTemperature(ColorTemperature3DInfo *info)
     return RET_SUCCESS;
 }
 
-/* Combines the requested temperature with eye protection when that is on. */
+/* Combines the requested temperature with eye protection when the request asks for it (its blue-light share
+   is GetColorBlueValue of the switch asked for); the stored status changes only after the switch is applied. */
 void Fusion(int feature, FeatureInfo *featureInfo, ColorTemperature3DInfo *fusionInfo)
 {
     *fusionInfo = featureInfo->fusionInfo;
-    if (st.eye_status_set && st.eye_status) {
+    if (featureInfo->fusionInfo.colorBlue != 0) {
         fusionInfo->r *= st.eye_r;
         fusionInfo->g *= st.eye_g;
         fusionInfo->b *= st.eye_b;

@@ -114,12 +114,69 @@ namespace LCDUtil.Tests
             var assembly = System.Reflection.Assembly.LoadFrom(typeof(LCDOpenAPI.EyeProtection).Assembly.Location);
             object eyeProtection = Activator.CreateInstance(assembly.GetType("LCDOpenAPI.EyeProtection"));
             Func<string, bool> call = name => (bool)eyeProtection.GetType().GetMethod(name).Invoke(eyeProtection, null);
+            string trace = Path.Combine(Path.GetDirectoryName(typeof(LCDUtilTests).Assembly.Location), "eye-trace.txt");
+            File.Delete(trace);
+            Environment.SetEnvironmentVariable("STANDIN_TRACE", trace);
+            try
+            {
+                Assert.True(call("IsSupportEyeProtection"));
+                Assert.True(call("OpenEyeProtection"));
+                Assert.True(call("IsEyeProtectionOpened"));
+                Assert.True(call("CloseEyeProtection"));
+                Assert.False(call("IsEyeProtectionOpened"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("STANDIN_TRACE", null);
+            }
 
-            Assert.True(call("IsSupportEyeProtection"));
-            Assert.True(call("OpenEyeProtection"));
-            Assert.True(call("IsEyeProtectionOpened"));
-            Assert.True(call("CloseEyeProtection"));
-            Assert.False(call("IsEyeProtectionOpened"));
+            // Open applies the requested colour with the eye-protect tint, close the same colour without it.
+            double[][] applied = File.ReadAllLines(trace).Where(l => l.StartsWith("OneControlApi.Set3DColorTemperature("))
+                .Select(l => l.Substring(l.IndexOf('(') + 1).Split(',').Take(3).Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray())
+                .ToArray();
+            GetEyeProtectRGB(out double r, out double g, out double b);
+            Assert.Equal(2, applied.Length);
+            Assert.NotEqual(applied[0], applied[1]);
+            Assert.Equal(new[] { applied[1][0] * r, applied[1][1] * g, applied[1][2] * b }.Select(v => Math.Round(v, 4)), applied[0].Select(v => Math.Round(v, 4)));
+        }
+
+        [Fact]
+        public void UserProfilesSavedEditedAndDeletedAreKeptInTheRegistry()
+        {
+            string root = @"SOFTWARE\Galvorio\LCDEnhancement\ColorField\UserDesign";
+            Registry.CurrentUser.DeleteSubKeyTree(root, false);
+            try
+            {
+                Assert.True(FeatureManager.IsSupportColorField());
+                foreach (string name in new[] { "Work", "Print", "Draft" })
+                {
+                    var profile = new UsrDesignInfoAll { modeName = name, gamut = GamutMode.GAMUT_P3, gamma = 2.2, whitePoint = new ColorPoint { x = 0.3127, y = 0.329 } };
+                    Assert.Equal(ResultT.RET_SUCCESS, UserDesign.Instance().SaveUserColorField(profile));
+                }
+                var edited = new UsrDesignInfoAll { modeName = "Photo", description = "edited", gamut = GamutMode.GAMUT_ADOBE, gamma = 2.4, whitePoint = new ColorPoint { x = 0.3127, y = 0.329 } };
+                Assert.Equal(ResultT.RET_SUCCESS, UserDesign.Instance().EditUserColorField(edited, "Work"));
+                Assert.Equal(ResultT.RET_SUCCESS, UserDesign.Instance().DeleteUserDesignInfo("Print"));
+
+                // What the next start reads back (FeatureManager.ParseUsrDesignModeByReg).
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(root))
+                {
+                    var records = key.GetSubKeyNames().Select(n => key.OpenSubKey(n)).ToDictionary(k => (string)k.GetValue("ModeName"));
+                    Assert.Equal(new[] { "Draft", "Photo" }, records.Keys.OrderBy(n => n));
+                    Assert.Equal(UserDesign.Instance().GetIdByModeName("Photo"), records["Photo"].GetValue("Id"));
+                    Assert.Equal("edited", records["Photo"].GetValue("Description"));
+                    Assert.Equal((int)GamutMode.GAMUT_ADOBE, records["Photo"].GetValue("Gammut"));
+                    Assert.Equal("2.4", records["Photo"].GetValue("Gamma"));
+                    // Work kept its place; Draft moved up into Print's.
+                    Assert.Equal(double.Parse((string)records["Photo"].GetValue("SerialNum")) + 1, double.Parse((string)records["Draft"].GetValue("SerialNum")));
+                }
+            }
+            finally
+            {
+                // Leaves FeatureManager's process-wide list as it was.
+                foreach (string name in new[] { "Work", "Print", "Draft", "Photo" })
+                    if (UserDesign.Instance().GetIdByModeName(name) != "") UserDesign.Instance().DeleteUserDesignInfo(name);
+                Registry.CurrentUser.DeleteSubKeyTree(root, false);
+            }
         }
 
         [Theory]
