@@ -158,6 +158,33 @@ namespace Programs.Tests
         }
 
         [Theory]
+        [InlineData("4", "SetColorDll.SetTemperatureForNvidia(1, 0.9, 0.8, 1, 0.5) = 1")]
+        [InlineData("0", "SetColorDll.SetColorAdjust(185, 255) = 1")]
+        [InlineData("1", "SetColorDll.SetTemperatureForAMD(1, 0.9, 0.8, 255, 0.5) = 0")]
+        public void MonitorManageStartRestoresALegacyDevicesColourFromSetColorIni(string displayType, string applied)
+        {
+            // The program's own folder, with StartCommUri (where SetColor.ini is) pointed at a scratch folder.
+            string dir = TempDir(), bin = Path.GetDirectoryName(typeof(ProgramsTests).Assembly.Location);
+            foreach (string file in Directory.GetFiles(bin, "*.so").Concat(Directory.GetFiles(bin, "LCDUtil.dll*")).Concat(Directory.GetFiles(bin, "MonitorManageStart.exe*")))
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            string config = Path.Combine(dir, "MonitorManageStart.exe.config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace(@"C:\ProgramData\Comms\RenveDex", dir));
+            File.WriteAllText(Path.Combine(dir, "SetColor.ini"), "[EYEPROTECT]\nEyeProtectValue=1\nIsEnableEyeProtect=1\n[BLUEPROTECT]\nCurrentBlueProtect=500\n" +
+                "[CIRCLE]\nR=1\nG=0.9\nB=0.8\n[TEMPERATURE]\nCurrentTemperatureSlider=100\n");
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "MonitorManageStart.exe") + "\"") { UseShellExecute = false, RedirectStandardError = true };
+            start.EnvironmentVariables["STANDIN_DEVICE_TYPE"] = "Other";
+            start.EnvironmentVariables["STANDIN_DISPLAY_TYPE"] = displayType;
+            start.EnvironmentVariables["STANDIN_TRACE"] = Path.Combine(dir, "trace.txt");
+            using (Process process = Process.Start(start))
+            {
+                process.StandardError.ReadToEnd();
+                Assert.True(process.WaitForExit(30000));
+            }
+
+            Assert.Contains(applied, File.ReadAllLines(Path.Combine(dir, "trace.txt")));
+        }
+
+        [Theory]
         [InlineData("zh-cn", "zh_CN")]
         [InlineData("zh-Hans-CN", "zh_HANS_CN")]
         [InlineData("ar-EG", "ar_SA")]
