@@ -381,11 +381,12 @@ namespace MelvaDor
             ushort vid_ushort = Convert.ToUInt16(vid_string, 16);
             DrariTra.USBHID.ushrVIDSelect = new ushort[2] { 0x222A, vid_ushort };
 
+            // Made before the device check, as LocalConnection does, so DisConnection has it after a failed enumeration.
+            USBConnectTool = new USBConnect_forTinyTool(iDev);
+
             if (DrariTra.USBHID.EnumDevice() == 0) return false;
 
             DrariTra.USBHID.NewMainDevInfoBuff();
-
-            USBConnectTool = new USBConnect_forTinyTool(iDev);
 
             // The monitor and the read thread are stopped, and 100 ms allowed to pass, before the
             // monitor is reopened. This keeps the old reader from consuming data meant for the new

@@ -38,6 +38,41 @@ namespace MelvaDor.Tests
             Assert.Equal(device.FirmwareVersion.Select(x => (int)x), version);
         }
 
+        [Fact]
+        public void ApiConnectsReadsThePanelAndSwitchesTouch()
+        {
+            SubFunc.SetConsoleCtrl(false, "", false);
+
+            Assert.True(API.API_ShowICInfo());
+            Assert.Equal(1, GBV.Firmware_M[0].iIC_Counts);
+            Assert.Equal(new[] { 18, 32 }, new[] { GBV.CDC_M[0].iAA_RawData_X, GBV.CDC_M[0].iAA_RawData_Y });
+            Assert.Contains("Master : AP_MODE", GBV.TPConsole_M[0].strInforMessage);
+            Assert.True(API.API_Disable_Touch());
+            Assert.True(API.API_Enable_Touch());
+        }
+
+        [Fact]
+        public void ApiSwitchModeIsSetAndReadBack()
+        {
+            SubFunc.SetConsoleCtrl(false, "", false);
+            int mode = -1;
+
+            Assert.True(API.API_SetSwitchMode(2));
+            Assert.True(API.API_GetSwitchMode(ref mode));
+            Assert.Equal(2, mode);
+            Assert.False(API.API_SetSwitchMode(3));
+        }
+
+        [Fact]
+        public void ApiCommandWithoutDeviceFails()
+        {
+            Environment.SetEnvironmentVariable("TOUCH_STANDIN", null);
+            MainForm.USBConnectTool = null;   // as in a process that has not connected yet
+            SubFunc.SetConsoleCtrl(false, "", false);
+
+            Assert.False(API.API_CmdCtrl("0x03,0xA3,0x01,0x08,0x40"));
+        }
+
         private class RecordingPort : USBHID.IHidPort
         {
             public readonly List<byte[]> Written = new List<byte[]>();

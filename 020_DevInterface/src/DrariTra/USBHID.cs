@@ -72,6 +72,10 @@ namespace DrariTra
         public static List<USB_DevInfo> lsMain_USBDevInfo = new List<USB_DevInfo>();
         private static List<USB_DevInfo> lsNew_USBDevInfo = new List<USB_DevInfo>();
         private static readonly object objLock = new object();
+        private static TouchControllerStandIn standIn;
+        // Reports the read monitor has handed on (counted when it comes back for the next one).
+        private int iHandedOn;
+        private bool bLastRead;
 
         #region Enumeration
         public static int EnumDevice()
@@ -88,7 +92,8 @@ namespace DrariTra
             }
             if (Environment.GetEnvironmentVariable("TOUCH_STANDIN") == "1")
             {
-                found.Add(NewDevInfo(lsMain_USBDevInfo.Select(x => x.Port).OfType<TouchControllerStandIn>().FirstOrDefault() ?? new TouchControllerStandIn()));
+                // One device for the process: it keeps its state across disconnects, as a plugged-in controller does.
+                found.Add(NewDevInfo(standIn ?? (standIn = new TouchControllerStandIn())));
             }
             lock (objLock)
             {
@@ -183,10 +188,23 @@ namespace DrariTra
             return iDev < list.Count ? list[iDev].Port : null;
         }
 
+        /// <summary>
+        /// bWaitDone: the caller reads the answer right after the call (Consolefm); a packet that asks for one
+        /// (read length, byte 3) waits until the read monitor has handed the next report on, at most a second.
+        /// </summary>
         public bool USB_WriteData(int iDev, IntPtr hDev, byte[] OutBuffer, bool bWaitDone)
         {
             var port = PortOf(iDev);
-            return port != null && port.Write(OutBuffer);
+            int before = iHandedOn;
+            if (port == null || !port.Write(OutBuffer))
+            {
+                return false;
+            }
+            if (bWaitDone && OutBuffer.Length > 3 && OutBuffer[3] != 0)
+            {
+                SpinWait.SpinUntil(() => iHandedOn > before, 1000);
+            }
+            return true;
         }
 
         public bool Get_Feature(int iDev, IntPtr hDev, ref byte[] InBuffer)
@@ -202,13 +220,17 @@ namespace DrariTra
 
         public bool Thread_ReadData(int iDev, ref byte[] InBuffer)
         {
+            if (bLastRead)
+            {
+                Interlocked.Increment(ref iHandedOn);
+            }
             var port = PortOf(iDev);
             if (port == null)
             {
                 Thread.Sleep(10);
-                return false;
+                return bLastRead = false;
             }
-            return port.Read(InBuffer);
+            return bLastRead = port.Read(InBuffer);
         }
 
         public void Open_USBMonitor(int iDev)
