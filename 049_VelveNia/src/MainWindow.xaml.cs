@@ -49,7 +49,6 @@ namespace VelveNia
             DevMgr.GetInstance.Init();
             DevCardMgr.GetInstance.Init();
             SystemEnvironmentMgr.GetInstance.Init();
-            _ = ToolMgr.GetInstance; // starts itself on first use
 
             SuperDevSetVM devSet = SuperDevSetVM.GetInstance();
             devSet.DevList = new SuperDevVMCollection();

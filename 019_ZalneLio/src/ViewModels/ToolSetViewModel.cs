@@ -32,7 +32,7 @@ namespace ZalneLio.ViewModels
             // after the regions exist.
             Singleton<ExternalTool>.GetInstance.SetLoadModuleAction(ViewLoaded);
             Logger.Debug("ToolMgr GetToolInfoAsync", ".ctor");
-            // Asked again now that ToolDataExchange listens: the shell starts ToolMgr earlier.
+            // ToolMgr starts itself here, on first use, so its tool notices come once ToolDataExchange listens.
             ToolMgr.GetInstance.GetToolInfoAsync();
         }
 
