@@ -5,7 +5,6 @@
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
-#include <time.h>
 #include "utf16.h"
 
 typedef struct { const uint16_t *dllpath; const uint16_t *driverName; } QueryPara;
@@ -75,16 +74,7 @@ void ReplyQueryResult(const uint16_t *driverVersion)
     free(text);
 }
 
-void Log(int level, const uint16_t *message)
-{
-    static const char *names[] = { "DEBUG", "INFO", "WARN", "ERROR" };
-    char stamp[32];
-    time_t now = time(NULL);
-    strftime(stamp, sizeof stamp, "%Y-%m-%d %H:%M:%S", localtime(&now));
-    char *text = utf16_to_utf8(message);
-    fprintf(stderr, "%s %s %s\n", stamp, level >= 0 && level < 4 ? names[level] : "LOG", text);
-    free(text);
-}
+void Log(int level, const uint16_t *message) { log_utf16(level, message); }
 
 void StopLogger(void)
 {

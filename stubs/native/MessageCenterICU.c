@@ -110,15 +110,7 @@ uint8_t GetMultiVarStrForDotnet(const uint16_t *localStr, const int *nums, int n
     buf_t out = { NULL, 0, 0 };
     put(&out, "", 0);
     int ok = format(&out, pattern, pattern + strlen(pattern), nums, numsLength, -1);
-    if (ok && value && length > 1) {
-        uint16_t *w = utf8_to_utf16(out.s);
-        size_t n = 0, max = (size_t)length / 2 - 1;
-        while (w[n]) n++;
-        if (n > max) n = max;
-        memset(value, 0, (size_t)length);
-        memcpy(value, w, n * 2);
-        free(w);
-    }
+    if (ok && value && length > 1) utf8_to_utf16_buffer(value, length, out.s);
     free(out.s);
     free(pattern);
     return ok && value && length > 1;

@@ -389,13 +389,7 @@ uint8_t IsSupportPhone(void)
 uint8_t GetPrivacyStatementLink(uint8_t *url, int urlLen)
 {
     const char *link = getenv("MSGCENTER_PRIVACY_URL");
-    uint16_t *w = utf8_to_utf16(link ? link : "");
-    size_t n = 0, max = urlLen > 1 ? (size_t)urlLen / 2 - 1 : 0;
-    while (w[n]) n++;
-    if (n > max) n = max;
-    memset(url, 0, (size_t)urlLen);
-    memcpy(url, w, n * 2);
-    free(w);
+    utf8_to_utf16_buffer(url, urlLen, link ? link : "");
     return link != NULL;
 }
 
@@ -528,13 +522,7 @@ uint8_t GetCurUserRegistValue(const uint16_t *path, const uint16_t *item, uint8_
     if (i < 0 || length < 2) return 0;
     char text[16];
     snprintf(text, sizeof text, "%d", setting_values[i]);
-    uint16_t *w = utf8_to_utf16(text);
-    size_t n = 0, max = (size_t)length / 2 - 1;
-    while (w[n]) n++;
-    if (n > max) n = max;
-    memset(value, 0, (size_t)length);
-    memcpy(value, w, n * 2);
-    free(w);
+    utf8_to_utf16_buffer(value, length, text);
     return 1;
 }
 

@@ -60,19 +60,6 @@ __attribute__((constructor)) static void load_state(void)
     fclose(f);
 }
 
-/* UTF-16 into the caller's byte buffer of length bytes, NUL-terminated. */
-static void put_utf16(uint8_t *value, int length, const char *text)
-{
-    uint16_t *w = utf8_to_utf16(text);
-    size_t n = 0;
-    while (w[n]) n++;
-    size_t max = length > 1 ? (size_t)length / 2 - 1 : 0;
-    if (n > max) n = max;
-    memset(value, 0, (size_t)length);
-    memcpy(value, w, n * 2);
-    free(w);
-}
-
 /* ---- message centre, phone and settings ---- */
 
 void RegisterWndCloseCallback(callback_t cb) { wnd_close = cb; }
@@ -102,7 +89,7 @@ int GetScreenshotSavePath(uint8_t *value, int length)
 {
     const char *path = getenv("WELOOK_SAVE_PATH");
     if (!path || !*path) return 0;
-    put_utf16(value, length, path);
+    utf8_to_utf16_buffer(value, length, path);
     return 1;
 }
 
@@ -111,7 +98,7 @@ int GetDefaultPath(uint8_t *value, int length)
     char path[1024];
     const char *home = getenv("HOME");
     snprintf(path, sizeof path, "%s/Videos", home ? home : "/tmp");
-    put_utf16(value, length, path);
+    utf8_to_utf16_buffer(value, length, path);
     return 1;
 }
 

@@ -1,10 +1,12 @@
 /* Helpers shared by the native stand-ins: Mono marshals LPWStr (and CharSet.Unicode strings) as UTF-16 on
-   Linux too, so the stand-ins convert between UTF-16 and UTF-8. */
+   Linux too, so the stand-ins convert between UTF-16 and UTF-8, fill callers' UTF-16 buffers and log UTF-16 text. */
 #ifndef STANDIN_UTF16_H
 #define STANDIN_UTF16_H
 #include <stdint.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <time.h>
 
 /* UTF-16 (NUL-terminated) to a malloc'd UTF-8 string. */
 static inline char *utf16_to_utf8(const uint16_t *s)
@@ -42,5 +44,30 @@ static inline uint16_t *utf8_to_utf16(const char *s)
     }
     out[o] = 0;
     return out;
+}
+
+/* UTF-8 text into the caller's byte buffer of length bytes as UTF-16, cut to fit, NUL-terminated. */
+static inline void utf8_to_utf16_buffer(void *value, int length, const char *text)
+{
+    uint16_t *w = utf8_to_utf16(text);
+    size_t n = 0;
+    while (w[n]) n++;
+    size_t max = length > 1 ? (size_t)length / 2 - 1 : 0;
+    if (n > max) n = max;
+    memset(value, 0, (size_t)length);
+    memcpy(value, w, n * 2);
+    free(w);
+}
+
+/* One "<time> <LEVEL> <message>" line to stderr, for the stand-ins of the product's log writers. */
+static inline void log_utf16(int level, const uint16_t *message)
+{
+    static const char *names[] = { "DEBUG", "INFO", "WARN", "ERROR" };
+    char stamp[32];
+    time_t now = time(NULL);
+    strftime(stamp, sizeof stamp, "%Y-%m-%d %H:%M:%S", localtime(&now));
+    char *text = utf16_to_utf8(message);
+    fprintf(stderr, "%s %s %s\n", stamp, level >= 0 && level < 4 ? names[level] : "LOG", text);
+    free(text);
 }
 #endif
