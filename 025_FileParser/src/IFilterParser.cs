@@ -117,10 +117,11 @@ namespace FileParser
 
     public class IFilterParser
     {
+        // ppIUnk is [In, Out] as ref means on .NET: Mono hands an interface back through a by-ref parameter only when it is marked [Out].
         [DllImport("query.dll", CharSet = CharSet.Unicode)]
         private static extern int LoadIFilter(string pwcsPath,
             [MarshalAs(UnmanagedType.IUnknown)] object pUnkOuter,
-            ref IFilter ppIUnk);
+            [In, Out] ref IFilter ppIUnk);
 
         [DllImport("LibDFSSearch.dll")]
         public static extern bool IsGaokun();
