@@ -75,6 +75,8 @@ namespace VelveNia
 
             ShellBootstrapper bootstrapper = new ShellBootstrapper(this);
             bootstrapper.Run();
+            // The cards subscribe when their regions load, after this handler; the first show was published before that.
+            Dispatcher.InvokeAsync(() => Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.GetEvent<FeatureCardVisibleEvent>().Publish(new FeatureCardVisibleEventStruct { featureId = "MainWindow", isVisible = IsVisible }), System.Windows.Threading.DispatcherPriority.Loaded);
             toolSetView.DataContext = bootstrapper.Container.Resolve<ToolSetViewModel>();
             if (toolSetView.IsLoaded)
             {
