@@ -314,6 +314,7 @@ static int write_user_record(const UsrDesignAttributeInfo *info)
 static int remove_user_record(const char *id)
 {
     char dir[1024], path[1100];
+    if (!*id) return RET_REG_KEY_NOT_EXISTS;
     user_key_dir(id, dir, sizeof dir);
     snprintf(path, sizeof path, "%s/values.xml", dir);
     unlink(path);
@@ -406,14 +407,32 @@ int EditUserSerialNumReg(const UsrDesignAttributeInfo *info)
     return ret;
 }
 
+/* The profile switched to is recorded by its mode name as the UserDesign key's own CurrentUsrMode value. */
+static int write_current_user_mode(const char *modeName)
+{
+    char dir[1024], path[1100];
+    FILE *f;
+    user_key_dir("", dir, sizeof dir);
+    snprintf(path, sizeof path, "%svalues.xml", dir);
+    if (!(f = fopen(path, "w"))) return RET_FALSE;
+    fputs("<values>\n", f);
+    xml_value(f, "CurrentUsrMode", "string", modeName);
+    fputs("</values>\n", f);
+    fclose(f);
+    return RET_SUCCESS;
+}
+
 int SetUserColorField(const char *id)
 {
+    UsrDesignAttributeInfo *user = find_user(id);
+    int ret;
     if (!st.inited) return RET_NOT_INIT;
-    if (!find_user(id)) { trace("SetUserColorField(%s) = %d", id, RET_INVLIDE_PARAMS); return RET_INVLIDE_PARAMS; }
+    if (!user) { trace("SetUserColorField(%s) = %d", id, RET_INVLIDE_PARAMS); return RET_INVLIDE_PARAMS; }
     snprintf(st.display_user_id, sizeof st.display_user_id, "%s", id);
     st.display_mode = MODE_USRDESIGN;
-    trace("SetUserColorField(%s) = 0", id);
-    return RET_SUCCESS;
+    ret = write_current_user_mode(user->modeName);
+    trace("SetUserColorField(%s) = %d", id, ret);
+    return ret;
 }
 
 /* White-point fine tuning, stored per mode and user-mode id. */

@@ -179,6 +179,60 @@ namespace LCDUtil.Tests
             }
         }
 
+        [Fact]
+        public void UserProfilesKeepTheirOwnWhitePointTuneAcrossARestart()
+        {
+            string root = @"SOFTWARE\Galvorio\LCDEnhancement\ColorField\UserDesign";
+            Registry.CurrentUser.DeleteSubKeyTree(root, false);
+            try
+            {
+                Assert.True(FeatureManager.IsSupportColorField());
+                Assert.Equal(ResultT.RET_SUCCESS, FunctionApi.Init());
+                foreach (var (name, r, b) in new[] { ("Print", 0.9, 0.8), ("Office", 1.0, 0.95) })
+                {
+                    var profile = new UsrDesignInfoAll { modeName = name, gamut = GamutMode.GAMUT_P3, gamma = 2.2, whitePoint = new ColorPoint { x = 0.3127, y = 0.329 } };
+                    Assert.Equal(ResultT.RET_SUCCESS, UserDesign.Instance().SaveUserColorField(profile));
+                    Assert.Equal(ResultT.RET_SUCCESS, UserDesign.Instance().ColorFieldSwitch(name));
+                    var tune = new WhitePointFineTueValue { r = r, g = 1, b = b };
+                    Assert.Equal(ResultT.RET_SUCCESS, WhitePointFineTue.Instance().SaveWhitePointFineTueValue(ref tune));
+                }
+                var unknown = new UsrDesignInfoAll { modeName = "Nothing", gamut = GamutMode.GAMUT_P3, gamma = 2.0, whitePoint = new ColorPoint { x = 0.3127, y = 0.329 } };
+                Assert.Equal(ResultT.RET_REG_KEY_NOT_EXISTS, UserDesign.Instance().EditUserColorField(unknown, "Nothing"));
+
+                AppDomain restart = AppDomain.CreateDomain("restart", null, AppDomain.CurrentDomain.SetupInformation);
+                restart.DoCallBack(ReadTunesAtNextStart);
+                string[] seen = (string[])restart.GetData("tunes");
+                AppDomain.Unload(restart);
+
+                // Profiles, then the current profile's tune as found, then each profile's after switching to it.
+                Assert.Equal(new[] { "Print,Office", "Office 0 1 1 0.95", "Print 0 0.9 1 0.8", "Office 0 1 1 0.95" }, seen);
+            }
+            finally
+            {
+                foreach (string name in new[] { "Print", "Office" })
+                    if (UserDesign.Instance().GetIdByModeName(name) != "") UserDesign.Instance().DeleteUserDesignInfo(name);
+                FunctionApi.Fini();
+                Registry.CurrentUser.DeleteSubKeyTree(root, false);
+            }
+        }
+
+        // A new start of the program: 009's lists and singletons and Mono's registry read afresh, the display as it was left.
+        private static void ReadTunesAtNextStart()
+        {
+            FeatureManager.IsSupportColorField();
+            List<UsrDesignInfoAll> modes = null;
+            FeatureManager.GetUsrDesignModeList(ref modes);
+            var seen = new List<string> { string.Join(",", modes.Select(m => m.modeName)) };
+            foreach (string name in new[] { null, "Print", "Office" })
+            {
+                if (name != null) UserDesign.Instance().ColorFieldSwitch(name);
+                var tune = new WhitePointFineTueValue();
+                int ret = (int)WhitePointFineTue.Instance().GetWhitePointFineTueValue(ref tune);
+                seen.Add(FormattableString.Invariant($"{UserDesign.Instance().GetCurrentUsrMode()} {ret} {tune.r} {tune.g} {tune.b}"));
+            }
+            AppDomain.CurrentDomain.SetData("tunes", seen.ToArray());
+        }
+
         [Theory]
         [InlineData("1.0 0.95 0.9 100 0.82", "1", "OneControlApi.Set3DColorTemperature(1, 0.95, 0.9, 100, 0.82)", true)]
         [InlineData("1.0 0,95 0.9 100 0.82", "1", "OneControlApi.Init()", false)]
