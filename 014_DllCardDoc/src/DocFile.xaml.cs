@@ -16,6 +16,21 @@ namespace DllCardDoc
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The window's item template makes one view per document and hands it the document as its
+        /// DataContext: show its file name and the icon for its type and place (phone or PC).
+        /// </summary>
+        private void DocDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            DocMessage doc = DataContext as DocMessage;
+            if (doc == null)
+            {
+                return;
+            }
+            txtContent.Text = System.IO.Path.GetFileName(doc.FilePath);
+            imageFile.Source = CommonTools.GetFileIcon(doc.FilePath, (uint)doc.Progress);
+        }
+
         private void CloseActionCompleted(object sender, EventArgs e)
         {
             DocVM.GetInstance().SetUIReply(ConstDefine.DOC_REPLY_EVENT.DOC_REPLY_EVENT_IGNORE, (DataContext as DocMessage).Index.ToString());

@@ -18,6 +18,7 @@ namespace NS_CardContainer
         public static void Main()
         {
             App app = new App() { ShutdownMode = ShutdownMode.OnMainWindowClose };
+            app.Resources.MergedDictionaries.Add((ResourceDictionary)LoadComponent(new Uri("Xaml/en_US.xaml", UriKind.Relative)));
             // The documents and clipboard cards (014, 048) come only when the host reports a phone link.
             app.Properties["is_support_phone"] = IsSupportPhone() ? "on" : "off";
             CardContainer container = new CardContainer();

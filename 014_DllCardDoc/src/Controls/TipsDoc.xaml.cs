@@ -64,6 +64,21 @@ namespace DllCardDoc.Controls
             this.Dispatcher.BeginInvoke(action);
         }
 
+        /// <summary>
+        /// The list's item template makes one view per document and hands it the document as its
+        /// DataContext: show its file name and the icon for its type and place (phone or PC).
+        /// </summary>
+        private void DocDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            Model.DocMessage doc = this.DataContext as Model.DocMessage;
+            if (doc == null)
+            {
+                return;
+            }
+            this.txtContent.Text = System.IO.Path.GetFileName(doc.FilePath);
+            this.imageFile.Source = Common.CommonTools.GetFileIcon(doc.FilePath, (uint)doc.Progress);
+        }
+
         private void CloseAction_Completed(object sender, EventArgs e)
         {
             DocVM.GetInstance().SetUIReply(ConstDefine.DOC_REPLY_EVENT.DOC_REPLY_EVENT_IGNORE, (this.DataContext as Model.DocMessage).Index.ToString());
