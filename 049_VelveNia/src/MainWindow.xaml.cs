@@ -35,7 +35,12 @@ namespace VelveNia
         {
             InitializeComponent();
             IsVisibleChanged += (sender, e) => DevFindManager.GetInstance().RefreshRef(new System.Collections.Generic.KeyValuePair<string, bool>("mainWindow", IsVisible));
-            IsVisibleChanged += (sender, e) => Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.GetEvent<FeatureCardVisibleEvent>().Publish(new FeatureCardVisibleEventStruct
+            IsVisibleChanged += (sender, e) => PublishVisible();
+        }
+
+        private void PublishVisible()
+        {
+            Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.GetEvent<FeatureCardVisibleEvent>().Publish(new FeatureCardVisibleEventStruct
             {
                 featureId = "MainWindow",
                 isVisible = IsVisible
@@ -76,7 +81,7 @@ namespace VelveNia
             ShellBootstrapper bootstrapper = new ShellBootstrapper(this);
             bootstrapper.Run();
             // The cards subscribe when their regions load, after this handler; the first show was published before that.
-            Dispatcher.InvokeAsync(() => Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.GetEvent<FeatureCardVisibleEvent>().Publish(new FeatureCardVisibleEventStruct { featureId = "MainWindow", isVisible = IsVisible }), System.Windows.Threading.DispatcherPriority.Loaded);
+            Dispatcher.InvokeAsync(PublishVisible, System.Windows.Threading.DispatcherPriority.Loaded);
             toolSetView.DataContext = bootstrapper.Container.Resolve<ToolSetViewModel>();
             if (toolSetView.IsLoaded)
             {
