@@ -363,10 +363,28 @@ int AddUsrDesignInfo(const UsrDesignAttributeInfo *info)
     return ret;
 }
 
+/* The profile switched to, saved or edited is the one the display shows, recorded by its mode name as the UserDesign key's own CurrentUsrMode value. */
+static int make_current_user(const UsrDesignAttributeInfo *user)
+{
+    char dir[1024], path[1100];
+    FILE *f;
+    snprintf(st.display_user_id, sizeof st.display_user_id, "%s", user->id);
+    st.display_mode = MODE_USRDESIGN;
+    user_key_dir("", dir, sizeof dir);
+    snprintf(path, sizeof path, "%svalues.xml", dir);
+    if (!(f = fopen(path, "w"))) return RET_FALSE;
+    fputs("<values>\n", f);
+    xml_value(f, "CurrentUsrMode", "string", user->modeName);
+    fputs("</values>\n", f);
+    fclose(f);
+    return RET_SUCCESS;
+}
+
 int SaveUserSelfColor(const UsrDesignAttributeInfo *info)
 {
     int ret = put_user(info, NULL);
     if (ret == RET_SUCCESS) ret = write_user_record(info);
+    if (ret == RET_SUCCESS) ret = make_current_user(info);
     trace("SaveUserSelfColor(%s, %s) = %d", info->id, info->modeName, ret);
     return ret;
 }
@@ -379,6 +397,7 @@ int EditUserColorField(const UsrDesignAttributeInfo *info, const char *id)
         remove_user(id);
         ret = put_user(info, NULL);
         if (ret == RET_SUCCESS) ret = write_user_record(info);
+        if (ret == RET_SUCCESS) ret = make_current_user(info);
     }
     trace("EditUserColorField(%s, %s) = %d", info->id, id, ret);
     return ret;
@@ -407,30 +426,13 @@ int EditUserSerialNumReg(const UsrDesignAttributeInfo *info)
     return ret;
 }
 
-/* The profile switched to is recorded by its mode name as the UserDesign key's own CurrentUsrMode value. */
-static int write_current_user_mode(const char *modeName)
-{
-    char dir[1024], path[1100];
-    FILE *f;
-    user_key_dir("", dir, sizeof dir);
-    snprintf(path, sizeof path, "%svalues.xml", dir);
-    if (!(f = fopen(path, "w"))) return RET_FALSE;
-    fputs("<values>\n", f);
-    xml_value(f, "CurrentUsrMode", "string", modeName);
-    fputs("</values>\n", f);
-    fclose(f);
-    return RET_SUCCESS;
-}
-
 int SetUserColorField(const char *id)
 {
     UsrDesignAttributeInfo *user = find_user(id);
     int ret;
     if (!st.inited) return RET_NOT_INIT;
     if (!user) { trace("SetUserColorField(%s) = %d", id, RET_INVLIDE_PARAMS); return RET_INVLIDE_PARAMS; }
-    snprintf(st.display_user_id, sizeof st.display_user_id, "%s", id);
-    st.display_mode = MODE_USRDESIGN;
-    ret = write_current_user_mode(user->modeName);
+    ret = make_current_user(user);
     trace("SetUserColorField(%s) = %d", id, ret);
     return ret;
 }

@@ -188,28 +188,31 @@ namespace LCDUtil.Tests
             {
                 Assert.True(FeatureManager.IsSupportColorField());
                 Assert.Equal(ResultT.RET_SUCCESS, FunctionApi.Init());
-                foreach (var (name, r, b) in new[] { ("Print", 0.9, 0.8), ("Office", 1.0, 0.95) })
+                // Print is switched to before its tune, Office is tuned straight after its save, then
+                // Office, still current, is renamed Noon and tuned straight after the edit.
+                foreach (var (name, r, b, edited) in new[] { ("Print", 0.9, 0.8, ""), ("Office", 1.0, 0.95, ""), ("Noon", 0.7, 0.6, "Office") })
                 {
                     var profile = new UsrDesignInfoAll { modeName = name, gamut = GamutMode.GAMUT_P3, gamma = 2.2, whitePoint = new ColorPoint { x = 0.3127, y = 0.329 } };
-                    Assert.Equal(ResultT.RET_SUCCESS, UserDesign.Instance().SaveUserColorField(profile));
-                    Assert.Equal(ResultT.RET_SUCCESS, UserDesign.Instance().ColorFieldSwitch(name));
+                    Assert.Equal(ResultT.RET_SUCCESS, edited != "" ? UserDesign.Instance().EditUserColorField(profile, edited) : UserDesign.Instance().SaveUserColorField(profile));
+                    if (name == "Print") Assert.Equal(ResultT.RET_SUCCESS, UserDesign.Instance().ColorFieldSwitch(name));
                     var tune = new WhitePointFineTueValue { r = r, g = 1, b = b };
                     Assert.Equal(ResultT.RET_SUCCESS, WhitePointFineTue.Instance().SaveWhitePointFineTueValue(ref tune));
                 }
                 var unknown = new UsrDesignInfoAll { modeName = "Nothing", gamut = GamutMode.GAMUT_P3, gamma = 2.0, whitePoint = new ColorPoint { x = 0.3127, y = 0.329 } };
                 Assert.Equal(ResultT.RET_REG_KEY_NOT_EXISTS, UserDesign.Instance().EditUserColorField(unknown, "Nothing"));
+                Assert.Equal(ResultT.RET_FALSE, UserDesign.Instance().DeleteUserDesignInfo("Nothing"));
 
                 AppDomain restart = AppDomain.CreateDomain("restart", null, AppDomain.CurrentDomain.SetupInformation);
                 restart.DoCallBack(ReadTunesAtNextStart);
                 string[] seen = (string[])restart.GetData("tunes");
                 AppDomain.Unload(restart);
 
-                // Profiles, then the current profile's tune as found, then each profile's after switching to it.
-                Assert.Equal(new[] { "Print,Office", "Office 0 1 1 0.95", "Print 0 0.9 1 0.8", "Office 0 1 1 0.95" }, seen);
+                // Profiles with their serial numbers, then the current profile's tune as found, then each profile's after switching to it.
+                Assert.Equal(new[] { "Print 1,Noon 2", "Noon 0 0.7 1 0.6", "Print 0 0.9 1 0.8", "Noon 0 0.7 1 0.6" }, seen);
             }
             finally
             {
-                foreach (string name in new[] { "Print", "Office" })
+                foreach (string name in new[] { "Print", "Office", "Noon" })
                     if (UserDesign.Instance().GetIdByModeName(name) != "") UserDesign.Instance().DeleteUserDesignInfo(name);
                 FunctionApi.Fini();
                 Registry.CurrentUser.DeleteSubKeyTree(root, false);
@@ -222,8 +225,8 @@ namespace LCDUtil.Tests
             FeatureManager.IsSupportColorField();
             List<UsrDesignInfoAll> modes = null;
             FeatureManager.GetUsrDesignModeList(ref modes);
-            var seen = new List<string> { string.Join(",", modes.Select(m => m.modeName)) };
-            foreach (string name in new[] { null, "Print", "Office" })
+            var seen = new List<string> { string.Join(",", modes.Select(m => FormattableString.Invariant($"{m.modeName} {m.SerialNum}"))) };
+            foreach (string name in new[] { null, "Print", "Noon" })
             {
                 if (name != null) UserDesign.Instance().ColorFieldSwitch(name);
                 var tune = new WhitePointFineTueValue();

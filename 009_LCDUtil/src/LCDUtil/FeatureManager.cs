@@ -676,10 +676,12 @@ namespace LCDUtil
         {
             ResultT retValue = ResultT.RET_FALSE;
 
-            // With no match, index is -1, so every element takes the i > index branch and has its
-            // serial decreased and written back, and RemoveAt(-1) then throws
-            // ArgumentOutOfRangeException.
+            // With no match there is nothing to delete or renumber: the failure value is returned.
             int index = usrDesignModeList.FindIndex(x => x.id.Equals(id));
+            if (index < 0)
+            {
+                return retValue;
+            }
 
             UsrDesignInfoAll currentMode = usrDesignModeList.Find(x => x.id.Equals(id));
             UsrDesignInfoAll tempMode = new UsrDesignInfoAll();
