@@ -60,6 +60,10 @@ namespace VelveNia.Views.DeviceControls
             CommonTools.ReadReg("VelveNia", "snipperSelection", "snipperSelection", out selectedSnipperType);
             Logger.Debug("SetSnipperSelectedColor " + selectedSnipperType, "SetSnipperSelectedColor");
             System.Windows.Data.XmlDataProvider currentLan = System.Windows.Application.Current.TryFindResource("Lan") as System.Windows.Data.XmlDataProvider;
+            snipperRect.OptionContent = currentLan.Document.SelectSingleNode("resources/string[@name='IDS_MCU_TIPS_SNIPER_RECT']").InnerText;
+            snipperWnd.OptionContent = currentLan.Document.SelectSingleNode("resources/string[@name='IDS_MCU_TIPS_SNIPER_WND']").InnerText;
+            snipperScreen.OptionContent = currentLan.Document.SelectSingleNode("resources/string[@name='IDS_MCU_TIPS_SNIPER_SCREEN']").InnerText;
+            snipperArbitary.OptionContent = currentLan.Document.SelectSingleNode("resources/string[@name='IDS_MCU_TIPS_SNIPER_ARBITARY']").InnerText;
             // Only the highlight of the stored mode is set here. The others keep their current
             // background, so ClearSnipperSelectedColor must run first whenever the mode changes.
             switch (selectedSnipperType)
