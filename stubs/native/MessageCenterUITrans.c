@@ -6,11 +6,12 @@
    a blank line, '#' starts a comment). A refresh request is answered from it through the callbacks the
    parts registered; a document sync succeeds when the folder holds a documents file (the phone's
    documents) and fails without one. Replies are traced; the data folder is never changed. Settings are
-   kept in memory (a setting never set reads as absent). Card status is kept and logged. The privacy
+   kept in memory; a setting never set here is read from the user's registry (Mono's store), else absent. Card status is kept and logged. The privacy
    statement link is $MSGCENTER_PRIVACY_URL (empty when unset). Every call is appended to the file named
    by STANDIN_TRACE when that is set. Strings are UTF-16 where the callers marshal LPWStr, ANSI where they
    use LPStr. */
 #define _GNU_SOURCE
+#include <ctype.h>
 #include <dlfcn.h>
 #include <limits.h>
 #include <stdarg.h>
@@ -513,15 +514,49 @@ void SendNewFuncReply(int reply_event, const uint16_t *key)
     free(k);
 }
 
+/* A value never set here is read from the user's registry: for HKCU, the store Mono's Microsoft.Win32.Registry
+   keeps, $HOME/.mono/registry/CurrentUser/<key path, lower case>/values.xml, as <value name="item" type="…">text</value>. */
+static int read_user_registry(const uint16_t *path, const uint16_t *item, char *text, size_t len)
+{
+    char *p = utf16_to_utf8(path), *name = utf16_to_utf8(item), file[1200], pattern[300], *data = NULL, *at;
+    const char *home = getenv("HOME");
+    size_t size = 0;
+    int n = snprintf(file, sizeof file, "%s/.mono/registry/CurrentUser", home ? home : "."), found = 0;
+    FILE *f;
+    for (char *c = p; *c && n < (int)sizeof file - 12; c++) file[n++] = *c == '\\' ? '/' : tolower((unsigned char)*c);
+    snprintf(file + n, sizeof file - n, "/values.xml");
+    snprintf(pattern, sizeof pattern, "name=\"%s\"", name);
+    if ((f = fopen(file, "r"))) {
+        if (getdelim(&data, &size, 0, f) > 0 && (at = strstr(data, pattern)) && (at = strchr(at, '>'))) {
+            size_t k = 0;
+            for (at++; *at && *at != '<' && k + 1 < len; k++)
+                if (*at == '&') {
+                    text[k] = !strncmp(at, "&lt;", 4) ? '<' : !strncmp(at, "&gt;", 4) ? '>' : !strncmp(at, "&quot;", 6) ? '"' : '&';
+                    at = strchr(at, ';') + 1;
+                } else {
+                    text[k] = *at++;
+                }
+            text[k] = 0;
+            found = 1;
+        }
+        free(data);
+        fclose(f);
+    }
+    free(p);
+    free(name);
+    return found;
+}
+
 uint8_t GetCurUserRegistValue(const uint16_t *path, const uint16_t *item, uint8_t *value, int length)
 {
     char *key = setting_key(path, item);
     int i = find_setting(key);
+    char text[256];
     trace("GetCurUserRegistValue(%s)", key);
     free(key);
-    if (i < 0 || length < 2) return 0;
-    char text[16];
-    snprintf(text, sizeof text, "%d", setting_values[i]);
+    if (length < 2) return 0;
+    if (i >= 0) snprintf(text, sizeof text, "%d", setting_values[i]);
+    else if (!read_user_registry(path, item, text, sizeof text)) return 0;
     utf8_to_utf16_buffer(value, length, text);
     return 1;
 }

@@ -130,6 +130,18 @@ namespace BelvaRel.Tests
             Assert.Equal(expected, CommonTools.GetCurrentLanguage());
         }
 
+        // 011 reads the locale through the message centre's GetCurUserRegistValue.
+        [Theory]
+        [InlineData("es-CO", "es-MX")]
+        [InlineData("ru-KZ", "ru-RU")]
+        [InlineData("ar-SA", "ar-SA")]
+        public void ThumbnailLanguageIsTheUserLocale(string localeName, string expected)
+        {
+            SetLocale(localeName);
+
+            Assert.Equal(expected, ThumbnailWnd.Common.Util.GetCurrentLanguage());
+        }
+
         [Fact]
         public void GetNodeName_ReadsTheEmbeddedLanguageFile()
         {
