@@ -507,6 +507,7 @@ namespace NS_CardNews
                 && GlobalTools.g_config.m_isLoadCardNews) 
             {
                 NewsItemslist.GetInstance().GetEpidemicUrlFromCache();
+                NewsItemslist.GetInstance().QureCardList(m_newsTabePageMini.GetFlowId(), QureCardListMode.Refresh);
             }
             // lastShowTime moves only on the first show or when a refresh is scheduled, so it
             // holds the time of the last refresh. Example: shows at t=0, t=5 and t=11 minutes
