@@ -73,16 +73,15 @@ namespace NS_CardNews
                 }
                 strList = res.ToArray();
             }
-            // Slot keys in downloadstatus are loop indices, but a rejected URL is skipped while
-            // later ones are appended to strUris, so after a skip the keys no longer run 0..n-1 in
-            // step with strUris and bitmapSources.
+            // Slot keys in downloadstatus come from the count of accepted URLs, so a rejected URL
+            // leaves no gap and the keys run 0..n-1 in step with strUris and bitmapSources.
             for (int i = 0; i < strList.Length; ++i)
             {
                 try
                 {
                     if (Uri.IsWellFormedUriString(strList[i], UriKind.RelativeOrAbsolute))
                     {
-                        this.downloadstatus.Add(i,ImageStatus.unload);
+                        this.downloadstatus.Add(strUris.Count,ImageStatus.unload);
                     }
                     else
                     {
