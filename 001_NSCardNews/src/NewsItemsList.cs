@@ -124,12 +124,15 @@ namespace NS_CardNews
         /// </summary>
         private bool isRepeat(string cardId)
         {
-            if (CardQueue.Contains(cardId))
+            lock (CardQueue)
             {
-                return true;
+                if (CardQueue.Contains(cardId))
+                {
+                    return true;
+                }
+                CardQueue.Enqueue(cardId);
+                return false;
             }
-            CardQueue.Enqueue(cardId);
-            return false;
         }
 
         public void SelectFirst()
@@ -296,9 +299,15 @@ namespace NS_CardNews
             {
                 System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    CardNews.g_cardNews.ui_epidemicStackPanel.Visibility = Visibility.Visible;
-                    CardData.G_Window().ui_epidemicLabel.Visibility = Visibility.Visible;
-                    CardData.G_Window().ui_epidemicStackPanel.Visibility = Visibility.Visible;
+                    if (CardNews.g_cardNews != null)
+                    {
+                        CardNews.g_cardNews.ui_epidemicStackPanel.Visibility = Visibility.Visible;
+                    }
+                    if (CardData.G_Window() != null)
+                    {
+                        CardData.G_Window().ui_epidemicLabel.Visibility = Visibility.Visible;
+                        CardData.G_Window().ui_epidemicStackPanel.Visibility = Visibility.Visible;
+                    }
                 }));
             }
         }
@@ -485,7 +494,7 @@ namespace NS_CardNews
 
             worker.RunWorkerCompleted += (object sender, RunWorkerCompletedEventArgs e) =>
             {
-                if (e.Result == null)
+                if (e.Error != null || e.Result == null)
                 {
                     if (QureCardListComplated != null)
                     {
@@ -513,21 +522,20 @@ namespace NS_CardNews
                         {
                             QureCardListComplated(this, new QureCardListResultArg() { RemoveItemNum = RemoveNum, mode = qureCardListMode, result = dataResult.result, FlowId = flowId, errocode = dataResult.errocode });
                         }
-                        if(IsGlobalRefresh == true)
-                        {
-                            CardData.sm_log.Info("GlobalRefresh Excute Complete");
-                            CardNews.g_cardNews.IsRefreshing = false;
-                        }
-
-                        // The busy flag is cleared only on this success path. When the result is
-                        // null or of the wrong type, the flag is left set.
-                        lock (checkIsBusyLocker)
-                        {
-                            NewsDictionary[flowId].Isbusy = false;
-                        }
-                        worker.Dispose();
                     }
                 }
+                if(IsGlobalRefresh == true)
+                {
+                    CardData.sm_log.Info("GlobalRefresh Excute Complete");
+                    CardNews.g_cardNews.IsRefreshing = false;
+                }
+
+                // The busy flag is cleared on every path, whatever the result.
+                lock (checkIsBusyLocker)
+                {
+                    NewsDictionary[flowId].Isbusy = false;
+                }
+                worker.Dispose();
             };
             worker.RunWorkerAsync();
         }
@@ -624,7 +632,7 @@ namespace NS_CardNews
                 // The video list is replaced with a new collection on every completion, even a
                 // failed one. A failed fetch therefore leaves the video tab empty.
                 VideoTabData.newsItemsDatas = new System.Collections.ObjectModel.ObservableCollection<NewsItemsData>();
-                qureNewsDataResult dataResult = e.Result as qureNewsDataResult;
+                qureNewsDataResult dataResult = e.Error == null ? e.Result as qureNewsDataResult : null;
                 if (dataResult != null && dataResult.cards.Count > 0)
                 {
                     foreach (RecNewsCard card in dataResult.cards)
