@@ -303,6 +303,8 @@ namespace NS_CardNews
                 if (newsItem == null)
                     continue;
                 var lvItem = ui_list.ItemContainerGenerator.ContainerFromItem(newsItem) as ListViewItem;
+                if (lvItem == null)
+                    continue;
                 var thisItem = lvItem.FindChild<NewsItem>(true);                
                 if (thisItem == null)
                     continue;
