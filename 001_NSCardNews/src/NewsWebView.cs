@@ -639,6 +639,7 @@ namespace NS_CardNews
                         // The replacement reuses the old creation properties and source, so it
                         // comes back with the same data folder and page.
                         webView = GetReplacementControl();
+                        m_webview = webView;
                         this.Children.Add(webView);
                     }, null);
                     break;
