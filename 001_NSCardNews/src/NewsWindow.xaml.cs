@@ -83,6 +83,7 @@ namespace NS_CardNews {
             ui_newspageFrame.Navigate(m_newsTabePage);
             m_newsTabePage.showTostHandle += OnShowTost;
             mouseWheelStop = new DispatcherTimer();
+            mouseWheelStop.Tick += MouseWheelStop_Tick;
             mouseWheelStop.Interval = TimeSpan.FromSeconds(.5);
             m_childwindow.FlowDirection = this.FlowDirection;
             DependencyPropertyDescriptor dpd2 = DependencyPropertyDescriptor.FromProperty(FlowDirectionProperty, typeof(NewsWindow));
@@ -288,8 +289,8 @@ namespace NS_CardNews {
                             string data = string.Format("deviceId={0}&ts={1}&i18n=zh_CN&deviceIdType=6" +
                                 "&packageName=com.galvorio.hwvplayer.youku" +
                                 "&terminalType=H5&data={2}",
-                                oDeviceIDBuilder,
-                                DateTimeUtil.DateTimeToLongTimeStamp(DateTime.Now), strVideoPostData);
+                                WebUtility.UrlEncode(oDeviceIDBuilder.ToString()),
+                                DateTimeUtil.DateTimeToLongTimeStamp(DateTime.Now), WebUtility.UrlEncode(strVideoPostData));
                             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(data);
                             requestSend.ContentLength = bytes.Length;
                             requestSend.ContentType = "application/x-www-form-urlencoded";
@@ -456,10 +457,9 @@ namespace NS_CardNews {
             NewsItemsData curData = m_newsTabePage.GetCurSelectedItem();
             if (curData!=null && curData.Type == Videos && ui_FeatureBorder.Visibility == Visibility.Visible) {
                 if (!IsSelectedFeature) {
-                    // SelectedItems[0] assumes the strip has a selection whenever
-                    // IsSelectedFeature is false. This holds because it is cleared only in
-                    // Videolist_SelectionChanged.
-                    NewsItemsData selectItem = videolist.SelectedItems[0] as NewsItemsData;
+                    // The strip may have no selection, for example after its last video is
+                    // removed, so SelectedItems is read only when it is not empty.
+                    NewsItemsData selectItem = videolist.SelectedItems.Count > 0 ? videolist.SelectedItems[0] as NewsItemsData : null;
                     if (selectItem != null) {
                         curData = selectItem;
                     }
@@ -1168,7 +1168,7 @@ namespace NS_CardNews {
             CloseTopic();
             m_newsWebView?.Stop();
 
-            m_newsWebView.startNavigation();
+            m_newsWebView?.startNavigation();
 
             RefreshNews();
         }
