@@ -126,6 +126,7 @@ namespace NS_CardNews
                     if (m_installProcess != null)
                     {
                         m_installProcess.Exited -= M_installProcess_Exited;
+                        m_installProcess = null;
                     }
                 }
             }
