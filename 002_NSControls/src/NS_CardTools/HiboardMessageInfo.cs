@@ -127,7 +127,8 @@ namespace NS_CardTools
             // 时间撮
             this.ts = GlobalTools.GetTimeStamp().ToString();
             // 时区
-            this.timeZone = string.Format("GMT+{0}:00", System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours);
+            TimeSpan utcOffset = System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
+            this.timeZone = string.Format("GMT{0}{1}:{2:00}", utcOffset < TimeSpan.Zero ? "-" : "+", Math.Abs(utcOffset.Hours), Math.Abs(utcOffset.Minutes));
             // cmdVer is set only together with cmdId, so a header without a command carries
             // neither field.
             if (false == string.IsNullOrEmpty(cmdId))
