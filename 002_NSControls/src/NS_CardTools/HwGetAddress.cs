@@ -164,9 +164,17 @@ namespace NS_CardTools
             cmd.Start();
 
             string result = "";
-            // ReadToEnd returns only when curl closes its output, so nearly all of the run time is
-            // spent here rather than in WaitForExit.
-            result += cmd.StandardOutput.ReadToEnd();
+            // The output is read in the background; if curl has not closed it within 5 seconds,
+            // curl is stopped and the result stays empty.
+            var readTask = cmd.StandardOutput.ReadToEndAsync();
+            if (readTask.Wait(5000))
+            {
+                result += readTask.Result;
+            }
+            else
+            {
+                try { cmd.Kill(); } catch { }
+            }
             cmd.WaitForExit(5000);
             Match match = Regex.Match(result, @"(\d{1,3}\.\d{1,3}\.\d{1,3}\.\d{1,3})");
             var interval=(DateTime.Now - timeStart).TotalMilliseconds;
@@ -415,7 +423,7 @@ namespace NS_CardTools
                     .Where(el => el.Attribute("name").Value == "LastAddress")
                     .Single();
 
-                query.SetElementValue("Ip", address.Ip);
+                query.SetElementValue("IP", address.Ip);
                 query.SetElementValue("country", address.country);
                 query.SetElementValue("province", address.province);
                 query.SetElementValue("city", address.city);
