@@ -92,8 +92,8 @@ namespace NS_CardTools
             {
                 // lParam packs the screen x in the low word and y in the high word. For example,
                 // 0x00C80064 gives X=100 and Y=200.
-                mousePoint.X = lParam.ToInt32() & 0xFFFF;
-                mousePoint.Y = lParam.ToInt32() >> 16;
+                mousePoint.X = (short)(lParam.ToInt64() & 0xFFFF);
+                mousePoint.Y = (short)((lParam.ToInt64() >> 16) & 0xFFFF);
                 // Corners are tested first with the wider 12-pixel zone, so a point near two edges
                 // resizes diagonally instead of along one edge.
                 if (mousePoint.Y - window.Top <= agWidth
