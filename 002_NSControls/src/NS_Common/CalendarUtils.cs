@@ -13,20 +13,20 @@ namespace NS_Common
 
         public static DateTime LunarConvertToSolar(int lunarYear, int lunarMonth, int lunarDay)
         {
-            DateTime dateTime = new DateTime(lunarYear, lunarMonth, lunarDay);
+            DateTime dateTime;
 
             int leapMonth = GetLeapMonth(lunarYear);
             if (IsLeapMonth(lunarYear, lunarMonth))
             {
-                dateTime = lunarCalendar.ToDateTime(dateTime.Year, dateTime.Month - 1, dateTime.Day, 0, 0, 0, 0);
+                dateTime = lunarCalendar.ToDateTime(lunarYear, lunarMonth + 1, lunarDay, 0, 0, 0, 0);
             }
-            else if (leapMonth > 0 && dateTime.Month > leapMonth)
+            else if (leapMonth > 0 && lunarMonth > leapMonth)
             {
-                dateTime = lunarCalendar.ToDateTime(dateTime.Year, dateTime.Month + 1, dateTime.Day, 0, 0, 0, 0);
+                dateTime = lunarCalendar.ToDateTime(lunarYear, lunarMonth + 1, lunarDay, 0, 0, 0, 0);
             }
             else
             {
-                dateTime = lunarCalendar.ToDateTime(dateTime.Year, dateTime.Month, dateTime.Day, 0, 0, 0, 0);
+                dateTime = lunarCalendar.ToDateTime(lunarYear, lunarMonth, lunarDay, 0, 0, 0, 0);
             }
 
             return dateTime;
