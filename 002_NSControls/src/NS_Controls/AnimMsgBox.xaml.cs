@@ -10,7 +10,7 @@ namespace NS_Controls
     public partial class AnimMsgBox : Border
     {
         /// <summary>
-        /// One timer per banner; its tick hides the banner three seconds after showMsg starts it.
+        /// One timer per banner; its tick hides the banner the given number of seconds after showMsg starts it.
         /// </summary>
         System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
 
@@ -34,7 +34,10 @@ namespace NS_Controls
         {
             ui_label.Text = msg;
             this.Visibility = Visibility.Visible;
+            this.BeginAnimation(OpacityProperty, null);
             this.Opacity = 1;
+            timer.Stop();
+            timer.Interval = TimeSpan.FromSeconds(sec);
             timer.Start();
         }
 
