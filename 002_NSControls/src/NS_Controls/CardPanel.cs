@@ -380,7 +380,7 @@ namespace NS_Controls
                 foreach (var controlChild in this.ChildrenIndex)
                 {
                     Card carditem = controlChild as Card;
-                    if (carditem != null && !carditem.IsDraging)
+                    if (carditem != null && !carditem.IsDraging && carditem.cardseat != null)
                     {
                         Rect ikRect = carditem.cardseat.rect;
                         // A card counts as hit when the drag rectangle covers its seat's centre,
@@ -463,6 +463,7 @@ namespace NS_Controls
             //只是进行Children中的删除或者插入
             //动态布局系统会自动根据Children的变化进行重新布局
             this.Children.Add(card);
+            this.MoveCardToIndex(card, index);
         }
 
         public bool MoveCardToIndex(Card card,int index)
@@ -1014,7 +1015,7 @@ namespace NS_Controls
                                         cardType = enumCardType.ACard,
                                         rect = new Rect(la.rect.Location + lav, new Size(widthMe, la.rect.Height - heightMe)),
                                         isFill = false,   //占位确定
-                                        card = cardChild
+                                        card = null
                                     };
                                     la.cards.Add(vaa);   //ccCell并不存ccCell的指针
                                     vaa.parent = la;
