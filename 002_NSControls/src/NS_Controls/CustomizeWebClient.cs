@@ -64,7 +64,7 @@ namespace NS_Controls
         /// </summary>
         public new async Task DownloadFileTaskAsync(Uri address, string file)
         {
-            await base.DownloadFileTaskAsync(address, file);
+            await TaskWithTimeout(base.DownloadFileTaskAsync(address, file));
         }
 
         /// <summary>
