@@ -156,13 +156,15 @@ namespace NS_Controls
         }
 
         /// <summary>
-        /// This assumes d is an EMUI_Button and the new size is non-null. On any other owner, or
-        /// when cleared, btn or size is null.
+        /// This does nothing unless d is an EMUI_Button and the new size is non-null. On any other
+        /// owner, or when cleared, btn or size is null.
         /// </summary>
         private static void OnButtonSizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             EMUI_Button btn = d as EMUI_Button;
             EMUI_ButtonSize size = GetButtonSize(d);
+            if (btn == null || size == null)
+                return;
             // Applying a size overwrites any Height and FontSize set directly on the button.
             btn.Height = size.dHeight;
             btn.FontSize = size.dTextSize;
