@@ -19,6 +19,8 @@ namespace NS_Controls
         /// </summary>
         private Storyboard _sbDisappear;
 
+        private bool _isRun;
+
         public EMUI_Loading()
         {
             // Matches the Loading24 default so the first layout fits the 24-pixel frames before
@@ -128,6 +130,7 @@ namespace NS_Controls
         /// </summary>
         public void LoadingRun(bool isRun)
         {
+            _isRun = isRun;
             if (isRun)
             {
                 _sbDisappear.Begin();
@@ -154,6 +157,10 @@ namespace NS_Controls
 
         public void LoadPictures()
         {
+            if (_sbDisappear != null)
+            {
+                _sbDisappear.Stop();
+            }
             _sbDisappear = new Storyboard();
 
             // The folder and file prefix is built as "loading {size}dp" plus the colour suffix,
@@ -195,6 +202,10 @@ namespace NS_Controls
             // loops until Stop.
             _sbDisappear.RepeatBehavior = RepeatBehavior.Forever;
             _sbDisappear.Completed += LoadingCompleted;
+            if (_isRun)
+            {
+                _sbDisappear.Begin();
+            }
 
         }
 
