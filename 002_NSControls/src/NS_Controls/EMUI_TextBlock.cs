@@ -47,6 +47,10 @@ namespace NS_Controls
             // The previous content is dropped each time, so the markup fully replaces whatever was
             // shown.
             eMUI_TextBlock.Inlines.Clear();
+            if (e.NewValue == null)
+            {
+                return;
+            }
             TextBlock t_TextBlock = TranslatString((string)e.NewValue);
 
             int index = 0;
