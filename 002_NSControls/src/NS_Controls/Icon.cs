@@ -13,13 +13,14 @@ namespace NS_Controls
     public class Icon : ContentControl
     {
         /// <summary>
-        /// Runs each time the icon gets a new visual parent. The walk starts at the logical Parent
-        /// and then climbs the visual tree, so a null Parent means no binding is made.
+        /// Runs each time the icon gets a new visual parent. The walk starts at the logical Parent,
+        /// or at the visual parent when there is no logical Parent, and then climbs the visual tree.
         /// </summary>
         protected override void OnVisualParentChanged(DependencyObject oldParent)
         {
+            base.OnVisualParentChanged(oldParent);
 
-            DependencyObject d = this.Parent;
+            DependencyObject d = this.Parent ?? VisualTreeHelper.GetParent(this);
             while (d != null)
             {
                 // Types must match exactly, so classes derived from Button, ListBoxItem or TabItem
