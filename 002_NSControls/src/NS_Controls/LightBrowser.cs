@@ -63,9 +63,9 @@ namespace NS_Controls
                 try
                 {
                     string strKey = name + ".exe";
-                    // If the key is missing, OpenSubKey returns null. The exception that follows
+                    // If the key is missing, CreateSubKey creates it. Any exception that follows
                     // is caught and logged, the flag stays false, and a later call tries again.
-                    RegistryKey Key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION", true);
+                    RegistryKey Key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION");
                     Key.SetValue(strKey, 11000, RegistryValueKind.DWord);
                     Key.Close();
                     // The flag is set only after the write succeeds, so a failed write is retried
