@@ -85,7 +85,7 @@ namespace NS_Controls
             }
         }
 
-        public static readonly DependencyProperty isChildEnabledProperty = DependencyProperty.Register(" IsChildEnabled", typeof(bool), typeof(Card), new PropertyMetadata(true));
+        public static readonly DependencyProperty isChildEnabledProperty = DependencyProperty.Register("IsChildEnabled", typeof(bool), typeof(Card), new PropertyMetadata(true));
         public bool IsChildEnabled
         {
             get
