@@ -37,6 +37,8 @@ namespace NS_Controls
                 HtmlDocument document = this.Document;
                 if (document != null)
                 {
+                    document.Window.Scroll -= Window_Scroll;
+                    document.Window.Scroll += Window_Scroll;
                     // The leading semicolons keep any existing inline style declarations separate
                     // from the appended ones.
                     document.Body.Style += ";overflow-x:hidden;";
