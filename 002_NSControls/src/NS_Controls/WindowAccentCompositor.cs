@@ -349,10 +349,11 @@ namespace NS_Controls
                     double maxHeight = Math.Min(size.Height, defaultSize.Height * dDpiScale);
                     double relativeLeft = Math.Max((size.Width - maxWidth) / 2, 0);
                     double relativeTop = Math.Max((size.Height - maxHeight) / 2, 0);
-                    // Left and top come only from the work-area size. They are not offset by the
-                    // work area's own origin.
-                    info.left = (int)relativeLeft;
-                    info.top = (int)relativeTop;
+                    // Left and top are centred in the work area and offset by the work area's
+                    // own origin.
+                    RECT workArea = GetCurWorkArea(window);
+                    info.left = workArea.left + (int)relativeLeft;
+                    info.top = workArea.top + (int)relativeTop;
                     info.right = (int)maxWidth + info.left;
                     info.bottom = (int)maxHeight + info.top;
 
@@ -403,7 +404,8 @@ namespace NS_Controls
                     int maxTop = (int)(Math.Max((size.Height - maxHeight) / 2, 0));
 
                     // MoveWindow takes device pixels, matching the scaled sizes above.
-                    MoveWindow(hwnd, maxLeft, maxTop, maxWidth, maxHeight, true);
+                    RECT workArea = GetCurWorkArea(window);
+                    MoveWindow(hwnd, workArea.left + maxLeft, workArea.top + maxTop, maxWidth, maxHeight, true);
 
                     Log.sm_log.Info("WM_DISPLAYCHANGE" + maxWidth + ":" + maxHeight + ":" + dDpiScale);
                 }
@@ -626,6 +628,15 @@ namespace NS_Controls
             int maxHeight = Math.Abs(rcWorkArea.bottom - rcWorkArea.top);
 
             return new Size(maxWidth, maxHeight);
+        }
+
+        private static RECT GetCurWorkArea(Window window)
+        {
+            IntPtr monitor = MonitorFromWindow(new WindowInteropHelper(window).Handle, MONITOR_DEFAULTTONEAREST);
+            MONITORINFO monitorInfo = new MONITORINFO();
+            monitorInfo.cbSize = Marshal.SizeOf(typeof(MONITORINFO));
+            GetMonitorInfo(monitor, ref monitorInfo);
+            return monitorInfo.rcWork;
         }
 
         private class GlassWindowInternalState
