@@ -289,7 +289,12 @@ namespace WeLook.Common
                 IntPtr intPtr = new IntPtr((ptrData).ToInt64());
                 Marshal.Copy(ptrData, data, 0, CAMERA_OPTION_LENGTH * num);
                 string str = System.Text.Encoding.UTF8.GetString(data);
-                string[] strArr = str.Split('\0');
+                string[] strArr = new string[num];
+                for (int i = 0; i < num; i++)
+                {
+                    string slot = System.Text.Encoding.UTF8.GetString(data, i * CAMERA_OPTION_LENGTH, CAMERA_OPTION_LENGTH);
+                    strArr[i] = slot.Split('\0')[0];
+                }
                 return GetCameraOptions(strArr, num);
             } 
             catch (System.Exception ex)
