@@ -142,6 +142,7 @@ namespace WeLook.Views
                 {
                     image.RotateFlip(RotateFlipType.RotateNoneFlipX);
                     System.Windows.Media.Imaging.BitmapSource bitmapSource = CommonTools.BitmapToBitmapSource(image);
+                    image.Dispose();
                     cameraImage.ImageSource = bitmapSource;
                     return;
                 }
