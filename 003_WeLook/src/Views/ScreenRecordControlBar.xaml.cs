@@ -300,6 +300,7 @@ namespace WeLook.Views
             InitLanguage();
             // 初始是等待状态
             waitStartSwitch = true;
+            isStopping = false;
             // 启动计时器
             StartTimerCheck(deviceSelect);
             Show();
