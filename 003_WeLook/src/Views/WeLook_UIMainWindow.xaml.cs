@@ -624,7 +624,7 @@ namespace WeLook.Views
             else
             {
                 // System sound always uses the first speaker device reported.
-                if (speakerDevices != null)
+                if (speakerDevices != null && speakerDevices.Count > 0)
                     WeLook.Common.CommonTools.aSpeaker = speakerDevices[0];
                 deviceSelect.speakerSelect = true;
             }
@@ -1171,7 +1171,7 @@ namespace WeLook.Views
             if (!getDeviceAvailable)
             {
                 // After a failure, the speaker falls back to the first device.
-                if (speakerDevices != null)
+                if (speakerDevices != null && speakerDevices.Count > 0)
                 {
                     WeLook.Common.CommonTools.aSpeaker = speakerDevices[0];
                 }
