@@ -69,7 +69,7 @@ namespace WebViewer
                 if (allProcesses[i].Id != currentProcess.Id)
                 {
                     if (System.Reflection.Assembly.GetExecutingAssembly().Location.
-                         Replace("/", "\\") == currentProcess.MainModule.FileName)
+                         Replace("/", "\\") == allProcesses[i].MainModule.FileName)
 
                         return allProcesses[i];
                 }
