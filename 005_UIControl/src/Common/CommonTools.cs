@@ -19,7 +19,7 @@ namespace UIControl.Common
         /// This is only the starting capacity, so longer messages grow the buffer and are not cut.
         /// </summary>
         private const Int32 buffSize = 1024;
-        private const Int32 frameIndex = 1;
+        private const Int32 frameIndex = 2;
         /// <summary>
         /// Marshalled as its int value 0–3, so reordering these members changes the level the
         /// native Log receives.
