@@ -68,6 +68,10 @@ namespace PriteRa.Common
             {
                 int secondIndex = sourceString.IndexOf(splitMark1);
                 int thirdIndex = sourceString.IndexOf(splitMark2);
+                if(thirdIndex == -1)
+                {
+                    thirdIndex = sourceString.Length;
+                }
                 sourceString = sourceString.Substring(secondIndex + splitMark1.Length, thirdIndex - secondIndex - splitMark1.Length);
             }
             if (parameter.Equals("Fourth"))
