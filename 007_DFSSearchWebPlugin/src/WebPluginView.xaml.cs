@@ -170,7 +170,7 @@ namespace DFSSearchWebPlugin
             CancellationTokenSource cancellation = new CancellationTokenSource();
             cancellationSource = cancellation;
 
-            IsShowLoading = Visibility.Visible;
+            IsShowLoading = string.IsNullOrEmpty(keywords) ? Visibility.Collapsed : Visibility.Visible;
             IsShowSearchRetView = Visibility.Collapsed;
             SearchRet.Clear();
             TopView.HitCount = 0;
@@ -214,6 +214,11 @@ namespace DFSSearchWebPlugin
                 return;
             }
             List<FenlaNor.Plugin.Result> list = main.QueryAsync(keywords);
+            if (this.seqId != seqId)
+            {
+                FenlaNor.Infrastructure.Helper.Logger.Warn("web SeqId of this result is expired, return");
+                return;
+            }
             UpdateSearchResult(list);
         }
         /// <summary>
@@ -432,8 +437,15 @@ namespace DFSSearchWebPlugin
                     // it.
                     System.Windows.Application.Current.Dispatcher.BeginInvoke((Action)(() =>
                     {
-                        Clipboard.Clear();
-                        Clipboard.SetDataObject(copyUrl);
+                        try
+                        {
+                            Clipboard.Clear();
+                            Clipboard.SetDataObject(copyUrl);
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Error($"Copy file path failed, HResult:{ex.HResult}");
+                        }
                     }), System.Windows.Threading.DispatcherPriority.Background);
                 });
             }
