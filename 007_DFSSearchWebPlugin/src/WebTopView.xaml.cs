@@ -297,9 +297,17 @@ namespace DFSSearchWebPlugin
                 }).ContinueWith(t =>
                 {
                     // The clipboard must be used from the STA UI thread, so the write is
-                    // marshalled to the dispatcher. The continuation runs whether or not the
-                    // lookup succeeded, and copyUrl keeps its start value if neither source gave a
-                    // URL.
+                    // marshalled to the dispatcher. A failed lookup is logged, and nothing is
+                    // written if neither source gave a URL.
+                    if (t.IsFaulted)
+                    {
+                        Logger.Error(string.Format("Copy file path failed, HResult:{0}", t.Exception?.GetBaseException().HResult));
+                        return;
+                    }
+                    if (string.IsNullOrEmpty(copyUrl))
+                    {
+                        return;
+                    }
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         System.Windows.Clipboard.Clear();
