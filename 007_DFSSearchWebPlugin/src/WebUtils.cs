@@ -103,7 +103,7 @@ namespace DFSSearchWebPlugin
                             if (channelData.id.Equals(hwhome, StringComparison.CurrentCultureIgnoreCase))
                             {
                                 string grsHWSearchUrl = GrsQueryUrl.GetGrsHWSearchUrl();
-                                var searchUrl = grsHWSearchUrl + $"?query={queryStr}&locale={Helper.Language.ToLower()}&sregion={Helper.SysRegion.ToLower()}&from={fromType}";
+                                var searchUrl = grsHWSearchUrl + $"?query={HttpUtility.UrlEncode(queryStr)}&locale={Helper.Language.ToLower()}&sregion={Helper.SysRegion.ToLower()}&from={fromType}";
                                 result.Url = searchUrl;
                                 result.Id = hwhome;
                             }
@@ -163,7 +163,15 @@ namespace DFSSearchWebPlugin
             int snPos = fileResult.SnPos;
             if (IsValideUrl(fileResult.ForwardLink))
             {
-                Process.Start(fileResult.ForwardLink);
+                try
+                {
+                    Process.Start(fileResult.ForwardLink);
+                }
+                catch (Win32Exception)
+                {
+                    Logger.Error("Open forward link is failure.");
+                    return;
+                }
                 // Reports only when the result carries an sn code and a non-zero position.
                 if (!string.IsNullOrEmpty(snCode) && snPos != 0)
                 {
@@ -213,7 +221,7 @@ namespace DFSSearchWebPlugin
         {
             string defaultUrl = System.Configuration.ConfigurationManager.AppSettings.Get("WebDefaultUri");
             // E.g. WebDefaultUri "<base>" and fileName "cats" give "<base>/search?q=cats".
-            defaultUrl = defaultUrl + "/search?q=" + fileName;
+            defaultUrl = defaultUrl + "/search?q=" + HttpUtility.UrlEncode(fileName);
             if (result != null)
             {
                 if (string.IsNullOrEmpty(result.Url))
@@ -230,7 +238,7 @@ namespace DFSSearchWebPlugin
                     queryCollection.Remove("tn");
                     foreach (string key in queryCollection)
                     {
-                        urlParsed = urlParsed + key + "=" + queryCollection[key] + "&";
+                        urlParsed = urlParsed + HttpUtility.UrlEncode(key) + "=" + HttpUtility.UrlEncode(queryCollection[key]) + "&";
                     }
                     urlParsed = urlParsed.TrimEnd('&');
                     Logger.Debug("Url opened is " + urlParsed);
