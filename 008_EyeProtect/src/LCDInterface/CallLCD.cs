@@ -24,7 +24,7 @@ namespace EyeProtect.LCDInterface
             // The library directory comes from the desktop context-menu command; if the key is
             // absent, value is null and LCDPath becomes just "\LCDOpenAPI.dll".
             var key = Registry.ClassesRoot.OpenSubKey(@"DesktopBackground\Shell\HwLcdEnhancement\command");
-            string value = key?.GetValue(string.Empty).ToString();
+            string value = key?.GetValue(string.Empty)?.ToString();
             LCDDirectory = Path.GetDirectoryName(value);
             LCDPath = LCDDirectory + @"\" + LCDAssembly + ".dll";
         }
