@@ -475,12 +475,16 @@ namespace LCDUtil.CSharpAdapter
             {
                 if (Directory.Exists(sTempUsrDesignPath))
                 {
-                    // Only UnauthorizedAccessException is caught; other IO errors from the
-                    // recursive delete propagate to the caller.
+                    // UnauthorizedAccessException and IOException from the recursive delete
+                    // are logged and do not stop initialisation.
                     di.Delete(true);
                 }
             }
             catch (UnauthorizedAccessException e)
+            {
+                Logger.LoggerError("[ColorField] delete temp dir fail error:" + e.ToString());
+            }
+            catch (IOException e)
             {
                 Logger.LoggerError("[ColorField] delete temp dir fail error:" + e.ToString());
             }
