@@ -188,8 +188,8 @@ namespace LCDUtil
             }
 
             Logger.LoggerInfo("[UserDesign] GetCurrentUsrMode modeName = " + modeName);
-            // key is closed on every path, including when GetUsrDesignKey returned false.
-            key.Close();
+            // key is closed whenever it was opened.
+            key?.Close();
             return modeName;
         }
 
