@@ -176,7 +176,7 @@ namespace MelvaDor
             }
             else
             {
-                GBV.Globe.strICType = toolStrip_cb_AutoConnect.item[toolStrip_cb_AutoConnect.SelectedIndex].Substring(0, 7);
+                GBV.Globe.strICType = toolStrip_cb_AutoConnect.item[toolStrip_cb_AutoConnect.SelectedIndex].Substring(0, 11);
             }
 
             if (GBV.Globe.strICType.Replace("IXBENIX", "") != "Default")
@@ -467,7 +467,8 @@ namespace MelvaDor
 
             // The string from ReturnProtocolName is used directly as the Select filter.
             DataRow[] ProtocolItem = AutoSelectTable.Select(strProtocolKey);
-            AssignProtocol(ProtocolItem);
+            if (ProtocolItem.Count() != 0)
+                AssignProtocol(ProtocolItem);
 
             if (ProtocolItem.Count() == 0)
             {
