@@ -340,6 +340,7 @@ namespace ThumbnailWnd
             // thread-pool thread, which is why the handler marshals StopWnd to the dispatcher.
             closeDisplay = CLOSE_TIME;
             autoCloseTimer.Interval = INTERVAL;
+            autoCloseTimer.Elapsed -= new ElapsedEventHandler(AutoCloseTimerElapsed);
             autoCloseTimer.Elapsed += new ElapsedEventHandler(AutoCloseTimerElapsed);
             autoCloseTimer.Start();
         }
