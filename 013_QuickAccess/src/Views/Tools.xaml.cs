@@ -136,7 +136,7 @@ namespace QuickAccess.Views
                 // That value is written to 1 once the user opens the control center from the card,
                 // so after that the tool row shows in its place.
                 centerTools.Visibility = value == 1 ? Visibility.Collapsed : Visibility.Visible;
-                this.borderTools.Visibility = Visibility.Hidden;
+                this.borderTools.Visibility = value == 1 ? Visibility.Visible : Visibility.Hidden;
             }
             else
             {
