@@ -623,7 +623,7 @@ namespace DllCardDoc
 
         public Version getCardVersion()
         {
-            return new Version("");
+            return new Version();
         }
 
         public string getCardName()
