@@ -431,10 +431,10 @@ namespace DllCardDoc.Common
             // ToLocalTime treats this Unspecified date as UTC, so startTime is the epoch shown in
             // local clock time, using the offset that applies at the epoch.
             DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            // One hour is added whenever the machine is in daylight saving time right now,
-            // whatever the timestamp's own date. For example, 86400 outside DST gives startTime
-            // plus one day; inside DST it gives startTime plus one day and one hour.
-            if (TimeZoneInfo.Local.IsDaylightSavingTime(DateTime.Now)) {
+            // One hour is added whenever the timestamp's own instant falls in daylight saving
+            // time. For example, 86400 outside DST gives startTime plus one day; a timestamp
+            // inside DST gets one extra hour.
+            if (TimeZoneInfo.Local.IsDaylightSavingTime(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(timeStamp))) {
                 timeStamp += TOTAL_SECOND_ONE_HOUR;
             }
             // This is seconds times ticks. Values above about 9.2e11 seconds overflow Int64
