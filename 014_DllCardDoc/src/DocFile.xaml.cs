@@ -118,7 +118,8 @@ namespace DllCardDoc
 
         /// <summary>
         /// The text blocks and their parent grid all hook this handler, and a mouse-up bubbles
-        /// through each of them, so one click on the text can send the open reply more than once.
+        /// through each of them, so the event is marked handled once the open reply is sent. That
+        /// also keeps it from the row's release handler, so the release shade is set here.
         /// </summary>
         private void docMouseLeftBtnUp(object sender, MouseButtonEventArgs e)
         {
@@ -128,6 +129,8 @@ namespace DllCardDoc
             }
 
             DocVM.GetInstance().SetUIReply(ConstDefine.DOC_REPLY_EVENT.DOC_REPLY_EVENT_OPEN, (DataContext as DocMessage).Index.ToString());
+            e.Handled = true;
+            doc_MouseLeftBtnUp(sender, e);
             //Check if file downloaded finish
             if ((DataContext as DocMessage).Progress != 100)
             {
