@@ -62,6 +62,7 @@ namespace DFSSearchProgramPlugin
         private bool isShowNoData;
         private bool isShowLoading;
         private bool hasResult;
+        private int latestSeqId;
         // Doc Lang resource
         private double tolMargin = 40.0;
         private System.Windows.Data.XmlDataProvider XmlProvider = Application.Current.FindResource("Lan") as System.Windows.Data.XmlDataProvider;
@@ -452,6 +453,7 @@ namespace DFSSearchProgramPlugin
             }
             // Previous results, top items and previews are cleared before the background search,
             // so stale items never mix with new ones.
+            latestSeqId = seqId;
             IsShowLoading = true;
             SearchRet.Clear();
             TopView.HitCount = 0;
@@ -477,6 +479,10 @@ namespace DFSSearchProgramPlugin
             // are updated through the dispatcher.
             Dispatcher.BeginInvoke(new Action(() =>
             {
+                if (seqId != latestSeqId)
+                {
+                    return;
+                }
                 foreach (var info in list)
                 {
                     if (info.ProgramType == ProgramTypeEnum.UWP)
@@ -711,7 +717,10 @@ namespace DFSSearchProgramPlugin
             {
                 RelayCommand.OpenDirectory();
             }
-            RelayCommand.OpenDirectory(opencontext.FilePath);
+            else
+            {
+                RelayCommand.OpenDirectory(opencontext.FilePath);
+            }
             HWDataReporter.ReportTypeShowAllActionTimes("open_path", "click", "apps", index.ToString());
         }
 
