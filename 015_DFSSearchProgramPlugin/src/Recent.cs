@@ -107,12 +107,11 @@ namespace DFSSearchProgramPlugin
                            FileType = existfi.Extension
                        };
 
-                       // Dictionary is not thread-safe, so the lock serializes adds. Add throws if
-                       // two shortcuts resolve to the same file, and Parallel.ForEach then
-                       // rethrows that wrapped in an AggregateException.
+                       // Dictionary is not thread-safe, so the lock serializes writes. If two
+                       // shortcuts resolve to the same file, the entry is simply overwritten.
                        lock (resList)
                        {
-                           resList.Add(existfi.FullName, existFileInfo);
+                           resList[existfi.FullName] = existFileInfo;
                        }
                    }
                });
@@ -191,9 +190,14 @@ namespace DFSSearchProgramPlugin
                 {
                     // The first character of MRUList names the value holding the most recent
                     // choice. For example, MRUList "ba" reads value "b". Only that first entry is
-                    // used, so each extension maps to exactly one program.
-                    string MruID = subKey.GetValue("MRUList").ToString()[0].ToString();
-                    string process_str = subKey.GetValue(MruID).ToString().ToLower();
+                    // used, so each extension maps to at most one program.
+                    string MruList = subKey.GetValue("MRUList").ToString();
+                    object mruValue = MruList.Length > 0 ? subKey.GetValue(MruList[0].ToString()) : null;
+                    if (mruValue == null)
+                    {
+                        continue;
+                    }
+                    string process_str = mruValue.ToString().ToLower();
                     if (programExetionMap.ContainsKey(process_str))
                     {
                         programExetionMap[process_str].Add(ext.ToLower());
