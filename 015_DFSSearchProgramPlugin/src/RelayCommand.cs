@@ -205,9 +205,10 @@ out uint psfgaoOut);
             catch (Win32Exception ex)
             {
                 // ERROR_CANCELLED means the user declined the UAC prompt, and nothing further is
-                // started. Other Win32 errors retry with the same info.
+                // started. Other Win32 errors retry with the same info, without elevation.
                 if (ex.NativeErrorCode != ERROR_CANCELLED)
                 {
+                    info.Verb = "";
                     Process.Start(info);
                 }
             }
