@@ -42,13 +42,13 @@ namespace SmartSound.Common
             string preTimeHandle = "PreTime:";
             string phoneCallStatus = "";
             Regist.GetCurrentPhoneCallingStatus(ref phoneCallStatus);
-            // The value after "PreTime:" must be followed by a comma. For "A:x,PreTime:0,B:y" the
+            // The value after "PreTime:" runs to the next comma, or to the end. For "A:x,PreTime:0,B:y" the
             // captured text is "0", giving false. Any other text, even empty, gives true.
             if (phoneCallStatus.Contains(preTimeHandle))
             {
                 int timeHandleIndex = phoneCallStatus.IndexOf(preTimeHandle) + preTimeHandle.Length;
                 int timeEndIndex = phoneCallStatus.Substring(timeHandleIndex, phoneCallStatus.Length - timeHandleIndex).IndexOf(",");
-                string captureStatus = phoneCallStatus.Substring(timeHandleIndex, phoneCallStatus.Length - timeHandleIndex).Substring(0, timeEndIndex);
+                string captureStatus = timeEndIndex < 0 ? phoneCallStatus.Substring(timeHandleIndex) : phoneCallStatus.Substring(timeHandleIndex, phoneCallStatus.Length - timeHandleIndex).Substring(0, timeEndIndex);
                 return captureStatus != "0" ? true : false;
             }
             else
