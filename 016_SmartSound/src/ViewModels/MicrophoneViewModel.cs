@@ -107,6 +107,10 @@ namespace SmartSound.ViewModels
                 SetCurrentMicrophoneMode(MicrophoneMode.HD_FIDELITY);
             }
             SetPeerNRStatus();
+            if (mainModeStatus != 0 && !RpcClient.SetPeerNrStatus(false))
+            {
+                Logger.Error("SetPeerNrStatus failed!");
+            }
         }
 
         /// <summary>
@@ -212,6 +216,11 @@ namespace SmartSound.ViewModels
             Regist.GetCurrentBridaFenMicrophoneMainMode(ref mainModeStatus);
             int intelligentModeStatus = 0;
             Regist.GetCurrentBridaFenIntelligentNoiseReductionMode(ref intelligentModeStatus);
+            int powerSupportFlag = 0;
+            Regist.GetPowerSaveModeSupportStatus(ref powerSupportFlag);
+            int powerModeFlag = 0;
+            Regist.GetPowerSaveModeStatus(ref powerModeFlag);
+            bool isPowerSaveOn = (powerSupportFlag != 0) && (powerModeFlag == 2);
             if (headphoneEnableStatus == 1)
             {
                 Model.IsCaptureHeadphone = true;
@@ -219,7 +228,10 @@ namespace SmartSound.ViewModels
                     && intelligentModeStatus == (int)(MicrophoneMode.SILENT_SPACE))
                 {
                     Regist.SetCurrentSilentSpaceStatus((int)MicrophoneMode.SILENT_SPACE);
-                    SetCurrentMicrophoneMode(MicrophoneMode.SILENT_SPACE);
+                    if (!isPowerSaveOn)
+                    {
+                        SetCurrentMicrophoneMode(MicrophoneMode.SILENT_SPACE);
+                    }
                 }
             }
             else
@@ -229,7 +241,10 @@ namespace SmartSound.ViewModels
                     && intelligentModeStatus == (int)(MicrophoneMode.SILENT_SPACE))
                 {
                     Regist.SetCurrentSilentSpaceStatus(0);
-                    SetCurrentMicrophoneMode(MicrophoneMode.PURE_VOCAL);
+                    if (!isPowerSaveOn)
+                    {
+                        SetCurrentMicrophoneMode(MicrophoneMode.PURE_VOCAL);
+                    }
                 }
             }
         }
