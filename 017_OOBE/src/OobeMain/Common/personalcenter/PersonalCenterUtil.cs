@@ -17,7 +17,7 @@ namespace OobeMain.Common.personalcenter
             try
             {
                 var hkmlKey = Registry.LocalMachine;
-                var personMachineKey = hkmlKey.OpenSubKey("SOFTWARE\\Galvorio\\Personal Center", true);
+                var personMachineKey = hkmlKey.OpenSubKey("SOFTWARE\\Galvorio\\Personal Center", false);
 
                 if (personMachineKey == null)
                 {
