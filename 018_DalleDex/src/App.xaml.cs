@@ -92,6 +92,7 @@ namespace DalleDex
             // After this call, dispatcher exceptions are logged by HResult only and marked
             // handled, so the UI keeps running. DeleteUIThreadTryCatch detaches this handler
             // again.
+            this.DispatcherUnhandledException -= App_DispatcherUnhandledException;
             this.DispatcherUnhandledException += AppDispatcherUnhandledException;
         }
 
@@ -101,6 +102,8 @@ namespace DalleDex
         public void DeleteUIThreadTryCatch()
         {
             this.DispatcherUnhandledException -= AppDispatcherUnhandledException;
+            this.DispatcherUnhandledException -= App_DispatcherUnhandledException;
+            this.DispatcherUnhandledException += App_DispatcherUnhandledException;
         }
         /// <summary>
         /// UI全局异常
