@@ -716,7 +716,10 @@ namespace DalleDex.Common
                 stream = new FileStream(imagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 if (stream != null)
                 {
-                    bitmap = new Bitmap(stream);
+                    using (Bitmap loaded = new Bitmap(stream))
+                    {
+                        bitmap = new Bitmap(loaded);
+                    }
                     stream.Dispose();
                     stream = null;
                 }
@@ -776,7 +779,16 @@ namespace DalleDex.Common
             Logger.Debug("WriteEncryptedData Enter");
             // OpenOrCreate does not truncate; writing over a longer existing file leaves its old
             // tail, which would make decryption fail.
-            FileStream fileStream = new FileStream(filePath, FileMode.OpenOrCreate);
+            FileStream fileStream = null;
+            try
+            {
+                fileStream = new FileStream(filePath, FileMode.OpenOrCreate);
+            }
+            catch (Exception e)
+            {
+                Logger.Debug("[TransferStation] open file stream failed: " + e.Message);
+                return;
+            }
             if (fileStream == null)
             {
                 Logger.Error("[TransferStation] create file stream failed while saving input content");
