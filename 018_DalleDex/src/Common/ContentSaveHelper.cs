@@ -790,6 +790,7 @@ namespace DalleDex.Common
                 else
                 {
                     tx.Commit();
+                    tx = null;
                     ChangeFirstFlag(param);
                     if (i > 0)
                     {
@@ -799,7 +800,7 @@ namespace DalleDex.Common
                 }
             }
 
-            if (0 != needCommitCnt)
+            if (null != tx)
             {
                 tx.Commit();
             }
@@ -1230,8 +1231,7 @@ namespace DalleDex.Common
         /// <summary>
         /// For HTML with no plain &lt;img&gt; tags: each "v:imagedata" is replaced by "img width="
         /// followed by digits read after "width:". Searching starts at index 0, so a match at
-        /// position 0 ends the loop. The width string is never cleared, so digits from earlier
-        /// matches carry forward.
+        /// position 0 ends the loop. The width string is cleared for each match.
         /// </summary>
         private void ChangeImageInfo(ref string html)
         {
@@ -1241,6 +1241,7 @@ namespace DalleDex.Common
             string width = string.Empty;
             while (html.IndexOf(FLAG_V_IMAGE_DATA, index) > 0)
             {
+                width = string.Empty;
                 int widthStart = html.IndexOf(FLAG_WIDTH, index);
                 int vImageStart = html.IndexOf(FLAG_V_IMAGE_DATA, index);
                 if (widthStart > 0)
