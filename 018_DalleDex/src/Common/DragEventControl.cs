@@ -564,6 +564,7 @@ namespace DalleDex.Common
         private void SaveDragFile()
         {
             List<ContentSaveHelper.TableParam> tableParamList = new List<ContentSaveHelper.TableParam>();
+            List<CommonFileInfo> savedInfoList = new List<CommonFileInfo>();
             if (tableParamList == null)
             {
                 Logger.Error("[TransferStation] create list failed while saving drag text");
@@ -594,8 +595,8 @@ namespace DalleDex.Common
                 {
                     Logger.Error("SaveDragFile Save Video Thumbnail Fail. error: " + exp.HResult);
                     Logger.Debug("SaveDragFile Save Video Thumbnail Fail. result " + exp.Message);
-                    // A file whose thumbnail fails is left out of the database rows but stays in
-                    // the list, so ids would then line up with the wrong entries.
+                    // A file whose thumbnail fails is left out of the database rows and out of
+                    // the list that is kept after saving.
                     continue;
                 }
 
@@ -621,6 +622,7 @@ namespace DalleDex.Common
                 }
 
                 tableParamList.Add(tableParam);
+                savedInfoList.Add(info);
                 firstFlag = 0;
             }
             List<long> ids = ContentSaveHelper.GetInstance().InsertVaule(tableParamList);
@@ -629,6 +631,7 @@ namespace DalleDex.Common
                 commonFileInfoList = null;
                 return;
             }
+            commonFileInfoList = savedInfoList;
             // Ids are given by position, which assumes the insert returns one id per row in the
             // same order as the list.
             for (int i = 0; i < ids.Count; i++)
