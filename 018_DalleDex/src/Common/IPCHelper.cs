@@ -617,19 +617,20 @@ namespace DalleDex.Common
                 + " successFileNum : " + recieveFromRemoteFilesInfo.successFileNum
                 + " failFileNum : " + recieveFromRemoteFilesInfo.failFileNum
                 + " errorType : " + recieveFromRemoteFilesInfo.errorType);
+            TransmissionTools.RecieveFromRemoteFilesInfo progressInfo = recieveFromRemoteFilesInfo;
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 if (recieveView != null)
                 {
-                    if (recieveFromRemoteFilesInfo.isSendFinish == (int)FileInofFinish.IS_NOT_FINISH)
+                    if (progressInfo.isSendFinish == (int)FileInofFinish.IS_NOT_FINISH)
                     {
                         Logger.Warn("[ts] Recieve UpdateRecieveProgress");
-                        recieveView.transferModel.UpdateRecieveProgress(recieveFromRemoteFilesInfo);
+                        recieveView.transferModel.UpdateRecieveProgress(progressInfo);
                     }
-                    else if (recieveFromRemoteFilesInfo.isSendFinish == (int)FileInofFinish.IS_FINISHED)
+                    else if (progressInfo.isSendFinish == (int)FileInofFinish.IS_FINISHED)
                     {
                         Logger.Warn("[ts] Recieve Finish");
-                        recieveView.transferModel.RecieveFinish(recieveFromRemoteFilesInfo);
+                        recieveView.transferModel.RecieveFinish(progressInfo);
                     }
                 }
             }));
