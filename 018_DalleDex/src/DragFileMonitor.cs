@@ -31,7 +31,7 @@ namespace DalleDex
         private void ChangeFile(string filePath)
         {
             // Events that arrive after the collection stops working are ignored.
-            if (!itemViewCollection.isWork)
+            if (itemViewCollection == null || !itemViewCollection.isWork)
             {
                 return;
             }
@@ -42,7 +42,7 @@ namespace DalleDex
 
         private void DeleteFile(string filePath)
         {
-            if (!itemViewCollection.isWork)
+            if (itemViewCollection == null || !itemViewCollection.isWork)
             {
                 return;
             }
@@ -307,36 +307,39 @@ namespace DalleDex
 
         public void ReleaseFileMonitor()
         {
-            // i follows the watcher's position so that fullPathList[i] is its path.
-            int i = 0;
-            foreach (FileSystemWatcher watcher in watcherList)
+            lock (locker)
             {
-                if (watcher.EnableRaisingEvents)
+                // i follows the watcher's position so that fullPathList[i] is its path.
+                int i = 0;
+                foreach (FileSystemWatcher watcher in watcherList)
                 {
-                    bool isNeedDelete = false;
-                    foreach(var item in dirPath)
+                    if (watcher.EnableRaisingEvents)
                     {
-                        if(Directory.Exists(item))
+                        bool isNeedDelete = false;
+                        foreach(var item in dirPath)
                         {
-                            isNeedDelete = true;
-                            break;
+                            if(Directory.Exists(item))
+                            {
+                                isNeedDelete = true;
+                                break;
+                            }
+                        }
+
+                        // 删除该模块
+                        if (!isNeedDelete)
+                        {
+                            itemViewCollection.ProcDeletedFile(fullPathList[i]);
                         }
                     }
 
-                    // 删除该模块
-                    if (!isNeedDelete)
-                    {
-                        itemViewCollection.ProcDeletedFile(fullPathList[i]);
-                    }
+                    watcher.EnableRaisingEvents = false;
+                    watcher.Dispose();
+                    i++;
                 }
 
-                watcher.EnableRaisingEvents = false;
-                watcher.Dispose();
-                i++;
+                watcherList.Clear();
+                itemViewCollection = null;
             }
-
-            watcherList.Clear();
-            itemViewCollection = null;
         }
     }
 }
