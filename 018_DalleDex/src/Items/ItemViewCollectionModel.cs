@@ -307,6 +307,12 @@ namespace DalleDex.Items
                     ItemView item = new ItemView(commonFileInfoList[0], commonFileInfoList.Count);
                     ListItem.Insert(0, item);
                 }
+                else if (commonFileInfoList.Count == 1 && ListItem.Count > 1)
+                {
+                    // Only one record is left, so the old summary is dropped and its card shown.
+                    ListItem.RemoveAt(0);
+                    ListItem[0].Visibility = Visibility.Visible;
+                }
                 else
                 {
                     ListItem[0] = new ItemView(commonFileInfoList[0], commonFileInfoList.Count);
