@@ -57,6 +57,7 @@ namespace DalleDex
         private const int NORMALHEIGHT = 24;
         private const int FINALCHANGETOP = 200;
         private bool IsHiddenMainWindow = false;
+        private volatile bool isClosed = false;
 
         public MinWindow()
         {
@@ -101,12 +102,12 @@ namespace DalleDex
             curHandle = new WindowInteropHelper((Window)this).Handle;
             HwndSource.FromHwnd(curHandle).AddHook(DpiHook);
             // Every 500 ms, marshals to the UI thread and re-asserts topmost when the foreground
-            // window changes. The loop only ends when an exception reaches the catch.
+            // window changes. The loop ends when the window closes or an exception reaches the catch.
             Thread thread = new Thread(new ThreadStart(() =>
             {
                 try
                 {
-                    while (true)
+                    while (!isClosed)
                     {
                         Thread.Sleep(500);
                         this.Dispatcher.Invoke(
@@ -139,6 +140,7 @@ namespace DalleDex
                 }
                 
             }));
+            thread.IsBackground = true;
             thread.Start();
         }
 
@@ -352,6 +354,7 @@ namespace DalleDex
 
         private void Window_Closed(object sender, EventArgs e)
         {
+            isClosed = true;
             // Closing the tab closes the main window as well.
             mainWindow.Window_Closed(sender, e);
         }
