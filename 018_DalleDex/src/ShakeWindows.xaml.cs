@@ -203,6 +203,10 @@ namespace DalleDex
         {
             UninstallHooks();
             windowsShow = false;
+            if (instance == this)
+            {
+                instance = null;
+            }
             this.Loaded -= new RoutedEventHandler(ShakeWindow_Loaded);
         }
 
