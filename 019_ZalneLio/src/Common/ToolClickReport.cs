@@ -88,9 +88,10 @@ namespace ZalneLio.Common
         {
             DataReporter.StartFunc("Screenshot");
             string shotType;
-            // shotType can stay null if the read fails. The ContainsKey calls below would then
-            // throw, because Dictionary rejects null keys.
+            // shotType can stay null if the read fails. It is then replaced by an empty string,
+            // because Dictionary rejects null keys.
             CommonTools.ReadReg("SOFTWARE\\Galvorio\\PCManager\\MDC", "SnipperSelection", out shotType);
+            shotType = shotType ?? string.Empty;
             string reportType = DEFAULT_SNIPASTE_REPORT_VALUE;
             Logger.Debug(string.Format("snipper type : {0}， is Map Contains : {1}", shotType, SNIPASTE_REPORT_VALUE_MAP.ContainsKey(shotType)));
 
