@@ -436,6 +436,8 @@ namespace DevInterface
                         GlobeVariable.GBV.CDC_M[iDev].iMutualRawData[inX, inY] = InBuffer[inI + inaddress];
                         inX = inX == GlobeVariable.GBV.CDC_M[iDev].iAA_RawData_X - 1 ? 0 : ++inX;
                         inY = inX == 0 ? ++inY : inY;
+
+                        if (inY == GlobeVariable.GBV.CDC_M[iDev].iAA_RawData_Y) break;
                     }
                 }
                 else //---- 1 rawdata resolution is 16 bit ------------
