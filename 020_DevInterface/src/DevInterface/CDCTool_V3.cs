@@ -125,7 +125,7 @@ namespace DevInterface
 
             // Update CDC Data Format
 
-            if (GlobeVariable.GBV.CDC.V6_NowSelect_CDC.Type_Name == V6_CDC_MODE_Define.CDC_Type_Mutual.TEST_MODE_SHORT)
+            if (GlobeVariable.GBV.CDC.V3_NowSelect_CDC.Type_Name == V3_CDC_MODE_Define.CDC_Type_Mutual.TEST_MODE_SHORT)
             {
                 switch (GlobeVariable.GBV.CDC_M[iDev].strDataFormat)
                 {
@@ -422,9 +422,9 @@ namespace DevInterface
             else
             {
                 var Xsendata = 0;
-                // The sample count is doubled to a byte count because the loop steps two bytes per
-                // sample. For example, a length of 34 reads 16 samples.
-                TountoGetLen *= 2;
+                // The byte count is rounded down to whole samples because the loop steps two bytes
+                // per sample. For example, a length of 34 reads 16 samples.
+                TountoGetLen = (TountoGetLen / 2) * 2;
 
                 for (int xx = 0; xx < TountoGetLen; xx += 2)
                 {
@@ -759,7 +759,7 @@ namespace DevInterface
             }
 
             // Set g_AP commnad (add check LPWG flow)
-            if (DrariTra.USBHID.lsMain_USBDevInfo[iDev].stDeviceType == DrariTra.USBHID.DEV_INTERFACE_TYPE.USB_BRIDGE)
+            if (DrariTra.USBHID.lsMain_USBDevInfo[iDev].stDeviceType != DrariTra.USBHID.DEV_INTERFACE_TYPE.USB_BRIDGE)
             {
                 GlobeVariable.GBV.Globe_M[iDev]._Protocol_.Start_ListenInterrupt(GlobeVariable.GBV.Globe.enInt_InDataType.CDC_InterruptMode);
             }
@@ -815,7 +815,7 @@ namespace DevInterface
             }
 
             int iByte_Count = MyTool.Tool.HexToInt(Temp.Groups[3].ToString(), HEX_TYPE.LITTLE_ENDIAN);
-            if (GlobeVariable.GBV.CDC.V3_NowSelect_CDC.DATA_Resolution_Self == V3_CDC_MODE_Define._DATA_Resolution._16_Bits)
+            if (GlobeVariable.GBV.CDC.V3_NowSelect_CDC.DATA_Resolution_Mutual == V3_CDC_MODE_Define._DATA_Resolution._16_Bits)
             {
                 // The 16-bit count halves the bytes and drops one. For example, 0x26 (38) gives 18
                 // samples, while in 8 bits 38 - 2 gives 36.
