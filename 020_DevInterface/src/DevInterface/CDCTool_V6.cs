@@ -783,9 +783,9 @@ namespace DevInterface
               GlobeVariable.GBV.CDC_M[iDev].bRunningStatus = false;
               strErrCode = "[Short] Check Busy State Time Out";
               GlobeVariable.GBV.Globe_M[iDev]._Protocol_.SetBridge_INT_Status(GPIO_INT_TYPE.INT_DISABLE);
-              // On a final timeout this returns Flag, which is still true. The caller therefore
-              // sees success, and only strErrCode and bRunningStatus show the failure.
-              return Flag;
+              // On a final timeout this returns false, so the caller sees the failure, and
+              // strErrCode and bRunningStatus describe it.
+              return false;
             }
           }
           if (GlobeVariable.GBV.CDC_M[iDev].bForceStopCDC) { return false; }
@@ -1259,7 +1259,8 @@ namespace DevInterface
         Array.Copy(GlobeVariable.GBV.CDC_M[iDev].iSelfRawData[self_iny_1], 0, GlobeVariable.GBV.CDC_M[iDev].iSelfRawData_1stFrame[self_iny_1], 0, GlobeVariable.GBV.CDC_M[iDev].iAA_RawData_Y);
       }
 
-      if (IsHW_Key(GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_Mode))
+      if (GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo != null &&
+          IsHW_Key(GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_Mode))
       {
         if (((GlobeVariable.GBV.CDC_M[iDev].iCDC_Data_Style) & (int)D2U_DATA_STYLE.KEY) == (int)D2U_DATA_STYLE.KEY &&
             GlobeVariable.GBV.Globe_M[iDev]._CDCTool_.IsHW_Key(GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_Mode))
