@@ -339,7 +339,7 @@ namespace DevInterface
                         List<double> CC_Temp = GlobeVariable.GBV.CDC_M[iDev].iShortValue[0].ListArray.ConvertAll(TransToDouble);
                         TestOut_X_Value = ConvertRes(CC_Temp, GlobeVariable.GBV.CDC_M[iDev].iShortValue[0].ResistancePara, GlobeVariable.GBV.CDC_M[iDev].iShortValue[0].VrefL);
                         CC_Temp = GlobeVariable.GBV.CDC_M[iDev].iShortValue[2].ListArray.ConvertAll(TransToDouble);
-                        TestOut_Y_Value = ConvertRes(CC_Temp, GlobeVariable.GBV.CDC_M[iDev].iShortValue[2].ResistancePara, GlobeVariable.GBV.CDC_M[iDev].iShortValue[0].VrefL);
+                        TestOut_Y_Value = ConvertRes(CC_Temp, GlobeVariable.GBV.CDC_M[iDev].iShortValue[2].ResistancePara, GlobeVariable.GBV.CDC_M[iDev].iShortValue[2].VrefL);
                         break;
                     default:
 
@@ -737,7 +737,7 @@ namespace DevInterface
                 // Key lines go into the header only when style bit 0x1000 is set.
                 if ((GlobeVariable.GBV.CDC_M[iDev].iCDC_Data_Style & 0x1000) == 0x1000)
                 {
-                    bool bKeyData = GlobeVariable.GBV.Globe_M[iDev]._CDCTool_.IsHW_Key(GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_Mode);
+                    bool bKeyData = GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo != null && GlobeVariable.GBV.Globe_M[iDev]._CDCTool_.IsHW_Key(GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_Mode);
 
                     sr_RecordFile.WriteLine("{0,-16}={1}", ThirdPartyTools.EnumTool.GetEnumDescription(GlobeVariable.GBV.ParserDefine.Support_HW_Key), bKeyData);
                     if (bKeyData)
