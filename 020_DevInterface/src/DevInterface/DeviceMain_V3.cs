@@ -281,9 +281,8 @@ namespace DevInterface
                                     & GlobeVariable.GBV.Globe_M[iDev]._Protocol_.GetVal(DrariTra.Protocol.CMD_V3.enum_PANEL_INFO.Touch_Channel_X_End);
                 enKeyMode = (TouchKey_Info_2 == 255) ? DrariTra.Protocol.PROTOCOL_DEFAULT.CMD_Def.enKey_Mode.Virtual_Key : DrariTra.Protocol.PROTOCOL_DEFAULT.CMD_Def.enKey_Mode.HW_Key_1;
                 GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo = new DrariTra.Protocol.PROTOCOL_DEFAULT._Key_Prototype_(enKeyMode, lsKey_ScreenPosition);
-                // This replaces the positions passed to the constructor with an array of default
-                // entries of the same length.
-                GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_ScreenPosition = new DrariTra.Protocol.PROTOCOL_DEFAULT.CMD_Def._Key_Template_[GlobeVariable.GBV.CDC_M[iDev].iKeyAmounts];
+                // This stores the parsed positions as an array of the same length.
+                GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_ScreenPosition = lsKey_ScreenPosition.ToArray();
             }
             else
             {
