@@ -82,8 +82,8 @@ namespace DevInterface
 
             for (int i = 0; i < iSlaveCnts; i++)
             {
-                // '^' in C# is XOR and not a power, so 2 ^ i gives 2, 3, 0, 1 for i = 0 to 3.
-                iAll_Slave += (2 ^ i) - 1;
+                // Each slave adds its own bit, so n slaves give the mask 2^n - 1.
+                iAll_Slave += 1 << i;
             }
 
             return iAll_Slave;
@@ -284,9 +284,9 @@ namespace DevInterface
             }
             
             // When disconnected, a preload first reads the mode word from the file to pick the V6
-            // decoder or this one. Connected devices and non-preload calls always use this
-            // decoder.
-            if(GlobeVariable.GBV.TPStudio.NowDevStatus == GlobeVariable.GBV.TPStudio.DevStatus.Connected || bPreloadHex == false)
+            // decoder or this one. Connected devices, non-preload calls and the embedded resource
+            // always use this decoder.
+            if(GlobeVariable.GBV.TPStudio.NowDevStatus == GlobeVariable.GBV.TPStudio.DevStatus.Connected || bPreloadHex == false || strHexPath == "SampleCode.Resources")
             {
                 if (Path.GetExtension(strHexPath).ToLower() == ".hex" || strHexPath == "SampleCode.Resources")
                 {
@@ -362,9 +362,9 @@ namespace DevInterface
                         break;
                     }
 
-                    // Records below the mapping address are skipped, but the comparison uses only
-                    // the 16-bit record address and not the upper part.
-                    if (u32StartAddress >= MemoryMapping_Addr)
+                    // Records below the mapping address are skipped, comparing the full record
+                    // address including the upper part.
+                    if ((u32SubBlockAddr | u32StartAddress) >= MemoryMapping_Addr)
                     {
                         dicHexMapping.Add(u32SubBlockAddr | u32StartAddress, strOneLine.Substring(9, (int)bBlockSize * 2));
                     }                   
