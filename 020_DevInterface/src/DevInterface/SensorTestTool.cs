@@ -3240,14 +3240,14 @@ namespace DevInterface
                 for (int y = 0; y < _maxY; y++)
                 {
                     double dbNum = RawData[x, y];
-                    // A node is judged only when its limit entry carries the node-test flag; nodes
-                    // without the flag are written to the report unmarked.
-                    bool tstEn = tmpInListPro[y]._DefineFunc_[x].bNodeTest_En;
+                    // A node is judged when its limit entry carries the node-test flag or has no
+                    // flag field; nodes with the flag cleared are written to the report unmarked.
+                    bool tstEn = (x < tmpInListPro[y]._DefineFunc_.Count) ? tmpInListPro[y]._DefineFunc_[x].bNodeTest_En : true;
                     if (ReportIdx == Uniformity_TestItems.Uniformity_RawData_Min)
                     {
                         double dMinSpec = 0;
                         double.TryParse(tmpInListPro[y].MinValue[x], out dMinSpec);      //ChkSpecData是按Y為標準的
-                        tstEn= tmpInListPro[y]._DefineFunc_[x].bNodeTest_En;
+                        tstEn = (x < tmpInListPro[y]._DefineFunc_.Count) ? tmpInListPro[y]._DefineFunc_[x].bNodeTest_En : true;
                         if (dbNum < dMinSpec && tstEn)
                         {
                             // A failing node is marked with "#" when its own limit differs from
