@@ -1302,13 +1302,13 @@ namespace DevInterface
                         }
 
                         iMutualRawBuf.Add(new int[RX_Data, TX_Data]);
-                        Array.Copy((int[,])GlobeVariable.GBV.CDC_M[iDev].iMutualRawData, iMutualRawBuf[Cnt], GlobeVariable.GBV.CDC_M[iDev].iMutualRawData.Length);
+                        Array.Copy((int[,])GlobeVariable.GBV.CDC_M[iDev].iMutualRawData, iMutualRawBuf[iMutualRawBuf.Count - 1], GlobeVariable.GBV.CDC_M[iDev].iMutualRawData.Length);
 
                         if (bSupportKey)
                         {
                             for (int KeyCha = 0; KeyCha < GlobeVariable.GBV.CDC_M[iDev].iKeyAmounts; KeyCha++)
                             {
-                                iMutualRawBuf[Cnt][KeyCha, TX_Data - 1] = GlobeVariable.GBV.CDC_M[iDev].iMutualKeyRawData[KeyCha];
+                                iMutualRawBuf[iMutualRawBuf.Count - 1][KeyCha, TX_Data - 1] = GlobeVariable.GBV.CDC_M[iDev].iMutualKeyRawData[KeyCha];
                             }
                         }
 
@@ -1594,7 +1594,7 @@ namespace DevInterface
                     GlobeVariable.GBV.HomeConsole_M[iDev].strInforMessage += string.Format("Open Test Result : {0}\n", EnumTool.GetEnumDescription(_BlockBox[i].OpenTestRes));
                     _BlockBox[i].SelfCapRes = (_SensorTestRes_)((GlobeVariable.GBV.TuningClass.iTuningDataOriginal[29 + i * 100] & 0x30) >> 4);
                     GlobeVariable.GBV.HomeConsole_M[iDev].strInforMessage += string.Format("Self Cap Test Result : {0}\n", EnumTool.GetEnumDescription(_BlockBox[i].SelfCapRes));
-                    _BlockBox[i].AllNodeRes = (_SensorTestRes_)((GlobeVariable.GBV.TuningClass.iTuningDataOriginal[29 + i * 100] & 0x80) >> 6);
+                    _BlockBox[i].AllNodeRes = (_SensorTestRes_)((GlobeVariable.GBV.TuningClass.iTuningDataOriginal[29 + i * 100] & 0xC0) >> 6);
                     GlobeVariable.GBV.HomeConsole_M[iDev].strInforMessage += string.Format("All Node Test Result : {0}\n", EnumTool.GetEnumDescription(_BlockBox[i].AllNodeRes));
                     // Byte 30 packs DAC, key raw and final result in bits 0-1, 2-3 and 4-5; byte
                     // 31 bits 0-1 hold micro-open.
