@@ -85,6 +85,7 @@ namespace DevInterface.SupportV6_HID.IC_2326
                 if (GBV.Globe_M[iDev].DCS.vbDecode(ListCount, ToSendList_AA) == false)
                 {
                     strmessage = strmessage + string.Format("[{0}] SetDieID Fail!\r\n", obj.ToString());
+                    bResult = false;
                 }
                 else
                 {
@@ -118,6 +119,7 @@ namespace DevInterface.SupportV6_HID.IC_2326
                         if (GBV.Globe_M[iDev].DCS.vbDecode(ListCount, ToSendList_AA) == false)
                         {
                             strmessage = strmessage + string.Format("[{0}] Set_EnabledAP Fail!\r\n", obj.ToString());
+                            bResult = false;
                         }
                         else
                         {
