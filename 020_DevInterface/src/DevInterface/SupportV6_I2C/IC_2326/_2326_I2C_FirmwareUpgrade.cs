@@ -93,6 +93,7 @@ namespace DevInterface.SupportV6_I2C.IC_2326
                 if (GBV.Globe_M[iDev].DCS.vbDecode(ListCount, ToSendList_AA) == false)
                 {
                     strmessage = strmessage + string.Format("[{0}] SetDieID Fail!\r\n", obj.ToString());
+                    bResult = false;
                 }
                 else
                 {
@@ -130,6 +131,7 @@ namespace DevInterface.SupportV6_I2C.IC_2326
                     if (GBV.Globe_M[iDev].DCS.vbDecode(ListCount, ToSendList_AA) == false)
                     {
                         strmessage = strmessage + string.Format("[{0}] Set_EnabledAP Fail!\r\n", obj.ToString()); 
+                        bResult = false;
                     }
                     else
                     {
