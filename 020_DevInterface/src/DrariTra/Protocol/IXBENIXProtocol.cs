@@ -157,7 +157,8 @@ namespace DrariTra.Protocol
                 // double. Example: raw 600, zero 100, full 1100 and scale 500 give 500*500/1000 =
                 // 250, and 250 / 10.0 = 25.0. The result keeps only one decimal place of
                 // resolution coming from the division by ten.
-                rNum = (RawData - Curr_0mA) * Curr_50mA / (Curr_405mA - Curr_0mA) / 10.0;
+                if (Curr_405mA != Curr_0mA)
+                    rNum = (RawData - Curr_0mA) * Curr_50mA / (Curr_405mA - Curr_0mA) / 10.0;
             }
 
             // Clamps readings below the zero-point reference to zero.
