@@ -1463,6 +1463,7 @@ namespace DrariTra.Protocol
                 tmp_1 += string.Format("0xFF,");
             }
             tmp_1.Remove(tmp_1.Length - 1, 1);
+            strData[inCMDLen, 0] = Script_Type.USB_Write.ToString();
             strData[inCMDLen, 1] = vsCMDString(GBV.REPORT_ID._0x0E, 0xA3, 33, 0x00, (int)CMD_Def.TP_CMD_0XC.Write_ROM_Data_C3) + tmp_1;
             inCMDLen++;
         }
@@ -1522,9 +1523,12 @@ namespace DrariTra.Protocol
 
                 // This is all int arithmetic, so the division truncates before the result becomes
                 // a double. Now=1500, 0mA=1000, 45.4mA=2000, base=454 gives 500*454/1000 = 227,
-                // which becomes 22.7 after the divide by 10. Equal 0mA and 45.4mA readings throw
-                // DivideByZeroException here.
-                dVoltage = ((inCurr_Now - inCurr_0mA) * in10Base) / (inCurr_45_4mA - inCurr_0mA);
+                // which becomes 22.7 after the divide by 10. Equal 0mA and 45.4mA readings leave
+                // the result at 0.
+                if (inCurr_45_4mA != inCurr_0mA)
+                {
+                    dVoltage = ((inCurr_Now - inCurr_0mA) * in10Base) / (inCurr_45_4mA - inCurr_0mA);
+                }
                 dVoltage /= 10;   //x.xx mA
             }
 
@@ -1675,8 +1679,8 @@ namespace DrariTra.Protocol
             strData[TotalLen, 0] = Script_Type.USB_Write.ToString();
             strData[TotalLen, 1] = vsCMDString(GBV.REPORT_ID._0x0E, 0xA3, 0x01, 0x00, 0x60);
             TotalLen++;
-            GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
             GBV.Globe_M[iDev]._Protocol_.Set_Delay_ms(ref TotalLen, ref strData, "1000");
+            GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
         }
         public void SetSuspendMode()
         {
@@ -1954,7 +1958,7 @@ namespace DrariTra.Protocol
         {
             strData[inCMDLen, 0] = Script_Type.USB_Write.ToString();
             int iReadLen = 0x00;
-            int iReadLength = 0x04;
+            int iReadLength = 0x03;
             strData[inCMDLen, 1] = vsCMDString(GBV.REPORT_ID._0x0E, 0xA3, iReadLength, iReadLen, 0x63, 0x10, Para);
             inCMDLen++;
         }
@@ -2662,7 +2666,7 @@ namespace DrariTra.Protocol
             strData[TotalLen, 0] = Script_Type.USB_QueryRespons.ToString();
             strData[TotalLen, 1] = vsCMDString_Q(0xCA, 0x02, iReadLengrh, 0x03) + strRawData + ":";
             TotalLen++;
-            GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
+            bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(TotalLen, strData);
 
             MyTool.Tool.ClearBuff(out TotalLen, out strData);
             string[] strG_Array = strRawData.Split(';');
@@ -2681,9 +2685,9 @@ namespace DrariTra.Protocol
 
             returnStrData = sb.ToString();
 
-            // This returns true whatever vbDecode reported, so a failed read still yields a string
-            // built from the stored values, which are zero if never set.
-            return true;
+            // This returns what vbDecode reported; a failed read still yields a string built from
+            // the stored values, which are zero if never set.
+            return bReturn;
         }
         #endregion Function (Support)
         #region Real-Time Memory
