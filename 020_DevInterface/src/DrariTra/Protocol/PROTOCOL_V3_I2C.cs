@@ -55,9 +55,9 @@ namespace DrariTra.Protocol
         {
             int iStartIdx = 1, iEndIdx = 0;
             string[,] strScript = new string[20, 2];
-            // One query per 6 keys plus one, so an exact multiple of 6 still gets an extra pass;
+            // One query per 5 keys, rounded up;
             // zero keys still runs one pass.
-            int iQueryLoop = (GlobeVariable.GBV.CDC_M[iDev].iKeyAmounts / 6) + 1, iQueryRemainLength = 0, iIdx = 0;
+            int iQueryLoop = Math.Max(1, (GlobeVariable.GBV.CDC_M[iDev].iKeyAmounts + 4) / 5), iQueryRemainLength = 0, iIdx = 0;
             int _MaxCDCBufferSize = 25;
             string[] strResult = null;
             string strKeyInfoBuf = "";
@@ -285,8 +285,8 @@ namespace DrariTra.Protocol
                 }
                 else
                 {
-                    // Packets before the last use a fixed count of 30 whatever SetParameter is.
-                    iReRquestPartCnt = 30;
+                    // Packets before the last request a full packet of points.
+                    iReRquestPartCnt = (GlobeVariable.GBV.CDC.V3_NowSelect_CDC.DATA_Resolution_Mutual == DevInterface.V3_CDC_MODE_Define._DATA_Resolution._16_Bits) ? (inDataMaxSize * 2) : inDataMaxSize;
                 }
 
                 // Despite the name, this flag is 1 only for the first request of the sequence.
