@@ -422,7 +422,7 @@ namespace DrariTra.Protocol
                 // The response has a 6-byte header (address X and Y at bytes 2 to 5), then data
                 // from byte 6, with the checksum right after the data.
                 strData[inCMDLen, 1] = vsCMDString_Q(0x05, 0x00, 0xF2, 0x01) +
-                    string.Format("ADDR_X,L{0}~H{1};ADDR_Y,L{2}~H{3};DATA_START,{4}~{5};CHECKSUM,{6}:", 2, 3, 4, 5, 6, (iFw_PackSize + 6), (iFw_PackSize + 7));
+                    string.Format("ADDR_X,L{0}~H{1};ADDR_Y,L{2}~H{3};DATA_START,{4}~{5};CHECKSUM,{6}:", 2, 3, 4, 5, 6, (iFw_PackSize + 5), (iFw_PackSize + 6));
                 inCMDLen++;
 
                 iLen -= iFw_PackSize;
@@ -796,7 +796,7 @@ namespace DrariTra.Protocol
             // Each value is written as one hex byte after the 0xF1 command. Sending it as
             // USB_WriteAC uses a different script type from the plain writes.
             strData[inCMDLen, 1] = vsCMDString(new object[]{ GBV.REPORT_ID._0x0E, 0xA3, inDataLen, iString, 0xF1 })
-                + string.Join(",", strSetParameter.Select(x => MyTool.Tool.IntToHexStr(x, 1, MyTool.HEX_TYPE.BIG_ENDIAN)).ToArray());
+                + "," + string.Join(",", strSetParameter.Select(x => MyTool.Tool.IntToHexStr(x, 1, MyTool.HEX_TYPE.BIG_ENDIAN)).ToArray());
 
             inCMDLen++;
             GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
