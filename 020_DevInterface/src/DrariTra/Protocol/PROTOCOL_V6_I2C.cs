@@ -143,7 +143,8 @@ namespace DrariTra.Protocol
             Get8Bit = GBV.Firmware_M[iDev].CodeBlock[iCodeBlock].OneBlockData.ToList().GetRange(iLastDataAddress, iSendPackSize);
 
             // Payloads over 63 bytes use the 0xA4 form with a 16-bit length and a report ID picked
-            // by buffer size. Smaller ones use the short 0xA3 form on report 0x03.
+            // by buffer size on bridge devices; other devices send 63 bytes in the short form.
+            // Smaller ones use the short 0xA3 form on report 0x03.
             if (iSendPackSize > 63)
             {
                 strData[inCMDLen, 0] = Script_Type.USB_Write.ToString();
@@ -160,6 +161,11 @@ namespace DrariTra.Protocol
                     // The length field counts the 0xC3 command byte plus the data, so it is
                     // iSendPackSize + 1.
                     strData[inCMDLen, 1] = string.Format("0x{0:X2},0xA4,0x{1:X2},0x{2:X2},0x00,0x00,0x{3:X2},0x{4}", (byte)mainx.Key, ((iSendPackSize + 1) & 0xFF), (((iSendPackSize + 1) & 0xFF00) >> 8), 0xC3, BitConverter.ToString(Get8Bit.ToArray()).Replace("-", ",0x"));
+                }
+                else
+                {
+                    iSendPackSize = 63;
+                    strData[inCMDLen, 1] = string.Format("0x03,0xA3,0x{0:X2},0x00,0x{1:X2},0x{2}", (iSendPackSize + 1), 0xC3, BitConverter.ToString(Get8Bit.GetRange(0, iSendPackSize).ToArray()).Replace("-", ",0x"));
                 }
             }
             else
