@@ -360,7 +360,7 @@ namespace DrariTra.Protocol
                 } while (!GBV.Globe_M[iDev].DCS.bContinueDataAllRcved && timeout < 1000);
 
                 strNowPara = vsCMDString_Q((int)reportID, 0, 0xf2, 1) + string.Format("{0};ADDR_X,L{1}~H{2};ADDR_Y,L{3}~H{4};DATA_START,{5}~{6};CHECKSUM,{7}:",
-                    strInfo, 2, 3, 4, 5, 6, iThisTimeDataSize, iThisTimeDataSize + 1);
+                    strInfo, 2, 3, 4, 5, 6, iThisTimeDataSize + 5, iThisTimeDataSize + 6);
                 GBV.Globe_M[iDev].DCS.Trans_Data(GBV.Globe_M[iDev].DCS.byReadBuf, strNowPara);
 
                 GBV.CDC_M[iDev].CDC_Decode_Type.bShortRawDataIn = false;
