@@ -415,9 +415,12 @@ namespace EltaVel.ViewModels
         public String EnablePath
         {
             get {
-                // Throws KeyNotFoundException when DeviceType has no entry. Of the earphone codes,
-                // only 2591, 2592, 2597, 2598, 2601, 2602 and 2603 have one.
-                return PicEnablePaths[DeviceType];
+                // Of the earphone codes, only 2591, 2592, 2597, 2598, 2601, 2602 and 2603 have an
+                // entry; other earphone codes use the 2591 icon. Other types without one throw
+                // KeyNotFoundException.
+                int type = DeviceType;
+                if (!PicEnablePaths.ContainsKey(type) && (int)superDevInfo.DeviceType == INIT_EARPHONE_PICTURE) type = INIT_EARPHONE_PICTURE;
+                return PicEnablePaths[type];
             }
         }
 
@@ -467,6 +470,7 @@ namespace EltaVel.ViewModels
             // publish below still runs on every call.
             if (!EnableAnimationOpen)
             {
+                unPairTimer.Stop();
                 picIndex = 0;
                 pairTimer.Start();
                 AnimationPath = @"/res/drawable/hwmdc/pairing-96/Pairing-96px_01.png";
@@ -494,6 +498,8 @@ namespace EltaVel.ViewModels
         {
             // Unlike the pairing animation, this one has no guard. Each call restarts from frame
             // 0.
+            pairTimer.Stop();
+            EnableAnimationOpen = false;
             picIndex = 0;
             unPairTimer.Start();
             AnimationPath = @"/res/drawable/hwmdc/unpairing-96/Disconnected-96px_01.png";
