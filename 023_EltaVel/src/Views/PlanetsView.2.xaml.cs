@@ -51,7 +51,7 @@ namespace EltaVel.Views
         /// Removes the list entry with the same DevId as planetVM, not planetVM itself. The view
         /// removal runs first and the list removal second, so the planet is still in planetsDevList
         /// during the sort and angle steps of DeletePlanetsFromView. If no entry matches, nothing
-        /// is removed and the lost-device wait is not released.
+        /// is removed and the lost-device wait is released.
         /// </summary>
         private void DeleteDev(PlanetVM planetVM, [CallerMemberName] string method = "")
         {
@@ -69,6 +69,7 @@ namespace EltaVel.Views
             if (deletePlant == null)
             {
                 Logger.Error("PlanetsView deletePlant is null", "DeleteDev");
+                PlanetsSetVM.GetInstance().SetWaitLostChanged(true);
                 return;
             }
 
@@ -94,6 +95,7 @@ namespace EltaVel.Views
                              + string.Format(" waite 100ms, times : {0}", count + 1),
                              nameof(WaitePlanetsNumChangeAnimationEnd));
                 Thread.Sleep(waiteChangeAnimationCompletedTime);
+                if (Dispatcher.CheckAccess()) Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
                 ++count;
             }
             Logger.Debug(string.Format("not running animation now, waite times : {0}", count),
