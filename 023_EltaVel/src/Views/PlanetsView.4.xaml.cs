@@ -555,7 +555,7 @@ namespace EltaVel.Views
                             {
                                 Logger.Debug("PlanetsView current planet is revolving now :"+ d.superDevInfo.DeviceName);
                                 d.CurrentRevolveStory.Stop(d);
-                                d.CurrentRevolveStory.Resume(d);
+                                d.CurrentRevolveStory.Begin(d, true);
                                 continue;
                             }
                             
