@@ -224,7 +224,7 @@ namespace EltaVel.Views
                 Logger.Error("PlanetsView Check out planet is null");
                 return;
             }
-            List<PlanetVM> offConnectList = PlanetsSetVM.GetInstance().planetsDevList.Where(p => p.superDevInfo.ConnectStatus == DeviceStateW.STATE_CONNECTABLE && p != planet && p.superDevInfo.IsTrust && p.superDevInfo.Location == true).ToList();
+            List<PlanetVM> offConnectList = PlanetsSetVM.GetInstance().planetsDevList.Where(p => p.superDevInfo.ConnectStatus == DeviceStateW.STATE_CONNECTED && p != planet && p.superDevInfo.IsTrust && p.superDevInfo.Location == true).ToList();
             Logger.Debug("PlanetsView off connect Dev list count:" + offConnectList.Count);
             // Set before OffConnectedPlants so the drop that follows is recorded as preempting
             // other devices.
@@ -330,6 +330,11 @@ namespace EltaVel.Views
                     tempNum--;
                 }
                 else if (connector.superDevInfo.ConnectStatus == DeviceStateW.STATE_UNCONNECTABLE)
+                {
+                    tempNum--;
+                }
+                // An idle connectable planet not marked StatusIsIng is not busy either.
+                else if (connector.superDevInfo.ConnectStatus == DeviceStateW.STATE_CONNECTABLE && !connector.StatusIsIng)
                 {
                     tempNum--;
                 }
