@@ -420,8 +420,8 @@ namespace NS_CardExpress
             ExpressData.sm_log.Info("Message center is shown,checking package info");
             // Restarting the timer puts the next periodic check a full 10 minutes after this
             // manual one.
-            ExpressData.sm_checkPackageTimer.Stop();
-            ExpressData.sm_checkPackageTimer.Start();
+            ExpressData.sm_checkPackageTimer?.Stop();
+            ExpressData.sm_checkPackageTimer?.Start();
             
             {
                 if (m_settingWin != null && !queried)
@@ -1505,10 +1505,13 @@ namespace NS_CardExpress
                 m_bgwUnbindPackage.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(OnUnbindPackageCompleted);
                 m_bgwUnbindPackage = null;
             }
-            ExpressData.sm_checkPackageTimer.Stop();
-            ExpressData.sm_checkPackageTimer.Elapsed -= ExpressData.onCheckPackageTimeout;
-            // Setting the timer to null lets the next constructor create a fresh one.
-            ExpressData.sm_checkPackageTimer = null;
+            if (ExpressData.sm_checkPackageTimer != null)
+            {
+                ExpressData.sm_checkPackageTimer.Stop();
+                ExpressData.sm_checkPackageTimer.Elapsed -= ExpressData.onCheckPackageTimeout;
+                // Setting the timer to null lets the next constructor create a fresh one.
+                ExpressData.sm_checkPackageTimer = null;
+            }
             GlobalTools.MainWindowClosing -= OnMainWinodwClosing;
             GlobalTools.SleepAllHandler -= OnSleep;
             GlobalTools.DisableAllHandler -= OnDisableAll;
