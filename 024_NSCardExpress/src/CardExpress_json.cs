@@ -133,10 +133,10 @@ namespace NS_CardExpress
     public class BindNoQueryAppendInfo
     {
         /// <summary>
-        /// Being private, this property is invisible to serializers that only read public members,
-        /// so BindNoQueryAppendInfo goes out as an empty object.
+        /// Being public, this property is visible to serializers that only read public members,
+        /// so BindNoQueryAppendInfo goes out with its abilityId.
         /// </summary>
-        private string abilityId { get; set; }
+        public string abilityId { get; set; }
     }
 
     public class ResBindNoQuery
