@@ -582,6 +582,7 @@ namespace NS_CardExpress
                 PackageInfo info = null;
                 if (Exist(text, ref info))
                 {
+                    ClearSearchPanel();
                     // A local match is passed with resultExist = true, so the item is wired to
                     // open its detail page.
                     AddSearchResult(info, true);
@@ -883,7 +884,7 @@ namespace NS_CardExpress
             LogisticsDetailVisibility = Visibility.Visible;
             m_curTrackingDetail = info;
             ClearTrackDetail();
-            if (info == null || info.trackingDetails == null)
+            if (info == null)
                 return;
             // The state text is a resource reference, so it follows the key that
             // ExpressData.StateID returns for the state.
@@ -904,7 +905,7 @@ namespace NS_CardExpress
             {
                 sm_log.Warn("cabinet icon info is null,logo path:" + logoPath);
             }
-            int iCount = info.trackingDetails.Count();
+            int iCount = info.trackingDetails == null ? 0 : info.trackingDetails.Count();
             for (int i = 0; i < iCount; i++)
             {
                 // At most maxLogisticRecordCnt (3) records are shown at first. With 5 details,
