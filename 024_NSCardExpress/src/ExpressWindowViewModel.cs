@@ -315,8 +315,8 @@ namespace NS_CardExpress
             }
             else
             {
-                IsTabCheckSelected = true;
                 m_searchInCheckPage = true;
+                IsTabCheckSelected = true;
             }
             // The window is maximised after the page is chosen, so it opens on the requested view.
             NS_CardTools.ControlTools.ShowWindow(expressWindow, NS_CardTools.CmdWindowShow.SW_MAX);
@@ -405,10 +405,13 @@ namespace NS_CardExpress
                 BtnSendTabBg = Brushes.Transparent;
                 BtnSetTabBg = Brushes.Transparent;
 
-                // Applies the view chosen by the last Show* call. The else branch leaves the flag
+                // Applies the view chosen by the last Show* call. Both branches leave the flag
                 // false, so a later plain switch to this tab opens My Packages.
                 if (m_searchInCheckPage)
+                {
                     m_quiryPage.showCheckPage();
+                    m_searchInCheckPage = false;
+                }
                 else
                     {
                         m_quiryPage._viewModel.ShowMyPackagePage();
