@@ -593,6 +593,8 @@ namespace NS_CardExpress
                 }
                 packageItemView.ui_state.SetResourceReference(TextBlock.TextProperty, ExpressData.StateID(state));
                 GetCodeVisibility = Visibility.Collapsed;
+                TxtState = "";
+                TxtGetCode = "";
                 // The colours are reset on every call, because the card may be reused. Without
                 // this, orange from an earlier AGENT or DELIVERING state would carry over.
                 SolidColorBrush brush_orange = new SolidColorBrush(Color.FromRgb(255, 117, 0));
