@@ -32,8 +32,7 @@ namespace NS_CardExpress
 
         /// <summary>
         /// Full "ISO+tel" form; GetSectionCode keeps only the digits after the last '+'.
-        /// TxtSectionCode edits never write back here, so binds and duplicate checks go on using
-        /// this value.
+        /// TxtSectionCode writes back here whenever it holds an entry from the region list.
         /// </summary>
         private string m_sectionCode = "CN+86";
         /// <summary>
@@ -279,8 +278,8 @@ namespace NS_CardExpress
             ParaBindPhone para = new ParaBindPhone();
             para.data = new BindPhoneNoData();
             para.data.operateType = 1;
-            // The section code comes from m_sectionCode, so the country shown in TxtSectionCode is
-            // not what is sent here.
+            // The section code comes from m_sectionCode, which follows the country chosen in
+            // TxtSectionCode.
             para.data.phoneNoList = new PhoneNo[] { new PhoneNo() { phoneNo = TxtPhoneEdit,verifyCode=TxtLineEidt,sectionCode=GetSectionCode() } };
             Run_bindPhone(para);
             
@@ -365,6 +364,7 @@ namespace NS_CardExpress
             set
             {
                 _txtSectionCode = value;
+                if (m_regionCodeList.Contains(value)) m_sectionCode = value;
                 RaisePropertyChanged("TxtSectionCode");                
             }
         }
@@ -392,10 +392,14 @@ namespace NS_CardExpress
             int sum = PhoneNumberList.Count;
             // For example, 3 bound numbers show "3/5".
             PhoneNumberCount = sum.ToString() + "/" + m_phoneCount.ToString();
-            // This only disables the button. Re-enabling happens elsewhere, in DeleteOK.
+            // This disables the button at the limit and enables it below the limit.
             if (sum >= m_phoneCount)
             {
                 IsAddPhoneBtnEnable = false;
+            }
+            else
+            {
+                IsAddPhoneBtnEnable = true;
             }
         }
 
@@ -423,10 +427,12 @@ namespace NS_CardExpress
             }
             else
             {
-                // One request at a time: a second request while busy is dropped and never queued.
+                // One request at a time: a second request while busy is queued and run when the
+                // current one completes.
                 if (m_bgwUnbindPhone.IsBusy == true)
                 {
-                    ExpressData.sm_log.Info("unbind phone is busy,quit");
+                    ExpressData.sm_log.Info("unbind phone is busy,queued");
+                    m_pendingUnbind.Enqueue(para);
                     return;
                 }
             }
@@ -483,6 +489,10 @@ namespace NS_CardExpress
         }
         void OnUnbindPhoneCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (m_pendingUnbind.Count > 0 && m_bgwUnbindPhone != null && !m_bgwUnbindPhone.IsBusy)
+            {
+                m_bgwUnbindPhone.RunWorkerAsync(m_pendingUnbind.Dequeue());
+            }
             if ((e.Error == null) && (!e.Cancelled))
             {
                 ParaBindPhone para = e.Result as ParaBindPhone;
@@ -653,8 +663,7 @@ namespace NS_CardExpress
             m_curPhoneItem = null;
             m_phoneNumberList.Clear();
             PhoneNumberList.Clear();
-            // Shows "0/5" before refilling. If the button was disabled at 5 it stays disabled even
-            // when fewer numbers are loaded.
+            // Shows "0/5" and re-enables the add button before refilling.
             RefreshUIPhoneCount();
             // A null list leaves the page empty.
             if (phoneList == null) return; 
@@ -719,6 +728,7 @@ namespace NS_CardExpress
             m_bgwQryCPSource.RunWorkerAsync();
         }   
         BackgroundWorker m_bgwUnbindPhone = null;
+        Queue<ParaBindPhone> m_pendingUnbind = new Queue<ParaBindPhone>();
         private void OnQryCPSourceListOver(object sender, RunWorkerCompletedEventArgs e)
         {
             if ((e.Error == null) && (!e.Cancelled))
