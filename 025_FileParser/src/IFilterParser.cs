@@ -132,6 +132,10 @@ namespace FileParser
         /// </summary>
         private static bool isGaokun = IsGaokun();
 
+        // GetChunk statuses for an embedded object or link that cannot be filtered; the next chunk can still be read.
+        private const int FILTER_E_EMBEDDING_UNAVAILABLE = unchecked((int)0x80041707);
+        private const int FILTER_E_LINK_UNAVAILABLE = unchecked((int)0x80041708);
+
         /// <summary>
         /// Returns null when the native load throws, returns a non-zero code, or isGaokun is true;
         /// only the non-zero-code case writes errorcode.
@@ -214,10 +218,16 @@ namespace FileParser
                     return iRet;
                 }
 
-                // Any non-zero result, including the end-of-chunks status, ends the loop and the
-                // method reports S_OK with the text gathered so far.
-                while (iFilter.GetChunk(out statChunk) == (int)ParserReturnCodes.S_OK)
+                // Any other non-zero result, including the end-of-chunks status, ends the loop and the
+                // method reports S_OK with the text gathered so far; unavailable embeddings and links are skipped.
+                int chunkRet;
+                while ((chunkRet = iFilter.GetChunk(out statChunk)) == (int)ParserReturnCodes.S_OK
+                       || chunkRet == FILTER_E_EMBEDDING_UNAVAILABLE || chunkRet == FILTER_E_LINK_UNAVAILABLE)
                 {
+                    if (chunkRet != (int)ParserReturnCodes.S_OK)
+                    {
+                        continue;
+                    }
                     // Equality check: a chunk whose flags combine text with other bits is skipped.
                     if (statChunk.flags == CHUNKSTATE.CHUNK_TEXT)
                     {
