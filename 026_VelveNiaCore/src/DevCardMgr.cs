@@ -54,8 +54,7 @@ namespace VelveNia.Core
         }
 
         /// <summary>
-        /// The Prism subscriptions stay active; after this a UI card event would reach a null
-        /// wrapper.
+        /// The Prism subscriptions are removed together with the wrapper callbacks.
         /// </summary>
         public void UnInit()
         {
@@ -71,6 +70,12 @@ namespace VelveNia.Core
             hwMdcDevCardWraper.OnDevCardRemoveEvent -= CardMgrOnDevCardRemoveEvent;
             hwMdcDevCardWraper.OnDevCardStatusNotify -= CardMgrOnDevCardStatusNotify;
             hwMdcDevCardWraper.OnDevCardSwitchNotify -= CardMgrOnDevCardSwitchNotify;
+
+            // 取消UI事件订阅
+            var devCardEvent = Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.GetEvent<DevCardEvent>();
+            devCardEvent.Unsubscribe(DevCardClick);
+            devCardEvent.Unsubscribe(DevCardSwitchClick);
+            devCardEvent.Unsubscribe(DevCardInitLoad);
 
             // dispose
             hwMdcDevCardWraper.Dispose();
