@@ -146,19 +146,25 @@ namespace VelveNia.Core
         public async Task SendStateMsgToVelveNia(string devId, DeviceStateW devState)
         {
             await semaphoreSlim.WaitAsync();
-            var logMsg = "Send devState devId:" + devId + "devState:" + devState;
-            Logger.Debug(logMsg, "SendStateMsgToVelveNia");
-            EventAggregatorRepository.GetInstance.eventAggregator.GetEvent<DevNotifyEvent>()
-                .Publish(new DevBaseEvent()
-                {
-                    type = DevEventType.DEV_STATE_CHANGE,
-                    devId = devId,
-                    devState = devState
-                });
-            // Example: three changes that arrive together are published at about 0, 100 and 200
-            // ms. The sleep blocks the thread that holds the gate.
-            Thread.Sleep(100);
-            semaphoreSlim.Release();
+            try
+            {
+                var logMsg = "Send devState devId:" + devId + "devState:" + devState;
+                Logger.Debug(logMsg, "SendStateMsgToVelveNia");
+                EventAggregatorRepository.GetInstance.eventAggregator.GetEvent<DevNotifyEvent>()
+                    .Publish(new DevBaseEvent()
+                    {
+                        type = DevEventType.DEV_STATE_CHANGE,
+                        devId = devId,
+                        devState = devState
+                    });
+                // Example: three changes that arrive together are published at about 0, 100 and 200
+                // ms. The sleep blocks the thread that holds the gate.
+                Thread.Sleep(100);
+            }
+            finally
+            {
+                semaphoreSlim.Release();
+            }
         }
 
         /// <summary>
