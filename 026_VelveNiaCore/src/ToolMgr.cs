@@ -118,6 +118,7 @@ namespace VelveNia.Core
 
         private void InitSubcribeEvent()
         {
+            EventAggregatorRepository.GetInstance.eventAggregator.GetEvent<ToolClickEvent>().Unsubscribe(OnToolClick);
             EventAggregatorRepository.GetInstance.eventAggregator.GetEvent<ToolClickEvent>().Subscribe(OnToolClick);
         }
 
