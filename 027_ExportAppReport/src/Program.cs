@@ -159,7 +159,7 @@ namespace ExportAppReport
                     item.ItemImages = new List<ItemImage>();
                     // The images are taken from the children of the Item's first child node,
                     // whatever that node's name is.
-                    if (node.ChildNodes[0].ChildNodes.Count > 0)
+                    if (node.ChildNodes.Count > 0 && node.ChildNodes[0].ChildNodes.Count > 0)
                     {
                         foreach (XmlNode cnode in node.ChildNodes[0].ChildNodes)
                         {
