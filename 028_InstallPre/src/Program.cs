@@ -205,7 +205,8 @@ namespace InstallPre
                     return false;
                 }
                 var versionCheck = new Version(13, 0, 1, 1);
-                return versionValue.Major >= versionCheck.Major && versionValue.Minor >= versionCheck.Minor &&
+                return versionValue.Major != versionCheck.Major ? versionValue.Major > versionCheck.Major :
+                    versionValue.Minor != versionCheck.Minor ? versionValue.Minor > versionCheck.Minor :
                     versionValue.Build * ReleaseBetaMapping + versionValue.Revision > versionCheck.Build * ReleaseBetaMapping + versionCheck.Revision;
             }
             catch (Exception e)
