@@ -12,9 +12,8 @@ namespace MessageTips.Common
             // Cached zone data is cleared so a time zone change made while running is picked up.
             TimeZoneInfo.ClearCachedData();
             DateTime startTime = new DateTime(1970, 1, 1) + TimeZoneInfo.Local.BaseUtcOffset;
-            // One hour is added when now is in daylight time, regardless of whether timeStamp
-            // falls in daylight time.
-            if (TimeZoneInfo.Local.IsDaylightSavingTime(DateTime.Now))
+            // One hour is added when timeStamp falls in daylight time.
+            if (TimeZoneInfo.Local.IsDaylightSavingTime(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(timeStamp)))
             {
                 timeStamp += TOTAL_SECOND_ONE_HOUR;
             }
