@@ -126,13 +126,14 @@ namespace MessageTips.Common
                     else if (all_tags[oi].content.ToLowerInvariant().IndexOf("<c") >= 0)
                     {
                         item.style = FONT_STYLE.FONT_STYLE_COLOR;
-                        // Every '<', '>', '#' and 'c' is blanked and what is left is parsed as
-                        // hex, so "<c#ff0000>" gives 0xFF0000. Text that is not valid hex makes
-                        // Convert.ToInt32 throw.
-                        var nhex = all_tags[oi].content.ToLowerInvariant().Replace('<', ' ');
+                        // The leading "<c" is dropped, every other '<', '>' and '#' is blanked,
+                        // and what is left is parsed as hex, so "<c#ff0000>" gives 0xFF0000.
+                        // Text that is not valid hex makes Convert.ToInt32 throw.
+                        var nhex = all_tags[oi].content.ToLowerInvariant();
+                        nhex = nhex.Substring(nhex.IndexOf("<c") + 2).Replace('<', ' ');
                         nhex = nhex.Replace('>', ' ');
                         nhex = nhex.Replace('#', ' ');
-                        nhex = nhex.Replace('c', ' ').Trim();
+                        nhex = nhex.Trim();
 
                         item.para = Convert.ToInt32(nhex, 16);
                     }
