@@ -79,7 +79,7 @@ namespace MessageTips.Common.UIConverter
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            string iconpath = (string)value;
+            string iconpath = (string)value ?? "";
 
             int left_margin = 0;
             int top_margin = 0;
