@@ -379,9 +379,9 @@ namespace MessageTips.Models
                 }
                 LogTools.LOGGER_DEBUG($@"TipsPanel=>AddTipCanvas=>SetThicknessAnimation=>
                 oriMargin=[{oriMargin}],topMoveMargin=[{topMoveMargin}]");
-                // Each bubble from index on animates from minus the new bubble's height to its
-                // stacked top, and the callback runs once per such bubble.
-                SetThicknessAnimation(frame, -topMoveMargin, oriMargin, time, action);
+                // Each bubble from index on animates from its stacked top minus the new bubble's
+                // height to its stacked top, and the callback runs once per such bubble.
+                SetThicknessAnimation(frame, oriMargin - topMoveMargin, oriMargin, time, action);
                 LogTools.LOGGER_DEBUG($@"TipsPanel=>AddTipCanvas=>SetTipsClipAnimation=>
                 list.Children.Count=[{list.Children.Count}],i=[{i}],frame.ActualHeight=[{frame.ActualHeight}]");
                 SetTipsClipAnimation(tipsBase, time, 0, 0, frame.ActualWidth, frame.ActualHeight);
