@@ -36,9 +36,9 @@ namespace MessageTips.UIControl.Content.PopupContent
 
         protected override void OnMouseEnter(MouseEventArgs e)
         {
-	        // Hover is handled only when the StackPanel itself is the source, so hovering inner
+	        // Enter/leave are direct events raised on this control itself, so hovering inner
 	        // elements does not re-trigger it.
-	        if (e.OriginalSource is StackPanel)
+	        if (ReferenceEquals(e.Source, this))
 	        {
 		        ViewModel?.MouseEnter();
 		        e.Handled = true;
@@ -47,7 +47,7 @@ namespace MessageTips.UIControl.Content.PopupContent
 
         protected override void OnMouseLeave(MouseEventArgs e)
         {
-	        if (e.OriginalSource is StackPanel)
+	        if (ReferenceEquals(e.Source, this))
 	        {
 		        ViewModel?.MouseLeave();
 		        e.Handled = true;
