@@ -251,7 +251,7 @@ namespace MessageTips.ViewModels.BottomButton
                 if (popupContentView == null)
                     return;
                 var itemTypeView = popupContentView.PopupContents.FirstOrDefault(p => p is UIControl.Content.PopupContent.ItemType2View) as UIControl.Content.PopupContent.ItemType2View;
-                itemType2ViewModel = itemTypeView.DataContext as Content.PopupContent.ItemType2ViewModel;
+                itemType2ViewModel = itemTypeView?.DataContext as Content.PopupContent.ItemType2ViewModel;
             }
         }
         /// <summary>
@@ -359,9 +359,8 @@ namespace MessageTips.ViewModels.BottomButton
         }
 
         /// <summary>
-        /// Slots are assigned by list position, so when the first text is empty the second text's
-        /// button still receives the first slot's text. Only position 0 gets the countdown and the
-        /// negative left margin.
+        /// Each button gets the slot of the matching non-empty text, skipping empty texts. Only
+        /// position 0 gets the countdown and the negative left margin.
         /// </summary>
         private void InitButton()
         {
@@ -370,7 +369,8 @@ namespace MessageTips.ViewModels.BottomButton
                 ButtonView btn = ButtonList[i];
                 ButtonViewModel model = btn.DataContext as ButtonViewModel;
                 String name = String.Empty;
-                switch (i)
+                int slot = GetSlotIndex(i);
+                switch (slot)
                 {
                     case 0:
                         model.ButtonText = message.FirstBtnText;
@@ -400,7 +400,25 @@ namespace MessageTips.ViewModels.BottomButton
                         break;
                 }
                 model.ButtonName = name;
+                if (i == 0 && slot != 0)
+                {
+                    btn.Margin = new Thickness(-MARGIN_COUNT_DOWN * 3, NO_BUTTON_MARGIN_LEFT, 0, NO_BUTTON_MARGIN_LEFT);
+                    SetCloseDelay(model);
+                }
             }
+        }
+
+        private int GetSlotIndex(int position)
+        {
+            var texts = new[] { message.FirstBtnText, message.SecondBtnText, message.ThirdBtnText };
+            for (int slot = 0; slot < texts.Length; slot++)
+            {
+                if (!String.IsNullOrEmpty(texts[slot]) && position-- == 0)
+                {
+                    return slot;
+                }
+            }
+            return -1;
         }
 
         /// <summary>
@@ -419,6 +437,8 @@ namespace MessageTips.ViewModels.BottomButton
                 var totalSeconds = (int)Math.Round(tempTime, MidpointRounding.AwayFromZero);
                 data.CountDownText = GetTranslatedCountdownText(countDownDesc, totalSeconds);
 
+                autoCloseTimer?.Stop();
+                autoCloseTimer?.Close();
                 autoCloseTimer = new System.Timers.Timer(INTERVAL); //实例化Timer类，设置间隔时间为1000毫秒（1秒）; 
                 // Elapsed runs on a thread-pool thread, so CountDownText changes and the close
                 // reply are raised off the UI thread.
@@ -544,7 +564,7 @@ namespace MessageTips.ViewModels.BottomButton
 
             //计算每个按钮的最宽的值
             //与剩余宽度比较，获取控件的Width
-            var firstBtnTxtWidth = UICommonTools.GetNormalStringWidth(message.FirstBtnText, firstBtn.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
+            var firstBtnTxtWidth = UICommonTools.GetNormalStringWidth(firstModel.ButtonText, firstBtn.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
             firstModel.Width = Math.Min(firstBtnTxtWidth.Width, remainingWidth);
             firstModel.MaxWidth = firstModel.Width;
             if (secondModel != null)
