@@ -31,7 +31,7 @@ namespace MessageTips.ViewModels.Content.CommonContent
     /// <summary>
     /// 通知的标题栏是否显示
     /// </summary>
-    private Visibility contentTitleVisibility;
+    private Visibility contentTitleVisibility = Visibility.Collapsed;
 
     /// <summary>
     /// 当前显示的通知
@@ -46,7 +46,7 @@ namespace MessageTips.ViewModels.Content.CommonContent
     /// <summary>
     /// 主题内容
     /// </summary>
-    private Visibility contentVisibility;
+    private Visibility contentVisibility = Visibility.Collapsed;
 
     /// <summary>
     /// 当前显示方向
