@@ -57,7 +57,7 @@ namespace MessageTips.ViewModels.Content.PopupContent
         }
 
         /// <summary>
-        /// The first image is the checked one, whatever IsChecked holds at construction.
+        /// The first image is the checked one when IsChecked is set at construction.
         /// </summary>
         private const string DEFAULT_URL = BASIC_URL + "Checkbox_selected_Enabled@1.5x.png";
         private Message message;
@@ -65,7 +65,7 @@ namespace MessageTips.ViewModels.Content.PopupContent
         public CheckBoxContainerViewModel(Message tips)
         {
             message = tips;
-            CheckboxImage = new BitmapImage(new Uri(DEFAULT_URL));
+            CheckboxImage = new BitmapImage(new Uri(tips.IsChecked ? DEFAULT_URL : BASIC_URL + "Checkbox_Unselected_Enabled@1.5x.png"));
             // No checkbox text means the checkbox is hidden.
             CheckboxVisibility = string.IsNullOrEmpty(tips.CheckboxText) ? Visibility.Collapsed : Visibility.Visible;
             CheckboxText = tips.CheckboxText;
