@@ -52,6 +52,7 @@ namespace MessageTips.ViewModels.Content.PopupContent
         /// </summary>
         public void ItemType2Update(Message tips)
         {
+            ItemTypeVisibility = tips.ItemsTxt.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
             ItemType2List.Clear();
             for (int i = 0; i < tips.ItemsTxt.Count; i++)
             {
