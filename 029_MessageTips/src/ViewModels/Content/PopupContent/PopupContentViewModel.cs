@@ -96,7 +96,7 @@ namespace MessageTips.ViewModels.Content.PopupContent
     /// <summary>
     /// 当前通知结构体
     /// </summary>
-    private readonly Message message;
+    private Message message;
 
     /// <summary>
     /// 当前折叠时窗口高度
@@ -159,6 +159,7 @@ namespace MessageTips.ViewModels.Content.PopupContent
     /// <param name="tips">当前要处理的指令</param>
     private void UpdateContext(Message tips)
     {
+      message = tips;
       InitUI(tips);
       // Setting false before SetFoldStatus flips it to true, so every content update lands in the
       // folded layout, whatever the starting state.
@@ -357,9 +358,9 @@ namespace MessageTips.ViewModels.Content.PopupContent
       }
       if (!string.IsNullOrEmpty(tips.Content) || !string.IsNullOrEmpty(tips.HyperlinkContent)) {
         contentView.Content = tips.Content;
-        // With only HyperlinkContent, txtContentFormattedText keeps the size measured for the
-        // hyperlink text above.
-        if (string.IsNullOrEmpty(contentView.Content)) {
+        // With HyperlinkContent, Content is ignored and txtContentFormattedText keeps the size
+        // measured for the hyperlink text above.
+        if (!string.IsNullOrEmpty(tips.HyperlinkContent)) {
           contentView.Content = tips.HyperlinkContent;
         } else {
           // Plain Content is measured at the text box width to decide whether it runs past two
