@@ -333,6 +333,10 @@ namespace MessageTips.Views
                     tipsNewMesNum--;
                 }
                 LogTools.LOGGER_DEBUG("DllMessage=>RemoveTips=>tipsPanel.RemoveTipCanvas begin Reset Tip.IsCompleted......");
+                if (currentMoveGuid == tips.Guid)
+                {
+                    currentMoveGuid = string.Empty;
+                }
                 tips.IsCompleted = true;
             });
             currentCount--;
@@ -516,6 +520,7 @@ namespace MessageTips.Views
         {
             if (!ui_items.ContainsKey(message.Guid))
             {
+                message.IsCompleted = true;
                 return;
             }
             LogTools.LOGGER_DEBUG("DllMessage=>UpdateTips=>UpdateContext is start......");
