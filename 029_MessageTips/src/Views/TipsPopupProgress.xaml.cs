@@ -63,9 +63,9 @@ namespace MessageTips.Views
 
             // Uppercasing happens before DataContext is set, so the bound text and the widths
             // measured later both use the uppercase form.
-            dataContext.FirstBtnText = dataContext.FirstBtnText.ToUpper();
-            dataContext.SecondBtnText = dataContext.SecondBtnText.ToUpper();
-            dataContext.ThirdBtnText = dataContext.ThirdBtnText.ToUpper();
+            dataContext.FirstBtnText = dataContext.FirstBtnText?.ToUpper() ?? string.Empty;
+            dataContext.SecondBtnText = dataContext.SecondBtnText?.ToUpper() ?? string.Empty;
+            dataContext.ThirdBtnText = dataContext.ThirdBtnText?.ToUpper() ?? string.Empty;
 
             this.DataContext = dataContext;
 
