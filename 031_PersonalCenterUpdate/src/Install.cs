@@ -21,6 +21,35 @@ namespace PersonalCenterUpdate
             return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         }
 
+        private static string QuoteArgument(string arg)
+        {
+            if (arg.Length > 0 && arg.IndexOfAny(new[] { ' ', '\t', '"' }) < 0)
+            {
+                return arg;
+            }
+            var sb = new StringBuilder("\"");
+            int backslashes = 0;
+            foreach (char c in arg)
+            {
+                if (c == '\\')
+                {
+                    backslashes++;
+                    continue;
+                }
+                if (c == '"')
+                {
+                    sb.Append('\\', backslashes * 2 + 1).Append('"');
+                }
+                else
+                {
+                    sb.Append('\\', backslashes).Append(c);
+                }
+                backslashes = 0;
+            }
+            sb.Append('\\', backslashes * 2).Append('"');
+            return sb.ToString();
+        }
+
         private static void InitLog()
         {
             try
@@ -72,11 +101,11 @@ namespace PersonalCenterUpdate
                 string exePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + SET_UP_EXE_FOLDER + exeName;
 
                 // args is not null-checked here, so a null array throws and is logged as a failed
-                // install; arguments are joined with a trailing space and no quoting, so an
-                // argument containing spaces splits in two.
+                // install; arguments are joined with a trailing space and quoted where needed,
+                // so an argument containing spaces arrives whole.
                 for (var i = 1; i < args.Length; i++)
                 {
-                    input += args[i].ToString() + " ";
+                    input += QuoteArgument(args[i].ToString()) + " ";
                 }
 
                 WriteLog(@"Start install.");
