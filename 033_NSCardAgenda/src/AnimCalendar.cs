@@ -377,11 +377,11 @@ namespace NS_CardAgenda
 		}
 
 		/// <summary>
-		/// Repaints only page 1.
+		/// Repaints only the current page.
 		/// </summary>
 		public void showAgendaDots()
         {
-			showAgendaDots( ui_page1 );
+			showAgendaDots( cur() );
         }
 
 		void showAgendaDots( WrapPanel wp )
@@ -614,10 +614,12 @@ namespace NS_CardAgenda
 			if ( gapX > sensitivity )
 			{
 				onPrevClicked( null, null );
+				m_touchDownPoint = null;
 			}
 			else if ( gapX < -sensitivity )
 			{
 				onNextClicked( null, null );
+				m_touchDownPoint = null;
 			}
 		}
 
