@@ -135,14 +135,22 @@ namespace HwDriverVersionQueryCSharp
             {
                 Assembly DLLAssemlby = Assembly.LoadFrom(path);
                 LogTool.LOGGER_WARN("[C# Query] LoadFrom dll ok");
-                Type DLLType = DLLAssemlby.GetType("DriverVersionQuery.GeneralVersionQuery");
-                object DLLObj = Activator.CreateInstance(DLLType);
-                MethodInfo DLLMethod = DLLType.GetMethod("GetDriverVersion");
-                // object[] is used to store items and send then to the DLL as an array.
-                object[] obja = { driverVersion.driverName, version };
-                DLLMethod.Invoke(DLLObj, obja);
-                version = (string)obja[1];
-                LogTool.LOGGER_WARN("dll path : " + path + ", verison : " + version);
+                try
+                {
+                    Type DLLType = DLLAssemlby.GetType("DriverVersionQuery.GeneralVersionQuery");
+                    object DLLObj = Activator.CreateInstance(DLLType);
+                    MethodInfo DLLMethod = DLLType.GetMethod("GetDriverVersion");
+                    // object[] is used to store items and send then to the DLL as an array.
+                    object[] obja = { driverVersion.driverName, version };
+                    DLLMethod.Invoke(DLLObj, obja);
+                    version = (string)obja[1];
+                    LogTool.LOGGER_WARN("dll path : " + path + ", verison : " + version);
+                }
+                catch (Exception e)
+                {
+                    version = "";
+                    LogTool.LOGGER_ERROR("[C# Query] query version failed, dll path : " + path + ", error : " + e.Message);
+                }
             }
 
             ReplyQueryResult(version);
