@@ -52,7 +52,7 @@ namespace NS_CardWeather
         {
             get
             {
-                return WeatherData.getWeatherImage(null);
+                return sky != WeatherData.SkyCondition.Unkown ? WeatherData.getWeatherImage((Int64)sky, false) : WeatherData.getWeatherImage(null);
             }
         }
     }
