@@ -155,11 +155,12 @@ namespace NS_CardWeather.ViewModels
         }
 
         /// <summary>
-        /// Called when the main window closes. The network and city handlers stay subscribed; m_log
+        /// Called when the main window closes. The city handler stays subscribed; m_log
         /// and m_timer become null, so handlers that run later must not rely on them.
         /// </summary>
         public void Dispose()
         {
+            GlobalTools.NetworkAvailabilityChanged -= onNetworkAvailableChanged;
             GlobalTools.MainWindowClosing -= onMainWinodwClosing;
             GlobalTools.SleepAllHandler -= OnSleep;
             m_timer.Stop();
