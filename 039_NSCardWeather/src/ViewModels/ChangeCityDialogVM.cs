@@ -169,6 +169,8 @@ namespace NS_CardWeather.ViewModels
                 return;
             }
             m_lastSearchWord = searchWord;
+            m_isComplete = false;
+            CancelComplete = GlobalTools.GetResourceValue("IDS_Weather_Cancel").ToString().Trim();
 
             // Emptying the box resets the dialog to its first state: no list, Cancel button,
             // popular cities.
