@@ -146,8 +146,15 @@ namespace NS_CardWeather
                 // Reads are serialised with the writer in QueryWeatherData, so a half-written file
                 // is never read.
                 sm_mutex.WaitOne();
-                var ret = File.ReadAllText(weatherPath);
-                sm_mutex.ReleaseMutex();
+                string ret;
+                try
+                {
+                    ret = File.ReadAllText(weatherPath);
+                }
+                finally
+                {
+                    sm_mutex.ReleaseMutex();
+                }
                 return ret;
             }
 
@@ -533,11 +540,12 @@ namespace NS_CardWeather
                 {
                     sm_lastQryWeatherOKTime = DateTime.Now;
                     //save response data
+                    bool mutexOwned = false;
                     try
                     {
                         // The wait is limited to 3 seconds. If it times out, the write still
                         // proceeds without holding the mutex.
-                        sm_mutex.WaitOne(3 * 1000);
+                        mutexOwned = sm_mutex.WaitOne(3 * 1000);
                         File.WriteAllText(GetOldDataPath(), resData);
                     }
                     catch (Exception e)
@@ -550,7 +558,8 @@ namespace NS_CardWeather
                     {
                         // Releasing in finally keeps the mutex from staying held when the write
                         // throws.
-                        sm_mutex.ReleaseMutex();
+                        if (mutexOwned)
+                            sm_mutex.ReleaseMutex();
                     }
                 }
 
@@ -956,8 +965,15 @@ namespace NS_CardWeather
             if (fi != null && fi.Exists)
             {
                 sm_mutex.WaitOne();
-                var ret = File.ReadAllText(weatherPath);
-                sm_mutex.ReleaseMutex();
+                string ret;
+                try
+                {
+                    ret = File.ReadAllText(weatherPath);
+                }
+                finally
+                {
+                    sm_mutex.ReleaseMutex();
+                }
                 Int64 errCode = 0;
                 // A null result from resolveData surfaces as an exception on the next line and is
                 // logged by the catch.
