@@ -504,6 +504,7 @@ namespace NS_CardWeather
             }
             GlobalTools.MainWindowClosing -= onMainWinodwClosing;
             GlobalTools.SleepAllHandler -= OnSleep;
+            NS_CardTools.GlobalTools.NetworkAvailabilityChanged -= onNetworkAvailableChanged;
 
             // The timer is stopped before the reference is dropped; RefreshData and onThisUnloaded
             // test for null afterwards.
