@@ -350,7 +350,7 @@ namespace MelvaDor
 
 			string[] strBlock;
 
-			strBlock = tempstr.Split(' ');
+			strBlock = tempstr.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			for (int i = 0; i < strBlock.Length; i++)
 			{
 				// Single hex digits get a leading zero. Any token longer than two digits cancels
@@ -466,7 +466,7 @@ namespace MelvaDor
 			#region print out package
 			// Prints the header plus the length byte at index 2. For 03 A3 01 03 68 that is five
 			// bytes.
-			for (int NOPCount = 0; NOPCount < (OutBuffer[2] + 4); NOPCount++)
+			for (int NOPCount = 0; NOPCount < (OutBuffer[2] + 4) && NOPCount < OutBuffer.Length; NOPCount++)
 			{
 				data_s += String.Format("{0:X2} ", OutBuffer[NOPCount]);
 			}
