@@ -130,10 +130,10 @@ namespace MelvaDor
         private static void vfCloseAllThread()
         {
 
-            // Only a thread that has started and not ended is killed. Its native id is taken from
-            // ManagedThreadId.
+            // Only a thread that has started and not ended is killed. It is aborted through its
+            // managed Thread object.
             if (GBV.Globe_M[0].ThreadFun != null && (GBV.Globe_M[0].ThreadFun.ThreadState & (ThreadState.Unstarted | ThreadState.Stopped | ThreadState.Aborted)) == 0)
-                Tool.TerminateThread(GBV.Globe_M[0].ThreadFun.ManagedThreadId, 0);
+                GBV.Globe_M[0].ThreadFun.Abort();
         }
     }
 }
