@@ -66,8 +66,8 @@ namespace MelvaDor
             string response = "";
             DrariTra.USBHID.DEV_INTERFACE_TYPE stUSB_Type = DrariTra.USBHID.lsMain_USBDevInfo[iDev].stDeviceType;
             // Only I2C-USB and SSH-USB bridges have their device notification turned off for the
-            // flash. It is registered again after the flash whatever the result, except when
-            // UpgradeAction throws, which returns before that point.
+            // flash. It is registered again after the flash whatever the result, also when
+            // UpgradeAction throws.
             if (stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.USB_BRIDGE || stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.SSH_USB)
             {
                 UsbNotification.UnregisterUsbDeviceNotification();  // change to read mode , need to unregistered USB notification
@@ -82,6 +82,10 @@ namespace MelvaDor
             catch (Exception)
             {
                 Console.Write("Error: UpgradeAction Exception\n");
+                if (stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.USB_BRIDGE || stUSB_Type == DrariTra.USBHID.DEV_INTERFACE_TYPE.SSH_USB)
+                {
+                    UsbNotification.RegisterUsbDeviceNotification(GBV.GBV.Globe.MainFormHandle);
+                }
                 return bRet;
             }
 
