@@ -75,8 +75,8 @@ namespace DllCardHotTopic.ViewModel
 
             this.RefeshData = new DelegateCommand(onRefeshDataExecute, onRefeshDataCanExecute);
 
-            weiboTask = new BackgroundWorker();
-            rtTask = new BackgroundWorker();
+            weiboTask = new BackgroundWorker { WorkerSupportsCancellation = true };
+            rtTask = new BackgroundWorker { WorkerSupportsCancellation = true };
             weiboTask.DoWork += threadQryWeibo;
             // Both workers raise the same QureDataComplated event, so handlers get the worker as
             // sender to tell them apart.
