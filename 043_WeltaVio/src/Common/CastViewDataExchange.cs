@@ -88,6 +88,19 @@ namespace WeltaVio.Common
                     Logger.Debug("[ToolDevDataExchange]Publish ToolDevFindEvent ToolDevList Count :" + toolDevList.Count, "RecvDevFindEvent");
                 }
 
+                string foundDevId = info.device.GetDevBaseInfo().GetDevId();
+                if (info.device.GetDevState() != DeviceStateW.disconnected)
+                {
+                    if (!curConnDevList.Contains(foundDevId))
+                    {
+                        curConnDevList.Add(foundDevId);
+                    }
+                }
+                else
+                {
+                    curConnDevList.Remove(foundDevId);
+                }
+
                 // Published while still holding the lock, so subscribers run before another device
                 // event can change the lists.
                 EventAggregatorRepository.GetInstance.eventAggregator.GetEvent<ToolDevFindEvent>().Publish(info);
