@@ -304,13 +304,16 @@ namespace NS_CardContainer
                 Thread.Sleep(200);
             }
 
-            Application.Current.Resources.MergedDictionaries.Remove(m_curLanguageDic);
-            m_curLanguageDic = Application.LoadComponent(new Uri(uriName, UriKind.Relative)) as ResourceDictionary;
-            if (m_curLanguageDic != null)
+            this.Dispatcher.Invoke(new Action(delegate()
             {
-                Application.Current.Resources.MergedDictionaries.Add(m_curLanguageDic);
-            }
-            else
+                Application.Current.Resources.MergedDictionaries.Remove(m_curLanguageDic);
+                m_curLanguageDic = Application.LoadComponent(new Uri(uriName, UriKind.Relative)) as ResourceDictionary;
+                if (m_curLanguageDic != null)
+                {
+                    Application.Current.Resources.MergedDictionaries.Add(m_curLanguageDic);
+                }
+            }));
+            if (m_curLanguageDic == null)
             {
                 return;
             }
@@ -1632,7 +1635,7 @@ public ImageSource GetHeadImage()
 
         private void Sm_timer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            if (sm_timer.Interval <= 300000)
+            if ((DateTime.Now - RefreshTime).TotalMilliseconds <= 300000)
             {
                 foreach (Card card in RefreshCards)
                 {
