@@ -611,12 +611,12 @@ namespace NS_CardContainer
                     {
                         // With no stored layout, this device is new for the user. A cloud version
                         // means the user has a layout elsewhere; none means a fresh user. This
-                        // branch uses the culture-aware Parse, not the fixed push format.
+                        // branch parses the fixed push format.
                         if (!string.IsNullOrEmpty(data.serviceStrategyParam.coordinateVersion))
                         {
                             try
                             {
-                                DateTime verdateTmp = DateTime.Parse(data.serviceStrategyParam.coordinateVersion, CultureInfo.InvariantCulture);
+                                DateTime verdateTmp = DateTime.ParseExact(data.serviceStrategyParam.coordinateVersion, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
                                 m_configDatas.modifiedtime = verdateTmp;
                                 LoadFirstUse(data.serviceFlow);
                             }
@@ -1231,7 +1231,7 @@ namespace NS_CardContainer
                 string staticusrId = IPC_Base.GetCurrentSite().ToString();
                 string strUsrId = GlobalTools.GetUserConfigConfirmUsrId(usrId, staticusrId, CheckIndexConfigExists);
                 cardIndex = RegeditConfigData.getInstance().getCardIndex(strUsrId + configVersion, staticusrId);
-                m_configDatas = JsonSerialization.JsonToObject<ConfigDatas>(cardIndex);
+                m_configDatas = JsonSerialization.JsonToObject<ConfigDatas>(cardIndex) ?? m_configDatas;
                 if (!string.IsNullOrEmpty(usrId) && string.IsNullOrEmpty(strUsrId))
                 {
                     RegeditConfigData.getInstance().setCardIndex(usrId + configVersion, cardIndex, staticusrId);
