@@ -64,6 +64,18 @@ namespace NS_CardContainer
             var link = sender as Hyperlink;
             link.Click -= HyperlinkClick;
             link.Unloaded -= Link_Unloaded;
+            link.Loaded -= Link_Loaded;
+            link.Loaded += Link_Loaded;
+        }
+
+        private static void Link_Loaded(object sender, RoutedEventArgs e)
+        {
+            var link = sender as Hyperlink;
+            link.Loaded -= Link_Loaded;
+            link.Click -= HyperlinkClick;
+            link.Click += HyperlinkClick;
+            link.Unloaded -= Link_Unloaded;
+            link.Unloaded += Link_Unloaded;
         }
 
         static void HyperlinkClick(object sender, RoutedEventArgs e)
