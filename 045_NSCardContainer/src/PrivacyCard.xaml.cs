@@ -486,9 +486,9 @@ namespace NS_CardContainer
             downloadWorker.RunWorkerCompleted += delegate (object sender, RunWorkerCompletedEventArgs e)
             {
                 isbusy = false;
-                // Null means the worker threw before producing a result; the failure is dropped
-                // without a log.
-                if (e.Result == null)
+                // An error or null result means the worker threw before producing a result; the
+                // failure is dropped without a log.
+                if (e.Error != null || e.Result == null)
                 {
                     return;
                 }
