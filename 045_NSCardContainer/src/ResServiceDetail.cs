@@ -244,12 +244,12 @@ namespace NS_CardContainer
         /// <summary>
         /// H5卡片使用QuickApp字段
         /// </summary>
-        QuickApp quickApp { set; get; }
+        public QuickApp quickApp { set; get; }
 
         /// <summary>
         /// H5卡片使用DeepLink字段
         /// </summary>
-        DeepLink deepLink { set; get; }
+        public DeepLink deepLink { set; get; }
     }
 
 }
