@@ -286,6 +286,12 @@ namespace NS_CardContainer
                 {
                     if (data.m_cardID == configData.cardId)
                     {
+                        Card cfgCard = GlobalIndexConfig.GetCardByConfig(data.cardData, configData);
+                        int cfgIndex = cfgCard == null ? -1 : Array.IndexOf(data.cardData.Cards, cfgCard);
+                        if (cfgIndex >= 0)
+                        {
+                            data.showCardIndex = cfgIndex;
+                        }
                         // Cards are added with fresh=false so the panel lays out once after the
                         // loop rather than per card, and no add animation runs.
                         AddCardInPanel(data, false);
@@ -975,11 +981,10 @@ namespace NS_CardContainer
             List<NS_Controls.Card> cardsList = new List<NS_Controls.Card>();
             foreach (CardDataInMarket cardDataInMarket in m_cardDataInMarkets)
             {
-                // Collects the carousel-shown variant of each entry that is not addable, which is
-                // not always the variant that was added.
-                if (!cardDataInMarket.IsNeedAdd)
+                // Collects the added variant of each entry that is on the panel.
+                if (cardDataInMarket.addIndex != -1)
                 {
-                    cardsList.Add(cardDataInMarket.cardData.Cards[cardDataInMarket.showCardIndex]);
+                    cardsList.Add(cardDataInMarket.cardData.Cards[cardDataInMarket.addIndex]);
                 }
             }
             sm_log.Info("GetCards count: " + cardsList.Count);
