@@ -60,6 +60,20 @@ namespace LibSearchEngine.analyzer
             buff[len++] = char.ToLowerInvariant(c);
         }
 
+        private System.Globalization.UnicodeCategory PeekCategory()
+        {
+            if (indexOfBuffer >= lenOfData)
+            {
+                lenOfData = m_input.Read(ioBuff, 0, BUFFER_SIZE);
+                indexOfBuffer = 0;
+                if (lenOfData <= 0)
+                {
+                    return System.Globalization.UnicodeCategory.OtherNotAssigned;
+                }
+            }
+            return System.Globalization.CharUnicodeInfo.GetUnicodeCategory(ioBuff[indexOfBuffer]);
+        }
+
         private bool FlushAll()
         {
             if (len > 0)
@@ -111,10 +125,11 @@ namespace LibSearchEngine.analyzer
                         {
                             PushBack(c);
                             // Look ahead one character; a run of letters ends as soon as the next
-                            // character is not a cased letter. At a chunk boundary the look-ahead
-                            // sees stale data.
-                            if (System.Globalization.UnicodeCategory.LowercaseLetter != System.Globalization.CharUnicodeInfo.GetUnicodeCategory(ioBuff[indexOfBuffer])
-                                && System.Globalization.UnicodeCategory.UppercaseLetter != System.Globalization.CharUnicodeInfo.GetUnicodeCategory(ioBuff[indexOfBuffer]))
+                            // character is not a cased letter. At a chunk boundary the next chunk
+                            // is read first.
+                            System.Globalization.UnicodeCategory next = PeekCategory();
+                            if (System.Globalization.UnicodeCategory.LowercaseLetter != next
+                                && System.Globalization.UnicodeCategory.UppercaseLetter != next)
                             {
                                 return FlushAll();
                             }
@@ -134,7 +149,7 @@ namespace LibSearchEngine.analyzer
                                 PushBack(c);
                                 // OtherLetter runs continue only while the next character has the
                                 // same category.
-                                if (System.Globalization.CharUnicodeInfo.GetUnicodeCategory(c) == System.Globalization.CharUnicodeInfo.GetUnicodeCategory(ioBuff[indexOfBuffer]))
+                                if (System.Globalization.CharUnicodeInfo.GetUnicodeCategory(c) == PeekCategory())
                                 {
                                     continue;
                                 }
@@ -151,7 +166,7 @@ namespace LibSearchEngine.analyzer
                     case System.Globalization.UnicodeCategory.DecimalDigitNumber:
                         {
                             PushBack(c);
-                            if (System.Globalization.UnicodeCategory.DecimalDigitNumber != System.Globalization.CharUnicodeInfo.GetUnicodeCategory(ioBuff[indexOfBuffer]))
+                            if (System.Globalization.UnicodeCategory.DecimalDigitNumber != PeekCategory())
                             {
                                 return FlushAll();
                             }
