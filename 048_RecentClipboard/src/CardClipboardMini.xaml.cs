@@ -388,7 +388,7 @@ namespace RecentClipboard
         public Version getCardVersion()
         {
             // No use here.
-            return new Version("");
+            return new Version();
         }
 
         public string getCardName()
