@@ -110,7 +110,7 @@ namespace RecentClipboard.View.Controls
                 key_frame.Value = TITLE_HEIGHT + text.Height + BOTTOM_HEIGHT;
 
                 // The storyboard has no TargetName, so it animates the Height of this control.
-                open_storyboard.Begin();
+                open_storyboard.Begin(this);
             }
             else
             {
