@@ -130,7 +130,7 @@ namespace VelveNia
         /// </summary>
         void TaskScheduler_UnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)
         {
-            // Each handler logs the exception with its source name and then throws it again.
+            // Each handler logs the exception with its source name; this one then marks it observed.
             Exception error = e.Exception;
 
             string errorMsg = "Dump  ****************TaskScheduler_UnobservedTaskException***********************";
@@ -139,7 +139,7 @@ namespace VelveNia
 
             Logger.Error(errorMsg, "TaskScheduler_UnobservedTaskException");
 
-            throw error;
+            e.SetObserved();
         }
 
         /// <summary>
