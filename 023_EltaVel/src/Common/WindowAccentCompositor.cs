@@ -92,16 +92,16 @@ namespace EltaVel.Common
             Logger.Debug("Planets Windows osVersion:" + osVersion, "Composite");
 
             //185005-2205086 根据系统版本判断使用毛玻璃效果，win10及以下版本使用普通毛玻璃效果，win11使用亚克力毛玻璃效果
-            Version win11 = new Version(10,0,17763);
+            Version win11 = new Version(10,0,22000);
             // Left at its default, AccentState is ACCENT_DISABLED, so passing false removes the
             // blur.
             var accent = new AccentPolicy();
             if (isEnabled)
             {
                 accent.AccentState = AccentState.ACCENT_ENABLE_BLURBEHIND;
-                // The comparison is strictly greater, so build 10.0.17763 itself still gets plain
+                // The comparison is greater or equal, so build 10.0.22000 itself gets acrylic
                 // blur.
-                if (osVersion > win11)
+                if (osVersion >= win11)
                 {
                     accent.AccentState = AccentState.ACCENT_ENABLE_ACRYLICBLURBEHIND;
                 }
