@@ -64,6 +64,7 @@ namespace VelveNia.FirstClass
             // This thread is the only consumer of the queue, so messages are handled in arrival
             // order.
             Thread thread = new Thread(ThreadWork);
+            thread.IsBackground = true;
             thread.Start();
             // 订阅Device上报的状态信息
             Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.GetEvent<SuperDevMsgChangeEvent>().Subscribe(ReceiveSuperDevMsgChangeEvent);
@@ -445,34 +446,37 @@ namespace VelveNia.FirstClass
                 Logger.Error("FirstClassSetVM animationChangeInfo devId is null", nameof(ReceiveAnimationChange));
                 return;
             }
-            var currentDev = FirstClassDevList.FirstOrDefault(p => p.superDevInfo.DevId == devId);
-            if (currentDev == null)
+            window?.Dispatcher.InvokeAsync(() =>
             {
-                Logger.Error("FirstClassSetVM animationChangeInfo devId not in the list", nameof(ReceiveAnimationChange));
-                return;
-            }
-            switch (animationType)
-            {
-                case AnimationType.CLOSE_ANIMATION:
-                    currentDev.CloseAnimation();
-                    break;
-                // The disabling case clears the click and connect flags before starting its
-                // animation, while enabling and connecting share one path.
-                case AnimationType.OPEN_DISABLING_ANIMATION:
-                    currentDev.CloseAnimation();
-                    currentDev.CurrentClickStatus = false;
-                    currentDev.PrepareConnect = false;
-                    currentDev.OpenDisableAnimation();
-                    break;
-                case AnimationType.OPEN_ENABLING_ANIMATION:
-                    UpdateDeviceAnimation(currentDev);
-                    break;
-                case AnimationType.OPEN_CONNECTING_ANIMATION:
-                    UpdateDeviceAnimation(currentDev);
-                    break;
-                default:
-                    break;
-            }
+                var currentDev = FirstClassDevList.FirstOrDefault(p => p.superDevInfo.DevId == devId);
+                if (currentDev == null)
+                {
+                    Logger.Error("FirstClassSetVM animationChangeInfo devId not in the list", nameof(ReceiveAnimationChange));
+                    return;
+                }
+                switch (animationType)
+                {
+                    case AnimationType.CLOSE_ANIMATION:
+                        currentDev.CloseAnimation();
+                        break;
+                    // The disabling case clears the click and connect flags before starting its
+                    // animation, while enabling and connecting share one path.
+                    case AnimationType.OPEN_DISABLING_ANIMATION:
+                        currentDev.CloseAnimation();
+                        currentDev.CurrentClickStatus = false;
+                        currentDev.PrepareConnect = false;
+                        currentDev.OpenDisableAnimation();
+                        break;
+                    case AnimationType.OPEN_ENABLING_ANIMATION:
+                        UpdateDeviceAnimation(currentDev);
+                        break;
+                    case AnimationType.OPEN_CONNECTING_ANIMATION:
+                        UpdateDeviceAnimation(currentDev);
+                        break;
+                    default:
+                        break;
+                }
+            });
         }
 
         /// <summary>
