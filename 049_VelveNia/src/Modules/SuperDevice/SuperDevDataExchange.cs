@@ -48,9 +48,10 @@ namespace VelveNia.Modules.SuperDevice
             // see it as null after Start.
             devInfoUpdateList = new Queue<DevBaseEvent>();
 
-            // The thread is created with default settings, so it is a foreground thread. Its loop
+            // The thread is a background thread, so it does not keep the process alive. Its loop
             // has no exit.
             Thread workThread = new Thread(ThreadWork);
+            workThread.IsBackground = true;
             workThread.Start();
 
             // The filter drops feature-state events for features outside
@@ -1066,10 +1067,6 @@ namespace VelveNia.Modules.SuperDevice
             // WaitOne(0) only tests the handle and returns at once.
             bool isTimerOut = connEvt.WaitOne(ConnectMaxTime(task.devId));
             Singleton<SuperDevDataExchange>.GetInstance.OnConnStateChanged -= connChanged;
-            // Assigning null clears every subscriber of OnConnStateChanged, not only connChanged.
-            // Any other wait on this event that is in progress at the same moment stops getting
-            // state reports.
-            Singleton<SuperDevDataExchange>.GetInstance.OnConnStateChanged = null;
 
             // The timeout check comes first. A timeout always returns 10001 and publishes the 4020
             // result, even if an OFFLINE report was seen.
