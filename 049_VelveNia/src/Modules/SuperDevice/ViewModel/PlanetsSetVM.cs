@@ -48,6 +48,7 @@ namespace VelveNia.Modules.SuperDevice.ViewModel
             planetsUpdateList = new Queue<SuperDevMsgInfo>();
             // This starts the consumer thread that drains planetsUpdateList through ThreadWork.
             Thread thTest = new Thread(ThreadWork);
+            thTest.IsBackground = true;
             thTest.Start();
             Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.
                 GetEvent<SuperDevMsgChangeEvent>().Subscribe(ReceiveSuperDevMsgChangeEvent);
