@@ -111,6 +111,7 @@ namespace VelveNia.ViewModels
             }
 
             CardList.Clear();
+            connDev = null;
             return true;
         }
 
@@ -468,9 +469,10 @@ namespace VelveNia.ViewModels
         /// </summary>
         private async void InitLoadCardInfo()
         {
+            var mgr = cardMgr;
             await Task.Run(() => {
                 List<MdcAccessoriesCardDataInfoW> cards = new List<MdcAccessoriesCardDataInfoW>();
-                cardMgr.GetAllDeviceCard(cards);
+                mgr.GetAllDeviceCard(cards);
                 Logger.Debug("[DevCardSetVM] Init load card count " + CardList.Count, "InitLoadCardInfo");
                 if (cards.Count > 0)
                 {
@@ -479,6 +481,10 @@ namespace VelveNia.ViewModels
 
                         dispatcher.InvokeAsync(() =>
                         {
+                            if (cardMgr != mgr)
+                            {
+                                return;
+                            }
                             this.AddCard(card);
                         });
 
