@@ -194,7 +194,10 @@ namespace VelveNia.Views.DeviceControls
                 (Resources["storyBoard"] as Storyboard).Begin();
                 // Status is set to SEARCH_DEVICE so a later FoundDevClick treats the next click as
                 // a stop.
-                delegateSetLocalStatus(LocalStatus.SEARCH_DEVICE);
+                if (delegateSetLocalStatus != null)
+                {
+                    delegateSetLocalStatus(LocalStatus.SEARCH_DEVICE);
+                }
                 Logger.Debug("FindAbilityChanged findState is true, begin SEARCH_DEVICE storyBoard", MethodBase.GetCurrentMethod().Name);
                 foundDevButton.DisableTag = true;
                 if (mouseHover)
