@@ -64,17 +64,17 @@ namespace VelveNia.Views.PlanetsControls
                 // compared with Center and plantEnd. The translate target is the distance from
                 // that point to the destination, because the animation runs from 0 relative to the
                 // current Left/Top.
+                // Bakes any pending offsets before new TranslateTransforms replace them. Otherwise
+                // an unfinished move would snap back, and the target offsets computed below would
+                // be wrong.
+                this.ResetPlantRenderTrans(plant.PlantObject);
+                this.ResetPlantRenderTrans(this.CenterPlant);
                 var targetX = plantEnd.X - (Canvas.GetLeft(plant.PlantObject) + 37);
                 var targetY = plantEnd.Y - (Canvas.GetTop(plant.PlantObject) + 37);
                 // The centre planet is pulled toward Center in the same storyboard, so both
                 // elements move over the same time with the same easing.
                 var posX = this.Center.X - (Canvas.GetLeft(this.CenterPlant) + 37);
                 var posY = this.Center.Y - (Canvas.GetTop(this.CenterPlant) + 37);
-                // Bakes any pending offsets before new TranslateTransforms replace them. Otherwise
-                // an unfinished move would snap back, and the target offsets computed above would
-                // be wrong.
-                this.ResetPlantRenderTrans(plant.PlantObject);
-                this.ResetPlantRenderTrans(this.CenterPlant);
                 plant.PlantObject.RenderTransform = new TranslateTransform();
                 this.CenterPlant.RenderTransform = new TranslateTransform();
                 var plantXAni = this.GetDoubleAnimation(plant.PlantObject, targetX, true, time);
@@ -658,7 +658,7 @@ namespace VelveNia.Views.PlanetsControls
                 var SCALE__11 = new SplineDoubleKeyFrame
                 {
                     Value = 1,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500)),
+                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(1000)),
                     KeySpline = new KeySpline(0.2, 0, 0.2, 1)
                 };
                 SecondAnimationScaleY.KeyFrames.Add(SCALE_22);
