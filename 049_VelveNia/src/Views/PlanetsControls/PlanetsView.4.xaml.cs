@@ -489,7 +489,7 @@ namespace VelveNia.Views.PlanetsControls
                         {
                             Logger.Debug("PlanetsView current planet is revolving now :" + info.superDevInfo.DeviceName, nameof(BeginRevolveAnimation));
                             info.CurrentRevolveStory.Stop(info);
-                            info.CurrentRevolveStory.Resume(info);
+                            info.CurrentRevolveStory.Begin(info, true);
                             continue;
                         }
 
@@ -544,7 +544,7 @@ namespace VelveNia.Views.PlanetsControls
                         Storyboard.SetTargetProperty(animation, new PropertyPath(MatrixTransform.MatrixProperty));
                         info.CurrentRevolveStory = new Storyboard();
                         info.CurrentRevolveStory.Children.Add(animation);
-                        info.CurrentRevolveStory.Begin(info);
+                        info.CurrentRevolveStory.Begin(info, true);
                         info.IsRevolving = true;
                         Logger.Debug("PlanetsView One planet matrix transform is ready", nameof(BeginRevolveAnimation));
                     }
