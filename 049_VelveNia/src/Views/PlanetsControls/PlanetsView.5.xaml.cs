@@ -108,16 +108,16 @@ namespace VelveNia.Views.PlanetsControls
 
             //   输出当前缩放因子
             Logger.Debug($"wholeScreenHeight:{wholeScreenHeight}, scale:{scaleFactor}", nameof(OnMainWindowsMoved));
-            // Only the first four characters of the scaled height are kept before parsing back to
+            // Only the whole part of the scaled height is kept before parsing back to
             // int. For example, 2160 / 1.5 = 1440 gives "1440", and 1620 / 1.5 = 1080 stays whole.
             string wholeScreenHeightStr = string.Empty;
             if ((wholeScreenHeight / scaleFactor).ToString().Length > 4)
             {
-                wholeScreenHeightStr = (wholeScreenHeight / scaleFactor).ToString().Substring(0, 4);
+                wholeScreenHeightStr = ((int)(wholeScreenHeight / scaleFactor)).ToString();
             }
             else
             {
-                wholeScreenHeightStr = (wholeScreenHeight / scaleFactor).ToString();
+                wholeScreenHeightStr = ((int)(wholeScreenHeight / scaleFactor)).ToString();
             }
             wholeScreenHeight = int.Parse(wholeScreenHeightStr);
             //   x屏当前颗粒Y轴偏离
@@ -176,11 +176,11 @@ namespace VelveNia.Views.PlanetsControls
             string wholeScreenHeightStr = string.Empty;
             if ((wholeScreenHeight / scaleFactor).ToString().Length > 4)
             {
-                wholeScreenHeightStr = (wholeScreenHeight / scaleFactor).ToString().Substring(0, 4);
+                wholeScreenHeightStr = ((int)(wholeScreenHeight / scaleFactor)).ToString();
             }
             else
             {
-                wholeScreenHeightStr = (wholeScreenHeight / scaleFactor).ToString();
+                wholeScreenHeightStr = ((int)(wholeScreenHeight / scaleFactor)).ToString();
             }
             wholeScreenHeight = int.Parse(wholeScreenHeightStr);
             //   x屏当前颗粒Y轴偏离
@@ -238,7 +238,7 @@ namespace VelveNia.Views.PlanetsControls
             {
                 noFoundPhoneEnter = false;
             }
-            if (!popupEnter || !noFoundPhoneEnter)
+            if (!popupEnter && !noFoundPhoneEnter)
             {
                 popupNotFoundPhone.Visibility = Visibility.Hidden;
             }
