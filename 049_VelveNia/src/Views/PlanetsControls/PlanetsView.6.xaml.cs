@@ -168,6 +168,7 @@ namespace VelveNia.Views.PlanetsControls
                 }
                 planetsDragPreemption = false;
                 planet.ChangePlanetAnimation(true, true);
+                planet.Radius = COORDINATION_RADIUS;  // 解决公转円偏移问题
                 planet.StatusIsIng = true;
                 // playCollideAudio is a one-shot skip: when it is set, this collision is silent
                 // and the flag is reset.
@@ -180,6 +181,7 @@ namespace VelveNia.Views.PlanetsControls
                     PlayCollideAudio();//播放连接音频
                 }
                 planet.IsBackCentering = false;
+                return;
             }
             planet.IsBackCentering = false;
             //回到星系系统
