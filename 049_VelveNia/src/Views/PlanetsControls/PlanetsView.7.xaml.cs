@@ -342,7 +342,7 @@ namespace VelveNia.Views.PlanetsControls
                 SplineDoubleKeyFrame scaleYFrame2Out = new SplineDoubleKeyFrame
                 {
                     Value = 1,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500)),
+                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(1000)),
                     KeySpline = new KeySpline(0.20, 0.00, 0.20, 1.00)
                 };
 
