@@ -37,8 +37,9 @@ namespace VelveNia.Views.PlanetsControls
             // start is shifted by the gap between centerRadius and its current distance. The
             // radius is then recomputed from the moved point, and that recomputed value, not
             // centerRadius, sizes both arcs.
-            newStart.X = newStart.X + (centerRadius - radius) * Math.Cos(Math.Atan(newStart.Y / newStart.X));
-            newStart.Y = newStart.Y + (centerRadius - radius) * Math.Sin(Math.Atan(newStart.Y / newStart.X));
+            double angle = Math.Atan2(vector.Y, vector.X);
+            newStart.X = newStart.X + (centerRadius - radius) * Math.Cos(angle);
+            newStart.Y = newStart.Y + (centerRadius - radius) * Math.Sin(angle);
             vector = newStart - center;
             radius = Math.Sqrt(Math.Pow(vector.X, 2) + Math.Pow(vector.Y, 2));
             Logger.Debug($"PlanetsView Second time newStart.X : {newStart.X} newStart.Y is : {newStart.Y}", nameof(GetEllipsePath));
