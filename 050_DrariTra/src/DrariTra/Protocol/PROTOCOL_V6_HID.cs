@@ -190,9 +190,8 @@ namespace DrariTra.Protocol
                 // Rounds the chunk down to whole columns of X nodes, e.g. X = 20 and max 500 bytes
                 // gives 12 columns = 480 bytes.
                 int iFullCols = iGtePktSize / (CDC_M[iDev].iAA_RawData_X * 2);
-                // If inMaxDataSize is smaller than one column, the chunk becomes 0 and iGetSize
-                // never shrinks, so the loop does not end.
-                iGtePktSize = iFullCols * CDC_M[iDev].iAA_RawData_X * 2;
+                // If inMaxDataSize is smaller than one column, the chunk stays at inMaxDataSize.
+                iGtePktSize = (iFullCols > 0) ? iFullCols * CDC_M[iDev].iAA_RawData_X * 2 : iGtePktSize;
                 HID_Get_CDCData(ReportID, CDC.enCDC_Type.MUTUAL, iGtePktSize);
                 iGetSize = iGetSize - iGtePktSize;
                 bFinish = (iGetSize > 0) ? true : false;
@@ -291,7 +290,7 @@ namespace DrariTra.Protocol
 
                 strData[inCMDLen, 0] = Script_Type.USBReadFeature.ToString();/*Script-Type*/
                 strData[inCMDLen, 1] = vsCMDString_Q((int)ReportID, 0, 0xF2,/*Report_ID  IS Buffer 1:*/1)
-                                        + string.Format("{0};ADDR_X,L{1}~H{2};ADDR_Y,L{3}~H{4};DATA_START,{5}~{6};CHECKSUM,{7}:", strTmp, 2, 3, 4, 5, 6, iGtePktSizeTmp, iGtePktSizeTmp + 1
+                                        + string.Format("{0};ADDR_X,L{1}~H{2};ADDR_Y,L{3}~H{4};DATA_START,{5}~{6};CHECKSUM,{7}:", strTmp, 2, 3, 4, 5, 6, iGtePktSizeTmp + 5, iGtePktSizeTmp + 6
                                       );
 
                 inCMDLen++;
