@@ -32,11 +32,17 @@ namespace PenKit.Controls
         }
         public CustomMessageBox(string WindowString)
         {
-            singleInstanceWatcher = new Semaphore(0, 1, "MessageBoxSemaphonre", out createdNew);
+            Semaphore watcher = new Semaphore(0, 1, "MessageBoxSemaphonre", out createdNew);
             if (!createdNew)
             {//被占用就关闭。
+                watcher.Dispose();
                 PenUtils.Logger.LoggerDebug("Current MessageBox is opened");
                 this.Close();
+            }
+            else
+            {
+                singleInstanceWatcher = watcher;
+                this.Closed += (s, e) => watcher.Dispose();
             }
             InitializeComponent();
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
