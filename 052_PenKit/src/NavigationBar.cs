@@ -57,6 +57,9 @@ namespace PenKit
         // Whether the show or hide animation is running
         private bool isAnnimating;
 
+        // Whether the display topology was refused at construction
+        private bool unsupportedTopology;
+
         // Handle of the installed mouse hook
         private static int handleMouseHook;
 
@@ -80,7 +83,7 @@ namespace PenKit
         /// <summary>
         /// Refuses to run on any display topology other than the built-in screen alone or an
         /// extended desktop. The bar is only hidden here and is not closed, so construction carries
-        /// on and the Loaded handler still runs.
+        /// on; the Loaded handler still runs but keeps the bar hidden.
         /// </summary>
         private void CheckMonitors()
         {
@@ -90,6 +93,7 @@ namespace PenKit
                 Logger.LoggerError($"The current display config topology {topology} is not supported");
                 CustomToastWindow.ShowToastWindow(LanguageManager.GetString("Toast_not_supported_func"), true);
                 this.Visibility = Visibility.Hidden;
+                unsupportedTopology = true;
             }
         }
 
@@ -143,6 +147,12 @@ namespace PenKit
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             Logger.LoggerInfo("MainWindowLoaded Start");
+            if (unsupportedTopology)
+            {
+                Hide();
+                return;
+            }
+
             SetWindowLoadedAnimation();
             SetBarAdjustedFont();
         }
