@@ -123,9 +123,9 @@ namespace PenKit.Views
                 this.Left = (SystemParameters.PrimaryScreenWidth - this.Width) / 2;
                 completed?.Invoke();
             };
-            // Set true at the start of the show slide, which lets OnLocationChanged pin the window
-            // during that slide.
-            this.showing = toShow;
+            // Cleared at the start of each slide, which keeps OnLocationChanged from pinning the
+            // window during that slide.
+            this.showing = false;
             this.BeginAnimation(Window.TopProperty, animation);
         }
 
