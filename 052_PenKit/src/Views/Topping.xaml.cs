@@ -253,10 +253,12 @@ namespace PenKit.Views
                 this.screenshotArea.Opacity = opacity;
                 this.toolBar.Visibility = System.Windows.Visibility.Visible;
 
-                PenKit.Views.PromptWindow promptWindow = container.Resolve<Views.PromptWindow>();
+                Prism.Ioc.IContainerProvider containerProvider = container ?? Prism.Ioc.ContainerLocator.Container;
+                PenKit.Views.PromptWindow promptWindow = containerProvider.Resolve<Views.PromptWindow>();
+                Prism.Events.IEventAggregator eventAggregator = aggregator ?? containerProvider.Resolve<Prism.Events.IEventAggregator>();
                 // The toast text is published before Show, so the prompt window's view model
                 // already holds the message when the window appears.
-                aggregator.GetEvent<Event.MessageShowPromptWindow>().Publish(PenUtils.LanguageManager.GetString("Toast_not_supported_drag"));
+                eventAggregator.GetEvent<Event.MessageShowPromptWindow>().Publish(PenUtils.LanguageManager.GetString("Toast_not_supported_drag"));
                 promptWindow.Show();
             }
         }
