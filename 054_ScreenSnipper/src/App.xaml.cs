@@ -59,10 +59,9 @@ namespace ScreenSnipper
             {
                 if (process.Id != current.Id)
                 {
-                    // Compares this assembly's path with the current process's module path, not
-                    // with the other process's path. So this returns the first other process that
-                    // has the same name.
-                    if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == current.MainModule.FileName)
+                    // Compares this assembly's path with the other process's module path. So this
+                    // returns the first other process that has the same name and location.
+                    if (Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == process.MainModule.FileName)
                     {
                         return process;
                     }
