@@ -60,6 +60,11 @@ namespace ScreenSnipper.Motion
         private void LoopTimerTick(object sender, EventArgs e)
         {
             Opacity -= opacDec;
+            if (Opacity <= 0)
+            {
+                _timer.Stop();
+                _timer.Tick -= LoopTimerTick;
+            }
            
         }
     }
