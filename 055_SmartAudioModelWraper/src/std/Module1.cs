@@ -163,14 +163,15 @@ namespace msclr.interop
         }
 
         /// <summary>
-        /// An unset handle stays zero and is not freed; the handle is not reset afterwards, so a
-        /// second call frees it again.
+        /// An unset handle stays zero and is not freed; the handle is reset to zero afterwards, so a
+        /// second call does nothing.
         /// </summary>
         private void FreeString()
         {
             if (_ip != IntPtr.Zero)
             {
                 Marshal.FreeHGlobal(_ip);
+                _ip = IntPtr.Zero;
             }
         }
         [HandleProcessCorruptedStateExceptions]
