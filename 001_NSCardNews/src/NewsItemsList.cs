@@ -916,7 +916,7 @@ namespace NS_CardNews
                     newsTabData.Isbusy = false;
                 }
                 
-                if(e == null || e.Result == null)
+                if(e == null || e.Error != null || e.Result == null)
                 {
                     CardData.sm_log.Error("getdata from db erro");
                     return;
