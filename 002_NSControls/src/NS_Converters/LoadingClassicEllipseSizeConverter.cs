@@ -29,7 +29,7 @@ namespace NS_Converters
             }
             else
             {
-                return 0;
+                return 0.0;
             }
         }
 

@@ -34,7 +34,7 @@ namespace NS_Converters
             }
             else
             {
-                return 0;
+                return new Thickness(0);
             }
         }
 

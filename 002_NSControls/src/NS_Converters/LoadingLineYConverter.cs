@@ -32,7 +32,7 @@ namespace NS_Converters
             else
             {
                 // Zero input, or a value that is not a double, returns 0.
-                return 0;
+                return 0.0;
             }
         }
 
