@@ -46,11 +46,6 @@ namespace NS_Controls
             {
                 window.LocationChanged -= Window_LocationChanged;
             }
-
-            // Loaded is detached here too. After the first unload, a control loaded again no
-            // longer follows window moves.
-            Loaded -= DatePicker_Loaded;
-            Unloaded -= DatePicker_Unloaded;
         }
 
         /// <summary>
