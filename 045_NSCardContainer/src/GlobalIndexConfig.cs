@@ -278,7 +278,7 @@ namespace NS_CardContainer
             };
             worker.RunWorkerCompleted += (sender, e) =>
             {
-                if (e.Result == null)
+                if (e.Error != null || e.Result == null)
                 {
 
                 }

@@ -370,7 +370,7 @@ namespace NS_CardContainer
             {
                 //不再隐私声明页
                 checkTMSSiginIsBusy = false;
-                CheckSiginResponse response = e.Result as CheckSiginResponse;
+                CheckSiginResponse response = e.Error == null ? e.Result as CheckSiginResponse : null;
                 if(response!=null)
                 {
                     UserSignatureStatus status = new UserSignatureStatus();
