@@ -254,10 +254,6 @@ namespace NS_CardContainer
         public InteractionEX jumpUrl { get; set; }
     }
 
-    /// <summary>
-    /// deepLink, quickApp, appIntent and appShortcut have no access modifier, so they are private.
-    /// Only webUrl and channelPackage are public for other code to read or set.
-    /// </summary>
     public class InteractionEX
     {
         /// <summary>
@@ -267,19 +263,19 @@ namespace NS_CardContainer
         /// <summary>
         /// 深度链接
         /// </summary>
-        DeepLink deepLink { get; set; }
+        public DeepLink deepLink { get; set; }
         /// <summary>
         /// 快应用
         /// </summary>
-        QuickApp quickApp { get; set; }
+        public QuickApp quickApp { get; set; }
         /// <summary>
         /// App Intent
         /// </summary>
-        AppShortcut appIntent { get; set; }
+        public AppShortcut appIntent { get; set; }
         /// <summary>
         /// App shortcuts
         /// </summary>
-        AppShortcut appShortcut { get; set; }
+        public AppShortcut appShortcut { get; set; }
         /// <summary>
         /// channelPackage
         /// </summary>
