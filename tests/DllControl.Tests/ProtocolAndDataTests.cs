@@ -59,6 +59,8 @@ namespace DllControl.Tests
         [InlineData(2024, 1, 1, 2024, 2, 10)]
         [InlineData(2023, 8, 15, 2023, 9, 29)]
         [InlineData(2023, 5, 5, 2023, 6, 22)]
+        [InlineData(2024, 2, 30, 2024, 4, 8)]
+        [InlineData(2023, 3, 1, 2023, 4, 20)]
         public void CalendarUtils_ConvertsLunarAndSolarBothWays(int ly, int lm, int ld, int sy, int sm, int sd)
         {
             Assert.Equal(new DateTime(sy, sm, sd), CalendarUtils.LunarConvertToSolar(ly, lm, ld));
