@@ -117,6 +117,16 @@ namespace CardContainer.Tests
             Assert.Equal(new[] { "t1", "local" }, merged.Select(c => c.taskId));
         }
 
+        [Fact]
+        public void ReadConfig_UnreadableLayoutKeepsTheOldOne()
+        {
+            ReadStoredLayout(m_v1Name, "{\"HiboardVersion\":\"11.1.3.300\",\"configDatas\":[{\"cardId\":\"BUILTIN_WEATHER\",\"posit\":\"1-1234\",\"spec\":\"2*4\",\"subtype\":\"1\"}]}");
+
+            GlobalIndexConfig config = ReadStoredLayout(m_v1Name, "{not json");
+
+            Assert.Equal(new[] { "BUILTIN_WEATHER" }, config.GetConfigDatas().configDatas.Select(c => c.cardId));
+        }
+
         [Theory]
         [InlineData("BUILTIN_WEATHER", "Intelligent_weather_pc")]
         [InlineData("BUILTIN_LOGISTICS", "Intelligent_express_pc")]
