@@ -1512,6 +1512,7 @@ namespace NS_CardExpress
                 // Setting the timer to null lets the next constructor create a fresh one.
                 ExpressData.sm_checkPackageTimer = null;
             }
+            GlobalTools.NetworkAvailabilityChanged -= OnNetworkAvailableChanged;
             GlobalTools.MainWindowClosing -= OnMainWinodwClosing;
             GlobalTools.SleepAllHandler -= OnSleep;
             GlobalTools.DisableAllHandler -= OnDisableAll;
