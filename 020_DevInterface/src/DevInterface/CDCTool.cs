@@ -456,6 +456,8 @@ namespace DevInterface
 
                         inX = inX == GlobeVariable.GBV.CDC_M[iDev].iAA_RawData_X - 1 ? 0 : ++inX;
                         inY = inX == 0 ? ++inY : inY;
+
+                        if (inY == GlobeVariable.GBV.CDC_M[iDev].iAA_RawData_Y) break;
                     }
                 }//End-If-when DATA_Resolution = 1...                
             }
