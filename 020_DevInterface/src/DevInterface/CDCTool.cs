@@ -628,7 +628,7 @@ namespace DevInterface
                 }
             }
 
-            if ((GlobeVariable.GBV.CDC_M[iDev].iCDC_Data_Style & 0x1000) == 0x1000 && GlobeVariable.GBV.Globe_M[iDev]._CDCTool_.IsHW_Key(GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_Mode))
+            if ((GlobeVariable.GBV.CDC_M[iDev].iCDC_Data_Style & 0x1000) == 0x1000 && GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo != null && GlobeVariable.GBV.Globe_M[iDev]._CDCTool_.IsHW_Key(GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_Mode))
             {
                 for (int i = 0; i < GlobeVariable.GBV.CDC_M[iDev].iKeyAmounts; i++)
                 {

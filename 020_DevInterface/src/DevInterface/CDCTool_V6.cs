@@ -1217,8 +1217,9 @@ namespace DevInterface
 
       if (((GlobeVariable.GBV.CDC_M[iDev].iCDC_Data_Style) & (int)D2U_DATA_STYLE.KEY) == (int)D2U_DATA_STYLE.KEY)
       {
-        // g_KeyInfo is used without a null check here, unlike in vfSetAllParameter.
-        if (IsHW_Key(GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_Mode))//做過key定檔且動態偵測為hw key的情況
+        // g_KeyInfo is checked for null here, as in vfSetAllParameter.
+        if (GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo != null &&
+            IsHW_Key(GlobeVariable.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_Mode))//做過key定檔且動態偵測為hw key的情況
         {
           if (!MutualKeyCDC_Main(ref strMsg))
           {
