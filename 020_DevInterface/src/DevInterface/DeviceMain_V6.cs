@@ -308,8 +308,8 @@ namespace DevInterface
                             KeyStruct.Add(new PROTOCOL_DEFAULT.CMD_Def._Key_Template_(i + 1, keyValue, keyX, keyY));
                         }
                         GBV.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo = new PROTOCOL_DEFAULT._Key_Prototype_(keymode, KeyStruct);
-                        // The screen positions are allocated here but left unset.
-                        GBV.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_ScreenPosition = new PROTOCOL_DEFAULT.CMD_Def._Key_Template_[GBV.GBV.CDC_M[iDev].iKeyAmounts];
+                        // This stores the parsed positions as an array of the same length.
+                        GBV.GBV.Globe_M[iDev].DevPanelInfo.g_KeyInfo.Key_ScreenPosition = KeyStruct.ToArray();
                     }
                 }
                 else
