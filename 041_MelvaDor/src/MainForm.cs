@@ -133,7 +133,7 @@ namespace MelvaDor
             }
             else
             {
-                GlobeVariable.GBV.Globe.strICType = toolStrip_cb_AutoConnect.item[toolStrip_cb_AutoConnect.SelectedIndex].Substring(0, 7);
+                GlobeVariable.GBV.Globe.strICType = toolStrip_cb_AutoConnect.item[toolStrip_cb_AutoConnect.SelectedIndex].Substring(0, 11);
             }
             if (GlobeVariable.GBV.Globe.strICType.Replace("IXBENIX", "") != "Default")
             {
