@@ -414,9 +414,9 @@ namespace DrariTra.Protocol
                 iFw_PackSize = iLen > inMaxDataSize ? inMaxDataSize : iLen;
                 // The packet is rounded down to whole rows of iAA_RawData_X * 2 bytes. With X=20
                 // and a maximum of 1000, 25 rows make 1000 bytes. If the maximum is smaller than
-                // one row, the packet becomes 0 and the loop never ends.
+                // one row, the packet stays at the maximum.
                 iSendPackSize = iFw_PackSize / (GBV.CDC_M[iDev].iAA_RawData_X * 2);
-                iFw_PackSize = iSendPackSize * (GBV.CDC_M[iDev].iAA_RawData_X * 2);
+                iFw_PackSize = (iSendPackSize > 0) ? iSendPackSize * (GBV.CDC_M[iDev].iAA_RawData_X * 2) : iFw_PackSize;
 
                 strData[inCMDLen, 0] = Script_Type.USB_QueryRespons.ToString();
                 // The response has a 6-byte header (address X and Y at bytes 2 to 5), then data

@@ -225,10 +225,10 @@ namespace DrariTra.Protocol
                 int iXByte = GBV.CDC_M[iDev].iAA_RawData_X * 2;
                 // Each round is cut down to whole rows of X nodes (2 bytes each). Example: max
                 // 1000, X 40 gives 80-byte rows, 12 rows, 960 bytes. If inMaxDataSize is below one
-                // row this is 0 and the loop never ends.
+                // row the round stays at inMaxDataSize.
                 int tmpCutCount = iThisTimeDataSize / iXByte;
 
-                iThisTimeDataSize = tmpCutCount * iXByte;
+                iThisTimeDataSize = (tmpCutCount > 0) ? tmpCutCount * iXByte : iThisTimeDataSize;
 
                 long timeout = 0;
                 // Waits up to about 1000 ms for the full reply; decoding goes ahead on timeout
