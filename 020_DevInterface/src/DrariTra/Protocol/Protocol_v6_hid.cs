@@ -166,7 +166,7 @@ namespace DrariTra.Protocol
                 strData[Qindex, 0] = Script_Type.USB_Query.ToString();
                 int cmd_ByteIndex = 0;
                 int cmd_code = 0xf1;
-                strData[Qindex, 1] = vsCMDString(GBV.REPORT_ID._0x0E, 0xa3, DataSize, cmd_ByteIndex, cmd_code) +
+                strData[Qindex, 1] = vsCMDString(GBV.REPORT_ID._0x0E, 0xa3, DataSize, cmd_ByteIndex, cmd_code) + "," +
                         string.Join(",", strSetParameter.Select(x => Tool.IntToHexStr(x, 1, HEX_TYPE.BIG_ENDIAN)).ToArray());
                 Qindex++;
 

@@ -134,7 +134,7 @@ namespace DrariTra.Protocol
                                                             , 0xA3
                                                             , iData_Size, iMAX_BUFFERSIZE
                                                             , 0xF1)
-                                            + string.Join(",", strSetParameter.Select(x => x.IntToHexStr(1, HEX_TYPE.BIG_ENDIAN)).ToArray());
+                                            + "," + string.Join(",", strSetParameter.Select(x => x.IntToHexStr(1, HEX_TYPE.BIG_ENDIAN)).ToArray());
             inCMD_Index++;
             strData[inCMD_Index, 0] = Script_Type.USB_QueryRespons.ToString();
             strData[inCMD_Index, 1] = ReturnDataFormat(2, 0xF1, 1, CMD_Def.enum_STATUS.HID_ACK);
