@@ -39,6 +39,16 @@ namespace MelvaDor.Tests
         }
 
         [Fact]
+        public void SelectingAnIcEntry_SetsItsIcType()
+        {
+            main.toolStrip_cb_AutoConnect.SelectedIndex = main.toolStrip_cb_AutoConnect.item.First(x => x.Value.StartsWith("IXBENIX2326")).Key;
+
+            main.toolStripCB_ICNumber_SelectedIndexChanged();
+
+            Assert.Equal(0x2326, GBV.Globe.iICType);
+        }
+
+        [Fact]
         public void ApiConnectsReadsThePanelAndSwitchesTouch()
         {
             SubFunc.SetConsoleCtrl(false, "", false);
@@ -107,6 +117,17 @@ namespace MelvaDor.Tests
             Assert.Equal(2, port.Written.Count);
             Assert.Equal(new byte[] { 0x0E, 0xA3, 0x01, 0x00, 0x40 }, port.Written[0].Take(5));
             Assert.Equal(new byte[] { 0x0E, 0xA3, 0x01, 0x00, 0xC0 }, port.Written[1].Take(5));
+        }
+
+        [Fact]
+        public void ConsoleCommandWithCommaAndSpace_IsSentAsTyped()
+        {
+            var port = new RecordingPort();
+            USBHID.lsMain_USBDevInfo = new List<USBHID.USB_DevInfo> { new USBHID.USB_DevInfo { Port = port, stDeviceType = USBHID.DEV_INTERFACE_TYPE.HID } };
+
+            new Consolefm().vfWriteUSB("0x03, 0xA3, 0x01, 0x00, 0x60");
+
+            Assert.Equal(new byte[] { 0x03, 0xA3, 0x01, 0x00, 0x60 }, port.Written[0].Take(5));
         }
     }
 }
