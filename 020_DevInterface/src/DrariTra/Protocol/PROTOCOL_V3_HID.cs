@@ -230,7 +230,7 @@ namespace DrariTra.Protocol
             inCMDLen++;
 
             // The script is decoded, which fills the checksum status values read by GetVal below.
-            GlobeVariable.GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
+            bool bReturn = GlobeVariable.GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
 
             // The buffer is cleared once decoded, so the local script does not leak into later
             // commands.
@@ -248,7 +248,7 @@ namespace DrariTra.Protocol
 
             VlaueChecksum.Insert(0, "0X");
             returnStrData = VlaueChecksum.ToString();
-            return true;
+            return bReturn;
         }
 
         #endregion

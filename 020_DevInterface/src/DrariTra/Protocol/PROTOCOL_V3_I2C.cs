@@ -536,7 +536,7 @@ namespace DrariTra.Protocol
             strScript[_inCMDLen, 1] = vsCMDString_Q(0x00, 0x02, _iEndIdx, 0x03) + _tmp + ":";
             _inCMDLen += 1;
 
-            GlobeVariable.GBV.Globe_M[iDev].DCS.vbDecode(_inCMDLen, strScript);
+            bool bReturn = GlobeVariable.GBV.Globe_M[iDev].DCS.vbDecode(_inCMDLen, strScript);
             MyTool.Tool.ClearBuff(out _inCMDLen, out strScript);
 
             var sArray = _tmp.Split(';');
@@ -550,7 +550,7 @@ namespace DrariTra.Protocol
             }
             sb.Insert(0, "0X");
             returnStrData = sb.ToString();
-            return true;
+            return bReturn;
         }
         #endregion
 

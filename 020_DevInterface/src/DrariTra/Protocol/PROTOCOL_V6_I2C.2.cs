@@ -951,7 +951,7 @@ namespace DrariTra.Protocol
             inCMDLen++;
             #endregion
 
-            GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
+            bool bReturn = GBV.Globe_M[iDev].DCS.vbDecode(inCMDLen, strData);
             MyTool.Tool.ClearBuff(out inCMDLen, out strData);
 
             string[] strSegmentPart = tmp.Split(';');
@@ -968,7 +968,7 @@ namespace DrariTra.Protocol
             returnTmp.Insert(0, "0X");
             returnStrData = returnTmp.ToString();
 
-            return true;
+            return bReturn;
         }
 
         public override void GetRawData_Key(GBV.CDC.enCDC_Type _CDC_Type, ref int inCMDLen, ref string[,] strData)
