@@ -238,10 +238,10 @@ namespace MessageTips.Views
         public void UpdateContext(object context, bool isAuto = true, Action action = null)
         {
             dataContext = context as PopupMessage;
-            // All three button texts must be non-null here, because ToUpper is called on each one.
-            dataContext.FirstBtnText = dataContext.FirstBtnText.ToUpper();
-            dataContext.SecondBtnText = dataContext.SecondBtnText.ToUpper();
-            dataContext.ThirdBtnText = dataContext.ThirdBtnText.ToUpper();
+            // Each button text is upper-cased; a null text becomes empty.
+            dataContext.FirstBtnText = dataContext.FirstBtnText?.ToUpper() ?? string.Empty;
+            dataContext.SecondBtnText = dataContext.SecondBtnText?.ToUpper() ?? string.Empty;
+            dataContext.ThirdBtnText = dataContext.ThirdBtnText?.ToUpper() ?? string.Empty;
             DataContext = dataContext;
             this.InitUI();
             // 初始状态为折叠

@@ -43,9 +43,9 @@ namespace MessageTips.Views
             dataContext = context as PopupMessage;
             // This changes the caller's PopupMessage object as well, because the button captions
             // are stored back in upper case.
-            dataContext.FirstBtnText = dataContext.FirstBtnText.ToUpper();
-            dataContext.SecondBtnText = dataContext.SecondBtnText.ToUpper();
-            dataContext.ThirdBtnText = dataContext.ThirdBtnText.ToUpper();
+            dataContext.FirstBtnText = dataContext.FirstBtnText?.ToUpper() ?? string.Empty;
+            dataContext.SecondBtnText = dataContext.SecondBtnText?.ToUpper() ?? string.Empty;
+            dataContext.ThirdBtnText = dataContext.ThirdBtnText?.ToUpper() ?? string.Empty;
             DataContext = dataContext;
             InitUI(action);
         }

@@ -49,11 +49,10 @@ namespace MessageTips.Views {
     
         public void UpdateContext(object context, bool isAuto = true, Action action = null) {
             this.dataContext = context as PopupMessage;
-            // Button texts are upper-cased before binding; a null text here throws, so the three
-            // texts must be non-null.
-            this.dataContext.FirstBtnText = this.dataContext.FirstBtnText.ToUpper();
-            this.dataContext.SecondBtnText = this.dataContext.SecondBtnText.ToUpper();
-            this.dataContext.ThirdBtnText = this.dataContext.ThirdBtnText.ToUpper();
+            // Button texts are upper-cased before binding; a null text becomes empty.
+            this.dataContext.FirstBtnText = this.dataContext.FirstBtnText?.ToUpper() ?? string.Empty;
+            this.dataContext.SecondBtnText = this.dataContext.SecondBtnText?.ToUpper() ?? string.Empty;
+            this.dataContext.ThirdBtnText = this.dataContext.ThirdBtnText?.ToUpper() ?? string.Empty;
             this.DataContext = this.dataContext;
             this.InitUI(action);
         }

@@ -208,7 +208,7 @@ namespace MessageTips.ViewModels.BottomButton
 
         /// <summary>
         /// Upper-cases the three button texts with the rules of the message language. A null button
-        /// text would throw here, so all three texts must be non-null.
+        /// text stays null.
         /// </summary>
         private void ReSetBtnText()
         {
@@ -220,9 +220,9 @@ namespace MessageTips.ViewModels.BottomButton
                 LOGGER_ERROR("cultureInfo is null");
                 return;
             }
-            message.FirstBtnText = message.FirstBtnText.ToUpper(cultureInfo);
-            message.SecondBtnText = message.SecondBtnText.ToUpper(cultureInfo);
-            message.ThirdBtnText = message.ThirdBtnText.ToUpper(cultureInfo);
+            message.FirstBtnText = message.FirstBtnText?.ToUpper(cultureInfo);
+            message.SecondBtnText = message.SecondBtnText?.ToUpper(cultureInfo);
+            message.ThirdBtnText = message.ThirdBtnText?.ToUpper(cultureInfo);
         }
 
         /// <summary>
