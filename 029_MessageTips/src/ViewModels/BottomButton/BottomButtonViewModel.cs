@@ -569,13 +569,13 @@ namespace MessageTips.ViewModels.BottomButton
             firstModel.MaxWidth = firstModel.Width;
             if (secondModel != null)
             {
-                var secondTxtWidth = UICommonTools.GetNormalStringWidth(message.SecondBtnText, secondModelBtn?.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
+                var secondTxtWidth = UICommonTools.GetNormalStringWidth(secondModel.ButtonText, secondModelBtn?.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
                 secondModel.Width = Math.Min(secondTxtWidth.Width, remainingWidth);
                 secondModel.MaxWidth = secondModel.Width;
             }
             if (thirdModel != null)
             {
-                var thirdTxtWidth = UICommonTools.GetNormalStringWidth(message.ThirdBtnText, thirdBtn?.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
+                var thirdTxtWidth = UICommonTools.GetNormalStringWidth(thirdModel.ButtonText, thirdBtn?.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
                 thirdModel.Width = Math.Min(thirdTxtWidth.Width, remainingWidth);
                 thirdModel.MaxWidth = thirdModel.Width;
             }
@@ -641,18 +641,18 @@ namespace MessageTips.ViewModels.BottomButton
                 }
             }
             //计算每个按钮真正的宽
-            var firstText = UICommonTools.GetNormalStringWidth(message.FirstBtnText, firstBtn?.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
+            var firstText = UICommonTools.GetNormalStringWidth(firstModel.ButtonText, firstBtn?.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
             LOGGER_DEBUG(String.Format("BottomButtonViewModel=>message.firstText= [{0}]", firstText.Width));
             FormattedText secondText = null;
             FormattedText thirdText = null;
             if (secondModel != null)
             {
-                secondText = UICommonTools.GetNormalStringWidth(message.SecondBtnText, secondModelBtn.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
+                secondText = UICommonTools.GetNormalStringWidth(secondModel.ButtonText, secondModelBtn.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
                 LOGGER_DEBUG(String.Format("BottomButtonViewModel=>message.secondText= [{0}]", secondText.Width));
             }
             if (thirdModel != null)
             {
-                thirdText = UICommonTools.GetNormalStringWidth(message.ThirdBtnText, thirdBtn.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
+                thirdText = UICommonTools.GetNormalStringWidth(thirdModel.ButtonText, thirdBtn.textBlock, MAX_BOTTOM_BUTTON_HEIGHT);
                 LOGGER_DEBUG(String.Format("BottomButtonViewModel=>message.thirdText= [{0}]", thirdText.Width));
             }
 
