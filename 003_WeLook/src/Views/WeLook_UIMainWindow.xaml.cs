@@ -1081,7 +1081,7 @@ namespace WeLook.Views
             }
             VoiceSelect.IsChecked = sysSoundValue;
             deviceSelect.speakerSelect = sysSoundValue;
-            if (sysSoundValue && speakerDevices != null)
+            if (sysSoundValue && speakerDevices != null && speakerDevices.Count > 0)
             {
                 WeLook.Common.CommonTools.aSpeaker = speakerDevices[0];
             }
