@@ -32,6 +32,7 @@ namespace MessageTips.Tests
             List<HTML_FONT_STYLE> runs = HTMLLanguageConvert.GetHTMLFromString("<c#ff0000>red</c>");
 
             Assert.Equal(0xFF0000, Assert.Single(runs).color);
+            Assert.Equal(0x00CC00, Assert.Single(HTMLLanguageConvert.GetHTMLFromString("<c#00cc00>green</c>")).color);
         }
 
         [Fact]
