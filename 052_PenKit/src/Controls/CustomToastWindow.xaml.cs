@@ -118,7 +118,7 @@ namespace PenKit.Controls
                 this.Left = (SystemParameters.PrimaryScreenWidth - this.Width) / 2;
                 completed?.Invoke();
             };
-            showing = true;
+            showing = false;
             this.BeginAnimation(TopProperty, storyboard);
         }
 
