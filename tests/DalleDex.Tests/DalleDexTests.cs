@@ -100,6 +100,20 @@ namespace DalleDex.Tests
         }
 
         [Fact]
+        public void DeletionsAfterAnIdThatIsGoneAreKept()
+        {
+            string root = NewRoot();
+            ContentSaveHelper store = OpenStore(root);
+            long id = store.InsertVaule(new List<ContentSaveHelper.TableParam> { FileRow("/data/a.txt", 1) })[0];
+
+            store.DeleteValueWithID(new List<long> { id + 1 });
+            store.DeleteValueWithID(new List<long> { id });
+            store = OpenStore(root);
+
+            Assert.Null(store.QueryValue(id));
+        }
+
+        [Fact]
         public void HistoryKeepsTheNewestFiftyGroups()
         {
             ContentSaveHelper store = OpenStore();
@@ -189,6 +203,16 @@ namespace DalleDex.Tests
 
             Assert.DoesNotContain("hello", File.ReadAllText(path));
             Assert.Equal(html, CommonTools.DecryptContent(path));
+        }
+
+        [Fact]
+        public void SavingTextIntoAFolderThatIsGoneDoesNotThrow()
+        {
+            string path = Path.Combine(NewRoot(), "html_1.txt");
+
+            CommonTools.WriteEncryptedData("<p>hello</p>", path);
+
+            Assert.False(File.Exists(path));
         }
 
         [Theory]
