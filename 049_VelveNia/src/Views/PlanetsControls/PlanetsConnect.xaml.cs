@@ -470,6 +470,7 @@ namespace VelveNia.Views.PlanetsControls
 
             // ThreadWork runs on its own thread, not on the UI thread.
             Thread thread = new Thread(new ThreadStart(ThreadWork));
+            thread.IsBackground = true;
             thread.Start();
         }
 
