@@ -672,9 +672,9 @@ namespace VelveNia.Views.PlanetsControls
             {
                 noFoundPhoneEnter = false;
             }
-            // The popup hides as soon as either flag is false. Moving from the trigger onto the
-            // popup relies on the enter event resetting the flags.
-            if (!popupEnter || !noFoundPhoneEnter)
+            // The popup hides only when both flags are false, so moving from the trigger onto
+            // the popup keeps it shown.
+            if (!popupEnter && !noFoundPhoneEnter)
             {
                 popupNotFoundPhone.Visibility = Visibility.Hidden;
             }
