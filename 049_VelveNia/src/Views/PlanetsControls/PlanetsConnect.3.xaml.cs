@@ -428,8 +428,9 @@ namespace VelveNia.Views.PlanetsControls
             Vector distance = newStart - center;
             double r = Math.Sqrt(Math.Pow(distance.X, 2) + Math.Pow(distance.Y, 2));
             Logger.Debug("Planets First time new start and center distance of X is : " + distance.X + " distance of Y is : " + distance.Y, MethodBase.GetCurrentMethod().Name);
-            newStart.X = newStart.X + (centerRadius - r) * Math.Cos(Math.Atan(newStart.Y / newStart.X));
-            newStart.Y = newStart.Y + (centerRadius - r) * Math.Sin(Math.Atan(newStart.Y / newStart.X));
+            double angle = Math.Atan2(distance.Y, distance.X);
+            newStart.X = newStart.X + (centerRadius - r) * Math.Cos(angle);
+            newStart.Y = newStart.Y + (centerRadius - r) * Math.Sin(angle);
             distance = newStart - center;
             r = Math.Sqrt(Math.Pow(distance.X, 2) + Math.Pow(distance.Y, 2));
             Logger.Debug("Planets Second time newStart.X : " + newStart.X + " newStart.Y is : " + newStart.Y, MethodBase.GetCurrentMethod().Name);
