@@ -136,6 +136,19 @@ namespace ZalneLio
 
                 }
 
+                string foundDevId = info.device.GetDevBaseInfo().GetDevId();
+                if (info.device.GetDevState() != DeviceStateW.STATE_DEV_DISCONNECTED)
+                {
+                    if (!curConnDevList.Contains(foundDevId))
+                    {
+                        curConnDevList.Add(foundDevId);
+                    }
+                }
+                else
+                {
+                    curConnDevList.Remove(foundDevId);
+                }
+
                 // The find event is published both for new devices and for updated ones, so
                 // listeners must handle a repeat find for a DevId they already show.
                 BelvaRel.Util.Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.GetEvent<Common.ToolDevFindEvent>().Publish(info);
