@@ -93,6 +93,19 @@ namespace VelveNiaCore.Tests
         }
 
         [Fact]
+        public void StateChangesGoOnAfterASubscriberThrows()
+        {
+            SubscriptionToken failing = Bus.GetEvent<DevNotifyEvent>().Subscribe(e => throw new InvalidOperationException(), ThreadOption.PublisherThread, true, e => e.devId == "throws");
+            var states = Collect<DevNotifyEvent, DevBaseEvent>(e => e.type == DevEventType.DEV_STATE_CHANGE && e.devId == "after");
+            _ = DevMgr.GetInstance.SendStateMsgToVelveNia("throws", DeviceStateW.DEVICE_CONNECTED);
+            Bus.GetEvent<DevNotifyEvent>().Unsubscribe(failing);
+
+            _ = DevMgr.GetInstance.SendStateMsgToVelveNia("after", DeviceStateW.DEVICE_CONNECTED);
+
+            Assert.Equal(DeviceStateW.DEVICE_CONNECTED, Next(states).devState);
+        }
+
+        [Fact]
         public void ToolNoticeFromServiceReachesBus()
         {
             Environment.SetEnvironmentVariable("MDC_SERVICE_TOOLS", "SCREEN_RECORD_TOOL,Record,1,rec.png,rec_on.png");
