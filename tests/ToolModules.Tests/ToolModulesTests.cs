@@ -61,6 +61,14 @@ namespace ToolModules.Tests
             Assert.Equal("-1", click.param);
         }
 
+        [Fact]
+        public void ScreenshotClickWithNoSavedModeReportsTheRectangleMode()
+        {
+            string[] lines = Trace(() => new ToolDataExchange().ToolClick("SNIPASTE_TOOL_ID", -1));
+
+            Assert.Equal(new[] { "hievent 648000005 function=Screenshot", "hievent 619006002 Snipper type=SNIPPER_TYPE_RECT" }, lines);
+        }
+
         [Theory]
         [InlineData(MdcToolNotifyTypeW.TOOL_STATE_CHANGE, ActionType.CHANGE_TOOL_ACTIVE, false)]
         [InlineData(MdcToolNotifyTypeW.TOOL_SHOW_TIPS, ActionType.SHOW_TIPS, "tips")]
