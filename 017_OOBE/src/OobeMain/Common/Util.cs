@@ -65,11 +65,11 @@ namespace OobeMain.Common
         {
             string retStr = "";
             var hklmLmKey = Registry.LocalMachine;
-            var tmpKey = hklmLmKey.OpenSubKey("SOFTWARE\\PCManager", true);
+            var tmpKey = hklmLmKey.OpenSubKey("SOFTWARE\\PCManager", false);
             // The path is not exists.
             if (tmpKey != null)
             {
-                var tmpKeyOfSetting = tmpKey.OpenSubKey("setting", true);
+                var tmpKeyOfSetting = tmpKey.OpenSubKey("setting", false);
                 if (tmpKeyOfSetting == null)
                 {
                     tmpKey.Close();
@@ -121,7 +121,7 @@ namespace OobeMain.Common
         public static bool IsWindows11System()
         {
             var hklmLmKey = Registry.LocalMachine;
-            var tmpKey = hklmLmKey.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion", true);
+            var tmpKey = hklmLmKey.OpenSubKey("SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion", false);
             // The path is not exists.
             if (tmpKey==null)
             {
@@ -317,7 +317,7 @@ namespace OobeMain.Common
             };
 
             var hklmLmKey = Registry.LocalMachine;
-            var tmpKey = hklmLmKey.OpenSubKey("HARDWARE\\DESCRIPTION\\System\\Product", true);
+            var tmpKey = hklmLmKey.OpenSubKey("HARDWARE\\DESCRIPTION\\System\\Product", false);
             // The path is not exists.
             if (tmpKey == null)
             {
@@ -384,7 +384,7 @@ namespace OobeMain.Common
             }
 
             var hklmLmKey = Registry.LocalMachine;
-            var tmpKey = hklmLmKey.OpenSubKey("SOFTWARE\\Galvorio\\PCManager", true);
+            var tmpKey = hklmLmKey.OpenSubKey("SOFTWARE\\Galvorio\\PCManager", false);
             // The path is not exists.
             if (tmpKey == null)
             {
@@ -429,7 +429,7 @@ namespace OobeMain.Common
         {
             string retStr = "";
             var hklmLmKey = Registry.LocalMachine;
-            var tmpKey = hklmLmKey.OpenSubKey("HARDWARE\\DESCRIPTION\\System\\BIOS", true);
+            var tmpKey = hklmLmKey.OpenSubKey("HARDWARE\\DESCRIPTION\\System\\BIOS", false);
             // The path is not exists.
             if (tmpKey == null)
             {
@@ -474,7 +474,7 @@ namespace OobeMain.Common
         public static bool IsApplicationInstalled(string filePath)
         {
             var hklmLmKey = Registry.LocalMachine;
-            var tmpKey = hklmLmKey.OpenSubKey(filePath, true);
+            var tmpKey = hklmLmKey.OpenSubKey(filePath, false);
             // The path is not exists.
             if (tmpKey == null)
             {
@@ -490,7 +490,7 @@ namespace OobeMain.Common
         public static bool GetApplicationInstallPath(string filePath, string key,out string value)
         {
             var hklmLmKey = Registry.LocalMachine;
-            var tmpKey = hklmLmKey.OpenSubKey(filePath, true);
+            var tmpKey = hklmLmKey.OpenSubKey(filePath, false);
             string retStr = "";
 
             if ((tmpKey != null) && (key != null))
@@ -633,7 +633,7 @@ namespace OobeMain.Common
         {
             int status = 0;
             var hklmLmKey = Registry.LocalMachine;
-            var tmpKey = hklmLmKey.OpenSubKey("SOFTWARE\\BasicService\\setting", true);
+            var tmpKey = hklmLmKey.OpenSubKey("SOFTWARE\\BasicService\\setting", false);
             if (tmpKey == null)
             {
                 hklmLmKey.Close();
