@@ -483,6 +483,7 @@ namespace ThumbnailWnd
             if ((autoCloseTimer != null) && (IsVisible))
             {
                 closeDisplay = CLOSE_TIME;
+                autoCloseTimer.Elapsed -= new ElapsedEventHandler(AutoCloseTimerElapsed);
                 autoCloseTimer.Elapsed += new ElapsedEventHandler(AutoCloseTimerElapsed);
                 LogerHelper.Debug("Window_MouseLeave， close timer start");
                 autoCloseTimer.Start();
