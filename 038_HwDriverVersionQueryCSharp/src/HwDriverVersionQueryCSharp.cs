@@ -189,7 +189,7 @@ namespace HwDriverVersionQueryCSharp
 
         private static void LogOut(LOG_LEVEL level, string message)
         {
-            var method = new System.Diagnostics.StackTrace().GetFrame(1).GetMethod();
+            var method = new System.Diagnostics.StackTrace().GetFrame(2).GetMethod();
             string className = method.ReflectedType.Name;
             string methodName = method.Name;
             StringBuilder sb = new StringBuilder(1024);
