@@ -36,8 +36,8 @@ namespace InstallPre
         {
             try
             {
-                // Skips this method and one more frame, so the name logged is the caller's caller.
-                StackFrame frame = new StackTrace(1, true).GetFrame(1);
+                // Skips this method, so the name logged is the caller's.
+                StackFrame frame = new StackTrace(1, true).GetFrame(0);
                 string content = string.Format("{0:yyyy-M-dd hh:mm:ss} {1} ({2})", DateTime.Now, msg, frame.GetMethod().Name);
                 File.AppendAllLines(logFile, new string[] { content }, Encoding.UTF8);
             }
