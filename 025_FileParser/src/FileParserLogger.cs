@@ -15,12 +15,11 @@ namespace FileParser
         private static extern void LogMessage(LOG_MESSAGE_LEVEL reply_event, [MarshalAs(UnmanagedType.LPWStr)] string message);
 
         /// <summary>
-        /// Frame 2 skips this method and its direct caller, so the tag names the method one level
-        /// above the caller. Fewer than three frames makes GetMethod throw.
+        /// Frame 1 skips this method, so the tag names its direct caller.
         /// </summary>
         public static void Debug(string message)
         {
-            MethodBase stackFrame = new StackTrace().GetFrame(2).GetMethod();
+            MethodBase stackFrame = new StackTrace().GetFrame(1).GetMethod();
             LogMessage(LOG_MESSAGE_LEVEL.LOG_MESSAGE_LEVEL_DEBUG, message + "(" + stackFrame.ReflectedType.Name + "::" + stackFrame.Name + ")");
         }
     }
