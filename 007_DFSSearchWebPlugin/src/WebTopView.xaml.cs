@@ -310,8 +310,15 @@ namespace DFSSearchWebPlugin
                     }
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        System.Windows.Clipboard.Clear();
-                        System.Windows.Clipboard.SetData(DataFormats.UnicodeText, copyUrl);
+                        try
+                        {
+                            System.Windows.Clipboard.Clear();
+                            System.Windows.Clipboard.SetData(DataFormats.UnicodeText, copyUrl);
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Error(string.Format("Copy file path failed, HResult:{0}", ex.HResult));
+                        }
                     }), System.Windows.Threading.DispatcherPriority.Background);
                 });
             }
