@@ -434,7 +434,11 @@ namespace DFSSearchWebPlugin
                 }).ContinueWith(t =>
                 {
                     // The clipboard needs the STA UI thread, so the write is marshalled back to
-                    // it.
+                    // it. Nothing is written if no URL was found.
+                    if (string.IsNullOrEmpty(copyUrl))
+                    {
+                        return;
+                    }
                     System.Windows.Application.Current.Dispatcher.BeginInvoke((Action)(() =>
                     {
                         try
