@@ -207,7 +207,14 @@ namespace DFSSearchWebPlugin
                     }
                     else
                     {
-                        Process.Start(result.Url);
+                        try
+                        {
+                            Process.Start(result.Url);
+                        }
+                        catch (Win32Exception)
+                        {
+                            Logger.Error("Open url obtained from GRS is failure.");
+                        }
                     }
                 }
             }
