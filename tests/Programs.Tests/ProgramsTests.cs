@@ -76,6 +76,17 @@ namespace Programs.Tests
         }
 
         [Fact]
+        public void ExportAppReportKeepsAnItemWithoutImages()
+        {
+            string xml = Path.Combine(TempDir(), "report.xml");
+            File.WriteAllText(xml, "<Items><Item Title='Tools' ImageDirName='Tools' IsHMH='0'/><Item Title='Games' ImageDirName='Games' IsHMH='1'/></Items>");
+
+            var items = (List<ExportAppReport.Item>)Method("ExportAppReport", "ExportAppReport.Program", "GetItems").Invoke(null, new object[] { xml });
+
+            Assert.Equal(new[] { "Tools", "Games" }, items.Select(i => i.Title));
+        }
+
+        [Fact]
         public void PersonalCenterUpdateLogsBeforeItStartsTheSetupProgram()
         {
             string appData = TempDir();
@@ -120,6 +131,8 @@ namespace Programs.Tests
             {
                 // Without the ".dll" suffix the worker adds it; a missing assembly gets an empty reply.
                 worker.StandardInput.WriteLine(queryDll.Substring(0, queryDll.Length - 4) + "\tnvlddmkm");
+                // An assembly without the query type gets an empty reply too, and the worker goes on.
+                worker.StandardInput.WriteLine(typeof(Assert).Assembly.Location + "\tx");
                 worker.StandardInput.WriteLine(Path.Combine(Path.GetDirectoryName(queryDll), "missing") + "\tx");
                 worker.StandardInput.Close();
                 worker.StandardError.ReadToEndAsync();
@@ -127,7 +140,7 @@ namespace Programs.Tests
                 Assert.True(worker.WaitForExit(30000));
 
                 string version = typeof(DriverVersionQuery.GeneralVersionQuery).Assembly.GetName().Version.ToString();
-                Assert.Equal(new[] { "nvlddmkm " + version, "" }, replies.Split('\n').Take(2));
+                Assert.Equal(new[] { "nvlddmkm " + version, "", "" }, replies.Split('\n').Take(3));
             }
         }
 
