@@ -273,9 +273,8 @@ namespace PriteRa.Common
         }
 
         /// <summary>
-        /// Reads the number after "PreTime:" up to the next comma. "PreTime:0,..." gives false and
-        /// "PreTime:7,..." gives true. Without a following comma, IndexOf gives -1 and Substring
-        /// throws.
+        /// Reads the number after "PreTime:" up to the next comma, or to the end. "PreTime:0,..."
+        /// gives false and "PreTime:7,..." gives true.
         /// </summary>
         public static bool GetIsCapture()
         {
@@ -286,7 +285,7 @@ namespace PriteRa.Common
             {
                 int index = str.IndexOf(preTimestr) + preTimestr.Length;
                 int data1_index = str.Substring(index, str.Length - index).IndexOf(",");
-                string data1 = str.Substring(index, str.Length - index).Substring(0, data1_index);
+                string data1 = data1_index < 0 ? str.Substring(index) : str.Substring(index, str.Length - index).Substring(0, data1_index);
                 return data1 != "0";
             }
             Logger.Error("GetIsCapture Error", "GetIsCapture");
