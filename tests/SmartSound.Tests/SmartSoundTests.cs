@@ -49,6 +49,7 @@ namespace SmartSound.Tests
         [Theory]
         [InlineData("Mode:1,PreTime:1571,Device:2", true)]
         [InlineData("Mode:1,PreTime:0,Device:2", false)]
+        [InlineData("Mode:1,PreTime:1571", true)]
         [InlineData("Mode:1,Device:2", false)]
         public void GetIsCapture_ReadsTheValueAfterPreTime(string smartMode, bool capture)
         {
