@@ -43,7 +43,7 @@ namespace PriteRa.Common
             messageLog += "Unhandled exception:" + i_exception;
 
             Logger.Error(messageLog, "TaskScheduler_UnobservedTaskException");
-            throw i_exception;
+            e.SetObserved();
         }
     }
 }
