@@ -46,9 +46,8 @@ namespace MessageTips.Common
         {
             //得到类名和方法名称
             System.Diagnostics.StackTrace trace = new System.Diagnostics.StackTrace();
-            // Frame 1 is the public LOGGER_* wrapper, so the tag names LogTools and that wrapper,
-            // not the code that called it.
-            System.Reflection.MethodBase info = trace.GetFrame(1).GetMethod();
+            // Frame 1 is the public LOGGER_* wrapper, so frame 2 is the code that called it.
+            System.Reflection.MethodBase info = trace.GetFrame(2).GetMethod();
             string className = info.ReflectedType.Name;
             string methodName = info.Name;
             // 1024 is only the starting capacity; longer messages still fit.

@@ -41,9 +41,8 @@ namespace RecentClipboard.Common
                 return;
             }
 
-            // FrameCount - 1 is the outermost frame, so the tag names where the thread started,
-            // not the direct caller. With 5 frames, GetFrame(4) is read.
-            var stack = stackTrace.GetFrame(stackTrace.FrameCount - IndexOne);
+            // Frame 1 is the public LOGGER_* wrapper, so frame 2 is the code that called it.
+            var stack = stackTrace.GetFrame(2);
             var method = stack.GetMethod();
             string className = method.ReflectedType.Name;
             string methodName = method.Name;
@@ -68,7 +67,5 @@ namespace RecentClipboard.Common
             LOG_LEVEL_WARN = 2,
             LOG_LEVEL_ERROR = 3,
         }
-
-        private static int IndexOne = 1;
     }
 }
