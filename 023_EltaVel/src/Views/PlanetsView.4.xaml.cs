@@ -602,7 +602,7 @@ namespace EltaVel.Views
                             Storyboard.SetTargetProperty(matrixAnimation, new PropertyPath(MatrixTransform.MatrixProperty));
                             d.CurrentRevolveStory = new Storyboard();
                             d.CurrentRevolveStory.Children.Add(matrixAnimation);
-                            d.CurrentRevolveStory.Begin(d);
+                            d.CurrentRevolveStory.Begin(d, true);
                             d.IsRevolving = true;
                             Logger.Debug("PlanetsView One planet matrix transform is ready");
                         }
