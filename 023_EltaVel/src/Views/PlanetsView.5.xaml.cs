@@ -217,11 +217,11 @@ namespace EltaVel.Views
             Vector delt = newStart - center;
             double radius = Math.Sqrt(Math.Pow(delt.X, 2) + Math.Pow(delt.Y, 2));
             Logger.Debug("PlanetsView First time new start and center distance of X is : " + delt.X + " distance of Y is : " + delt.Y, "GetEllipsePath");
-            // This nudges the start point radially onto centerRadius. Atan of Y/X only covers
-            // -90°..90°, so points with negative X move along the mirrored direction, and X = 0
-            // divides by zero.
-            newStart.X += (centerRadius - radius) * Math.Cos(Math.Atan(newStart.Y / newStart.X));
-            newStart.Y += (centerRadius - radius) * Math.Sin(Math.Atan(newStart.Y / newStart.X));
+            // This nudges the start point radially onto centerRadius, along its direction from
+            // the center.
+            double angle = Math.Atan2(delt.Y, delt.X);
+            newStart.X += (centerRadius - radius) * Math.Cos(angle);
+            newStart.Y += (centerRadius - radius) * Math.Sin(angle);
             delt = newStart - center;
             radius = Math.Sqrt(Math.Pow(delt.X, 2) + Math.Pow(delt.Y, 2));
             Logger.Debug("PlanetsView Second time newStart.X : " + newStart.X + " newStart.Y is : " + newStart.Y, "GetEllipsePath");
