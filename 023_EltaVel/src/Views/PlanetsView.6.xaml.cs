@@ -308,12 +308,11 @@ namespace EltaVel.Views
             Logger.Debug($"wholeScreenHeight:{wholeScreenHeight}, scale:{scaleChange}", "OnMainWindowsMoved");
 
             var linshi = string.Empty;
-            // The value is cut to its first four characters before parsing, so 1620.5 becomes 1620
-            // while a five-digit value such as 12345 becomes 1234; a result like 1080. with a
-            // trailing dot still parses.
+            // Only the whole part of the value is kept before parsing, so 1620.5 becomes 1620
+            // and a five-digit value such as 12345 stays whole.
             if ((wholeScreenHeight / scaleChange).ToString().Length > 4)
             {
-                linshi = (wholeScreenHeight / scaleChange).ToString().Substring(0, 4);
+                linshi = ((int)(wholeScreenHeight / scaleChange)).ToString();
             }
             else
             {
