@@ -456,9 +456,9 @@ namespace EltaVel.Views
                 noFoundPhoneEnter = false;
             }
 
-            // The phone popup is hidden as soon as the pointer leaves either the border or the
-            // other element, so it stays visible only while both flags are true.
-            if (!popupEnter || !noFoundPhoneEnter)
+            // The phone popup is hidden only when the pointer has left both the border and the
+            // other element, so moving from one onto the other keeps it shown.
+            if (!popupEnter && !noFoundPhoneEnter)
             {
                 popupNotFoundPhone.Visibility = Visibility.Hidden;
             }
