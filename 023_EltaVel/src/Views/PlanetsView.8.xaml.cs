@@ -538,7 +538,7 @@ namespace EltaVel.Views
                 SplineDoubleKeyFrame SJ02 = new SplineDoubleKeyFrame
                 {
                     Value = 1,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500.00)),
+                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(1000.00)),
                     KeySpline = new KeySpline(0.2, 0.0, 0.2, 1.0)
                 };
                 ScaleY_Animation_Second.KeyFrames.Add(SJ01);
