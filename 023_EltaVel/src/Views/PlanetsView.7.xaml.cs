@@ -410,6 +410,7 @@ namespace EltaVel.Views
                 }
                 planetsDragPreemption = false;
                 planet.ChangePlanetAnimation(true, true);
+                planet.Radius = COORDINATION_RADIUS;
                 planet.StatusIsIng = true;
                 Logger.Debug(string.Format("change StatusIsIng to {0}, devName : {1}", planet.StatusIsIng, planet.superDevInfo.DeviceName));
                 // If the collision sound already played during the drag, the flag is cleared
