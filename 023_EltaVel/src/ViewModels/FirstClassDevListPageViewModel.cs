@@ -284,7 +284,7 @@ namespace EltaVel.ViewModels
                 Logger.ErrorTag(Tag, "dealInfo animation change is null", "DealAnimationChange");
                 return;
             }
-            ReceiveAnimationChange(devId, animationType);
+            Application.Current.Dispatcher.InvokeAsync((Action)(() => ReceiveAnimationChange(devId, animationType)));
         }
 
         private void ReceiveSuperDevMsgChangeEvent(SuperDevMsgInfo superDevMsgInfo)
@@ -479,8 +479,9 @@ namespace EltaVel.ViewModels
         private void ReceiveAnimationChange(string devId, AnimationType animationType)
         {
 
-            // This runs on the worker thread, not the dispatcher. Only cards in the display list
-            // are animated, and animation types not listed below are ignored.
+            // This runs on the UI dispatcher, because the display list is bound to the view. Only
+            // cards in the display list are animated, and animation types not listed below are
+            // ignored.
             Logger.DebugTag(Tag, "start type:" + animationType, "ReceiveAnimationChange");
 
             if (devId == null)
