@@ -134,7 +134,7 @@ namespace DllCardDoc
                 RecentDocs.SetRefreshVisible(Visibility.Visible);
                 // A new collection replaces bindingItems, so anything still holding the previous
                 // instance does not see later changes.
-                bindingItems = new ObservableCollection<DocMessage>(bindingItems.Where(a=>a.Progress==100));
+                bindingItems = new ObservableCollection<DocMessage>(bindingItems.Where(a=>a.Progress==CommonTools.LOCAL_FILE_PROGRESS));
                 RecentDocs.SetItemsSource();
                 ShowThreeDoc(true);
 
@@ -433,7 +433,7 @@ namespace DllCardDoc
             var deleDoc = bindingItems.FirstOrDefault(s => s.Index == index && !s.IsTitle);
             if (deleDoc != null)
             {
-                if (deleDoc.Progress == 100)
+                if (deleDoc.Progress == CommonTools.LOCAL_FILE_PROGRESS)
                 {
                     status = true;
                 }
@@ -540,7 +540,7 @@ namespace DllCardDoc
 
             bool status = false;
             // Only a finished transfer (Progress 100) forces a redraw while a sync is running.
-            if (doc?.Progress == 100)
+            if (doc?.Progress == CommonTools.LOCAL_FILE_PROGRESS)
             {
                 status = true;
             }

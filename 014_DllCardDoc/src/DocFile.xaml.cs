@@ -76,7 +76,7 @@ namespace DllCardDoc
             // while the report below carries only a fixed option and no entry.
             DocVM.GetInstance().SetUIReply(ConstDefine.DOC_REPLY_EVENT.DOC_REPLY_EVENT_DOWNLOAD, (DataContext as DocMessage).Index.ToString());
             //Check if file downloaded finish
-            if ((DataContext as DocMessage).Progress != 100)
+            if ((DataContext as DocMessage).Progress != CommonTools.LOCAL_FILE_PROGRESS)
             {
                 gridProgress.Visibility = Visibility.Visible;
             }
@@ -132,7 +132,7 @@ namespace DllCardDoc
             e.Handled = true;
             doc_MouseLeftBtnUp(sender, e);
             //Check if file downloaded finish
-            if ((DataContext as DocMessage).Progress != 100)
+            if ((DataContext as DocMessage).Progress != CommonTools.LOCAL_FILE_PROGRESS)
             {
                 gridProgress.Visibility = Visibility.Visible;
             }
