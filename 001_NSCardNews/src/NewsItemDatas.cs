@@ -108,7 +108,7 @@ namespace NS_CardNews
             {
                 return;
             }
-            Task task = new Task((System.Action)(() =>
+            Task task = new Task(() =>
             {
                 int index = -1;
                 WebClientEx webClient = new WebClientEx();
@@ -165,7 +165,7 @@ namespace NS_CardNews
                 }
                 catch (Exception) { }
                 webClient.Dispose();
-            }));
+            });
             task.Start();
         }
 

@@ -221,7 +221,7 @@ namespace NS_CardNews
             showTimer.Stop();
             DoubleAnimation doubleAnimation = new DoubleAnimation()
             {
-                To = (double)0,
+                To = 0,
                 Duration = TimeSpan.FromSeconds(0.1),
                 EasingFunction = new PowerEase() { Power = 3 }
             };

@@ -412,13 +412,13 @@ namespace DllCardDoc.Common
         /// These are plain seconds and milliseconds per unit. TOTAL_SECOND_PER_DAY is 86400 and
         /// TOTAL_MILLION_SECOND_PER_DAY is 86400000.
         /// </summary>
-        public static readonly long TOTAL_SECOND_ONE_MINUTE = (long)60;
+        public static readonly long TOTAL_SECOND_ONE_MINUTE = 60;
 
-        public static readonly long TOTAL_SECOND_ONE_HOUR = (long)60 * (long)60;
+        public static readonly long TOTAL_SECOND_ONE_HOUR = 60 * 60;
 
-        public static readonly long TOTAL_SECOND_PER_DAY = (long)60 * (long)60 * (long)24;
+        public static readonly long TOTAL_SECOND_PER_DAY = 60 * 60 * 24;
 
-        public static readonly long TOTAL_MILLION_SECOND_PER_DAY = (long)60 * (long)60 * (long)24 * (long)1000;
+        public static readonly long TOTAL_MILLION_SECOND_PER_DAY = 60 * 60 * 24 * 1000;
 
         /// <summary>
         /// A tick is 100 ns, so one second is 10,000,000 ticks and one millisecond is 10,000.
