@@ -47,8 +47,6 @@ namespace NS_CardNews
         #endregion
         public override void Dispose()
         {
-            var oldimg = ui_img.Source as System.Windows.Media.Imaging.BitmapSource;
-            oldimg = null;
             // Clears the image and data links before the base cleanup runs.
             ui_img.Source = null;
             ui_img.UpdateLayout();

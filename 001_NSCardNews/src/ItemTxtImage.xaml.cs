@@ -46,8 +46,6 @@ namespace NS_CardNews
         #endregion
         public override void Dispose()
         {
-            var oldimg = ui_img.Source as System.Windows.Media.Imaging.BitmapSource;
-            oldimg = null;
             // Releases the image and card data so a disposed item keeps no reference to them.
             ui_img.Source = null;
             ui_img.UpdateLayout();

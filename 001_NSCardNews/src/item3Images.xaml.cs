@@ -2,7 +2,6 @@ using NS_CardTools;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Media.Imaging;
 
 namespace NS_CardNews
 {
@@ -35,16 +34,10 @@ namespace NS_CardNews
         /// </summary>
         public override void Dispose()
         {
-            BitmapSource bms = this.ui_img1.Source as BitmapSource;
-            bms = null;
             this.ui_img1.Source = null;
             this.ui_img1.UpdateLayout();
-            BitmapSource bms2 = this.ui_img2.Source as BitmapSource;
-            bms2 = null;
             this.ui_img2.Source = null;
             this.ui_img2.UpdateLayout();
-            BitmapSource bms3 = this.ui_img3.Source as BitmapSource;
-            bms3 = null;
             this.ui_img3.Source = null;
             this.ui_img3.UpdateLayout();
             this.cardBindingData = null;
