@@ -50,10 +50,10 @@ namespace NS_CardNews
         /// </summary>
         public NewsItem()
         {
-            System.Windows.Media.BrushConverter sc = new System.Windows.Media.BrushConverter();
+            System.Windows.Media.BrushConverter brushConverter = new System.Windows.Media.BrushConverter();
             // The background is almost transparent but not null, so clicks anywhere on the item
             // hit the Border, not only clicks on its text.
-            this.Background = (System.Windows.Media.Brush)sc.ConvertFromString("#01FFFFFF");
+            this.Background = (System.Windows.Media.Brush)brushConverter.ConvertFromString("#01FFFFFF");
             this.Focusable = false;
 
             this.IsVisibleChanged += NewsItem_IsVisibleChanged;

@@ -258,20 +258,20 @@ namespace NS_CardNews
             // The tab styles are scanned. The "h5" tab keyed "yiqingpc" supplies the
             // health-information URL, and the "pcfeed" tab supplies the feed's flow id. Entries
             // are compared by lower-cased key.
-            for (int RetriveTime = 0; RetriveTime < NewsStyle.data.newsTabStyle.ToList().Count; RetriveTime++)
+            for (int i = 0; i < NewsStyle.data.newsTabStyle.ToList().Count; i++)
             {
-                NewsTabStyle Time = NewsStyle.data.newsTabStyle[RetriveTime];
-                if (Time == null)
+                NewsTabStyle tabStyle = NewsStyle.data.newsTabStyle[i];
+                if (tabStyle == null)
                 {
                     continue;
                 }
-                else if (Time.tabType == "h5" && Time.tabKey.ToLower() == "yiqingpc" && Time.url != null && Time.url.Length > 0)
+                else if (tabStyle.tabType == "h5" && tabStyle.tabKey.ToLower() == "yiqingpc" && tabStyle.url != null && tabStyle.url.Length > 0)
                 {
-                    NS_CardTools.RegeditConfigData.getInstance().EpidemicUrl = Time.url;
+                    NS_CardTools.RegeditConfigData.getInstance().EpidemicUrl = tabStyle.url;
                 }
-                else if(Time.tabKey.ToLower() == "pcfeed" && !string.IsNullOrEmpty(Time.flowId))
+                else if(tabStyle.tabKey.ToLower() == "pcfeed" && !string.IsNullOrEmpty(tabStyle.flowId))
                 {
-                    this.flowId = Time.flowId;
+                    this.flowId = tabStyle.flowId;
                 }
             }
             int currentSite = IPC_Base.GetCurrentSite();

@@ -713,16 +713,16 @@ namespace NS_CardNews
                 str = str + "?pcFlag=1";
             }
             Uri uri = new Uri(str);
-            Webview2Ex xs = m_webview as Webview2Ex;
+            Webview2Ex web = m_webview as Webview2Ex;
             // Before the core exists, setting Source makes the control navigate once
             // initialization finishes. After that, Navigate is called directly.
-            if (xs.CoreWebView2 != null)
+            if (web.CoreWebView2 != null)
             {
-                xs.CoreWebView2.Navigate(uri.AbsoluteUri);
+                web.CoreWebView2.Navigate(uri.AbsoluteUri);
             }
             else
             {
-                xs.Source = uri;
+                web.Source = uri;
             }
         }
 
@@ -754,16 +754,16 @@ namespace NS_CardNews
             try
             {
                 Uri uri = new Uri(str);
-                Webview2Ex xs = m_webview as Webview2Ex;
+                Webview2Ex web = m_webview as Webview2Ex;
                 // Same rule as SetHtml: use the live core directly only while an error or loading
                 // state is shown, otherwise set Source.
-                if ((m_image.Visibility == Visibility.Visible || m_loading.Visibility == Visibility.Visible) && xs.CoreWebView2 != null)
+                if ((m_image.Visibility == Visibility.Visible || m_loading.Visibility == Visibility.Visible) && web.CoreWebView2 != null)
                 {
-                    xs.CoreWebView2.Navigate(str); ;
+                    web.CoreWebView2.Navigate(str); ;
                 }
                 else
                 {
-                    xs.Source = uri;
+                    web.Source = uri;
                 }
             }
             catch (Exception)

@@ -501,14 +501,14 @@ namespace NS_CardNews {
         /// </summary>
         private int GetBottomMargin() {
             NewsItemsData curdata = m_newsTabePage.GetCurSelectedItem();
-            double dif = 0;
+            double bottomMargin = 0;
             double videoItemHeight = 190;
             if (curdata != null && curdata.Type == Videos) {
-                dif = videoItemHeight;
+                bottomMargin = videoItemHeight;
             } else {
-                dif = 40 ;
+                bottomMargin = 40 ;
             }
-            return Convert.ToInt32(dif);
+            return Convert.ToInt32(bottomMargin);
         }
         private void NewsWindow_SizeChanged(object sender, SizeChangedEventArgs e) {
             if (this.WindowState == WindowState.Maximized) {
