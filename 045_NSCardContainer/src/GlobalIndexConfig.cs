@@ -270,7 +270,7 @@ namespace NS_CardContainer
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += (sender, e) =>
             {
-                StringBuilder retbuf = new StringBuilder((int)BufSize.BufSize_10K);
+                StringBuilder retbuf = new StringBuilder(BufSize.BufSize_10K);
                 string strTest = GetModifyData(addconfig, deleteconfig);
                 IPC_Public.ModifySubscription(strTest, retbuf, retbuf.Capacity);
                 string ret = retbuf.ToString();
@@ -486,7 +486,7 @@ namespace NS_CardContainer
                     }
                 };
                 string strRequest = JsonSerialization.ObjectToJson<UploadUserServicesListRequeset>(requeset);
-                StringBuilder retbuf = new StringBuilder((int)BufSize.BufSize_1M);
+                StringBuilder retbuf = new StringBuilder(BufSize.BufSize_1M);
                 bool ret = IPC_Public.UploadUserServicesList(strRequest, retbuf, retbuf.Capacity);
                 if (!ret)
                 {
@@ -538,7 +538,7 @@ namespace NS_CardContainer
             worker.DoWork += (sender, e) =>
             {
                 sm_log.Info("PullUserServiceListToClould start");
-                StringBuilder retbuf = new StringBuilder((int)BufSize.BufSize_1M);
+                StringBuilder retbuf = new StringBuilder(BufSize.BufSize_1M);
                 bool ret = IPC_Public.QueryUserServicesList(retbuf, retbuf.Capacity);
                 if (!ret)
                 {
@@ -1306,7 +1306,7 @@ namespace NS_CardContainer
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += (sender, e) =>
             {
-                StringBuilder returnData = new StringBuilder((int)BufSize.BufSize_512B);
+                StringBuilder returnData = new StringBuilder(BufSize.BufSize_512B);
                 bool ret = IPC_Public.DelPersonalData(returnData, returnData.Capacity);
                 if(!ret)
                 {

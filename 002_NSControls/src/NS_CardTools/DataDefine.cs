@@ -821,7 +821,7 @@ namespace NS_CardTools
         }
         public static bool IsLoadNewsCard()
         {
-            StringBuilder region = new StringBuilder((int)BufSize.BufSize_512B);
+            StringBuilder region = new StringBuilder(BufSize.BufSize_512B);
             IPC_Base.GetRegion(region, region.Capacity);
             var regionStr = region.ToString();
             bool inKorea = false;
@@ -874,7 +874,7 @@ namespace NS_CardTools
             if (string.IsNullOrEmpty(strWebview2DownloadLink))
             {
                 var key = "webview2DownloadLink";
-                StringBuilder content = new StringBuilder((int)BufSize.BufSize_1K);
+                StringBuilder content = new StringBuilder(BufSize.BufSize_1K);
                 if (IPC_Base.CheckQueryServiceParam(key, content, content.Capacity))
                 {
                     strWebview2DownloadLink = content.ToString();
