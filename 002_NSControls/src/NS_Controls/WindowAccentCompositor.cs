@@ -312,7 +312,7 @@ namespace NS_Controls
                             GetCursorPos(out point);
                             // Only y is replaced, placing the window's top 8 pixels above the
                             // cursor. x and the size keep the values the system proposed.
-                            windowPos.y = point.y - (int)8.0;
+                            windowPos.y = point.y - 8;
                             // Writes the edited structure back into the system's buffer so the
                             // move uses it.
                             Marshal.StructureToPtr(windowPos, lParam, true);
