@@ -382,26 +382,26 @@ namespace NS_Controls
                     Card carditem = controlChild as Card;
                     if (carditem != null && !carditem.IsDraging && carditem.cardseat != null)
                     {
-                        Rect ikRect = carditem.cardseat.rect;
+                        Rect seatRect = carditem.cardseat.rect;
                         // A card counts as hit when the drag rectangle covers its seat's centre,
                         // not just an edge.
-                        Point mdpoint = ikRect.TopLeft + new Vector(ikRect.Width / 2, ikRect.Height / 2);
+                        Point seatCenter = seatRect.TopLeft + new Vector(seatRect.Width / 2, seatRect.Height / 2);
 
-                        Size draginObjSize = dragChild.RenderSize;
-                        Rect RectihK = new Rect(childPoint, draginObjSize);
+                        Size dragSize = dragChild.RenderSize;
+                        Rect dragRect = new Rect(childPoint, dragSize);
                         if (carditem.CardType > dragChild.CardType)
                         {
-                            Vector ostVectig = childPoint - dragChild.cardseat.rect.TopLeft;
+                            Vector dragOffset = childPoint - dragChild.cardseat.rect.TopLeft;
                             // When the touched card is of a larger type, the drag rectangle
                             // becomes the dragged card's ancestor seat of that type, moved by the
                             // same offset the card has moved from its seat. This relies on
                             // dragChildParents holding that type.
-                            RectihK = this.dragChildParents[carditem.CardType].rect;
-                            Point ptiparent = RectihK.TopLeft;
-                            RectihK.Location = ptiparent + ostVectig;
+                            dragRect = this.dragChildParents[carditem.CardType].rect;
+                            Point parentTopLeft = dragRect.TopLeft;
+                            dragRect.Location = parentTopLeft + dragOffset;
                         }
 
-                        if (RectihK.Contains(mdpoint))
+                        if (dragRect.Contains(seatCenter))
                         {
                             exCard = carditem;
                             break;
