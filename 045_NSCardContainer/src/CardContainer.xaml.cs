@@ -546,9 +546,7 @@ namespace NS_CardContainer
         bool m_isloaded = false;
         private string GetCurrentUserId(bool Requr = false)
         {
-            string id = IPC_Base.GetCurrentUserId();
-
-            return id;
+            return IPC_Base.GetCurrentUserId();
         }
         private void LoadContentByPrivacy(ProtocolStatus status, bool isReadConfig = true)
         {

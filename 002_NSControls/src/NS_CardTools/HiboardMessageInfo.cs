@@ -158,8 +158,7 @@ namespace NS_CardTools
         public string ToJson()
         {
             // Serializes the whole object, including the data payload set by the caller.
-            string ret = JsonSerialization.NJObjectToJson<HiboardMessageInfo>(this, true);
-            return ret;
+            return JsonSerialization.NJObjectToJson<HiboardMessageInfo>(this, true);
         }
     }
 }

@@ -91,9 +91,7 @@ namespace NS_Config
             var stream = Application.GetResourceStream(uri);
             var str = new StreamReader(stream.Stream).ReadToEnd();
 
-            var cards = JsonSerialization.JsonToObject<List<versionData>>(str);
-
-            return cards;
+            return JsonSerialization.JsonToObject<List<versionData>>(str);
         }
 
         /// <summary>

@@ -231,8 +231,7 @@ namespace NS_Controls
 
         public Grid GetMainGrid()
         {
-            Grid mainGrid = this.GetTemplateChild("GridMain") as Grid;
-            return mainGrid;
+            return this.GetTemplateChild("GridMain") as Grid;
         }
 
         /// <summary>
