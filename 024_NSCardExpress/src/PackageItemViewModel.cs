@@ -359,7 +359,7 @@ namespace NS_CardExpress
             {
                 data = new BindPhoneNoData()
                 {
-                    operateType = 2,
+                    operateType = ExpressData.OP_BIND_PACKAGE,
                     trackingNoList = new TrackingNo[1]
                     { new TrackingNo()
                       {trackingNo=this.m_packageInfo.trackingNo,
@@ -395,7 +395,7 @@ namespace NS_CardExpress
                 {
                     data = new BindPhoneNoData() 
                     { 
-                        operateType = 4,
+                        operateType = ExpressData.OP_UNBIND_PACKAGE,
                         trackingNoList = new TrackingNo[1] 
                         { new TrackingNo() 
                           { 

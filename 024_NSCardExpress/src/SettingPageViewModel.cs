@@ -257,7 +257,7 @@ namespace NS_CardExpress
                 para.data = new BindPhoneNoData();
                 // operateType 3 asks for an unbind, 1 for a bind, in the same
                 // BindUnbindPhonePackage call.
-                para.data.operateType = 3;             
+                para.data.operateType = ExpressData.OP_UNBIND_PHONE;             
                 // A fresh PhoneNo carrying only number and section code, with no verify code,
                 // which unbinding does not need.
                 para.data.phoneNoList = new PhoneNo[] { new PhoneNo() { phoneNo = m_curPhoneItem.m_data.phoneNo, sectionCode = m_curPhoneItem.m_data.sectionCode } };
@@ -277,7 +277,7 @@ namespace NS_CardExpress
             IsAddPhoneOverBtnEnable = false;
             ParaBindPhone para = new ParaBindPhone();
             para.data = new BindPhoneNoData();
-            para.data.operateType = 1;
+            para.data.operateType = ExpressData.OP_BIND_PHONE;
             // The section code comes from m_sectionCode, which follows the country chosen in
             // TxtSectionCode.
             para.data.phoneNoList = new PhoneNo[] { new PhoneNo() { phoneNo = TxtPhoneEdit,verifyCode=TxtLineEidt,sectionCode=GetSectionCode() } };

@@ -107,7 +107,7 @@ namespace NS_CardAgenda
 
             // Recurring events (type 2) take multiDay from their flag, because their stored start
             // and end do not reflect a single occurrence.
-            if (data.type == 2)
+            if (data.type == CardAgenda.Type_Loop)
             {
                 multiDay = data.m_multiDays;
             }
@@ -154,7 +154,7 @@ namespace NS_CardAgenda
                 return ShowType_StartToday;
                 #endregion
             }
-            else if (mStart < mClipStart && mEnd > mClipEnd || data.type == 2 && data.m_multiDays)
+            else if (mStart < mClipStart && mEnd > mClipEnd || data.type == CardAgenda.Type_Loop && data.m_multiDays)
             {
                 #region always
                 fullDay = 1;

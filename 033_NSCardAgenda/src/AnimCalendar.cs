@@ -423,7 +423,7 @@ namespace NS_CardAgenda
 					var model = res.data.agendaDetails[i];
 					if ( model == null )
 						continue;
-					if ( model.type != 1 ) continue;
+					if ( model.type != CardAgenda.Type_Normal ) continue;
 
 					this.m_normalList.Add( model.copy() );
 				}

@@ -140,7 +140,7 @@ namespace NS_CardWeather
 
                 // The cutoff is measured in exact seconds, not in the rounded hour count. So an
                 // age of 15 h 50 m passes here even when sm_oldDataHours came out as 16.
-                if ((now - lastWriteTime).TotalSeconds > (16 * 60 * 60))//more than 16 hours ,output empty content
+                if ((now - lastWriteTime).TotalSeconds > (m_oldDataValidHour * 60 * 60))//more than 16 hours ,output empty content
                     return "";
 
                 // Reads are serialised with the writer in QueryWeatherData, so a half-written file

@@ -249,7 +249,7 @@ namespace NS_CardWeather.Views
             TimeSpan diff = DateTime.Now - WeatherData.sm_lastQryWeatherOKTime;
             // 300 seconds is five minutes since the last successful query. Below that, opening the
             // message center does not re-query.
-            if(diff.TotalSeconds > 300)
+            if(diff.TotalSeconds > WeatherData.sm_qryWeatherGap)
             {
                 var vm = this.DataContext as CardWeatherLargeVM;
                 vm.TaskQueryWeatherDataAsync(false,false);
