@@ -180,7 +180,7 @@ namespace NS_CardExpress
                     long duration = (long)(DateTime.UtcNow - m_unsignVisibleStart).TotalMilliseconds;
                     // Visibility spans under 600 ms are dropped. A quick tab switch would
                     // otherwise count as a viewing.
-                    if (duration < (long)600)
+                    if (duration < 600)
                     {
                         return;
                     }
@@ -244,7 +244,7 @@ namespace NS_CardExpress
 				else
 				{
                     long duration = (long)(DateTime.UtcNow - m_signVisibleStart).TotalMilliseconds;
-                    if (duration < (long)600)
+                    if (duration < 600)
                     {
                         return;
                     }

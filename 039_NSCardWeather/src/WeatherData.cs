@@ -806,7 +806,7 @@ namespace NS_CardWeather
                     dataTime = dataTime.AddSeconds(zoneOffset);
                     para.m_data.m_arr[i].m_hour = dataTime.Hour + ":00";
                     para.m_data.m_arr[i].m_temp = data.temp.ToString() + "°";
-                    para.m_data.m_arr[i].m_picPath = getWeatherImage((long)data.weatherid, !data.Isdaynight);
+                    para.m_data.m_arr[i].m_picPath = getWeatherImage(data.weatherid, !data.Isdaynight);
                 }
 
                 try
@@ -872,7 +872,7 @@ namespace NS_CardWeather
                     weatherID = data.weatherid;
                     SkyCondition con = (SkyCondition)Enum.ToObject(typeof(SkyCondition), weatherID);
                     setWeatherText(con, ref para.m_data);
-                    para.m_data.m_curSkyConditionPicPath = getWeatherImage((long)data.weatherid, !data.Isdaynight);
+                    para.m_data.m_curSkyConditionPicPath = getWeatherImage(data.weatherid, !data.Isdaynight);
                     para.m_data.m_bgPath = GetBackground(con, !data.Isdaynight);
                 }
                 catch { }
