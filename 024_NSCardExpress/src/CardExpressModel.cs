@@ -10,18 +10,18 @@ namespace NS_CardExpress
 
     public class TrackDetailListItem : StackPanel
     {
-        public TextBlock tb1;
-        public TextBlock tb2;
+        public TextBlock contextBlock;
+        public TextBlock timeBlock;
 
         public TrackDetailListItem(TrackDetail d)
         {
-            tb1 = new TextBlock();
-            tb2 = new TextBlock();
+            contextBlock = new TextBlock();
+            timeBlock = new TextBlock();
 
-            tb1.Text = d.context;
-            tb1.TextWrapping = TextWrapping.Wrap;
+            contextBlock.Text = d.context;
+            contextBlock.TextWrapping = TextWrapping.Wrap;
 
-            string voicelabel = d.time;
+            string timeLabel = d.time;
 
             try
             {
@@ -34,13 +34,13 @@ namespace NS_CardExpress
                 // for.
                 int zone = (int)((DateTime.Now - DateTime.UtcNow).TotalSeconds);
                 dt = dt.AddSeconds(zone);
-                voicelabel = dt.ToLongDateString() + " " + dt.ToLongTimeString();
+                timeLabel = dt.ToLongDateString() + " " + dt.ToLongTimeString();
             }
             catch { }
 
-            tb2.Text = voicelabel;
-            Children.Add(tb1);
-            Children.Add(tb2);
+            timeBlock.Text = timeLabel;
+            Children.Add(contextBlock);
+            Children.Add(timeBlock);
 
             this.Unloaded += new RoutedEventHandler(this.onThisUnloaded);
         }
@@ -51,15 +51,15 @@ namespace NS_CardExpress
             // references. Both fields are null afterwards, so the item cannot be shown again.
             this.Unloaded -= new RoutedEventHandler(onThisUnloaded);
             this.Children.Clear();
-            if (tb1 != null)
+            if (contextBlock != null)
             {
-                tb1.Text = null;
-                tb1 = null;
+                contextBlock.Text = null;
+                contextBlock = null;
             }
-            if (tb2 != null)
+            if (timeBlock != null)
             {
-                tb2.Text = null;
-                tb2 = null;
+                timeBlock.Text = null;
+                timeBlock = null;
             }
         }
     }

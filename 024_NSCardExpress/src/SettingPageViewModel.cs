@@ -344,8 +344,8 @@ namespace NS_CardExpress
             string file_path = "DllCardExpress.Resources.sectionCode.xml";
             var stream = assembly.GetManifestResourceStream(file_path);
             XElement doc = XElement.Load(stream);
-            var m_images = doc.Element("country-list").Elements();
-            foreach(var node in m_images)
+            var countries = doc.Element("country-list").Elements();
+            foreach(var node in countries)
             {
                 //region code
                 string regionCode = node.Attribute("iso-2code").Value;

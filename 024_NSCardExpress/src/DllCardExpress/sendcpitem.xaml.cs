@@ -26,7 +26,7 @@ namespace DllCardExpress
         public string m_cpCode = "";
         private Brush _sendCPBackground = Brushes.Transparent;
         private AsyncImageLoaderModel _asyncImageModel = new AsyncImageLoaderModel();
-        private double _0pacity = 1;
+        private double _opacity = 1;
 
         public SendCPItemViewModel()
         {
@@ -47,8 +47,8 @@ namespace DllCardExpress
 
         public double Opacity
         {
-            get { return _0pacity; }
-            set { _0pacity = value; RaisePropertyChanged("Opacity"); }
+            get { return _opacity; }
+            set { _opacity = value; RaisePropertyChanged("Opacity"); }
         }
 
         public String CpName
