@@ -139,8 +139,7 @@ namespace NS_CardAgenda
 			}
 
 
-			string s = dt.Day.ToString();
-			ui_txt.Text = s;
+			ui_txt.Text = dt.Day.ToString();
 		}
 
 		/// <summary>
@@ -160,8 +159,7 @@ namespace NS_CardAgenda
 			}
 
 
-			string s = dt.Day.ToString();
-			ui_txt.Text = s;
+			ui_txt.Text = dt.Day.ToString();
 		}
 
 		/// <summary>
@@ -181,15 +179,13 @@ namespace NS_CardAgenda
 			}
 
 
-			string s = dt.Day.ToString();
-			ui_txt.Text = s;
+			ui_txt.Text = dt.Day.ToString();
 		}
 
 		bool isChecked()
 		{
 			// IsChecked is read with .Value, treating it as always holding true or false.
-			bool bo = this.IsChecked.Value;
-			return bo;
+			return this.IsChecked.Value;
 		}
 
 		public bool IsLastMonth()

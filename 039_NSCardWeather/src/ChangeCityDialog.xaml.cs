@@ -247,8 +247,7 @@ namespace NS_CardWeather
             // window has no presentation source.
             var target = PresentationSource.FromVisual(this)?.CompositionTarget;
             var transform = target == null ? Matrix.Identity : target.TransformToDevice;
-            var transformX = transform.M11;
-            return transformX;
+            return transform.M11;
         }
         // 显示编辑对话框
         public void show()

@@ -40,8 +40,7 @@ namespace NS_CardWeather
         /// </summary>
         public string text()
         {
-            string res = "check by position=" + this.m_checkByPhysicalPosition.ToString();
-            return res;
+            return "check by position=" + this.m_checkByPhysicalPosition.ToString();
         }
     }
 
