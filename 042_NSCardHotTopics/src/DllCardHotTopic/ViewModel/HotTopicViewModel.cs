@@ -54,7 +54,7 @@ namespace DllCardHotTopic.ViewModel
         /// </summary>
         private string m_oldWeiboPath = GlobalTools.GetRootDir() + "hotSearchWB.bin";
         private string m_oldRTPath = GlobalTools.GetRootDir() + "hotSearchRT.bin";
-        Mutex sm_mutex = new Mutex();
+        Mutex m_mutex = new Mutex();
 
         /// <summary>
         /// MinValue makes the first QureData call always pass the ten-minute check.
@@ -381,7 +381,7 @@ namespace DllCardHotTopic.ViewModel
             String oldRes = outp.ToString();
             int len = oldRes.Length;
             HotTopicViewModel.sm_log.Info("response length = " + len.ToString());
-            // Written without sm_mutex and without a catch; a write failure ends DoWork, and the
+            // Written without m_mutex and without a catch; a write failure ends DoWork, and the
             // worker reports it as the error in the completed event.
             File.WriteAllText(m_oldRTPath, oldRes);
 
@@ -424,7 +424,7 @@ namespace DllCardHotTopic.ViewModel
             HotTopicViewModel.sm_log.Info("response length = " + len.ToString());
             // If the mutex is not taken within 3000 ms, the cache write is skipped but the reply
             // is still parsed and shown.
-            if (sm_mutex.WaitOne(3000))
+            if (m_mutex.WaitOne(3000))
             {
                 try
                 {
@@ -436,7 +436,7 @@ namespace DllCardHotTopic.ViewModel
                     GlobalTools.StripNonEnglish(ref message);
                     HotTopicViewModel.sm_log.Info("old data not saved ,quit,message:" + message);
                 }
-                sm_mutex.ReleaseMutex();
+                m_mutex.ReleaseMutex();
             }
 
             ResData res = parseWeiboResponse(oldRes);
