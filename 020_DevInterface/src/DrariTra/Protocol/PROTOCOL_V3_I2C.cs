@@ -272,7 +272,7 @@ namespace DrariTra.Protocol
             int iReRquestTimes_Ceiling = (iAASize % inDataMaxSize == 0) ? 0 : 1;
             int iReRquestTimes = (iAASize / inDataMaxSize) + iReRquestTimes_Ceiling;
             int iReRquestPartCnt = 0;
-            int iIsLastPacket = 0;
+            int iIsFirstPacket = 0;
 
             for (int idx = 0; idx < iReRquestTimes; idx++)
             {
@@ -289,12 +289,12 @@ namespace DrariTra.Protocol
                     iReRquestPartCnt = (GlobeVariable.GBV.CDC.V3_NowSelect_CDC.DATA_Resolution_Mutual == DevInterface.V3_CDC_MODE_Define._DATA_Resolution._16_Bits) ? (inDataMaxSize * 2) : inDataMaxSize;
                 }
 
-                // Despite the name, this flag is 1 only for the first request of the sequence.
-                iIsLastPacket = (idx == 0) ? 1 : 0;
+                // This flag is 1 only for the first request of the sequence.
+                iIsFirstPacket = (idx == 0) ? 1 : 0;
 
                 strData[inCMDLen, 0] = Script_Type.USB_Query.ToString();
 
-                strData[inCMDLen, 1] = vsCMDString(GlobeVariable.GBV.REPORT_ID._0x0E, 0xA3, iIsLastPacket, (iReRquestPartCnt + 2), iEndIdx);
+                strData[inCMDLen, 1] = vsCMDString(GlobeVariable.GBV.REPORT_ID._0x0E, 0xA3, iIsFirstPacket, (iReRquestPartCnt + 2), iEndIdx);
                 inCMDLen += 1;
 
                 // The open-data path adds the last mutual init parameter to the reply tag so the
@@ -346,12 +346,12 @@ namespace DrariTra.Protocol
 
             for (int idx = 0; idx < iReRquestTimes; idx++)
             {
-                int iIsLastPacket = 0;
-                iIsLastPacket = (idx != 0) ? 0 : 1;
+                int iIsFirstPacket = 0;
+                iIsFirstPacket = (idx != 0) ? 0 : 1;
 
                 strData[inCMDLen, 0] = Script_Type.USB_Query.ToString();
 
-                strData[inCMDLen, 1] = vsCMDString(GlobeVariable.GBV.REPORT_ID._0x0E, 0xA3, iIsLastPacket, DataMaxSize, iEndIdx);
+                strData[inCMDLen, 1] = vsCMDString(GlobeVariable.GBV.REPORT_ID._0x0E, 0xA3, iIsFirstPacket, DataMaxSize, iEndIdx);
 
                 inCMDLen += 1;
 
@@ -563,7 +563,7 @@ namespace DrariTra.Protocol
             int iReRquestTimes_Ceiling = 0;
             int iReRquestTimes = 0;
             int iReRquestPartCnt = 0;
-            int iIsLastPacket = 0;
+            int iIsFirstPacket = 0;
             int iEndIdx = 0xE8;
 
             iReRquestTimes = (iAASize) / _MaxCDCBufferSize;
@@ -571,10 +571,10 @@ namespace DrariTra.Protocol
             iReRquestTimes += iReRquestTimes_Ceiling;
             iReRquestPartCnt = (iAASize > _MaxCDCBufferSize) ? _MaxCDCBufferSize : iAASize;
 
-            iIsLastPacket = 1;
+            iIsFirstPacket = 1;
 
             strData[inCMDLen, 0] = Script_Type.USB_Query.ToString();
-            strData[inCMDLen, 1] = vsCMDString(GlobeVariable.GBV.REPORT_ID._0x0E, 0xA3, iIsLastPacket, iReRquestPartCnt + 2, iEndIdx);
+            strData[inCMDLen, 1] = vsCMDString(GlobeVariable.GBV.REPORT_ID._0x0E, 0xA3, iIsFirstPacket, iReRquestPartCnt + 2, iEndIdx);
             inCMDLen += 1;
 
             strData[inCMDLen, 0] = Script_Type.USB_QueryRespons.ToString();
