@@ -751,7 +751,6 @@ namespace DevInterface
 
       foreach (var iItem in ShortPara)
       {
-        bool Flag = true;
         GlobeVariable.GBV.Globe_M[iDev]._Protocol_.SetBridge_INT_Status(GPIO_INT_TYPE.FALLING_EDGE);
         // The loop runs twice, for count 1 and then 0. A first timeout retries once, and only the
         // second timeout reports an error.
