@@ -1302,7 +1302,7 @@ namespace DevInterface
                         }
 
                         iMutualRawBuf.Add(new int[RX_Data, TX_Data]);
-                        Array.Copy((int[,])GlobeVariable.GBV.CDC_M[iDev].iMutualRawData, iMutualRawBuf[iMutualRawBuf.Count - 1], GlobeVariable.GBV.CDC_M[iDev].iMutualRawData.Length);
+                        Array.Copy(GlobeVariable.GBV.CDC_M[iDev].iMutualRawData, iMutualRawBuf[iMutualRawBuf.Count - 1], GlobeVariable.GBV.CDC_M[iDev].iMutualRawData.Length);
 
                         if (bSupportKey)
                         {
