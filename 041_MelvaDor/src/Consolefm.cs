@@ -115,7 +115,7 @@ namespace MelvaDor
 			                                                              
 			int main1 = (int)(GBV.Console.byReceiverData[1] & 0xF0);
 
-			if (GBV.Console.byReceiverData[1] == (int)0xA3)
+			if (GBV.Console.byReceiverData[1] == 0xA3)
 			{				
 				int id_len = System.Enum.GetValues(typeof(Packet)).Cast<int>().Count();
 				// Prints the payload length plus the four header bytes, the count of Packet
@@ -134,7 +134,7 @@ namespace MelvaDor
 
 			// Report types 0x0_ and 0x4_ are dumped as a 64-byte frame: one space every 4 bytes
 			// and a line break every 32.
-			if ((main1 == (int)0x40) || (main1 == (int)0x00))
+			if ((main1 == 0x40) || (main1 == 0x00))
 			{
 				Builder_s.Append("Position\r\n");
 

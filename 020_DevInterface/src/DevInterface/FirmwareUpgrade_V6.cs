@@ -234,7 +234,7 @@ namespace DevInterface
 
                             if (BlockArr.Count > 0)
                             {
-                                if (iRealStartAddress >= BlockArr[(int)0].StartAddress)
+                                if (iRealStartAddress >= BlockArr[0].StartAddress)
                                 {
                                     GlobeVariable.GBV.Firmware.HEX_CONTENT tmp1 = new GlobeVariable.GBV.Firmware.HEX_CONTENT();
                                     tmp1 = BlockArr[(int)SectionIndex];
@@ -260,7 +260,7 @@ namespace DevInterface
                         }
                         else
                         {
-                            if (iRealStartAddress < BlockArr[(int)0].StartAddress)
+                            if (iRealStartAddress < BlockArr[0].StartAddress)
                             {
                                 if (tmp.HEX_Data.ContainsKey(iRealStartAddress))
                                 {
