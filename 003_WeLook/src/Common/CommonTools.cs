@@ -286,9 +286,7 @@ namespace WeLook.Common
                 }
 
                 byte[] data = new byte[CAMERA_OPTION_LENGTH * num];
-                IntPtr intPtr = new IntPtr((ptrData).ToInt64());
                 Marshal.Copy(ptrData, data, 0, CAMERA_OPTION_LENGTH * num);
-                string str = System.Text.Encoding.UTF8.GetString(data);
                 string[] strArr = new string[num];
                 for (int i = 0; i < num; i++)
                 {
