@@ -150,9 +150,9 @@ namespace MessageTips.Views
             // margin for each one. With extraMinus 40 and three buttons this gives (274 - 120) / 3
             // ≈ 51.3. Two buttons get 97 each and one gets 234.
             double available_width = (AVAILABLE_WIDTH - extraMinus * count) / count;
-            FormattedText firstDT = UICommonTools.GetNormalStringWidth(dataContext.FirstBtnText, txtFirstButton, 36);
-            FormattedText secondDT = UICommonTools.GetNormalStringWidth(dataContext.SecondBtnText, txtSecondButton, 36);
-            FormattedText thirdDT = UICommonTools.GetNormalStringWidth(dataContext.ThirdBtnText, txtThirdButton, 36);
+            FormattedText firstDT = UICommonTools.GetNormalStringWidth(dataContext.FirstBtnText, txtFirstButton, MAX_BOTTOM_BUTTON_HEIGHT);
+            FormattedText secondDT = UICommonTools.GetNormalStringWidth(dataContext.SecondBtnText, txtSecondButton, MAX_BOTTOM_BUTTON_HEIGHT);
+            FormattedText thirdDT = UICommonTools.GetNormalStringWidth(dataContext.ThirdBtnText, txtThirdButton, MAX_BOTTOM_BUTTON_HEIGHT);
             if (String.IsNullOrEmpty(dataContext.FirstBtnText))
             {
                 // A negative left margin pulls the next button left to take up the space of an

@@ -516,7 +516,7 @@ namespace MessageTips.ViewModels.BottomButton
                 case ConstDefine.TIPS_TYPE.TIPS_TYPE_POPUP_WND_TYPE_PROCESS:
                 case ConstDefine.TIPS_TYPE.TIPS_TYPE_POPUP_WND_TYPE_CHAT:
                     {
-                        CalculateBottomButtonMaxWidth(40);
+                        CalculateBottomButtonMaxWidth(MARGIN_BOTTOM_BUTTON);
                     }
                     break;
             }
