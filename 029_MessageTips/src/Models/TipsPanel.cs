@@ -568,16 +568,16 @@ namespace MessageTips.Models
             fromValue = double.IsNaN(fromValue) ? 0 : fromValue;
             toValue = double.IsNaN(toValue) ? 0 : toValue;
             // One storyboard per call; its Completed event is the only place the callback runs.
-            DoubleAnimation animal = new DoubleAnimation(fromValue, toValue, TimeSpan.FromSeconds(time));
-            animal.EasingFunction = new PowerEase
+            DoubleAnimation animation = new DoubleAnimation(fromValue, toValue, TimeSpan.FromSeconds(time));
+            animation.EasingFunction = new PowerEase
             {
                 Power = TIPS_POWER,
                 EasingMode = EasingMode.EaseOut
             };
-            Storyboard.SetTarget(animal, ui);
-            Storyboard.SetTargetProperty(animal, new PropertyPath(Canvas.TopProperty));
+            Storyboard.SetTarget(animation, ui);
+            Storyboard.SetTargetProperty(animation, new PropertyPath(Canvas.TopProperty));
             Storyboard story = new Storyboard();
-            story.Children.Add(animal);
+            story.Children.Add(animation);
             story.Completed += delegate
             {
                 action?.Invoke();
@@ -629,7 +629,7 @@ namespace MessageTips.Models
         private void SetOpacityAnimation(FrameworkElement ui, double toValue, double fromValue, double time)
         {
             // The parameter order is target then start, the reverse of GetFrames.
-            var animal = new DoubleAnimation
+            var animation = new DoubleAnimation
             {
                 From = fromValue,
                 To = toValue,
@@ -640,7 +640,7 @@ namespace MessageTips.Models
                 },
                 Duration = TimeSpan.FromSeconds(time)
             };
-            ui.BeginAnimation(Canvas.OpacityProperty, animal);
+            ui.BeginAnimation(Canvas.OpacityProperty, animation);
         }
         /// <summary>
         /// 设置裁剪区域动画
@@ -653,20 +653,20 @@ namespace MessageTips.Models
         /// <param name="height"></param>
         public void SetTipsClipAnimation(ITipsBase tips, double time, double fromX, double fromY, double width, double height)
         {
-            var animal = new RectAnimation();
-            animal.EasingFunction = new PowerEase
+            var animation = new RectAnimation();
+            animation.EasingFunction = new PowerEase
             {
                 EasingMode = EasingMode.EaseOut,
                 Power = TIPS_POWER
             };
-            animal.Duration = TimeSpan.FromSeconds(time);
+            animation.Duration = TimeSpan.FromSeconds(time);
             Rect rect = new Rect(fromX, fromY, width, height);
-            animal.From = rect;
+            animation.From = rect;
             // From and To are the same rectangle, so the clip jumps to its new bounds at once
             // rather than moving smoothly.
-            animal.To = rect;
+            animation.To = rect;
             // Bubbles without a ClipRect are skipped without error.
-            tips.ClipRect?.BeginAnimation(RectangleGeometry.RectProperty, animal);
+            tips.ClipRect?.BeginAnimation(RectangleGeometry.RectProperty, animation);
         }
     }
 }
