@@ -157,14 +157,14 @@ namespace WeLook.Common
                 string str = System.Text.Encoding.UTF8.GetString(captureDeviceArray[i].name);
                 // The name is a fixed byte buffer padded with NULs; only the text before the first
                 // NUL is kept.
-                string[] md5 = str.Split('\0');
+                string[] nameParts = str.Split('\0');
                 // Speakers keep their "Default" entry; mics and cameras drop it.
-                if (type == ConstDefine.DevicesType.SPEAKERS || md5[0] != "Default")
+                if (type == ConstDefine.DevicesType.SPEAKERS || nameParts[0] != "Default")
                 {
                     //避免出现 麦克风(Yeti Stereo Microphone)-Default 这样的
                     ConstDefine.Device aDevice = new ConstDefine.Device();
                     aDevice.id = captureDeviceArray[i].id;
-                    aDevice.name = md5[0];
+                    aDevice.name = nameParts[0];
                     aDevice.isDefault = captureDeviceArray[i].isDefault;
                     captureDevices.Add(aDevice);
                 }
