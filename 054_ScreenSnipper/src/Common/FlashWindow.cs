@@ -16,7 +16,7 @@ namespace ScreenSnipper.Common
             FLASHW_STOP = 0,//停止闪烁,绘制窗口为原始状态
 
             //标题栏,注意有时候只有这个无效,需要使用FLASHW_ALL
-            FALSHW_CAPTION = 0x00000001,
+            FLASHW_CAPTION = 0x00000001,
 
             //任务栏按钮,上一个无效的时候可以试试这个
             //注意没有激活窗口的情况下,该窗口对应的任务栏按钮的颜色闪烁明显
