@@ -315,15 +315,15 @@ namespace WebViewer
             Width = App.startup_para.width + gridBrowser.Margin.Left + gridBrowser.Margin.Right;
             Height = App.startup_para.height + gridBrowser.Margin.Top + gridBrowser.Margin.Bottom;
             SetWindowCenter();
-            String strdifferention = "";
+            String controlSide = "";
 
             if (IsNeedToChangeDirection())
             {
-                strdifferention = "left";
+                controlSide = "left";
             }
             else
             {
-                strdifferention = "right";
+                controlSide = "right";
             }
 
             // Sizes passed to the page are in device pixels: the shadow is subtracted, then the
@@ -339,7 +339,7 @@ namespace WebViewer
             }
             // Init gets the side for the page's controls ("left" for Arabic), the pixel size, the
             // DPI scale, whether this is the NFC video, and whether a phone type was given.
-            formWebBrowser.InvokeScript("Init", strdifferention, width, height, dpi_x_scale,
+            formWebBrowser.InvokeScript("Init", controlSide, width, height, dpi_x_scale,
                 App.startup_para.video_type == VIDEO_TYPE.NFC_VIDEO,
                 App.startup_para.phone_type != ""
                 );
