@@ -531,8 +531,8 @@ namespace VelveNia.Views.PlanetsControls
             Logger.Debug("Planets Enter GetKeyFrame", "GetKeyFrame");
             var keyFrame = new DoubleAnimationUsingKeyFrames();
             //定义1.1倍缩放动画的时刻参数
-            var begin = isFirst ? 0 : Convert.ToInt32(250);
-            var end = isFirst ? Convert.ToInt32(250) : Convert.ToInt32(500);
+            var begin = isFirst ? 0 : 250;
+            var end = isFirst ? 250 : 500;
             // The name refers to the mid-scale frame. Its value is SCALE_MID, not a fixed 1.1.
             var SCALE_11 = new SplineDoubleKeyFrame
             {
@@ -604,7 +604,7 @@ namespace VelveNia.Views.PlanetsControls
                 var SCALE_10 = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.2, 0, 0.2, 1)
                 };
                 FirstAnimationScaleX.KeyFrames.Add(SCALE_11);
@@ -622,7 +622,7 @@ namespace VelveNia.Views.PlanetsControls
                 var SCALE_20 = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.2, 0, 0.2, 1)
                 };
                 FirstAnimationScaleY.KeyFrames.Add(SCAL_21);
@@ -634,13 +634,13 @@ namespace VelveNia.Views.PlanetsControls
                 var SCALE_210 = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.2, 0, 0.2, 1)
                 };
                 var SCALE_111 = new SplineDoubleKeyFrame
                 {
                     Value = 1,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(1000)),
+                    KeyTime = TimeSpan.FromMilliseconds(1000),
                     KeySpline = new KeySpline(0.2, 0, 0.2, 1)
                 };
                 SecondAnimationScaleX.KeyFrames.Add(SCALE_210);
@@ -652,13 +652,13 @@ namespace VelveNia.Views.PlanetsControls
                 var SCALE_22 = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.2, 0, 0.2, 1)
                 };
                 var SCALE__11 = new SplineDoubleKeyFrame
                 {
                     Value = 1,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(1000)),
+                    KeyTime = TimeSpan.FromMilliseconds(1000),
                     KeySpline = new KeySpline(0.2, 0, 0.2, 1)
                 };
                 SecondAnimationScaleY.KeyFrames.Add(SCALE_22);

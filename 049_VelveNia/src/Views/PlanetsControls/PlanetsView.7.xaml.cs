@@ -194,8 +194,8 @@ namespace VelveNia.Views.PlanetsControls
 
             // The first pair of frames sits at 0 ms and 250 ms, the second at 250 ms and 500 ms.
             // Each pair starts at SCALE_MID and eases back to 1, all with the same spline.
-            int timeBetween = isFirst == true ? 0 : Convert.ToInt32(250);
-            int timeNext = isFirst == true ? Convert.ToInt32(250) : Convert.ToInt32(250 + 250);
+            int timeBetween = isFirst == true ? 0 : 250;
+            int timeNext = isFirst == true ? 250 : Convert.ToInt32(250 + 250);
 
             //操作动画，通过关键帧
             SplineDoubleKeyFrame scaleKeyNoFoundButton1 = new SplineDoubleKeyFrame
@@ -275,7 +275,7 @@ namespace VelveNia.Views.PlanetsControls
                 SplineDoubleKeyFrame scaleXFrame2In = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.20, 0.00, 0.20, 1.00)
                 };
 
@@ -297,7 +297,7 @@ namespace VelveNia.Views.PlanetsControls
                 SplineDoubleKeyFrame scaleYFrame2In = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.20, 0.00, 0.20, 1.00)
                 };
 
@@ -313,14 +313,14 @@ namespace VelveNia.Views.PlanetsControls
                 SplineDoubleKeyFrame scaleXFrame1Out = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.20, 0.00, 0.20, 1.00)
                 };
 
                 SplineDoubleKeyFrame scaleXFrame2Out = new SplineDoubleKeyFrame
                 {
                     Value = 1,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(1000)),
+                    KeyTime = TimeSpan.FromMilliseconds(1000),
                     KeySpline = new KeySpline(0.20, 0.00, 0.20, 1.00)
                 };
 
@@ -335,14 +335,14 @@ namespace VelveNia.Views.PlanetsControls
                 SplineDoubleKeyFrame scaleYFrame1Out = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.20, 0.00, 0.20, 1.00)
                 };
 
                 SplineDoubleKeyFrame scaleYFrame2Out = new SplineDoubleKeyFrame
                 {
                     Value = 1,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(1000)),
+                    KeyTime = TimeSpan.FromMilliseconds(1000),
                     KeySpline = new KeySpline(0.20, 0.00, 0.20, 1.00)
                 };
 
