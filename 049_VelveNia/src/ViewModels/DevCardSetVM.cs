@@ -42,7 +42,7 @@ namespace VelveNia.ViewModels
         /// Indexed by the MdcAccessoryStatusW value, so the order must match the enum values 0 to
         /// 4.
         /// </summary>
-        private string[] AccessORYWords =
+        private string[] accessoryWords =
         {
             provider.Document.SelectSingleNode("resources/string[@name='IDS_MCU_MDC_ACCESSORY_ONLINE']").InnerText,
             provider.Document.SelectSingleNode("resources/string[@name='IDS_MCU_MDC_ACCESSORY_LOCAL_CONNECT']").InnerText,
@@ -146,7 +146,7 @@ namespace VelveNia.ViewModels
             // remove lookups skip this card.
             card.CardId = "Current conn dev";
             card.CardName = vm.DevName;
-            card.ConnState = AccessORYWords[(int)MdcAccessoryStatusW.STATUS_ONLINE_CONNECTED];
+            card.ConnState = accessoryWords[(int)MdcAccessoryStatusW.STATUS_ONLINE_CONNECTED];
             card.ImgPath = GetDevImgByType(vm.DeviceType);
 
             if (this.connDev != null)
@@ -420,11 +420,11 @@ namespace VelveNia.ViewModels
             }
 
             connStateDict = new Dictionary<MdcAccessoryStatusW, string>();
-            connStateDict[MdcAccessoryStatusW.STATUS_ONLINE_CONNECTED] = AccessORYWords[(int)MdcAccessoryStatusW.STATUS_ONLINE_CONNECTED];
-            connStateDict[MdcAccessoryStatusW.STATUS_ONLINE] = AccessORYWords[(int)MdcAccessoryStatusW.STATUS_ONLINE];
-            connStateDict[MdcAccessoryStatusW.STATUS_OFFLINE] = AccessORYWords[(int)MdcAccessoryStatusW.STATUS_OFFLINE];
-            connStateDict[MdcAccessoryStatusW.STATUS_OFFLINE_CONNECTED] = AccessORYWords[(int)MdcAccessoryStatusW.STATUS_OFFLINE_CONNECTED];
-            connStateDict[MdcAccessoryStatusW.STATUS_OFFLINE_DISCONNECTED] = AccessORYWords[(int)MdcAccessoryStatusW.STATUS_OFFLINE_DISCONNECTED];
+            connStateDict[MdcAccessoryStatusW.STATUS_ONLINE_CONNECTED] = accessoryWords[(int)MdcAccessoryStatusW.STATUS_ONLINE_CONNECTED];
+            connStateDict[MdcAccessoryStatusW.STATUS_ONLINE] = accessoryWords[(int)MdcAccessoryStatusW.STATUS_ONLINE];
+            connStateDict[MdcAccessoryStatusW.STATUS_OFFLINE] = accessoryWords[(int)MdcAccessoryStatusW.STATUS_OFFLINE];
+            connStateDict[MdcAccessoryStatusW.STATUS_OFFLINE_CONNECTED] = accessoryWords[(int)MdcAccessoryStatusW.STATUS_OFFLINE_CONNECTED];
+            connStateDict[MdcAccessoryStatusW.STATUS_OFFLINE_DISCONNECTED] = accessoryWords[(int)MdcAccessoryStatusW.STATUS_OFFLINE_DISCONNECTED];
         }
 
         /// <summary>
