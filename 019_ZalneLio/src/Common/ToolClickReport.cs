@@ -20,7 +20,7 @@ namespace ZalneLio.Common
         /// </summary>
         private const string TRANSITATION_TOOL_ID = "TRANSITATION_TOOL_ID";
         private const string SNIPASTE_TOOL_ID = "SNIPASTE_TOOL_ID";
-        private const string SMARTAODIO_TOOL_ID = "SMARTAUDIO_TOOL_ID";
+        private const string SMARTAUDIO_TOOL_ID = "SMARTAUDIO_TOOL_ID";
         /// <summary>
         /// The value differs from the constant's name. Matching goes by the value.
         /// </summary>
@@ -68,7 +68,7 @@ namespace ZalneLio.Common
                 case SNIPASTE_TOOL_ID:
                     ReportSnipaste();
                     break;
-                case SMARTAODIO_TOOL_ID:
+                case SMARTAUDIO_TOOL_ID:
                     // click aod
                     DataReporter.StartFunc("GALVORIO FreeVoice");
                     break;
