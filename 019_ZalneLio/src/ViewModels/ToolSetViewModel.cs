@@ -152,8 +152,7 @@ namespace ZalneLio.ViewModels
             lock (resolveLock)
             {
                 _container.RegisterInstance(tool, TOOL_INFO_REGISTER_NAME);
-                ToolButton sp = _container.Resolve<ToolButton>();
-                return sp;
+                return _container.Resolve<ToolButton>();
             }
         }
 

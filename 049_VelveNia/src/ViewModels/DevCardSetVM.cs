@@ -269,8 +269,7 @@ namespace VelveNia.ViewModels
                 Logger.Warn("[DevCardSetVM] status is out of range.", "ConnStatusFromString");
                 connect_status = 0;
             }
-            MdcAccessoryStatusW ret = (MdcAccessoryStatusW)connect_status;
-            return ret;
+            return (MdcAccessoryStatusW)connect_status;
         }
 
         /// <summary>
@@ -456,8 +455,7 @@ namespace VelveNia.ViewModels
         {
             if (superDevImgDict.ContainsKey(type))
             {
-                string path = superDevImgDict[type];
-                return path;
+                return superDevImgDict[type];
             }
 
             return string.Empty;
