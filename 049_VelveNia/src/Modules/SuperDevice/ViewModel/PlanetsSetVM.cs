@@ -47,9 +47,9 @@ namespace VelveNia.Modules.SuperDevice.ViewModel
             // dropped by PushInfo.
             planetsUpdateList = new Queue<SuperDevMsgInfo>();
             // This starts the consumer thread that drains planetsUpdateList through ThreadWork.
-            Thread thTest = new Thread(ThreadWork);
-            thTest.IsBackground = true;
-            thTest.Start();
+            Thread consumerThread = new Thread(ThreadWork);
+            consumerThread.IsBackground = true;
+            consumerThread.Start();
             Singleton<EventAggregatorRepository>.GetInstance.eventAggregator.
                 GetEvent<SuperDevMsgChangeEvent>().Subscribe(ReceiveSuperDevMsgChangeEvent);
         }
