@@ -91,7 +91,7 @@ namespace EltaVel.Common
             Version osVersion = System.Environment.OSVersion.Version;
             Logger.Debug("Planets Windows osVersion:" + osVersion, "Composite");
 
-            //185005-2205086 根据系统版本判断使用毛玻璃效果，win10及以下版本使用普通毛玻璃效果，win11使用亚克力毛玻璃效果
+            //根据系统版本判断使用毛玻璃效果，win10及以下版本使用普通毛玻璃效果，win11使用亚克力毛玻璃效果
             Version win11 = new Version(10,0,22000);
             // Left at its default, AccentState is ACCENT_DISABLED, so passing false removes the
             // blur.
