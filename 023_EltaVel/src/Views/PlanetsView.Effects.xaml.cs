@@ -408,8 +408,8 @@ namespace EltaVel.Views
         {
             Logger.Debug("PlanetsView Enter GetKeyFrame", "GetKeyFrame");
             DoubleAnimationUsingKeyFrames animation = new DoubleAnimationUsingKeyFrames();
-            var time1 = isFirst ? 0 : Convert.ToInt32(250.0);
-            var time2 = isFirst ? Convert.ToInt32(250.0) : Convert.ToInt32(500.0);
+            var time1 = isFirst ? 0 : 250;
+            var time2 = isFirst ? 250 : 500;
             SplineDoubleKeyFrame first = new SplineDoubleKeyFrame
             {
                 Value = 1.05,
@@ -479,7 +479,7 @@ namespace EltaVel.Views
                 SplineDoubleKeyFrame SG02 = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500.00)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.2, 0.0, 0.2, 1.0)
                 };
                 ScaleX_Animation_First.KeyFrames.Add(SG01);
@@ -499,7 +499,7 @@ namespace EltaVel.Views
                 SplineDoubleKeyFrame SH02 = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500.00)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.2, 0.0, 0.2, 1.0)
                 };
                 ScaleY_Animation_First.KeyFrames.Add(SH01);
@@ -512,13 +512,13 @@ namespace EltaVel.Views
                 SplineDoubleKeyFrame SI01 = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500.00)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.2, 0.0, 0.2, 1.0)
                 };
                 SplineDoubleKeyFrame SI02 = new SplineDoubleKeyFrame
                 {
                     Value = 1,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(1000.00)),
+                    KeyTime = TimeSpan.FromMilliseconds(1000),
                     KeySpline = new KeySpline(0.2, 0.0, 0.2, 1.0)
                 };
                 ScaleX_Animation_Second.KeyFrames.Add(SI01);
@@ -532,13 +532,13 @@ namespace EltaVel.Views
                 SplineDoubleKeyFrame SJ01 = new SplineDoubleKeyFrame
                 {
                     Value = FEATURE_SCALE,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(500.00)),
+                    KeyTime = TimeSpan.FromMilliseconds(500),
                     KeySpline = new KeySpline(0.2, 0.0, 0.2, 1.0)
                 };
                 SplineDoubleKeyFrame SJ02 = new SplineDoubleKeyFrame
                 {
                     Value = 1,
-                    KeyTime = TimeSpan.FromMilliseconds(Convert.ToInt32(1000.00)),
+                    KeyTime = TimeSpan.FromMilliseconds(1000),
                     KeySpline = new KeySpline(0.2, 0.0, 0.2, 1.0)
                 };
                 ScaleY_Animation_Second.KeyFrames.Add(SJ01);
