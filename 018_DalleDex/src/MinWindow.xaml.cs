@@ -99,7 +99,7 @@ namespace DalleDex
             double fullScreenWidth = SystemParameters.FullPrimaryScreenWidth;
             System.Drawing.Rectangle workingScreen = Screen.PrimaryScreen.WorkingArea;
             SetLocation();
-            curHandle = new WindowInteropHelper((Window)this).Handle;
+            curHandle = new WindowInteropHelper(this).Handle;
             HwndSource.FromHwnd(curHandle).AddHook(DpiHook);
             // Every 500 ms, marshals to the UI thread and re-asserts topmost when the foreground
             // window changes. The loop ends when the window closes or an exception reaches the catch.

@@ -444,13 +444,13 @@ namespace DalleDex.Items
                     ListItem[i].itemViewModel.commonFileInfo.FileSize = CommonTools.GetFileSize(filePath, false);
                 }
                 Logger.Debug("[TransferStation] update context begin");
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     if (i < ListItem.Count)
                     {
                         ListItem[i].UpdateContext();
                     }
-                }));
+                });
                 Logger.Debug("[TransferStation] update context end");
             }
         }
@@ -468,10 +468,10 @@ namespace DalleDex.Items
             // cards are skipped below.
             if (!listItemIsLoad)
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     LoadommonInfos();
-                }));
+                });
             }
 
             for (int i = 0; i < ListItem.Count; i++)
@@ -492,7 +492,7 @@ namespace DalleDex.Items
                 if (fileInfo.FilePath == filePath || (!File.Exists(fileInfo.FilePath) && !Directory.Exists(fileInfo.FilePath)))
                 {
                     deletedIndex.Add(index);
-                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                     {
                         if (i < ListItem.Count)
                         {
@@ -503,7 +503,7 @@ namespace DalleDex.Items
                                 ListItem.Remove(ths);
                             }
                         }
-                    }));
+                    });
                     commonFileInfoList.Remove(fileInfo);
                     // The next card moves into slot i after removal, so i is stepped back. index
                     // still advances, which keeps the returned values in the original positions,
@@ -518,10 +518,10 @@ namespace DalleDex.Items
             // group is left as it is.
             if (commonFileInfoList.Count > 0 && deletedIndex.Count > 0)
             {
-                Application.Current.Dispatcher.Invoke((Action)(() =>
+                Application.Current.Dispatcher.Invoke(() =>
                 {
                     UpdateContext();
-                }));
+                });
             } 
             return deletedIndex;
         }

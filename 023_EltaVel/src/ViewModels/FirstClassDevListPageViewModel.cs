@@ -314,7 +314,7 @@ namespace EltaVel.ViewModels
             Logger.DebugTag(Tag, "devName:" + mdcDeviceW.GetDevBaseInfo().GetDevName() + ", devId:" + mdcDeviceW.GetDevBaseInfo().GetDevId() +
             $", devType:{mdcDeviceW.GetDevBaseInfo().GetDevType()}, isDisPlay:{isTrust}", "ReceiveDevFind");
 
-            Application.Current.Dispatcher.InvokeAsync((Action)(() =>
+            Application.Current.Dispatcher.InvokeAsync(() =>
            {
                if (IsUpdateDeviceInfo(isTrust, mdcDeviceW))
                {
@@ -355,7 +355,7 @@ namespace EltaVel.ViewModels
                DataReportScanSuperDevice(devVM, mdcDeviceW);
 
                DevDisplayView(devVM);
-           }));
+           });
         }
 
         /// <summary>
@@ -465,12 +465,12 @@ namespace EltaVel.ViewModels
             }
             // The total list is updated first, then the display list. For a displayed device both
             // lookups return the same object, so the name and failure handling run once per list.
-            Application.Current.Dispatcher.InvokeAsync((Action)(() =>
+            Application.Current.Dispatcher.InvokeAsync(() =>
             {
                 Logger.DebugTag(Tag, "list UpdateNameAndFailMsg start", "ReceiveDevFeatureChange");
                 UpdateFeatureTotalList(devId, devFeatureStateInfoW);
                 UpdateFeatureDisplayList(devId, devFeatureStateInfoW);
-            }));
+            });
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ namespace EltaVel.ViewModels
         private void UpdateButtonStatus(bool state)
         {
 
-            Application.Current.Dispatcher.InvokeAsync((Action)(() =>
+            Application.Current.Dispatcher.InvokeAsync(() =>
             {
                 for (int i = 0; i < FirstClassDevList.Count; i++)
                 {
@@ -791,7 +791,7 @@ namespace EltaVel.ViewModels
                         Logger.Debug($"UpdateOtherDevClickState:{FirstClassDevList[i].superDevInfo.DeviceName}, state:{state}", "UpdateButtonStatus");
                     }
                 }
-            }));
+            });
         }
 
 
