@@ -126,7 +126,7 @@ namespace DalleDex.Items
                     {
                         // Floating rest width is 230; docked rest width is 266, which is the same
                         // as the hover width, so in the docked layout only the margins change.
-                        itemViewCollectionModel.Width = 230;
+                        itemViewCollectionModel.Width = ItemViewCollectionModel.WINDOWWIDTHNORMAL;
                         itemViewCollectionModel.ScrollViewerMargin = ItemViewCollectionModel.NORMALTHICKNESS;
                         itemViewCollectionModel.CollectionMargin = ItemViewCollectionModel.COLLECTIONNORMALTKS;
                     }
@@ -139,7 +139,7 @@ namespace DalleDex.Items
                 }
                 // 124 is the tucked height in both layouts. It equals the floating hover height
                 // (280 - 156), so only the docked card, which hovers at 152, visibly shrinks.
-                itemViewCollectionModel.Height = 124;
+                itemViewCollectionModel.Height = ItemViewCollectionModel.WINDOWHEIGHT;
             }
             else if (itemViewCollectionModel.State == ItemViewCollectionModel.GroupState.EXPAND)
             {
