@@ -199,7 +199,7 @@ namespace EltaVel.Views
             }
             // 37 converts the planet's Canvas top-left into its centre; the same offset is used
             // for every planet and for CenterPlant.
-            Point target = new Point(Canvas.GetLeft(planet) + trans.X + 37, Canvas.GetTop(planet) + trans.Y + 37);
+            Point target = new Point(Canvas.GetLeft(planet) + trans.X + PLANTS_CONTROL_RADIUS, Canvas.GetTop(planet) + trans.Y + PLANTS_CONTROL_RADIUS);
             double delt = (target - Center).Length;
             Logger.Debug("PlanetsView MouseLeftButtonUpClick current superDevInfo.DeviceName is" + planet.superDevInfo.DeviceName + ";distance is : " + delt + " from planet center to center planet center", "LeftButtonUp");
             // Dropped outside the connect radius, or while another trusted located device is
@@ -267,8 +267,8 @@ namespace EltaVel.Views
         {
             //return center planet and clean animation
             CenterPlant.RenderTransform = null;
-            CenterPlant.SetValue(Canvas.LeftProperty, (Center.X - 37));
-            CenterPlant.SetValue(Canvas.TopProperty, (Center.Y - 37));
+            CenterPlant.SetValue(Canvas.LeftProperty, (Center.X - CENTER_RADIUS));
+            CenterPlant.SetValue(Canvas.TopProperty, (Center.Y - CENTER_RADIUS));
         }
 
         /// <summary>
@@ -280,14 +280,14 @@ namespace EltaVel.Views
         private void CorrectCenterPlantBack(Storyboard story, double delt, PlanetVM child)
         {
             //计算最终坐标值，运行时移动中心设备和子设备坐标回正
-            double newChildLeft = Center.X + COORDINATION_RADIUS / delt * (Canvas.GetLeft(child) + 37 - Center.X);
-            double newChildTop = Center.Y + COORDINATION_RADIUS / delt * (Canvas.GetTop(child) + 37 - Center.Y);
-            double childOffsetX = newChildLeft - (Canvas.GetLeft(child) + 37);
-            double childOffsetY = newChildTop - (Canvas.GetTop(child) + 37);
+            double newChildLeft = Center.X + COORDINATION_RADIUS / delt * (Canvas.GetLeft(child) + PLANTS_CONTROL_RADIUS - Center.X);
+            double newChildTop = Center.Y + COORDINATION_RADIUS / delt * (Canvas.GetTop(child) + PLANTS_CONTROL_RADIUS - Center.Y);
+            double childOffsetX = newChildLeft - (Canvas.GetLeft(child) + PLANTS_CONTROL_RADIUS);
+            double childOffsetY = newChildTop - (Canvas.GetTop(child) + PLANTS_CONTROL_RADIUS);
             // The centre planet's offset is the distance back to its resting spot, which undoes
             // any pull toward the dragged planet.
-            double centerOffsetX = Center.X - (Canvas.GetLeft(CenterPlant) + 37);
-            double centerOffsetY = Center.Y - (Canvas.GetTop(CenterPlant) + 37);
+            double centerOffsetX = Center.X - (Canvas.GetLeft(CenterPlant) + CENTER_RADIUS);
+            double centerOffsetY = Center.Y - (Canvas.GetTop(CenterPlant) + CENTER_RADIUS);
             CenterPlant.RenderTransform = new TranslateTransform();
             child.RenderTransform = new TranslateTransform();
             //坐标移动动画
@@ -456,8 +456,8 @@ namespace EltaVel.Views
             // settles on the connection ring in the same direction; e.g. radius 100, dropped 50
             // from Center at (50,0) lands at (100,0) relative to Center. delt is never zero here
             // only if the drop was not exactly on Center.
-            double newChildLeft = Center.X + COORDINATION_RADIUS / delt * (Canvas.GetLeft(planet) + 37 - Center.X);
-            double newChildTop = Center.Y + COORDINATION_RADIUS / delt * (Canvas.GetTop(planet) + 37 - Center.Y);
+            double newChildLeft = Center.X + COORDINATION_RADIUS / delt * (Canvas.GetLeft(planet) + PLANTS_CONTROL_RADIUS - Center.X);
+            double newChildTop = Center.Y + COORDINATION_RADIUS / delt * (Canvas.GetTop(planet) + PLANTS_CONTROL_RADIUS - Center.Y);
             Point target = new Point(newChildLeft, newChildTop);
             BeginBackCenterAnimation(planet, target, 0.5,
                 () =>
@@ -686,11 +686,11 @@ namespace EltaVel.Views
 
                 // Offsets are measured from the planets' Canvas positions, so they are taken
                 // before the render transforms are reset.
-                double to_x = plantEnd.X - (Canvas.GetLeft(planet) + 37);
-                double to_y = plantEnd.Y - (Canvas.GetTop(planet) + 37);
+                double to_x = plantEnd.X - (Canvas.GetLeft(planet) + PLANTS_CONTROL_RADIUS);
+                double to_y = plantEnd.Y - (Canvas.GetTop(planet) + PLANTS_CONTROL_RADIUS);
 
-                double center_to_x = Center.X - (Canvas.GetLeft(CenterPlant) + 37);
-                double center_to_y = Center.Y - (Canvas.GetTop(CenterPlant) + 37);
+                double center_to_x = Center.X - (Canvas.GetLeft(CenterPlant) + CENTER_RADIUS);
+                double center_to_y = Center.Y - (Canvas.GetTop(CenterPlant) + CENTER_RADIUS);
                 ResetPlantRenderTrans(planet);
                 ResetPlantRenderTrans(CenterPlant);
 

@@ -76,8 +76,8 @@ namespace EltaVel.Views
 
                 // 37 is added to turn the top-left corner into the planet's centre, the same
                 // offset GetSphereVectorAngle uses for CenterPlant.
-                double startX = Canvas.GetLeft(planet) + 37;
-                double startY = Canvas.GetTop(planet) + 37;
+                double startX = Canvas.GetLeft(planet) + PLANTS_CONTROL_RADIUS;
+                double startY = Canvas.GetTop(planet) + PLANTS_CONTROL_RADIUS;
 
                 // Screen Y grows downward, so the sine term is subtracted to make positive angles
                 // go counter-clockwise. For example, at angle 90 with radius 200 the end point is
@@ -212,7 +212,7 @@ namespace EltaVel.Views
         /// </summary>
         private double GetSphereVectorAngle(Point point)
         {
-            var centerPoint = new Point(Canvas.GetLeft(CenterPlant) + 37, Canvas.GetTop(CenterPlant) + 37);
+            var centerPoint = new Point(Canvas.GetLeft(CenterPlant) + CENTER_RADIUS, Canvas.GetTop(CenterPlant) + CENTER_RADIUS);
             var AngleAB = Math.Atan2(centerPoint.Y - point.Y, centerPoint.X - point.X);
             var AngleC = Math.Atan2(0, 1);
             var angle = AngleAB - AngleC;

@@ -81,9 +81,9 @@ namespace EltaVel.Views
                 // canvas Left/Top into the planet's centre, so delta is zero when the planet
                 // already sits on its orbit point.
                 double deltX = Center.X + planet.Radius * Math.Cos(
-                                   (planet.PlantCurrentAngle * Math.PI) / 180) - (System.Windows.Controls.Canvas.GetLeft(planet) + 37);
+                                   (planet.PlantCurrentAngle * Math.PI) / 180) - (System.Windows.Controls.Canvas.GetLeft(planet) + PLANTS_CONTROL_RADIUS);
                 double deltY = Center.Y - planet.Radius * Math.Sin(
-                                   (planet.PlantCurrentAngle * Math.PI) / 180) - (System.Windows.Controls.Canvas.GetTop(planet) + 37);
+                                   (planet.PlantCurrentAngle * Math.PI) / 180) - (System.Windows.Controls.Canvas.GetTop(planet) + PLANTS_CONTROL_RADIUS);
 
                 DoubleAnimation doubleAnimationX = GetDoubleAnimation(planet, deltX, true, time);
                 DoubleAnimation doubleAnimationY = GetDoubleAnimation(planet, deltY, false, time);
@@ -625,8 +625,8 @@ namespace EltaVel.Views
             plantObjStartPosition.Y = System.Windows.Controls.Canvas.GetTop(dragePlant);
             // 37 is the offset from the planet's canvas Left/Top to its centre, used the same way
             // in the off-connect target.
-            plantCenterStartPosition.X = plantObjStartPosition.X + 37;
-            plantCenterStartPosition.Y = plantObjStartPosition.Y + 37;
+            plantCenterStartPosition.X = plantObjStartPosition.X + PLANTS_CONTROL_RADIUS;
+            plantCenterStartPosition.Y = plantObjStartPosition.Y + PLANTS_CONTROL_RADIUS;
             //捕获鼠标，防止继续其他元素上
             dragePlant.CaptureMouse();
             AddMouseMoveEvent(dragePlant);

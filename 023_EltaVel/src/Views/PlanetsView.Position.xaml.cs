@@ -54,8 +54,8 @@ namespace EltaVel.Views
                 // Canvas top-left corner, so the planet is treated as 74 units wide. Screen Y
                 // grows downward, which is why the sine term is subtracted. Example: at 90° with
                 // radius 200 the top is Center.Y - 200 - 37.
-                double left = Center.X + info.Radius * Math.Cos(angle) - 37;
-                double top = Center.Y - info.Radius * Math.Sin(angle) - 37;
+                double left = Center.X + info.Radius * Math.Cos(angle) - PLANTS_CONTROL_RADIUS;
+                double top = Center.Y - info.Radius * Math.Sin(angle) - PLANTS_CONTROL_RADIUS;
 
                 Canvas.SetLeft(info, left);
                 Canvas.SetTop(info, top);
@@ -209,8 +209,8 @@ namespace EltaVel.Views
         {
             Logger.Debug("PlanetsView Enter GetEllipsePath start.X is : " + start.X + " start.Y is : " + start.Y + " centerRadius is : " + centerRadius, "GetEllipsePath");
 
-            Point center = new Point(Center.X - 37, Center.Y - 37);
-            Point newStart = new Point(start.X - 37, start.Y - 37);
+            Point center = new Point(Center.X - PLANTS_CONTROL_RADIUS, Center.Y - PLANTS_CONTROL_RADIUS);
+            Point newStart = new Point(start.X - PLANTS_CONTROL_RADIUS, start.Y - PLANTS_CONTROL_RADIUS);
             Logger.Debug("PlanetsView First time GetEllipsePath center.X is : " + center.X + " center.Y is : " + center.Y, "GetEllipsePath");
             Logger.Debug("PlanetsView First time GetEllipsePath newStart.X is : " + newStart.X + " newStart.Y is : " + newStart.Y, "GetEllipsePath");
 
@@ -258,10 +258,10 @@ namespace EltaVel.Views
             Logger.Debug("PlanetsView Enter GetArcPath to get run path", "GetArcPath");
             // The path is built in top-left coordinates, because the matrix animation offsets the
             // planet's corner from a Canvas position of (0,0).
-            Point center = new Point(Center.X - 37, Center.Y - 37);
+            Point center = new Point(Center.X - PLANTS_CONTROL_RADIUS, Center.Y - PLANTS_CONTROL_RADIUS);
 
-            start = new Point(start.X - 37, start.Y - 37);
-            end = new Point(end.X - 37, end.Y - 37);
+            start = new Point(start.X - PLANTS_CONTROL_RADIUS, start.Y - PLANTS_CONTROL_RADIUS);
+            end = new Point(end.X - PLANTS_CONTROL_RADIUS, end.Y - PLANTS_CONTROL_RADIUS);
 
             Vector delt = start - center;
             double radius = delt.Length;
@@ -306,8 +306,8 @@ namespace EltaVel.Views
             // This undoes the 37 shift applied in GetArcPath, so the angle is measured from the
             // planet's center. The Y axis is flipped so the result is counterclockwise, in the
             // range [0, 360).
-            point.X += 37;
-            point.Y += 37;
+            point.X += PLANTS_CONTROL_RADIUS;
+            point.Y += PLANTS_CONTROL_RADIUS;
 
             const double initialAngle = 0.0;
             const double finalAngle = 1.0;
@@ -332,8 +332,8 @@ namespace EltaVel.Views
 
             // The visible center is the Canvas position plus the transform's translation plus half
             // the 74-unit size. This matches how the animations place the planet.
-            double x = Canvas.GetLeft(planet) + 37 + deltX;
-            double y = Canvas.GetTop(planet) + 37 + deltY;
+            double x = Canvas.GetLeft(planet) + PLANTS_CONTROL_RADIUS + deltX;
+            double y = Canvas.GetTop(planet) + PLANTS_CONTROL_RADIUS + deltY;
             Point point = new Point(x, y);
 
             Vector vector = new Vector(x - Center.X, Center.Y - y);
@@ -431,7 +431,7 @@ namespace EltaVel.Views
                 ResetPlantRenderTrans(planet);
 
                 Logger.Debug("PlanetsView current planet current angle is : " + planet.PlantCurrentAngle + " planet radius is : " + planet.Radius, "BeginModifyPositionAnimation");
-                Point start = new Point(Canvas.GetLeft(planet) + 37, Canvas.GetTop(planet) + 37);
+                Point start = new Point(Canvas.GetLeft(planet) + PLANTS_CONTROL_RADIUS, Canvas.GetTop(planet) + PLANTS_CONTROL_RADIUS);
                 Point end = new Point(Center.X + planet.Radius * Math.Cos(planet.PlantCurrentAngle * Math.PI / 180), Center.Y - planet.Radius * Math.Sin(planet.PlantCurrentAngle * Math.PI / 180));
                 Logger.Warn("PlanetsView Point of start.X is : " + start.X + " of start.Y is : " + start.Y, "BeginModifyPositionAnimation");
                 Logger.Warn("PlanetsView Point of end.X is : " + end.X + " of end.Y is : " + end.Y, "BeginModifyPositionAnimation");
@@ -537,7 +537,7 @@ namespace EltaVel.Views
         private double PlanetsRevolvePos(PlanetVM planet,ref Point start,ref Point end)
         {
             Logger.Debug("PlanetsView current planet current angle is : " + planet.PlantCurrentAngle + " planet radius is : " + planet.Radius, "PlanetsRevolvePos");
-            start = new Point(Canvas.GetLeft(planet) + 37, Canvas.GetTop(planet) + 37);
+            start = new Point(Canvas.GetLeft(planet) + PLANTS_CONTROL_RADIUS, Canvas.GetTop(planet) + PLANTS_CONTROL_RADIUS);
             end = new Point(Center.X + planet.Radius * Math.Cos(planet.PlantCurrentAngle * Math.PI / 180), Center.Y - planet.Radius * Math.Sin(planet.PlantCurrentAngle * Math.PI / 180));
            
             Vector delt = start - end;
