@@ -468,8 +468,8 @@ namespace OOBE
             List<ShortcutItem> temp = ShortcutList.ToList();
             List<ShortcutInfo> infoItems = shortcutInfoList.ToList();
 
-            bool flag = false;
-            bool flag2 = true;
+            bool isAppPresent = false;
+            bool hasShortcut = true;
 
             // Walks backwards so RemoveAt never shifts an entry not yet visited. temp and
             // infoItems come from the same data in the same order and are removed in pairs, so
@@ -477,12 +477,11 @@ namespace OOBE
             // the same i, which holds because the fields are replaced only after the loop.
             for (int i = temp.Count - 1; i >= 0; i--)
             {
-                // flag means the app is present; flag2 means a desktop shortcut already exists. An
-                // item stays only when flag is true and flag2 is false.
-                flag = false;
+                // An item stays only when the app is present and has no desktop shortcut yet.
+                isAppPresent = false;
                 if (temp[i].Index == OFFICE_INDEX)
                 {
-                    flag = isSupportDisplayOffice;
+                    isAppPresent = isSupportDisplayOffice;
                     var icon_office = OobeMain.Properties.Resources.office;
                     // The .ico is written to unDeletePicDir now so createShortcut can point the
                     // shortcut at it later.
@@ -490,7 +489,7 @@ namespace OOBE
                 }
                 else if (temp[i].Index == TIPS_MANUAL_INDEX)
                 {
-                    flag = true;
+                    isAppPresent = true;
                     var icon_tipsManual = OobeMain.Properties.Resources.tips_manual;
                     createIconByName("tips_manual.ico", icon_tipsManual);
                 }
@@ -498,7 +497,7 @@ namespace OOBE
                 {
                     if (IsTypeDetachablePC())
                     {
-                        flag = true;
+                        isAppPresent = true;
                         var icon_penApps = OobeMain.Properties.Resources.penApps;
                         createIconByName("penApps.ico", icon_penApps);
                     }
@@ -507,14 +506,14 @@ namespace OOBE
                 {
                     if (File.Exists(@"C:\Program Files\Galvorio\PCManager\EvowLinkTool.dll"))
                     {
-                        flag = IsAppExist(IREADERAPPCODE);
+                        isAppPresent = IsAppExist(IREADERAPPCODE);
                     }
                 }
                 else if (temp[i].Index == HIMOVE_INDEX)
                 {
                     if (File.Exists(@"C:\Program Files\Galvorio\PCManager\EvowLinkTool.dll"))
                     {
-                        flag = IsAppExist(HIMOVEAPPCODE);
+                        isAppPresent = IsAppExist(HIMOVEAPPCODE);
                     }
                 }
                 else if (temp[i].Index == WPS_INDEX)
@@ -522,12 +521,12 @@ namespace OOBE
                     bool b_isInChina = Util.IsSupportProperty("HWLoginGuide", "china");
                     if (File.Exists(infoItems[i].TargetPath) && b_isInChina)
                     {
-                        flag = true;
+                        isAppPresent = true;
                     }
                 }
                 else
                 {
-                    flag = IsAppInstalled(i);
+                    isAppPresent = IsAppInstalled(i);
                 }
 
                 // Applied after the branches above, so it overrides any install result for this
@@ -536,34 +535,34 @@ namespace OOBE
                 {
                     if(!File.Exists(@"C:\Program Files\Galvorio\Personal Center\WisdomDispatch.exe"))
                     {
-                        flag = false;
+                        isAppPresent = false;
                     }
                 }
 
 
-                if (flag)
+                if (isAppPresent)
                 {
                     if (temp[i].Index == OFFICE_INDEX || temp[i].Index == TIPS_MANUAL_INDEX || temp[i].Index == PENAPPS_INDEX)
                     {
-                        flag2 = IsOfficShortcutExist(i);
+                        hasShortcut = IsOfficShortcutExist(i);
                     }
                     else if (temp[i].Index == IREADER_INDEX)
                     {
                         if (File.Exists(@"C:\Program Files\Galvorio\PCManager\EvowLinkTool.dll"))
                         {
-                            flag2 = IsLinkExist(IREADERAPPCODE);
+                            hasShortcut = IsLinkExist(IREADERAPPCODE);
                         }
                     }
                     else if (temp[i].Index == HIMOVE_INDEX)
                     {
                         if (File.Exists(@"C:\Program Files\Galvorio\PCManager\EvowLinkTool.dll"))
                         {
-                            flag2 = IsLinkExist(HIMOVEAPPCODE);
+                            hasShortcut = IsLinkExist(HIMOVEAPPCODE);
                         }
                     }
                     else
                     {
-                        flag2 = IsAppHadShortcut(i);
+                        hasShortcut = IsAppHadShortcut(i);
                     }
                 }
 
@@ -571,12 +570,12 @@ namespace OOBE
                 // when its shortcut row is dropped. StartAppGallery reads them.
                 if (temp[i].Index == APPGALLERY_INDEX)
                 {
-                    isAppGalleryInstall = flag;
+                    isAppGalleryInstall = isAppPresent;
                     appGalleryPath = infoItems[i].TargetPath;
                     Logger.Debug($"[win11OOBE] - isAppGalleryInstall:{isAppGalleryInstall}, appGalleryPath:{appGalleryPath}");
                 }
 
-                if (!flag || flag2)
+                if (!isAppPresent || hasShortcut)
                 {
                     temp.RemoveAt(i);
                     infoItems.RemoveAt(i);
