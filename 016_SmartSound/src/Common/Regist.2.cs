@@ -50,22 +50,22 @@ namespace SmartSound.Common
 
             try
             {
-                RegistryKey hklm = Registry.CurrentUser;
-                RegistryKey fklm_l = hklm.OpenSubKey(path);
-                if ((fklm_l == null))
+                RegistryKey hive = Registry.CurrentUser;
+                RegistryKey subKey = hive.OpenSubKey(path);
+                if ((subKey == null))
                 {
                     // A missing key reads as 0, so callers cannot tell it apart from a stored
                     // zero.
                     val = 0;
-                    hklm.Close();
+                    hive.Close();
                     return;
                 }
 
                 // Convert.ToInt32 of null is 0, so an absent value reads as 0. A string value is
                 // parsed, and a non-numeric one goes to the catch.
-                val = Convert.ToInt32(fklm_l.GetValue(item));
-                fklm_l.Close();
-                hklm.Close();
+                val = Convert.ToInt32(subKey.GetValue(item));
+                subKey.Close();
+                hive.Close();
             }
             catch
             {
@@ -131,18 +131,18 @@ namespace SmartSound.Common
 
             try
             {
-                RegistryKey hklm = Registry.CurrentUser;
+                RegistryKey hive = Registry.CurrentUser;
                 // The key is opened writable, since SetValue on a read-only handle throws.
-                RegistryKey fklm_l = hklm.OpenSubKey(path, true);
-                if ((fklm_l == null))
+                RegistryKey subKey = hive.OpenSubKey(path, true);
+                if ((subKey == null))
                 {
                     // CreateSubKey also creates any missing intermediate keys along the path.
-                    fklm_l = hklm.CreateSubKey(path, true);
+                    subKey = hive.CreateSubKey(path, true);
                 }
                 // A boxed int is stored as a DWORD value.
-                fklm_l.SetValue(item, val);
-                fklm_l.Close();
-                hklm.Close();
+                subKey.SetValue(item, val);
+                subKey.Close();
+                hive.Close();
             }
             catch
             {
@@ -191,18 +191,18 @@ namespace SmartSound.Common
 
             try
             {
-                RegistryKey hklm = Registry.LocalMachine;
-                RegistryKey fklm_l = hklm.OpenSubKey(path);
-                if ((fklm_l == null))
+                RegistryKey hive = Registry.LocalMachine;
+                RegistryKey subKey = hive.OpenSubKey(path);
+                if ((subKey == null))
                 {
                     val = 0;
-                    hklm.Close();
+                    hive.Close();
                     return;
                 }
 
-                val = Convert.ToInt32(fklm_l.GetValue(item));
-                fklm_l.Close();
-                hklm.Close();
+                val = Convert.ToInt32(subKey.GetValue(item));
+                subKey.Close();
+                hive.Close();
             }
             catch
             {
@@ -250,18 +250,18 @@ namespace SmartSound.Common
 
             try
             {
-                RegistryKey hklm = Registry.LocalMachine;
-                RegistryKey fklm_l = hklm.OpenSubKey(path);
-                if ((null == fklm_l))
+                RegistryKey hive = Registry.LocalMachine;
+                RegistryKey subKey = hive.OpenSubKey(path);
+                if ((null == subKey))
                 {
                     val = "";
-                    hklm.Close();
+                    hive.Close();
                     return;
                 }
 
-                val = Convert.ToString(fklm_l.GetValue(item));
-                fklm_l.Close();
-                hklm.Close();
+                val = Convert.ToString(subKey.GetValue(item));
+                subKey.Close();
+                hive.Close();
             }
             catch
             {
@@ -291,22 +291,22 @@ namespace SmartSound.Common
 
             try
             {
-                RegistryKey hklm = Registry.CurrentUser;
-                RegistryKey fklm_l = hklm.OpenSubKey(path);
-                if ((fklm_l == null))
+                RegistryKey hive = Registry.CurrentUser;
+                RegistryKey subKey = hive.OpenSubKey(path);
+                if ((subKey == null))
                 {
                     val = false;
-                    hklm.Close();
+                    hive.Close();
                     return;
                 }
                 val = true;
-                if ((fklm_l.GetValue(item) == null))
+                if ((subKey.GetValue(item) == null))
                 {
                     val = false;
                 }
 
-                fklm_l.Close();
-                hklm.Close();
+                subKey.Close();
+                hive.Close();
             }
             catch
             {
@@ -337,23 +337,23 @@ namespace SmartSound.Common
 
             try
             {
-                RegistryKey hklm = Registry.LocalMachine;
-                RegistryKey fklm_l = hklm.OpenSubKey(path);
-                if ((fklm_l == null))
+                RegistryKey hive = Registry.LocalMachine;
+                RegistryKey subKey = hive.OpenSubKey(path);
+                if ((subKey == null))
                 {
                     val = false;
-                    hklm.Close();
+                    hive.Close();
                     return;
                 }
                 val = true;
-                if ((fklm_l.GetValue(item) == null))
+                if ((subKey.GetValue(item) == null))
                 {
 
                     val = false;
                 }
 
-                fklm_l.Close();
-                hklm.Close();
+                subKey.Close();
+                hive.Close();
             }
             catch
             {
@@ -373,14 +373,14 @@ namespace SmartSound.Common
         public static string GetCurrentLanguage()
         {
             string language = string.Empty;
-            RegistryKey hklm = Registry.CurrentUser;
-            RegistryKey fklm_l = hklm.OpenSubKey(@"Control Panel\International", true);
-            if (fklm_l != null)
+            RegistryKey hive = Registry.CurrentUser;
+            RegistryKey subKey = hive.OpenSubKey(@"Control Panel\International", true);
+            if (subKey != null)
             {
-                language = Convert.ToString(fklm_l.GetValue("LocaleName"));
-                fklm_l.Close();
+                language = Convert.ToString(subKey.GetValue("LocaleName"));
+                subKey.Close();
             }
-            hklm.Close();
+            hive.Close();
 
             string lang = FormatLanguage(language);
             if (!IsSupportLanguage(lang))
