@@ -253,7 +253,7 @@ namespace DFSSearchWebPlugin
                     fileInfoItem.SnPos = list[index].SubPos;
                     fileInfoItem.Identity = list[index].Identity;
                     fileInfoItem.Engine = list[index].ForwardType;
-                    fileInfoItem.Score = (float)0.2F;
+                    fileInfoItem.Score = 0.2F;
                     SearchRet.Add(fileInfoItem);
                 }
                 // The spinner is stopped through its property first. The no-data setter below only
