@@ -155,7 +155,7 @@ namespace ExportAppReport
                     item.Subtitle = node.Attributes["Subtitle"]==null?"":node.Attributes["Subtitle"].Value;
                     item.ImageDirName = node.Attributes["ImageDirName"].Value;
                     // Only the exact string "1" means true.
-                    item.IsHMH = node.Attributes["IsHMH"].Value=="1"?true:false;
+                    item.IsHMH = node.Attributes["IsHMH"].Value=="1";
                     item.ItemImages = new List<ItemImage>();
                     // The images are taken from the children of the Item's first child node,
                     // whatever that node's name is.

@@ -49,7 +49,7 @@ namespace SmartSound.Common
                 int timeHandleIndex = phoneCallStatus.IndexOf(preTimeHandle) + preTimeHandle.Length;
                 int timeEndIndex = phoneCallStatus.Substring(timeHandleIndex, phoneCallStatus.Length - timeHandleIndex).IndexOf(",");
                 string captureStatus = timeEndIndex < 0 ? phoneCallStatus.Substring(timeHandleIndex) : phoneCallStatus.Substring(timeHandleIndex, phoneCallStatus.Length - timeHandleIndex).Substring(0, timeEndIndex);
-                return captureStatus != "0" ? true : false;
+                return captureStatus != "0";
             }
             else
             {
