@@ -185,8 +185,8 @@ namespace ExportAppReport
             Font fontTitile = new Font("仿宋", 20, FontStyle.Bold);
             SizeF titleSizeF = g.MeasureString(title, fontTitile);
             y = y + 10;
-            // Centers the title on the 1000-pixel width, which matches WIDTH.
-            g.DrawString(title, fontTitile, Brushes.Black, new Point((int)(1000 - titleSizeF.Width) / 2, y));
+            // Centers the title on the image width.
+            g.DrawString(title, fontTitile, Brushes.Black, new Point((int)(WIDTH - titleSizeF.Width) / 2, y));
             y = y + (int)titleSizeF.Height;
         }
 
