@@ -193,10 +193,6 @@ out uint psfgaoOut);
         //以管理员身份打开选中的软件
         public static void OpenFileAsAdmin(ProcessStartInfo info)
         {
-            // ProcessStartInfo is a reference type, so this names the same instance, Verb
-            // included.
-            var startInfoCopy = info;
-
             try
             {
                 info.Verb = "runas"; //在Win10下会以管理员身份弹框
@@ -215,7 +211,7 @@ out uint psfgaoOut);
             catch (Exception exp)
             {
                 // An exception from this retry reaches the caller.
-                Process.Start(startInfoCopy);
+                Process.Start(info);
                 Logger.Error("OpenFileAsAdmin failed, ex.Message:" + exp.Message);
             }
         }
