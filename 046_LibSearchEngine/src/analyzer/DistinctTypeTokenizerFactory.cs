@@ -25,9 +25,9 @@ namespace LibSearchEngine.analyzer
         /// The given attribute factory is passed through so the tokenizer shares the caller's
         /// attribute implementations.
         /// </summary>
-        public override Tokenizer Create(AttributeSource.AttributeFactory mill, System.IO.TextReader reader)
+        public override Tokenizer Create(AttributeSource.AttributeFactory factory, System.IO.TextReader reader)
         {
-            return new DistinctTypeTokenizer(mill, reader);
+            return new DistinctTypeTokenizer(factory, reader);
         }
     }
 }
