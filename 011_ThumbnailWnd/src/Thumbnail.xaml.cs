@@ -353,15 +353,15 @@ namespace ThumbnailWnd
         public void PlayScreenShotSound()
         {
             string soundPath = System.Windows.Forms.Application.StartupPath;
-            SoundPlayer soundour = new SoundPlayer();
+            SoundPlayer soundPlayer = new SoundPlayer();
             soundPath += "\\\\skin\\\\MBAMessageCenter\\\\audio\\\\TriFinger\\\\screenshot.wav";  
             if (!File.Exists(soundPath))
             {
                 return;
             }
-            soundour.SoundLocation = soundPath;
+            soundPlayer.SoundLocation = soundPath;
             LogerHelper.Debug("Thumbnail PlayScreenShotSound");
-            soundour.PlaySync();
+            soundPlayer.PlaySync();
         }
 
         // 工具栏显示完之后会发送显示完成消息，定时关闭

@@ -302,21 +302,21 @@ namespace DFSSearchProgramPlugin
             // starts. Neither ever runs in parallel within one call.
             Task.Run(() =>
             {
-                var t1 = IndexWin32Programs();
+                var win32Programs = IndexWin32Programs();
                 // Save runs before the swap, so an exception here leaves the previous index in
                 // use.
-                win32Storage.Save(t1);
+                win32Storage.Save(win32Programs);
                 // Writes the slot readers are not using, then flips. A query already iterating the
                 // old array keeps its own reference.
-                wins[Convert.ToInt32(!flagWin32)] = t1;
+                wins[Convert.ToInt32(!flagWin32)] = win32Programs;
                 flagWin32 = !flagWin32;
             }).Wait();
 
             Task.Run(() =>
             {
-                var t3 = IndexUWPPrograms();
-                uwpStorage.Save(t3);
-                uwps[Convert.ToInt32(!flagUwp)] = t3;
+                var uwpPrograms = IndexUWPPrograms();
+                uwpStorage.Save(uwpPrograms);
+                uwps[Convert.ToInt32(!flagUwp)] = uwpPrograms;
                 flagUwp = !flagUwp;
             }).Wait();
 

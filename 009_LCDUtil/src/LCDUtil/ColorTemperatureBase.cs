@@ -241,7 +241,7 @@ namespace LCDUtil
             }
 
             // Scales the 0..1 protect factor to a temperature. For example, 0.82 * 6500 = 5330.
-            double tem = protectValue * 6500;
+            double targetTemperature = protectValue * 6500;
 
             EyeProtectParamInfo beforeInfo = default(EyeProtectParamInfo);
 
@@ -253,7 +253,7 @@ namespace LCDUtil
             // or above the target ends the search.
             foreach (var nextInfo in outKey.eyeProtectParamInfos)
             {
-                if (nextInfo.temperatureValue >= tem)
+                if (nextInfo.temperatureValue >= targetTemperature)
                 {
                     // beforeInfo still holds its default value here (temperature below 1), so no
                     // lower neighbour exists. The first entry is used as is, with no
@@ -268,10 +268,10 @@ namespace LCDUtil
                     }
 
                     //处理两个下标中间值
-                    double temp = (tem - beforeInfo.temperatureValue) / (nextInfo.temperatureValue - beforeInfo.temperatureValue);
-                    r = beforeInfo.r + (nextInfo.r - beforeInfo.r) * temp;
-                    g = beforeInfo.g + (nextInfo.g - beforeInfo.g) * temp;
-                    b = beforeInfo.b + (nextInfo.b - beforeInfo.b) * temp;
+                    double ratio = (targetTemperature - beforeInfo.temperatureValue) / (nextInfo.temperatureValue - beforeInfo.temperatureValue);
+                    r = beforeInfo.r + (nextInfo.r - beforeInfo.r) * ratio;
+                    g = beforeInfo.g + (nextInfo.g - beforeInfo.g) * ratio;
+                    b = beforeInfo.b + (nextInfo.b - beforeInfo.b) * ratio;
                     inSection = true;
                     break;
                 }

@@ -17,10 +17,10 @@ namespace SmartSound.Common
             {
                 return Visibility.Collapsed;
             }
-            FrameworkElement foo = (FrameworkElement)value;
+            FrameworkElement element = (FrameworkElement)value;
             // Measuring against infinite space makes DesiredSize the full untrimmed width. The
             // value must be a FrameworkElement, or the cast throws.
-            foo.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            element.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             if (((FrameworkElement)value).ActualWidth < ((FrameworkElement)value).DesiredSize.Width)
             {
                 return Visibility.Visible;
