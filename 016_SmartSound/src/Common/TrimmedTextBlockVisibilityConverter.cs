@@ -21,7 +21,7 @@ namespace SmartSound.Common
             // Measuring against infinite space makes DesiredSize the full untrimmed width. The
             // value must be a FrameworkElement, or the cast throws.
             element.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-            if (((FrameworkElement)value).ActualWidth < ((FrameworkElement)value).DesiredSize.Width)
+            if (element.ActualWidth < element.DesiredSize.Width)
             {
                 return Visibility.Visible;
             }
