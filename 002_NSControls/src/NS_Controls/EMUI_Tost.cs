@@ -91,7 +91,7 @@ namespace NS_Controls
             return (double)obj.GetValue(ShowTimeProperty);
         }
 
-        public static void SetShowTime(DependencyObject obj, bool value)
+        public static void SetShowTime(DependencyObject obj, double value)
         {
             obj.SetValue(ShowTimeProperty, value);
         }
