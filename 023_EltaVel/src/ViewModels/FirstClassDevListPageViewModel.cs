@@ -398,7 +398,7 @@ namespace EltaVel.ViewModels
             }
 
             Logger.DebugTag(Tag, $"lostDevId:{lostDevId}", "ReceiveDevLost");
-            DeleteFromInnerDevList(lostDevId);
+            Application.Current.Dispatcher.InvokeAsync((Action)(() => DeleteFromInnerDevList(lostDevId)));
 
         }
         /// <summary>
@@ -674,8 +674,9 @@ namespace EltaVel.ViewModels
 
         /// <summary>
         /// Removes the device from the total list on the calling thread, which for lost devices is
-        /// the worker thread. It is removed from the display list on the UI dispatcher. If the
-        /// device is missing from the total list, the display list is not searched at all.
+        /// the UI dispatcher, after any find posted there before. It is removed from the display
+        /// list on the UI dispatcher. If the device is missing from the total list, the display
+        /// list is not searched at all.
         /// </summary>
         public void DeleteFromInnerDevList(string devId)
         {
