@@ -1286,9 +1286,9 @@ namespace NS_CardNews {
             }
         }
         private void WebView2Install_onPercentChange(object sender, WebView2Install.PercentEventArgs e) {
-            // The percent sign comes from the current region's culture. The region name is
-            // lower-cased before it is used as a culture name.
-            CultureInfo cultureInfo = new CultureInfo(RegionInfo.CurrentRegion.Name.ToLower(), false);
+            // The percent sign comes from the current culture (the one the current region is
+            // taken from), without the user's overrides.
+            CultureInfo cultureInfo = new CultureInfo(CultureInfo.CurrentCulture.Name, false);
             this.Dispatcher.BeginInvoke(new Action(()=> {
                 // Throttles the log without throttling the label. A percent is logged only when it
                 // differs from the last one and is 1–9, a multiple of ten, or above 90. For
