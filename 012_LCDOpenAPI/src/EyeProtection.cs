@@ -87,9 +87,9 @@ namespace LCDOpenAPI
             catch (Exception ex)
             {
                 Logger.LoggerError(ex.Message);
-                // If the exception follows a failed result, that failure is returned; otherwise
-                // this still returns SUCCEED.
-                return ret;
+                // The switch did not finish, so a failure is returned even where ret still holds
+                // SUCCEED.
+                return ResultT.RET_FALSE;
             }
             finally
             {
