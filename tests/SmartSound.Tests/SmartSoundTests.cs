@@ -32,6 +32,17 @@ namespace SmartSound.Tests
 
             Assert.Equal(bar, SharedMemory.FilteredSoundBarData);
         }
+
+        [Theory]
+        [InlineData("3,forty,64")]
+        [InlineData(null)]
+        public void ReceivedMessage_AfterAnUnreadableOneStillSetsTheBar(string unreadable)
+        {
+            SharedMemory.Instance.OnSoundBarDataReceived(unreadable);
+            SharedMemory.Instance.OnSoundBarDataReceived("3,40,37");
+
+            Assert.Equal(37, SharedMemory.FilteredSoundBarData);
+        }
     }
 
     public class CaptureStatusTests : IDisposable

@@ -328,12 +328,19 @@ namespace SmartSound.Common
             try
             {
                 readerWriterLockSlim.EnterWriteLock();
-                SoundData data = DecodeData(message);
-                int tempFilteredSoundBarData = data.filteredValue;
-                tempFilteredSoundBarData = tempFilteredSoundBarData < lineMinHeight ? lineMinHeight : tempFilteredSoundBarData;
-                tempFilteredSoundBarData = tempFilteredSoundBarData > lineMaxHeight ? lineMaxHeight : tempFilteredSoundBarData;
-                FilteredSoundBarData = tempFilteredSoundBarData;
-                readerWriterLockSlim.ExitWriteLock();
+                try
+                {
+                    SoundData data = DecodeData(message);
+                    int tempFilteredSoundBarData = data.filteredValue;
+                    tempFilteredSoundBarData = tempFilteredSoundBarData < lineMinHeight ? lineMinHeight : tempFilteredSoundBarData;
+                    tempFilteredSoundBarData = tempFilteredSoundBarData > lineMaxHeight ? lineMaxHeight : tempFilteredSoundBarData;
+                    FilteredSoundBarData = tempFilteredSoundBarData;
+                }
+                finally
+                {
+                    // DecodeData throws on a null or non-numeric message; the lock must not stay held.
+                    readerWriterLockSlim.ExitWriteLock();
+                }
             }
             catch (Exception ex)
             {
