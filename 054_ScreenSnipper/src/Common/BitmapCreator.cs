@@ -39,8 +39,8 @@ namespace ScreenSnipper.Common
         [DllImport("user32.dll", EntryPoint = "ReleaseDC")]
         static extern IntPtr ReleaseDC(IntPtr hWnd, IntPtr hDc);
 
-        [DllImport("kernel32.dll")]
-        private static extern Boolean CloseHandle(IntPtr hWnd);
+        [DllImport("gdi32.dll")]
+        private static extern Boolean DeleteObject(IntPtr hObject);
 
         [DllImport("CutPicture.dll")]
         extern public static IntPtr GetFullScreenBitmapHandle();
@@ -121,7 +121,7 @@ namespace ScreenSnipper.Common
             // Zeroing the handle after closing makes a repeat call do nothing.
             if (hBmpHandle != IntPtr.Zero)
             {
-                CloseHandle(hBmpHandle);
+                DeleteObject(hBmpHandle);
                 hBmpHandle = System.IntPtr.Zero;
             }
         }
