@@ -304,15 +304,21 @@ namespace NS_CardWeather.ViewModels
             {
                 //DLL计算错误，重新搜索
                 ShowCityQryNetErr();
-                // Retries right away with the same keyword, and nothing limits the number of
-                // retries; m_isBusy is already false here, so the new call goes through.
-                TaskQueryCityListAsync();
+                // The error stays shown; the query is sent again only when the typed keyword
+                // changed meanwhile, as ParseCityList does, so a lasting error does not loop.
+                if (m_lastSearchWord != task.m_keyword)
+                {
+                    TaskQueryCityListAsync();
+                }
             }
             else if (task.m_errCode == RetQryCity_ResParseErr || task.m_errCode == RetQryCity_TemplateParseErr)
             {
                 //解析错误, 显示空结果，重新搜索
                 ShowCityQryNoRes();
-                TaskQueryCityListAsync();
+                if (m_lastSearchWord != task.m_keyword)
+                {
+                    TaskQueryCityListAsync();
+                }
             }
         }
 
