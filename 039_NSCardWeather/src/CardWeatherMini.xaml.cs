@@ -340,7 +340,7 @@ namespace NS_CardWeather
         /// search text is empty or no city name resolves. Country and province become "" when their
         /// entry is missing or the index is out of range.
         /// </summary>
-        private void changeCity()
+        private async void changeCity()
         {
             refreshLocationIcon(false);
 
@@ -390,6 +390,8 @@ namespace NS_CardWeather
             para.m_address = m_address;
             para.m_ui = this;
             para.m_checkByPhysicalPosition = false;
+            para.m_data = new UIData();
+            SaveData(await new WeatherData().QueryWeather(para, WeatherData.WeatherPriority.Medium));
         }
 
         private void onLineEditCityTextChanged(object sender, TextChangedEventArgs e)
