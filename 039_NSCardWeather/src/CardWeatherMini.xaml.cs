@@ -423,7 +423,7 @@ namespace NS_CardWeather
 
         }
 
-        private void onRefreshLocationClicked(object sender, RoutedEventArgs e)
+        private async void onRefreshLocationClicked(object sender, RoutedEventArgs e)
         {
             // The auto icon is shown and the dialog closed before the physical-position query is
             // set up.
@@ -435,6 +435,8 @@ namespace NS_CardWeather
             para.m_address = m_address;
             para.m_ui = this;
             para.m_checkByPhysicalPosition = true;
+            para.m_data = new UIData();
+            SaveData(await new WeatherData().QueryWeather(para, WeatherData.WeatherPriority.Medium));
         }
 
         /// <summary>
