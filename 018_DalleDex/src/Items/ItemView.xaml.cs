@@ -677,8 +677,9 @@ namespace DalleDex.Items {
         }
 
         /// <summary>
-        /// The bound IsChecked is OneWay, so the state is stepped here before CheckClick.
-        /// CheckClick then inverts it again, so the final state flips from the original.
+        /// The three-state checkbox has already stepped the two-way bound ItemChecked
+        /// (true to null, null to false, false to true); it is stepped back here, so CheckClick
+        /// toggles from the original state.
         /// </summary>
         void CkBox_Click(object sender, RoutedEventArgs e) {
             mainControl.seleteItemView = this;
