@@ -218,6 +218,7 @@ namespace ZalneLio.Views.ToolControls
             // Clicking the mode already in effect sends no command and does no report or save.
             if (MODEVALUE == CommonTools.ModeTypeDeviceCur)
             {
+                (sender as MultiScExchangeButton).SelectPic = "ic_Radio_Selected_enabled@2x.png";
                 return;
             }
 
