@@ -172,6 +172,7 @@ namespace ZalneLio.Views.ToolControls
             // Clicking the mode already in effect sends no command and no report.
             if (clickMode == CommonTools.ModeTypeDeviceCur)
             {
+                (sender as MultiScExchangeButton).SelectPic = "ic_Radio_Selected_enabled@2x.png";
                 return;
             }
 
