@@ -191,6 +191,7 @@ namespace VelveNia.Views.ToolControls
             // Clicking the mode already in use sends nothing and reports nothing.
             if ((qrCodeValue == ModeTypeDeviceCur))
             {
+                (sender as MultiScExchangeButton).SelectPic = "ic_Radio_Selected_enabled@2x.png";
                 return;
             }
 
