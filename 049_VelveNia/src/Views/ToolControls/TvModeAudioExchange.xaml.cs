@@ -162,15 +162,18 @@ namespace VelveNia.Views.ToolControls
         /// <param name="e"></param>
         private void ModeMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // Clearing runs before the same-mode check, so clicking the already active mode leaves
-            // neither radio shown as selected.
+            // Clearing runs before the same-mode check, so a click on the already active mode
+            // selects its radio again there.
             ResetBackPic("ic_Radio_Unselected_enabled@2x.png");
 
             string senderName = (sender as MultiScExchangeButton).Name;
             CommonTools.MODE_TYPE modeType = CommonTools.GetModeContentByName(senderName);
             // Clicking the current mode sends nothing and reports nothing.
             if (modeType == CommonTools.ModeTypeDeviceCur)
+            {
+                (sender as MultiScExchangeButton).SelectPic = "ic_Radio_Selected_enabled@2x.png";
                 return;
+            }
 
             // The command goes to the device held as CurrentConnDev in the shared SuperDevSetVM
             // instance.
