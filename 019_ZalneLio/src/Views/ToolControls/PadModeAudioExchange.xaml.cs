@@ -335,6 +335,7 @@ namespace ZalneLio.Views.ToolControls
             // Clicking the target already in effect sends no command and does no report or save.
             if (AUDIOVALUE == CommonTools.AudioPlayDeviceCur)
             {
+                (sender as MultiScExchangeButton).SelectPic = "ic_Radio_Selected_enabled@2x.png";
                 return;
             }
 

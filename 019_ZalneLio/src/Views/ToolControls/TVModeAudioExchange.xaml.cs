@@ -275,6 +275,7 @@ namespace ZalneLio.Views.ToolControls
             // Clicking the audio device already in effect sends no command and no report.
             if (clickAudio == CommonTools.AudioPlayDeviceCur)
             {
+                (sender as MultiScExchangeButton).SelectPic = "ic_Radio_Selected_enabled@2x.png";
                 return;
             }
 

@@ -295,6 +295,7 @@ namespace VelveNia.Views.ToolControls
             AUDIO_PLAY_DEVICE qrCodevalue = GetAudioPlayDeviceByName(name);
             if ((qrCodevalue == AudioPlayDeviceCur))
             {
+                (sender as MultiScExchangeButton).SelectPic = "ic_Radio_Selected_enabled@2x.png";
                 return;
             }
 

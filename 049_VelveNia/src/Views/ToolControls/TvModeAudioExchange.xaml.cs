@@ -286,7 +286,10 @@ namespace VelveNia.Views.ToolControls
             string senderName = (sender as MultiScExchangeButton).Name;
             CommonTools.AUDIO_PLAY_DEVICE audioType = CommonTools.GetAudioPlayDeviceByName(senderName);
             if (audioType == CommonTools.AudioPlayDeviceCur)
+            {
+                (sender as MultiScExchangeButton).SelectPic = "ic_Radio_Selected_enabled@2x.png";
                 return;
+            }
 
             SuperDevVM dev = SuperDevSetVM.GetInstance().CurrentConnDev;
             switch (senderName)
