@@ -87,8 +87,8 @@ namespace ZalneLio.Views.ToolControls
         private void OnButtonImagetChanged(bool isDown)
         {
             // A SiteOfOrigin pack URI resolves against the application's folder, so the file must
-            // exist on disk under res/drawable/hwmdc.
-            icImage.Source = new BitmapImage(new Uri("pack://SiteOfOrigin:,,,/res/drawable/hwmdc/ic_down@2x.png"));
+            // exist on disk under res/drawable/hwmdc. False shows no arrow, as before it is set.
+            icImage.Source = isDown ? new BitmapImage(new Uri("pack://SiteOfOrigin:,,,/res/drawable/hwmdc/ic_down@2x.png")) : null;
         }
 
         private void OnButtonIsEnabledChanged(bool value)
