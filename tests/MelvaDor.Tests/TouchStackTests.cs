@@ -83,6 +83,45 @@ namespace MelvaDor.Tests
             Assert.False(API.API_CmdCtrl("0x03,0xA3,0x01,0x08,0x40"));
         }
 
+        // A firmware file whose first block carries the controller's AP CRC but names the given chip
+        // in its panel information (offset 6 and 7 of the information at 0x10).
+        private static void LoadFirmware(int chip, ushort apCrc)
+        {
+            var data = Enumerable.Repeat((byte)0xFF, 100).ToArray();
+            data[0x16] = (byte)chip;
+            data[0x17] = (byte)(chip >> 8);
+            GBV.Firmware_M[0].HEX_Panel_Info.iHexInfo_StartAddr = 0x10;
+            GBV.Firmware_M[0].CodeBlock = new List<GBV.Firmware.HEX_CONTENT>
+            {
+                new GBV.Firmware.HEX_CONTENT { OneBlockData = data, BlockSize = data.Length, Block_CRC16 = apCrc, HexRealData_EndAddress = (uint)data.Length - 1 }
+            };
+        }
+
+        private class DownloadProbe : DevInterface.FirmwareUpgrade_V6
+        {
+            public DownloadProbe() : base(0) { }
+            public bool Download(ref string message) => HID_StartProgramCode(0, 1024, ref message);   // HID packets are 1024 bytes
+        }
+
+        [Fact]
+        public void FirmwareDownload_WithoutAckWhileTheDeviceStaysBusy_Fails()
+        {
+            Assert.True(main.LocalConnection());
+            var device = (TouchControllerStandIn)USBHID.lsMain_USBDevInfo[0].Port;
+            LoadFirmware(0x2326, device.ApCrc);
+            device.Busy = 0x51;
+            try
+            {
+                string message = "";
+                Assert.False(new DownloadProbe().Download(ref message));
+                Assert.Contains("Polling busy Time Out", message);
+            }
+            finally
+            {
+                device.Busy = 0x50;
+            }
+        }
+
         private class RecordingPort : USBHID.IHidPort
         {
             public readonly List<byte[]> Written = new List<byte[]>();

@@ -1050,7 +1050,7 @@ namespace DevInterface
                     if (!bRet)
                     {
                         strErrCode += (string.Format("Polling busy Time Out!!\n"));
-                        break;
+                        return false;
                     }
                 }
 
