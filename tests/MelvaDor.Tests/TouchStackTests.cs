@@ -104,6 +104,18 @@ namespace MelvaDor.Tests
         }
 
         [Fact]
+        public void FirmwareUpgrade_ThatCannotEnterTheBootloader_FailsWithItsReason()
+        {
+            Assert.True(main.LocalConnection());
+            var device = (TouchControllerStandIn)USBHID.lsMain_USBDevInfo[0].Port;
+            LoadFirmware(0x2312, device.ApCrc);   // AP code current; the file is for another chip
+
+            string v3Message = "";
+            Assert.False(GBV.Globe_M[0]._V3_New_FWUpgrade.UpgradeAction(ref v3Message, false, false));
+            Assert.Contains("Upgrade Fail", v3Message);
+        }
+
+        [Fact]
         public void FirmwareDownload_WithoutAckWhileTheDeviceStaysBusy_Fails()
         {
             Assert.True(main.LocalConnection());

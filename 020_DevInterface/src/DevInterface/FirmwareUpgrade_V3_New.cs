@@ -152,9 +152,8 @@ namespace DevInterface
             }
             else
             {
-                if (bAPNeedUpgrade == false && iResult == false)
+                if (bAPNeedUpgrade == false && bDataNeedUpgrade == false && iResult)
                 {
-                    iResult = true;
                     strmessage += "Don't need to upgrade.\r\n";
                 }
 
