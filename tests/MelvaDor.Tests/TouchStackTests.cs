@@ -113,6 +113,11 @@ namespace MelvaDor.Tests
             string v3Message = "";
             Assert.False(GBV.Globe_M[0]._V3_New_FWUpgrade.UpgradeAction(ref v3Message, false, false));
             Assert.Contains("Upgrade Fail", v3Message);
+
+            string v6Message = "";
+            Assert.False(GBV.Globe_M[0]._2326_HID_FWUpgrade.UpgradeAction(ref v6Message, false, false));
+            Assert.Contains("IC Version and hex files version mismatch", v6Message);
+            Assert.Contains("Upgrade Fail", v6Message);
         }
 
         [Fact]

@@ -50,9 +50,6 @@ namespace DevInterface.SupportV6_HID.IC_2326
             GBV.Globe_M[iDev]._Protocol_.SetTouchMode(TPStudio.TouchMode.NormalMode, CMD_Def._SWITCH.Dis);
             strmessage = strmessage  + ((bResult == true) ? "\r\nUpgrade Success!! \r\n" : "\r\nUpgrade Fail!! \r\n");
 
-            // The message is cleared before returning, so nothing built above reaches the caller.
-            strmessage = "";
-
             return bResult;
         }
         protected override bool vbDownload_V6(CMD_Def.DevObject obj, Int32 iCodeBlock, ref string strmessage)

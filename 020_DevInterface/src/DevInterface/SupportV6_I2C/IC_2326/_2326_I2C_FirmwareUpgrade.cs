@@ -56,9 +56,7 @@ namespace DevInterface.SupportV6_I2C.IC_2326
                 GBV.Globe_M[iDev]._Protocol_.SetTouchMode(TPStudio.TouchMode.NormalMode, CMD_Def._SWITCH.Dis);
             }
 
-            // Any diagnostics collected above are replaced, so the caller only ever sees the
-            // success or failure line.
-            strmessage = ((bResult == true) ? "\r\nUpgrade Success!! \r\n" : "\r\nUpgrade Fail!! \r\n"); 
+            strmessage = strmessage + ((bResult == true) ? "\r\nUpgrade Success!! \r\n" : "\r\nUpgrade Fail!! \r\n"); 
             return bResult;
         }
         protected override bool vbDownload_V6(CMD_Def.DevObject obj, Int32 iCodeBlock, ref string strmessage)
