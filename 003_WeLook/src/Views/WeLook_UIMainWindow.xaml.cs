@@ -712,13 +712,14 @@ namespace WeLook.Views
         }
 
         /// <summary>
-        /// Shuts down when isRecvIp is false. waitIpTime is never incremented in this method, so
-        /// the time limit here does not trigger by itself.
+        /// Shuts down when isRecvIp is false, or when no address has come within RECV_IP_WAIT_TIME
+        /// ticks. StartPhoneRecording stops the timer once a usable address arrives.
         /// </summary>
         private void PhoneIPRecvTick(object sender, EventArgs e)
         {
             Action action = new Action(() =>
             {
+                waitIpTime++;
                 if (waitIpTime >= RECV_IP_WAIT_TIME || !isRecvIp)
                 {
                     phoneIPRecvTick.Stop();
@@ -743,6 +744,7 @@ namespace WeLook.Views
                 WeLook.Common.BasicTools.SendToPhone(0);
                 return;
             }
+            phoneIPRecvTick?.Stop();
 
             // Recording starts off the UI thread because the start call blocks. The port is passed
             // by ref, so it may be updated before it is reported to the phone.
