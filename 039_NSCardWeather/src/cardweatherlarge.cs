@@ -113,11 +113,11 @@ namespace NS_CardWeather
         private ChangeCityDialog m_changeCityDialog = new ChangeCityDialog();
 
         public static CardWeatherLarge g_cardWeatherLarge = null;
-        private static BitmapImage sm_preview_zh = new BitmapImage(new Uri("pack://application:,,,/DllCardWeather;component/Resources/images/large_perview.png"));
-        private static BitmapImage sm_preview_en = new BitmapImage(new Uri("pack://application:,,,/DllCardWeather;component/Resources/images/previewLargeEn.png"));
+        private BitmapImage sm_preview_zh = new BitmapImage(new Uri("pack://application:,,,/DllCardWeather;component/Resources/images/large_perview.png"));
+        private BitmapImage sm_preview_en = new BitmapImage(new Uri("pack://application:,,,/DllCardWeather;component/Resources/images/previewLargeEn.png"));
 
 
-        private static BitmapImage sm_icon = new BitmapImage(new Uri("pack://application:,,,/DllCardWeather;component/Resources/images/weatherLogoInServiceMarkert.png"));
+        private BitmapImage sm_icon = new BitmapImage(new Uri("pack://application:,,,/DllCardWeather;component/Resources/images/weatherLogoInServiceMarkert.png"));
 
         private CardWeatherLarge()
         {
@@ -516,8 +516,7 @@ namespace NS_CardWeather
             m_log     = null;
             WeatherData.sm_log = null;
 
-            // These images are static and shared by every instance, so after this a later
-            // instance's preview and icon are null.
+            // Each instance holds its own preview and icon images, so this releases only this card's.
             if (sm_preview_zh != null)
             {
                 sm_preview_zh.UriSource = null;
