@@ -48,6 +48,8 @@ namespace NS_CardWeather
             para.m_address = m_address;
             para.m_ui = this;
             para.m_checkByPhysicalPosition = false;
+            para.m_data = new UIData();
+            Dispatcher.InvokeAsync(async () => SaveData(await new WeatherData().QueryWeather(para, WeatherData.WeatherPriority.Medium)));
 
             ui_lineEidtCity.TextChanged += onLineEditCityTextChanged;
 
