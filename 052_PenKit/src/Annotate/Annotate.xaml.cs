@@ -84,14 +84,15 @@ namespace PenKit.Annotate
         /// <summary>
         /// 保存批注照片到文件中
         /// </summary>
-        private void SavePicture()
+        private bool SavePicture()
         {
-            // A failed save is only logged. The caller still closes the window and shows the saved
-            // toast.
+            // A failed save is logged and returns false, so the caller keeps the window and its ink.
             if (!FileOperation.Save(CutAnnotateBitmap(), FileOperationTypeEx.GetFileName(FileOperateType.Annotate)))
             {
                 Logger.LoggerError("Save picture failed.");
+                return false;
             }
+            return true;
         }
 
 
@@ -155,7 +156,10 @@ namespace PenKit.Annotate
         private void WindowExitWithSave()
         {
             // 隐藏后保存
-            SavePicture();
+            if (!SavePicture())
+            {
+                return;
+            }
 
             // Cleared before Close because Close raises Closed synchronously; otherwise
             // Window_Closed would run SaveFuncWithCheck and save a second time.

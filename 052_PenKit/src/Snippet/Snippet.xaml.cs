@@ -216,7 +216,10 @@ namespace PenKit.Snippet
                 return;
             }
 
-            Save(bitmapSource, FileOperationTypeEx.GetFileName(FileOperateType.Snippet));
+            if (!Save(bitmapSource, FileOperationTypeEx.GetFileName(FileOperateType.Snippet)))
+            {
+                return;
+            }
             // Cleared once saved, so a second closing pass cannot save the same capture twice.
             saveRequired = false;
             CustomToastWindow.ShowToastWindow(LanguageManager.GetString("Saved_gallery"), true);

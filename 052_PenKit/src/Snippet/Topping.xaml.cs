@@ -198,7 +198,10 @@ namespace PenKit.Snippet
             }
             PenUtils.Logger.LoggerInfo("Save screenshot");
             this.saveRequired = false;
-            PenUtils.FileOperation.Save(this.croppedBitmap, FileOperationTypeEx.GetFileName(FileOperateType.Snippet));
+            if (!PenUtils.FileOperation.Save(this.croppedBitmap, FileOperationTypeEx.GetFileName(FileOperateType.Snippet)))
+            {
+                return;
+            }
             CustomToastWindow.ShowToastWindow(PenUtils.LanguageManager.GetString("Saved_gallery"));
         }
 
