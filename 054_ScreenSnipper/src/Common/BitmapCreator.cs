@@ -128,8 +128,8 @@ namespace ScreenSnipper.Common
 
         /// <summary>
         /// Crops the pixel rectangle from the cached capture, copies it to the clipboard and sends
-        /// the BMP bytes through Util.SendBMPInfoToIPC. Returns false only when there is no
-        /// capture. An exception is logged and still returns true.
+        /// the BMP bytes through Util.SendBMPInfoToIPC. Returns false when there is no capture or
+        /// an exception is logged.
         /// </summary>
         public static bool SaveBitmapImageIntoFile(string filePath, int x, int y, int width, int height)
         {
@@ -174,6 +174,7 @@ namespace ScreenSnipper.Common
             {
                 BitmapCreator bmp = new BitmapCreator();
                 LogerHelper.Instance.Error("SaveBitmapImageIntoFile false" + e.Message);
+                return false;
             }
             return true;
         }
@@ -202,6 +203,7 @@ namespace ScreenSnipper.Common
             {
                 BitmapCreator bmp = new BitmapCreator();
                 LogerHelper.Instance.Error("SaveBitmapImageIntoFile false" + e.Message);
+                return false;
             }
             return true;
         }
