@@ -875,7 +875,7 @@ namespace VelveNia.Modules.SuperDevice
             if (curDev == null)
             {
                 Logger.Error("ScreenDealMsg cannot use this time, dev is null", nameof(ConnectMaxTime));
-                return 0;
+                return int.MaxValue;
             }
             int connectCoolTime = 0;
             Logger.Warn("Connect process dev type:" + (int)curDev.superDevInfo.DeviceType, nameof(ConnectMaxTime));
@@ -894,6 +894,9 @@ namespace VelveNia.Modules.SuperDevice
                     connectCoolTime = 15 * 1000;
                     break;
                 default:
+                    // WaitOne with int.MaxValue ms waits about 24.8 days, so other device types
+                    // in effect wait until a result arrives.
+                    connectCoolTime = int.MaxValue;
                     break;
             }
             Logger.Warn("Connect process wait time:" + connectCoolTime, nameof(ConnectMaxTime));
@@ -1063,8 +1066,8 @@ namespace VelveNia.Modules.SuperDevice
             Singleton<SuperDevDataExchange>.GetInstance.OnConnStateChanged += connChanged;
             ConnectDev(task.devId);
             NoticeFormStartAnimationTimer(task.devId);
-            // ConnectMaxTime returns 0 for a null id, an unknown device or an unlisted type.
-            // WaitOne(0) only tests the handle and returns at once.
+            // ConnectMaxTime returns 0 for a null id, and WaitOne(0) only tests the handle and
+            // returns at once. An unknown device or an unlisted type waits until a result arrives.
             bool isTimerOut = connEvt.WaitOne(ConnectMaxTime(task.devId));
             Singleton<SuperDevDataExchange>.GetInstance.OnConnStateChanged -= connChanged;
 
