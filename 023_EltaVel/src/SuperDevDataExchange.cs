@@ -1042,8 +1042,8 @@ namespace EltaVel
             {
                 Logger.Debug("get connect max time, devId : " + devId + ".", "ConnectMaxTime");
             }
-            // Looked up in the UI's planet list. A null id or an unknown device gives a limit of
-            // 0.
+            // Looked up in the UI's planet list. A null id gives a limit of 0, and an unknown
+            // device waits until a result arrives, as other device types do below.
             var dev = PlanetsSetVM.GetInstance().planetsDevList.FirstOrDefault(p => p.superDevInfo.DevId == devId);
             if (dev == null)
             {
@@ -1053,7 +1053,7 @@ namespace EltaVel
                 }
 
                 Logger.Error("ScreenDealMsg cannot use this time, dev is null", "ConnectMaxTime");
-                return 0;
+                return int.MaxValue;
             }
             int retTime = 0;
             Logger.Warn("Connect process dev type:" + (int)dev.superDevInfo.DeviceType, "ConnectMaxTime");
