@@ -758,7 +758,8 @@ namespace DevInterface
                                     }
                                     else
                                     {
-                                        if (!SetProgramRange(i, ref strmessage))
+                                        bRet = SetProgramRange(i, ref strmessage);
+                                        if (!bRet)
                                             break;
 
                                         GlobeVariable.GBV.myconsole.Write("Block_{0} Upgrade\r\n", i);
