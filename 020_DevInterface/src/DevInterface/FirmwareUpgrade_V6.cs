@@ -755,6 +755,8 @@ namespace DevInterface
                                             strmessage += (string.Format("Error:　Block_{0} CRC not match!!\r\n", tmp.Index));
                                             strmessage += (string.Format("Error:　Read CRC:0x{0:X}, Hex CRC:0x{1:X}\r\n", IC_CRC16, tmp.Block_CRC16));
                                         }
+                                        if (!bRet)
+                                            break;
                                     }
                                     else
                                     {
