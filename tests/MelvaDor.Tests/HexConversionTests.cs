@@ -14,5 +14,13 @@ namespace MelvaDor.Tests
             Assert.Equal(text, Tool.IntToHexStr(value, bytes, order));
             Assert.Equal(value, Tool.HexToInt(text, order));
         }
+
+        [Theory]
+        [InlineData("0x5", 0x05)]
+        [InlineData("0xAB,0xC", 0x0CAB)]
+        public void LittleEndianHexWithAnOddDigitCount_KeepsEveryDigit(string text, int value)
+        {
+            Assert.Equal(value, Tool.HexToInt(text, HEX_TYPE.LITTLE_ENDIAN));
+        }
     }
 }

@@ -328,10 +328,10 @@ namespace MyTool
             //判断是大端还是小端格式 功能是统一格式
             if (HexType == HEX_TYPE.LITTLE_ENDIAN)
             {
-                int length = str.Length / 2;//得到 字符长度中有多少个字符  （2 ）
-                if (length % 2 != 0)//如果得到的字符长度是奇数
+                int length = (str.Length + 1) / 2;// number of bytes; an odd last digit makes one more
+                if (str.Length % 2 != 0)//如果得到的字符长度是奇数
                 {
-                    str = str.Insert(str.Length, "0");//在字符长度的地方插入0 
+                    str = str.Insert(str.Length - 1, "0");// the odd last digit is the low digit of the last, most significant byte: "0xAB,0xC" gives 0x0CAB
                 }
                 for (int i = 0; i < length; i++)//如果他总个数大于2 得到个数进入循环
                 {
