@@ -22,5 +22,13 @@ namespace MelvaDor.Tests
         {
             Assert.Equal(value, Tool.HexToInt(text, HEX_TYPE.LITTLE_ENDIAN));
         }
+
+        [Theory]
+        [InlineData(@"C:\a\b\", @"C:\a", @"..\")]
+        [InlineData(@"C:\a\b", @"C:\a\b", "")]
+        public void RelativePathToTheBaseOrAParent_AddsNoFolder(string basePath, string target, string relative)
+        {
+            Assert.Equal(relative, Tool.GetAbsoluteToRelativePath(basePath, target));
+        }
     }
 }

@@ -168,8 +168,12 @@ namespace MyTool
             }
 
             // The last target element is the file or folder name, so it gets no trailing
-            // backslash.
-            str.Append(targetPathElements[targetPathElements.Length - 1]);
+            // backslash. When it already matched (the target is the base folder or one of its
+            // parents), the "..\" parts alone lead there, so it is not added again.
+            if (sameDeepth < targetPathElements.Length - 1)
+            {
+                str.Append(targetPathElements[targetPathElements.Length - 1]);
+            }
 
             return str.ToString();
         }
