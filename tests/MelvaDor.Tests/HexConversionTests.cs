@@ -1,4 +1,5 @@
 using MyTool;
+using ThirdPartyTools;
 using Xunit;
 
 namespace MelvaDor.Tests
@@ -21,6 +22,15 @@ namespace MelvaDor.Tests
         public void LittleEndianHexWithAnOddDigitCount_KeepsEveryDigit(string text, int value)
         {
             Assert.Equal(value, Tool.HexToInt(text, HEX_TYPE.LITTLE_ENDIAN));
+        }
+
+        [Fact]
+        public void ArrayToInt_LeavesTheArrayAsItWas()
+        {
+            int[] bytes = { 0x12, 0x34 };
+
+            Assert.Equal(0x1234, ArrayTool.ArrayToInt(bytes));
+            Assert.Equal(0x1234, ArrayTool.ArrayToInt(bytes));
         }
 
         [Theory]

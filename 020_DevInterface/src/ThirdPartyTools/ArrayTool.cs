@@ -119,8 +119,8 @@ namespace ThirdPartyTools
         {
             int outValue = 0;
             int bitCount = 0;
-            // Reverses the caller's array in place, so the caller sees it reversed afterwards.
-            Array.Reverse(inArray);
+            // Reverses a copy, so the caller's array is left as it was.
+            inArray = inArray.Reverse().ToArray();
             foreach (int eachValue in inArray)
             {
                 // Entries are not masked to 8 bits, so a value above 255 spills into the next
