@@ -1,3 +1,4 @@
+using System.Linq;
 using MyTool;
 using ThirdPartyTools;
 using Xunit;
@@ -31,6 +32,14 @@ namespace MelvaDor.Tests
 
             Assert.Equal(0x1234, ArrayTool.ArrayToInt(bytes));
             Assert.Equal(0x1234, ArrayTool.ArrayToInt(bytes));
+        }
+
+        [Theory]
+        [InlineData("03 A3 01")]
+        [InlineData("03A31")]
+        public void HexTextWithSpacesOrAnOddLength_IsReadIntoBytes(string text)
+        {
+            Assert.Equal(new byte[] { 0x03, 0xA3, 0x01, 0x00 }, ArrayTool.StringToByteArray(text).Take(4));
         }
 
         [Theory]

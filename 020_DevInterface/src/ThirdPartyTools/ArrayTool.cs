@@ -152,17 +152,16 @@ namespace ThirdPartyTools
         public static byte[] StringToByteArray(string hex)
         {
             // The pattern only tests that the string starts with hex; the whole string is then
-            // parsed two characters at a time. Spaces or an odd length make Convert.ToByte or
-            // Substring throw.
+            // parsed in pieces of up to two characters between spaces, so "03 A3 1" gives 0x03,
+            // 0xA3, 0x01. A character that is not hex makes Convert.ToByte throw.
             Match RegexValue = Regex.Match(hex, @"^([0-9a-fA-F]{1,2})(\s{0,10})([0-9a-fA-F]{1,2})(\s{0,10})");
             // The result is always 64 bytes, zero-padded, and all zeros when the test fails. More
             // than 64 parsed bytes make BlockCopy throw.
             byte[] outArray = new byte[64];
             if (RegexValue.Success)
             {
-                byte[] returnBytes = Enumerable.Range(0, hex.Length)
-                     .Where(x => x % 2 == 0)
-                     .Select(x => Convert.ToByte(hex.Substring(x, 2), 16))
+                byte[] returnBytes = Regex.Matches(hex, @"\S{1,2}").Cast<Match>()
+                     .Select(x => Convert.ToByte(x.Value, 16))
                      .ToArray();
                 Buffer.BlockCopy(returnBytes, 0, outArray, 0, returnBytes.Length);
             }
